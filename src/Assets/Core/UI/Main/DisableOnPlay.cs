@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DisableOnPlay : MonoBehaviour
+{
+	void Start()
+    {
+		gameObject.SetActive(false);	
+    }
+}

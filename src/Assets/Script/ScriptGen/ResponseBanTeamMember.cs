@@ -1,0 +1,19 @@
+namespace Services.GameSparks
+{
+    // Cloud Code Script responses
+    // DataGen script
+
+
+    public class ResponseBanTeamMember : ResponseBase<ResponseBanTeamMember>
+    {
+
+
+        public ResponseBanTeamMember() : base("scriptData")
+        {
+
+        }
+
+
+    }
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CameraSetup : MonoBehaviour
+{
+    [SerializeField]
+    private FXAA m_fxaa;
+
+    private void Awake()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ReducedModeButtonsCollection : Singleton<ReducedModeButtonsCollection>
+{
+    public List<ButtonScaleOnMouse>  Buttons;
+}

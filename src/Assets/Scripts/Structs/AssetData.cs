@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public struct AssetData
+{
+    public string tag;
+    public string gameObjectName;
+}

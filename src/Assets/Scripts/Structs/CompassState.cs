@@ -1,0 +1,6 @@
+public enum CompassState
+{
+    Up,
+    Down,
+    Drag
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+struct DailyMotionJSONResponse
+{
+    public string thumbnail_720_url;
+}

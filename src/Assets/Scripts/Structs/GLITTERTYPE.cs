@@ -1,0 +1,5 @@
+enum GLITTERTYPE
+{
+    RANDOM,
+    LINEAR
+}

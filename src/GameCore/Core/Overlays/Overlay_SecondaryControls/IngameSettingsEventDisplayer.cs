@@ -1,0 +1,49 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class IngameSettingsEventDisplayer : MonoBehaviour
+{
+    public IngameSettingsEventDisplayerImage EventImage = null;
+
+    [SerializeField]
+    private Text m_labelTitle = null;
+
+    [SerializeField]
+    private Text m_labelInfos = null;
+
+    private RaceLegInfos m_raceInfos = new RaceLegInfos();
+
+    public RaceLegInfos RaceInfos
+    {
+        get
+        {
+            return m_raceInfos;
+        }
+
+        set
+        {
+        }
+    }
+
+    private void OnDisable()
+    {
+        Clear();
+    }
+
+    public void Clear()
+    {
+        EventImage.Clear();
+        m_raceInfos.raceId = 0;
+    }
+
+    public void Access()
+    {
+		if(m_raceInfos.raceId <= 0)
+		{
+			Debug.LogError("No proper race infos passed (race id is "+ m_raceInfos.raceId +")");
+            return;
+		}
+
+        Game.Instance.FSM.ChangeState("StateLoginIn", m_raceInfos.raceId);
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public struct WindPlayerPrefKeys
+{
+    public static string EndTimestampsKey = "WindEndTimestamps";
+}

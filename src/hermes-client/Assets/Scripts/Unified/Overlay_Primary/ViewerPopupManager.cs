@@ -1,0 +1,4 @@
+public class ViewerPopupManager : OverlayPopupsManager<ViewerPopupManager>
+{
+
+}
