@@ -1,0 +1,33 @@
+// Stand-in for UnityEngine.Input (Unity cannot run here): the host drives it. Keys and mouse
+// buttons pressed by the host (PressKey, Click, Type) are seen by the game on the next frames.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static partial class Input
+    {
+        static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
+        static int s_downFrame = -1;
+
+        public static bool GetKeyDown(KeyCode key) { return s_downFrame == Time.frameCount && s_down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
+
+        /// <summary>Stand-in only: the host presses a key, seen by GetKeyDown during the next frame.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            s_down.Clear();
+            s_down.Add(key);
+            s_downFrame = Time.frameCount + 1;
+            Engine.Step();
+        }
+
+        /// <summary>Stand-in only: a tap on an object, delivered as Unity's UI would (set by the UI stand-in).</summary>
+        public static System.Func<GameObject, bool> ClickHandler;
+        /// <summary>Stand-in only: typing into an input field and ending the edit (set by the UI stand-in).</summary>
+        public static System.Func<GameObject, string, bool> TypeHandler;
+
+        public static bool Click(GameObject go) { return ClickHandler != null && ClickHandler(go); }
+        public static bool Type(GameObject go, string text) { return TypeHandler != null && TypeHandler(go, text); }
+    }
+}

@@ -1,0 +1,21 @@
+using System.IO;
+using Host;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HostTests
+    {
+        [Fact]
+        public void HostStartsAnswersTreeAndQuits()
+        {
+            Boot.Start();
+            var output = new StringWriter();
+            var commands = new Commands(output);
+            Assert.True(commands.Execute("tree"));
+            Assert.True(commands.Execute("wait 1"));
+            Assert.False(commands.Execute("quit"));
+            Assert.Contains("Main Camera", output.ToString());
+        }
+    }
+}
