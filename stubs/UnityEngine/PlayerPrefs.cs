@@ -8,7 +8,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public static class PlayerPrefs
+    public static partial class PlayerPrefs
     {
         static Dictionary<string, object> s_values;
         static string s_filePath = Environment.GetEnvironmentVariable("GAME_PLAYERPREFS");

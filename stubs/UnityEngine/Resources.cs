@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public static class Resources
+    public static partial class Resources
     {
         public static Object Load(string path) { return Engine.LoadPrefab(path); }
         public static Object Load(string path, Type systemTypeInstance) { return Pick(Engine.LoadPrefab(path), systemTypeInstance); }

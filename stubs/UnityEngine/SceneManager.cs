@@ -10,7 +10,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
 
-    public struct Scene
+    public partial struct Scene
     {
         internal int m_handle;
         internal string m_name;
@@ -28,7 +28,7 @@ namespace UnityEngine.SceneManagement
         public override int GetHashCode() { return m_handle; }
     }
 
-    public static class SceneManager
+    public static partial class SceneManager
     {
         internal static readonly List<Scene> s_loaded = new List<Scene>();
         static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> s_pending = new List<(string, LoadSceneMode, AsyncOperation)>();

@@ -2,7 +2,7 @@
 // loop in fixed steps so that runs are repeatable.
 namespace UnityEngine
 {
-    public static class Time
+    public static partial class Time
     {
         internal static float s_time, s_unscaledTime, s_sinceLevelLoad;
         internal static int s_frameCount;
