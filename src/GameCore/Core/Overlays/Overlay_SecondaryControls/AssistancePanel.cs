@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public class AssistancePanel : SettingsPanel
 {
     [SerializeField]
-    private BtnUrl m_btnContact = null;
+    private BtnOpenLink m_btnContact = null;
 
     [SerializeField]
     private Text m_btnContactLabel = null;
@@ -70,7 +70,7 @@ public class AssistancePanel : SettingsPanel
 
     void Start()
     {
-        m_btnContact.URL = m_urlContact;
+        m_btnContact.targetUrl = m_urlContact;
         Type = Constants.InGameSettingsType.Assistance;
         RefreshTexts();
     }
