@@ -57,6 +57,25 @@ public struct DataCardDeck
         }
     }
 
+    // Adds another deck's cards to this one
+    public void Add(DataCardDeck other)
+    {
+        if (other.cards == null)
+        {
+            return;
+        }
+
+        if (cards == null)
+        {
+            cards = new Dictionary<BoatCardType, int>();
+        }
+
+        foreach (KeyValuePair<BoatCardType, int> pair in other.cards)
+        {
+            cards[pair.Key] = Count(pair.Key) + Math.Max(0, pair.Value);
+        }
+    }
+
     // { "HL": 2, "WF": 1, ... }
     public bool FromJsonDict(Dictionary<string, object> dictRoot)
     {
