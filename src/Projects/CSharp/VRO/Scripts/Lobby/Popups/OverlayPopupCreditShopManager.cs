@@ -146,8 +146,8 @@ public class OverlayPopupCreditShopManager : MonoBehaviour
                 new PopupInfoParams(PopupInfoOptionButtons.OKOnly,
                     "vro.app.general.ERROR",
                     "ERROR",
-                    "vro.app.store.PurchaseFailed",
-                    "The purchase failed",
+                    null,
+                    Localizator.Get("vro.app.store.PurchaseFailed", "The purchase failed"),
                     true
                 ));
             return;
