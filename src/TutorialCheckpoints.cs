@@ -105,6 +105,12 @@ public class TutorialCheckpoints : Singleton<TutorialCheckpoints>
         }
     }
 
+    // Position of the start
+    public Vector3 GetPosition()
+    {
+        return GetPosition(-1);
+    }
+
     public Vector3 GetPosition(int checkpointIndex, bool local = false)
     {
         if (checkpointIndex < 0)
