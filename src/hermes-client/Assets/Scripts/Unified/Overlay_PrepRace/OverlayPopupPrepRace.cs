@@ -247,7 +247,7 @@ public class OverlayPopupPrepRace : OverlayPopupBase
         }
         else
         {
-            if (boatState.boatState.state > ViewerState.racePrep)
+            if (boatState.boatState.state > StateInRace.preparation)
             {
                 Game.Instance.FSM.ChangeState("StateInGameLoading", _RaceData);
             }
@@ -258,7 +258,7 @@ public class OverlayPopupPrepRace : OverlayPopupBase
                     Game.Instance.AnalyticsManager.RacePrep(boatState.boatState);
                 }
 
-                if (boatState.boatState.state == ViewerState.racePrep)
+                if (boatState.boatState.state == StateInRace.preparation)
                 {
                     racePrepValidationButton.IsEnabled = false;
                     Game.Instance.GameSparksManager.EndLegPrep(OnRacePrepValidated, _RaceData.RaceInfos.raceId, _RaceData.RaceInfos.legNum);

@@ -390,9 +390,9 @@ public class OverlayPopupCreditsShop : OverlayPopupBase
             if (cardsToggle != null)
             {
                 cardsToggle.gameObject.SetActive(me != null 
-                    && (int)me.State > (int)PlayerState.None 
-                    && (int)me.State < (int)PlayerState.Goaled
-                    && (int)stateInGame.EnterRaceData.RaceInfos.status < (int)Services.GameSparks.RaceStatusType.PRE_START_SEQUENCE);
+                    && (int)me.State > (int)StateInRace.none 
+                    && (int)me.State < (int)StateInRace.arrived
+                    && (int)stateInGame.EnterRaceData.RaceInfos.status < (int)LegStatus.preStart);
             }
 
             EnterRaceData enterRaceData = new EnterRaceData();
