@@ -315,7 +315,7 @@ public class SailsListControlManager2: Singleton<SailsListControlManager2>
         }
     }
 
-    private void OnCreditsUpdated(Services.GameSparks.DataBalance newBalance, BoatOptionType newOptions, bool animate = true)
+    private void OnCreditsUpdated(DataBalance newBalance, BoatOptionType newOptions, bool animate = true)
     {
         StateInGame inGame = Game.Instance.FSM.CurrState as StateInGame;
         if (inGame != null)
