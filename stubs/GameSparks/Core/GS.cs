@@ -40,14 +40,14 @@ namespace GameSparks.Core
         /// <summary>Connects to the server; the connection is up a frame later.</summary>
         internal static void Connect()
         {
-            if (Available || s_connecting)
+            if (Available)
             {
                 return;
             }
             s_connecting = true;
             Engine.RunLater(() =>
             {
-                if (!s_connecting)
+                if (!s_connecting || Available)
                 {
                     return;
                 }

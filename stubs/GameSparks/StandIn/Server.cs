@@ -81,8 +81,12 @@ namespace GameSparks.StandIn
                 Debug.LogException(e);
                 answer = Error("error", e.Message);
             }
-            answer["@class"] = "." + type.Replace("Request", "Response");
-            string text = GSJson.Write(answer);
+            var response = new Dictionary<string, object> { { "@class", "." + type.Replace("Request", "Response") } };
+            foreach (KeyValuePair<string, object> field in answer)
+            {
+                response[field.Key] = field.Value;
+            }
+            string text = GSJson.Write(response);
             Engine.RunLater(() => reply(text));
         }
 
