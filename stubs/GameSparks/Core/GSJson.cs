@@ -103,7 +103,7 @@ namespace GameSparks.Core
                     break;
                 case float f when float.IsNaN(f) || float.IsInfinity(f): w.WriteNullValue(); break;
                 case double d when double.IsNaN(d) || double.IsInfinity(d): w.WriteNullValue(); break;
-                case float f: w.WriteNumberValue((double)(decimal)f); break;
+                case float f: w.WriteNumberValue(double.Parse(f.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)); break;
                 case double d: w.WriteNumberValue(d); break;
                 case decimal m: w.WriteNumberValue(m); break;
                 case System.Enum en: w.WriteStringValue(en.ToString()); break;
