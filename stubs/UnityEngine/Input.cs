@@ -22,12 +22,9 @@ namespace UnityEngine
             Engine.Step();
         }
 
-        /// <summary>Stand-in only: a tap on an object, delivered as Unity's UI would (set by the UI stand-in).</summary>
-        public static System.Func<GameObject, bool> ClickHandler;
-        /// <summary>Stand-in only: typing into an input field and ending the edit (set by the UI stand-in).</summary>
-        public static System.Func<GameObject, string, bool> TypeHandler;
-
-        public static bool Click(GameObject go) { return ClickHandler != null && ClickHandler(go); }
-        public static bool Type(GameObject go, string text) { return TypeHandler != null && TypeHandler(go, text); }
+        /// <summary>Stand-in only: a tap on an object, delivered as Unity's UI would; false when nothing there handles it.</summary>
+        public static bool Click(GameObject go) { return UnityEngine.EventSystems.EventSystem.Tap(go); }
+        /// <summary>Stand-in only: typing into an input field and ending the edit; false when the object has none.</summary>
+        public static bool Type(GameObject go, string text) { return UnityEngine.UI.InputField.Type(go, text); }
     }
 }

@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine.UI.Image and RawImage (Unity cannot run here): the sprite or texture shown
+// and how it fills, held and read back.
+namespace UnityEngine.UI
+{
+    public class Image : Graphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+
+        Sprite m_overrideSprite;
+        float m_fillAmount = 1f;
+
+        public Sprite sprite { get; set; }
+        /// <summary>Shown instead of sprite while set; reads back the sprite shown.</summary>
+        public Sprite overrideSprite { get { return m_overrideSprite ? m_overrideSprite : sprite; } set { m_overrideSprite = value; } }
+        public Type type { get; set; }
+        public float fillAmount { get { return m_fillAmount; } set { m_fillAmount = Mathf.Clamp01(value); } }
+        public bool preserveAspect { get; set; }
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture { get; set; }
+    }
+}
