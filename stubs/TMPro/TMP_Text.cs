@@ -8,7 +8,7 @@ namespace TMPro
 {
     public abstract class TMP_Text : Graphic
     {
-        public virtual string text { get; set; } = "";
+        public string text { get; set; } = "";
         public float fontSize { get; set; } = 36f;
 
         /// <summary>About half an em per character and one em per line, centred on the object.</summary>

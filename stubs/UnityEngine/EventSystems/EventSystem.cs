@@ -26,10 +26,12 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected) { m_selected = selected; }
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { m_selected = selected; }
 
-        /// <summary>A tap on an object: pointer down, up and click, each to the nearest handler at or above it; false when none handles them.</summary>
+        /// <summary>A tap on an object: pointer down, up and click, each to the nearest handler at or above it;
+        /// false when none handles them, or when a CanvasGroup above lets rays through.</summary>
         internal static bool Tap(GameObject go)
         {
             if (go == null || !go.activeInHierarchy) { return false; }
+            if (go.GetComponentsInParent<CanvasGroup>().Any(g => g.enabled && !g.blocksRaycasts)) { return false; }
             EventSystem system = current;
             var data = new PointerEventData(system) { position = go.transform.position };
             UI.Selectable pressed = go.GetComponentInParent<UI.Selectable>();

@@ -6,7 +6,7 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        public virtual Color color { get; set; } = Color.white;
+        public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }

@@ -38,6 +38,7 @@ namespace UnityEngine.UI
         }
 
         public void ActivateInputField() { Select(); }
+        /// <summary>No caret is kept here: the text is always typed at its end.</summary>
         public void MoveTextEnd(bool shift) { }
 
         public virtual void OnPointerClick(PointerEventData eventData)

@@ -8,11 +8,9 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour
     {
-        Image m_image;
-
         public bool interactable { get; set; } = true;
-        /// <summary>The control's image: the one set, else the Image on its object (as a prefab wires it).</summary>
-        public Image image { get { return m_image ? m_image : GetComponent<Image>(); } set { m_image = value; } }
+        /// <summary>The Image on the control's object, which a prefab wires as the control's graphic.</summary>
+        public Image image { get { return GetComponent<Image>(); } }
 
         /// <summary>Interactable, and no CanvasGroup above it forbids input.</summary>
         public bool IsInteractable()

@@ -4,7 +4,7 @@ namespace UnityEngine.UI
 {
     public class Text : Graphic
     {
-        public virtual string text { get; set; } = "";
+        public string text { get; set; } = "";
         public TextAnchor alignment { get; set; }
         public HorizontalWrapMode horizontalOverflow { get; set; }
     }
