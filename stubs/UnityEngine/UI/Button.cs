@@ -11,9 +11,9 @@ namespace UnityEngine.UI
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 
-        public virtual void OnPointerClick(PointerEventData eventData)
+        public void OnPointerClick(PointerEventData eventData)
         {
             if (isActiveAndEnabled && IsInteractable()) { onClick.Invoke(); }
         }

@@ -11,9 +11,8 @@ namespace UnityEngine.UI
         [Serializable]
         public class OptionData
         {
-            public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public string text { get; set; }
+            public string text { get; }
             public Sprite image { get; set; }
         }
 
@@ -22,8 +21,8 @@ namespace UnityEngine.UI
 
         int m_value;
 
-        public List<OptionData> options { get; set; } = new List<OptionData>();
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public List<OptionData> options { get; } = new List<OptionData>();
+        public DropdownEvent onValueChanged { get; } = new DropdownEvent();
 
         /// <summary>The chosen option's index, kept within the options.</summary>
         public int value

@@ -14,7 +14,7 @@ namespace UnityEngine.UI
         string m_text = "";
         bool m_editing;
 
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
 
         public string text
         {
@@ -41,7 +41,7 @@ namespace UnityEngine.UI
         /// <summary>No caret is kept here: the text is always typed at its end.</summary>
         public void MoveTextEnd(bool shift) { }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
+        public void OnPointerClick(PointerEventData eventData)
         {
             if (isActiveAndEnabled && IsInteractable()) { ActivateInputField(); }
         }

@@ -15,7 +15,7 @@ namespace UnityEngine.UI
         RectTransform m_viewport;
         Vector2 m_position = new Vector2(0f, 1f);
 
-        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+        public ScrollRectEvent onValueChanged { get; } = new ScrollRectEvent();
         public Vector2 velocity { get; private set; }
 
         /// <summary>The scrolled content; a blank child stands for the one a prefab would have wired.</summary>

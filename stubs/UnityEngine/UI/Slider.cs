@@ -14,7 +14,7 @@ namespace UnityEngine.UI
         float m_minValue;
         float m_maxValue = 1f;
 
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
 
         public float minValue { get { return m_minValue; } set { m_minValue = value; this.value = m_value; } }
         public float maxValue { get { return m_maxValue; } set { m_maxValue = value; this.value = m_value; } }

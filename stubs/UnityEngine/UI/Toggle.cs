@@ -13,7 +13,7 @@ namespace UnityEngine.UI
 
         bool m_isOn;
 
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleEvent onValueChanged { get; } = new ToggleEvent();
 
         public bool isOn
         {
@@ -26,7 +26,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
+        public void OnPointerClick(PointerEventData eventData)
         {
             if (isActiveAndEnabled && IsInteractable()) { isOn = !isOn; }
         }
