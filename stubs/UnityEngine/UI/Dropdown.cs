@@ -21,7 +21,7 @@ namespace UnityEngine.UI
 
         int m_value;
 
-        public List<OptionData> options { get; } = new List<OptionData>();
+        public List<OptionData> options { get; set; } = new List<OptionData>();
         public DropdownEvent onValueChanged { get; } = new DropdownEvent();
 
         /// <summary>The chosen option's index, kept within the options.</summary>
