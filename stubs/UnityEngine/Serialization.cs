@@ -177,8 +177,8 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
                     Type ft = f.FieldType;
-                    bool list = ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>);
-                    if (f.IsInitOnly || !(ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || ft.IsArray || list)) { continue; }
+                    bool isList = ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>);
+                    if (f.IsInitOnly || !(ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || ft.IsArray || isList)) { continue; }
                     list.Add(f);
                 }
             }
