@@ -51,7 +51,7 @@ public class OverlayPopupSettings : OverlayPopupBase {
 		
 		//No changed if this is the tutorialbugfix version
 		ReducedModeManager reducedModeManager = game != null ? game.ReducedModeManager : null;
-		if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.Mode.OneWater)
+		if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.Mode.Normal)
 		{
 			Localizator localizator = game != null ? game.Localizator : null;
 			string currLang = localizator != null && Languages.isApproved(localizator.CurrentLanguage) ? localizator.CurrentLanguage.ToUpper() : null;

@@ -139,7 +139,7 @@ namespace Services.GameSparks
             if (reducedModeManager != null)
             {
                 reducedModeManager.CurrentMode = this.panicMode ?
-                    ReducedModeManager.Mode.Panic : ReducedModeManager.Mode.Normal;
+                    ReducedModeManager.Mode.Reduced : ReducedModeManager.Mode.Normal;
             }
 
             Game.ServerSettings.maintenanceMode = this.maintenance;

@@ -30,7 +30,7 @@ public abstract class StatePreRace : State
         m_hasBegun = m_raceData != null && m_raceData.RaceInfos != null;
         if (!m_hasBegun)
         {
-            Exit(false, "[" + GetType().Name + "] No race data to begin with");
+            Exit(false, "[StatePreRace] No race data to begin with");
         }
     }
 
@@ -46,8 +46,14 @@ public abstract class StatePreRace : State
         base.End();
     }
 
+    // Leaves the race entry without entering: back to the fallback state
+    public void Exit()
+    {
+        Exit(false);
+    }
+
     // Leaves the state: to the race loading on success, else to the fallback state
-    public virtual void Exit(bool success = false, string errorLog = null, string overrideFallbackState = null)
+    public virtual void Exit(bool success, string errorLog = null, string overrideFallbackState = null)
     {
         if (success)
         {
