@@ -15,10 +15,14 @@ public class OverlayPopupCreditShopManager : MonoBehaviour
     public bool IsFilled { get; private set; }
     public bool IsValid { get; private set; }
 
-    private void Awake()
+    // The shop's tiles, found once (the popup may clear before this object ever woke)
+    private void _FindDisplayers()
     {
-        m_packDisplayers = GetComponentsInChildren<OverlayPopupCreditsShopPackDisplayer>(true);
-        m_subscriptionDisplayers = GetComponentsInChildren<SubscriptionShopDisplayer>(true);
+        if (m_packDisplayers == null)
+        {
+            m_packDisplayers = GetComponentsInChildren<OverlayPopupCreditsShopPackDisplayer>(true);
+            m_subscriptionDisplayers = GetComponentsInChildren<SubscriptionShopDisplayer>(true);
+        }
     }
 
     // One displayer per pack that the store sells, at the store's price
@@ -84,6 +88,7 @@ public class OverlayPopupCreditShopManager : MonoBehaviour
 
     public void Clear()
     {
+        _FindDisplayers();
         IsFilled = false;
         IsValid = false;
 
