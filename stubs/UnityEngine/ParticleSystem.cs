@@ -1,0 +1,36 @@
+// Stand-in for UnityEngine.ParticleSystem and WindZone (Unity cannot run here): a particle system
+// that records whether it plays and its emission rate; a wind zone holding its strength. Nothing moves.
+namespace UnityEngine
+{
+    public enum ParticleSystemCurveMode { Constant = 0, TwoConstants = 3 }
+
+    public partial class ParticleSystem : Component
+    {
+        MinMaxCurve m_rateOverTime = new MinMaxCurve { constantMin = 10f, constantMax = 10f };
+
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public EmissionModule emission { get { return new EmissionModule(this); } }
+
+        public partial struct MinMaxCurve
+        {
+            public ParticleSystemCurveMode mode { get; set; }
+            public float constantMin { get; set; }
+            public float constantMax { get; set; }
+        }
+
+        /// <summary>A view on the system's emission settings: what is set through it goes to the system.</summary>
+        public partial struct EmissionModule
+        {
+            readonly ParticleSystem m_system;
+            internal EmissionModule(ParticleSystem system) { m_system = system; }
+            public MinMaxCurve rateOverTime { get { return m_system.m_rateOverTime; } set { m_system.m_rateOverTime = value; } }
+        }
+    }
+
+    public partial class WindZone : Component
+    {
+        public float windMain { get; set; } = 1f;
+    }
+}

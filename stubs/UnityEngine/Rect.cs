@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.Rect and Vector2Int (Unity cannot run here): plain value types.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public partial struct Rect
+    {
+        float m_XMin, m_YMin, m_Width, m_Height;
+
+        public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
+
+        public float x { get { return m_XMin; } set { m_XMin = value; } }
+        public float y { get { return m_YMin; } set { m_YMin = value; } }
+        public float width { get { return m_Width; } set { m_Width = value; } }
+        public float height { get { return m_Height; } set { m_Height = value; } }
+        public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_XMin, m_YMin, m_Width, m_Height); }
+    }
+
+    [Serializable]
+    public partial struct Vector2Int
+    {
+        public int x, y;
+        public Vector2Int(int x, int y) { this.x = x; this.y = y; }
+        public static Vector2Int zero { get { return new Vector2Int(0, 0); } }
+    }
+}
