@@ -30,8 +30,10 @@ namespace UnityEngine
         readonly HashSet<string> m_keywords = new HashSet<string>();
 
         public Material(Shader shader) { this.shader = shader; }
+        /// <summary>A copy of the source; a missing source (no asset wired here) gives an empty material.</summary>
         public Material(Material source)
         {
+            if (!source) { return; }
             shader = source.shader;
             name = source.name;
             m_values = new Dictionary<string, object>(source.m_values);
