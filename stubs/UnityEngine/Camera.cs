@@ -10,11 +10,11 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
+        const float NearClipPlane = 0.3f;
         public RenderTexture targetTexture { get; set; }
         public int pixelWidth { get { return targetTexture ? targetTexture.width : Screen.width; } }
         public int pixelHeight { get { return targetTexture ? targetTexture.height : Screen.height; } }
-        public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } }
+        float Aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } }
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
         public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); } }
@@ -26,7 +26,7 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             float h = HalfHeight(position.z);
-            var local = new Vector3((position.x / pixelWidth * 2f - 1f) * h * aspect, (position.y / pixelHeight * 2f - 1f) * h, position.z);
+            var local = new Vector3((position.x / pixelWidth * 2f - 1f) * h * Aspect, (position.y / pixelHeight * 2f - 1f) * h, position.z);
             return transform.position + transform.rotation * local;
         }
         /// <summary>A world point to screen pixels (z: its distance in front of the camera).</summary>
@@ -35,11 +35,11 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             float h = HalfHeight(local.z);
             if (h == 0f) { return new Vector3(pixelWidth * 0.5f, pixelHeight * 0.5f, local.z); }
-            return new Vector3((local.x / (h * aspect) + 1f) * 0.5f * pixelWidth, (local.y / h + 1f) * 0.5f * pixelHeight, local.z);
+            return new Vector3((local.x / (h * Aspect) + 1f) * 0.5f * pixelWidth, (local.y / h + 1f) * 0.5f * pixelHeight, local.z);
         }
         public Ray ScreenPointToRay(Vector3 position)
         {
-            Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, NearClipPlane));
             Vector3 direction = orthographic ? transform.forward : near - transform.position;
             return new Ray(near, direction);
         }

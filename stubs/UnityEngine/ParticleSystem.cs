@@ -1,16 +1,15 @@
 // Stand-in for UnityEngine.ParticleSystem and WindZone (Unity cannot run here): a particle system
-// that records whether it plays and its emission rate; a wind zone holding its strength. Nothing moves.
+// holding its emission rate, a wind zone its strength. No particle is simulated.
 namespace UnityEngine
 {
-    public enum ParticleSystemCurveMode { Constant = 0, TwoConstants = 3 }
+    public enum ParticleSystemCurveMode { Constant = 0 }
 
     public partial class ParticleSystem : Component
     {
         MinMaxCurve m_rateOverTime = new MinMaxCurve { constantMin = 10f, constantMax = 10f };
 
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
         public partial struct MinMaxCurve

@@ -23,8 +23,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        /// <summary>The world-space box around the collider's shape.</summary>
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public partial class BoxCollider : Collider
@@ -32,7 +30,7 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
         /// <summary>The box's eight corners through the transform, boxed again in world axes.</summary>
-        public override Bounds bounds
+        public Bounds bounds
         {
             get
             {
@@ -52,16 +50,6 @@ namespace UnityEngine
     public partial class SphereCollider : Collider
     {
         public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-                return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * r));
-            }
-        }
     }
 
     public partial class Collider2D : Behaviour { }

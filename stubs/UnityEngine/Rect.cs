@@ -10,10 +10,10 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
 
-        public float x { get { return m_XMin; } set { m_XMin = value; } }
-        public float y { get { return m_YMin; } set { m_YMin = value; } }
-        public float width { get { return m_Width; } set { m_Width = value; } }
-        public float height { get { return m_Height; } set { m_Height = value; } }
+        public float x { get { return m_XMin; } }
+        public float y { get { return m_YMin; } }
+        public float width { get { return m_Width; } }
+        public float height { get { return m_Height; } }
         public Vector2 size { get { return new Vector2(m_Width, m_Height); } }
         /// <summary>Whether a point lies inside (the far edges excluded).</summary>
         public bool Contains(Vector2 point) { return point.x >= m_XMin && point.x < m_XMin + m_Width && point.y >= m_YMin && point.y < m_YMin + m_Height; }

@@ -4,20 +4,11 @@ namespace UnityEngine
 {
     public partial class Renderer : Component
     {
-        Material m_shared, m_instance;
+        Material m_material;
 
         public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get { return m_shared; } set { m_shared = value; m_instance = null; } }
-        /// <summary>This renderer's own material: a copy of the shared one made on first use, as Unity does.</summary>
-        public Material material
-        {
-            get
-            {
-                if (!m_instance) { m_instance = m_shared ? new Material(m_shared) : new Material((Shader)null); m_shared = m_instance; }
-                return m_instance;
-            }
-            set { m_shared = m_instance = value; }
-        }
+        /// <summary>The renderer's material; an empty one is made on first use when none was set (no asset is wired here).</summary>
+        public Material material { get { return m_material ? m_material : (m_material = new Material((Shader)null)); } set { m_material = value; } }
     }
 
     public partial class MeshRenderer : Renderer { }
@@ -55,6 +46,5 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public Gradient colorGradient { get; set; } = new Gradient();
-        public void Clear() { }
     }
 }

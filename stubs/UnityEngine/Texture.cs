@@ -81,16 +81,11 @@ namespace UnityEngine
         {
             m_width = width;
             m_height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
         public UnityEngine.Rendering.TextureDimension dimension { get; set; } = UnityEngine.Rendering.TextureDimension.Tex2D;
-        public bool IsCreated() { return m_created; }
-        public bool Create() { m_created = true; return true; }
-        public void Release() { m_created = false; }
-        bool m_created;
+        /// <summary>Nothing is drawn: the texture is always ready.</summary>
+        public bool Create() { return true; }
+        public void Release() { }
     }
 }
