@@ -38,30 +38,27 @@ namespace UnityEngine
         public Color Evaluate(float time)
         {
             Color c = Color.white;
-            int n = m_colorKeys.Length;
-            if (n > 0)
+            if (m_colorKeys.Length > 0)
             {
-                int i = 0;
-                while (i < n && m_colorKeys[i].time < time) { i++; }
-                if (i == 0) { c = m_colorKeys[0].color; }
-                else if (i == n) { c = m_colorKeys[n - 1].color; }
-                else { GradientColorKey a = m_colorKeys[i - 1], b = m_colorKeys[i]; c = Color.Lerp(a.color, b.color, Fraction(a.time, b.time, time)); }
+                Find(Array.ConvertAll(m_colorKeys, k => k.time), time, out int i, out float f);
+                c = Color.Lerp(m_colorKeys[i].color, m_colorKeys[Math.Min(i + 1, m_colorKeys.Length - 1)].color, f);
             }
-            float alpha = 1f;
-            n = m_alphaKeys.Length;
-            if (n > 0)
+            if (m_alphaKeys.Length > 0)
             {
-                int i = 0;
-                while (i < n && m_alphaKeys[i].time < time) { i++; }
-                if (i == 0) { alpha = m_alphaKeys[0].alpha; }
-                else if (i == n) { alpha = m_alphaKeys[n - 1].alpha; }
-                else { GradientAlphaKey a = m_alphaKeys[i - 1], b = m_alphaKeys[i]; alpha = Mathf.Lerp(a.alpha, b.alpha, Fraction(a.time, b.time, time)); }
+                Find(Array.ConvertAll(m_alphaKeys, k => k.time), time, out int i, out float f);
+                c.a = Mathf.Lerp(m_alphaKeys[i].alpha, m_alphaKeys[Math.Min(i + 1, m_alphaKeys.Length - 1)].alpha, f);
             }
-            c.a = alpha;
             return c;
         }
 
-        static float Fraction(float t0, float t1, float t) { return t1 > t0 ? (t - t0) / (t1 - t0) : 0f; }
+        // The key at or before a time (the first one before all keys) and how far the time is towards the next.
+        static void Find(float[] times, float time, out int index, out float fraction)
+        {
+            index = 0;
+            while (index + 1 < times.Length && times[index + 1] < time) { index++; }
+            bool between = index + 1 < times.Length && times[index + 1] > times[index];
+            fraction = between ? Mathf.Clamp01((time - times[index]) / (times[index + 1] - times[index])) : 0f;
+        }
     }
 
     [Serializable]
