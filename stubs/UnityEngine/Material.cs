@@ -28,6 +28,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
         readonly HashSet<string> m_keywords = new HashSet<string>();
+        internal Renderer m_owner;
 
         public Material(Shader shader) { this.shader = shader; }
         /// <summary>A copy of the source; a missing source (no asset wired here) gives an empty material.</summary>

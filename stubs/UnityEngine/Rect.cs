@@ -6,18 +6,18 @@ namespace UnityEngine
     [Serializable]
     public partial struct Rect
     {
-        float m_XMin, m_YMin, m_Width, m_Height;
+        float m_x, m_y, m_width, m_height;
 
-        public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
+        public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_width = width; m_height = height; }
 
-        public float x { get { return m_XMin; } }
-        public float y { get { return m_YMin; } }
-        public float width { get { return m_Width; } }
-        public float height { get { return m_Height; } }
-        public Vector2 size { get { return new Vector2(m_Width, m_Height); } }
+        public float x { get { return m_x; } }
+        public float y { get { return m_y; } }
+        public float width { get { return m_width; } }
+        public float height { get { return m_height; } }
+        public Vector2 size { get { return new Vector2(m_width, m_height); } }
         /// <summary>Whether a point lies inside (the far edges excluded).</summary>
-        public bool Contains(Vector2 point) { return point.x >= m_XMin && point.x < m_XMin + m_Width && point.y >= m_YMin && point.y < m_YMin + m_Height; }
-        public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_XMin, m_YMin, m_Width, m_Height); }
+        public bool Contains(Vector2 point) { return point.x >= m_x && point.x < m_x + m_width && point.y >= m_y && point.y < m_y + m_height; }
+        public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_x, m_y, m_width, m_height); }
     }
 
     [Serializable]

@@ -7,8 +7,22 @@ namespace UnityEngine
         Material m_material;
 
         public bool enabled { get; set; } = true;
-        /// <summary>The renderer's material; an empty one is made on first use when none was set (no asset is wired here).</summary>
-        public Material material { get { return m_material ? m_material : (m_material = new Material((Shader)null)); } set { m_material = value; } }
+        /// <summary>This renderer's own material: a material that another renderer owns (e.g. the original
+        /// of an Instantiate copy) is copied on first use, as Unity does; an empty one is made when none is set.</summary>
+        public Material material
+        {
+            get
+            {
+                if (!m_material || (m_material.m_owner != null && m_material.m_owner != this)) { m_material = new Material(m_material); }
+                if (m_material.m_owner == null) { m_material.m_owner = this; }
+                return m_material;
+            }
+            set
+            {
+                m_material = value;
+                if (value && value.m_owner == null) { value.m_owner = this; }
+            }
+        }
     }
 
     public partial class MeshRenderer : Renderer { }
