@@ -1,10 +1,13 @@
 // Stand-in for UnityEngine.Texture, Texture2D and RenderTexture (Unity cannot run here): sizes and
-// pixels held in memory; nothing is drawn. LoadImage reads a PNG's size from its header.
+// pixels held in memory; nothing is drawn. LoadImage reads a PNG's size from its header; EncodeToPNG
+// writes the pixels as a PNG.
 using System;
+using System.IO;
+using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
     public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
     public enum RenderTextureFormat { ARGB32 = 0 }
@@ -60,6 +63,43 @@ namespace UnityEngine
         public Color32[] GetPixels32() { return Array.ConvertAll(Pixels, c => (Color32)c); }
         public void Apply() { }
 
+        /// <summary>Copies a block of the screen into the texture: nothing is drawn here, so the screen reads black.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            for (int j = 0; j < (int)source.height; j++)
+            {
+                for (int i = 0; i < (int)source.width; i++)
+                {
+                    int x = destX + i, y = destY + j;
+                    if (x < m_width && y < m_height) { Pixels[y * m_width + x] = Color.black; }
+                }
+            }
+        }
+
+        /// <summary>The pixels as an 8-bit RGBA PNG (rows from the top, as the format stores them).</summary>
+        public byte[] EncodeToPNG()
+        {
+            var raw = new MemoryStream();
+            for (int y = m_height - 1; y >= 0; y--)
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < m_width; x++) { Color32 c = Pixels[y * m_width + x]; raw.Write(new[] { c.r, c.g, c.b, c.a }, 0, 4); }
+            }
+            var packed = new MemoryStream();
+            using (var z = new ZLibStream(packed, CompressionLevel.Fastest, true)) { raw.Position = 0; raw.CopyTo(z); }
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+            var header = new byte[13];
+            WriteInt(header, 0, m_width);
+            WriteInt(header, 4, m_height);
+            header[8] = 8;
+            header[9] = 6;
+            WriteChunk(png, "IHDR", header);
+            WriteChunk(png, "IDAT", packed.ToArray());
+            WriteChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
         /// <summary>Takes a PNG's size from its header (the pixels are not decoded); other data fails and leaves Unity's 8x8 stand-in image.</summary>
         public bool LoadImage(byte[] data)
         {
@@ -73,6 +113,27 @@ namespace UnityEngine
             return true;
         }
         static int ReadInt(byte[] b, int at) { return (b[at] << 24) | (b[at + 1] << 16) | (b[at + 2] << 8) | b[at + 3]; }
+        static void WriteInt(byte[] b, int at, int v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
+
+        // A PNG chunk: length, type, data, then the CRC-32 of type and data.
+        static void WriteChunk(Stream s, string type, byte[] data)
+        {
+            var body = new byte[4 + data.Length];
+            for (int i = 0; i < 4; i++) { body[i] = (byte)type[i]; }
+            Array.Copy(data, 0, body, 4, data.Length);
+            var word = new byte[4];
+            WriteInt(word, 0, data.Length);
+            s.Write(word, 0, 4);
+            s.Write(body, 0, body.Length);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in body)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) { crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1; }
+            }
+            WriteInt(word, 0, (int)~crc);
+            s.Write(word, 0, 4);
+        }
     }
 
     public partial class RenderTexture : Texture
