@@ -23,8 +23,8 @@ namespace UnityEngine
     public partial class MeshFilter : Component
     {
         Mesh m_mesh;
-        /// <summary>The mesh shown; an empty one is made when none is set, as Unity does.</summary>
+        /// <summary>The mesh shown; an empty one is made when none is set (no mesh asset is wired here).</summary>
         public Mesh mesh { get { return m_mesh ? m_mesh : (m_mesh = new Mesh()); } set { m_mesh = value; } }
-        public Mesh sharedMesh { get { return m_mesh; } set { m_mesh = value; } }
+        public Mesh sharedMesh { get { return mesh; } set { m_mesh = value; } }
     }
 }
