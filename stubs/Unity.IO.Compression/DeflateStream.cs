@@ -1,0 +1,13 @@
+// Stand-in for Unity.IO.Compression (a port of .NET's deflate code for Unity): hands on to
+// System.IO.Compression.
+using System.IO;
+
+namespace Unity.IO.Compression
+{
+    public enum CompressionMode { Decompress = 0 }
+
+    public class DeflateStream : System.IO.Compression.DeflateStream
+    {
+        public DeflateStream(Stream stream, CompressionMode mode) : base(stream, (System.IO.Compression.CompressionMode)mode) { }
+    }
+}
