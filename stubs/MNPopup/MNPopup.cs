@@ -1,7 +1,7 @@
 // Stand-in for MNPopup (the Mobile Native Popups dialog, which cannot run here): Show() puts an
 // object "MNPopup" in the scene, with Text children "Title" and "Message", a Button per action
-// (named by its title, its label in a Text child) and a "Dismiss" Button standing for the back key or a touch outside. The
-// first click closes the popup and calls that button's listener.
+// (named by its title, its label in a Text child) and a "Dismiss" Button standing for the back
+// key or a touch outside. The first click closes the popup and calls that button's listener.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

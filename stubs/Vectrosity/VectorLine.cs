@@ -1,7 +1,7 @@
 // Stand-in for Vectrosity.VectorLine (the Vectrosity library cannot run here): keeps its points,
-// colour and its object in the scene; MakeCurve and MakeSpline compute the points, GetLength and
-// GetPoint3D01 measure along them. Nothing is drawn: Draw3D only gives the object the MeshRenderer
-// that a drawn 3D line carries.
+// colour, width and its object in the scene; MakeCurve and MakeSpline compute the points,
+// GetLength and GetPoint3D01 measure along them. Nothing is drawn: Draw3D only gives the object
+// the MeshRenderer that a drawn 3D line carries.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -27,10 +27,12 @@ namespace Vectrosity
             m_object = new GameObject(name);
             m_points = points ?? new List<Vector3>();
             m_lineType = lineType;
+            lineWidth = width;
         }
 
         public string name { get { return m_object.name; } set { m_object.name = value; } }
         public Color color { get; set; } = Color.white;
+        public float lineWidth { get; set; }
         public float textureScale { get; set; }
         public RectTransform rectTransform { get { return m_object ? (RectTransform)m_object.transform : null; } }
         public bool active { get { return m_object.activeSelf; } set { m_object.SetActive(value); } }
