@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
@@ -62,7 +61,7 @@ namespace UnityEngine.Purchasing
         static string Receipt(Product product, string payload)
         {
             string token = Guid.NewGuid().ToString("N");
-            string purchase = JsonSerializer.Serialize(new Dictionary<string, object>
+            string purchase = MiniJSON.Json.Serialize(new Dictionary<string, object>
             {
                 ["orderId"] = "STANDIN." + (++s_orders),
                 ["productId"] = product.definition.id,
@@ -72,8 +71,8 @@ namespace UnityEngine.Purchasing
                 ["purchaseToken"] = token,
                 ["autoRenewing"] = product.definition.type == ProductType.Subscription,
             });
-            string signed = JsonSerializer.Serialize(new Dictionary<string, string> { ["json"] = purchase, ["signature"] = Sign(purchase) });
-            return JsonSerializer.Serialize(new Dictionary<string, string> { ["Store"] = "GooglePlay", ["TransactionID"] = token, ["Payload"] = signed });
+            string signed = MiniJSON.Json.Serialize(new Dictionary<string, string> { ["json"] = purchase, ["signature"] = Sign(purchase) });
+            return MiniJSON.Json.Serialize(new Dictionary<string, string> { ["Store"] = "GooglePlay", ["TransactionID"] = token, ["Payload"] = signed });
         }
 
         public T GetExtension<T>() where T : IStoreExtension { return this is T extension ? extension : default(T); }
