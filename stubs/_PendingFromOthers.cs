@@ -1,11 +1,9 @@
-// TEMPORARY placeholders (branch thirdparty) for types that other branches write (values: Texture,
-// Texture2D, Material, MeshRenderer, RenderTexture; ui: Text, Button). Only the members the
-// third-party stand-ins use. DELETE THIS FILE AT MERGE.
-using UnityEngine.Events;
-
+// TEMPORARY placeholders (branch thirdparty) for types that the values branch writes: Texture's
+// size, Texture2D, Material, MeshRenderer, RenderTexture. Only the members the third-party
+// stand-ins use. DELETE THIS FILE AT MERGE.
 namespace UnityEngine
 {
-    public class Texture : Object
+    public partial class Texture
     {
         public int width { get; set; }
         public int height { get; set; }
@@ -20,17 +18,4 @@ namespace UnityEngine
     public class RenderTexture : Texture { }
     public class Material : Object { }
     public class MeshRenderer : Component { }
-}
-
-namespace UnityEngine.UI
-{
-    public class Text : Behaviour
-    {
-        public string text { get; set; } = "";
-    }
-
-    public class Button : Behaviour
-    {
-        public UnityEvent onClick { get; } = new UnityEvent();
-    }
 }
