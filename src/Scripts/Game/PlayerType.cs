@@ -1,0 +1,10 @@
+/// <summary>
+/// Kind of a race player
+/// </summary>
+public enum PlayerType
+{
+    Me,
+    Opponent,
+    OpponentNear,
+    Ghost,
+}
