@@ -9,7 +9,6 @@ public class PredictionDotLine : SimpleDotLine
     public bool CanShorten;
 
     private float m_lastHour = float.NaN;
-    private GameObject m_arrivalDot;
 
     public void EnableAndReset(string arrivalDotPrefabPath, float[] hoursRefs, Vector3[] points, string dotPrefabPath, string collisionDotPrefabPath, float dotY, float scale,
                                bool isRespectLoadScale, Transform container, float spacing, float startOffset = 0f, uint maxDots = 0u, bool isAutoDisable = false,
@@ -21,16 +20,14 @@ public class PredictionDotLine : SimpleDotLine
         m_lastHour = lastIndex >= 0 && lastIndex < hoursCount ? hoursRefs[lastIndex] : float.NaN;
 
         // The arrival dot ends the line
-        if (m_arrivalDot != null)
-            Object.Destroy(m_arrivalDot);
         GameObject arrivalPrefab = Resources.Load(arrivalDotPrefabPath) as GameObject;
         if (arrivalPrefab != null && lastIndex > 0)
         {
-            m_arrivalDot = Object.Instantiate(arrivalPrefab, container);
+            GameObject arrivalDot = Object.Instantiate(arrivalPrefab, container);
             Vector3 position = points[lastIndex];
             position.y = dotY;
-            m_arrivalDot.transform.position = position;
-            m_dots.Add(m_arrivalDot);
+            arrivalDot.transform.position = position;
+            m_dots.Add(arrivalDot);
         }
     }
 

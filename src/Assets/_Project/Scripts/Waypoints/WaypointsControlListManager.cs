@@ -1,0 +1,66 @@
+using UnityEngine;
+
+/// <summary>
+/// Waypoints list of the waypoints popup: one button a waypoint, and the selected one's ETA, bearing and distance
+/// </summary>
+public class WaypointsControlListManager : OptionControlListManager<WaypointsControlManager, WaypointsControlListManager>
+{
+    [SerializeField]
+    private WaypointsInfosController m_infosController;
+    [SerializeField]
+    private WaypointsDisplay m_waypointsDisplay;
+
+    private WaypointsETAsHelper? m_etas;
+
+    protected override void Start()
+    {
+        m_btnTextPrefix = "W";
+        base.Start();
+    }
+
+    /// <summary>
+    /// Bearing and distance from the previous point (boat or waypoint) to the selected waypoint, before its ETA is known
+    /// </summary>
+    public void RefreshBasicInfo(Vector2 currentCoords, Vector2 prevCoords)
+    {
+        int index = m_controlManager.SelectionIndex;
+        if (index < 0 || m_infosController == null)
+            return;
+        WaypointsETAsHelper helper = new WaypointsETAsHelper(index + 1);
+        helper.Angles[index] = SailUtils.GetAngleOrthoDegrees(prevCoords, currentCoords);
+        helper.Distances[index] = SailUtils.GetDistOrthoMiles(prevCoords, currentCoords);
+        m_infosController.Refresh(helper, index);
+    }
+
+    /// <summary>
+    /// ETAs computed by the prediction (null while the winds load)
+    /// </summary>
+    public void RefreshETAs(WaypointsETAsHelper? helper)
+    {
+        m_etas = helper;
+        OnDisplayInfoContainer();
+    }
+
+    /// <summary>
+    /// Recomputes the ETAs (new winds loaded)
+    /// </summary>
+    public void RefreshInfos()
+    {
+        if (m_waypointsDisplay != null && m_controlManager.Count > 0)
+            m_waypointsDisplay.RefreshETAs();
+    }
+
+    protected override bool _Add(object value)
+    {
+        if (!(value is Vector2))
+            return false;
+        return m_controlManager.Add((Vector2)value);
+    }
+
+    protected override void OnDisplayInfoContainer()
+    {
+        int index = m_controlManager.SelectionIndex;
+        if (m_infosController != null && m_etas.HasValue && index >= 0)
+            m_infosController.Refresh(m_etas.Value, index);
+    }
+}
