@@ -1,4 +1,5 @@
-namespace Constants
+// The race part of Constants: the sail ids
+public static partial class Constants
 {
     /// <summary>
     /// Sail ids as the server sends them; Auto (10) and above are the auto-sail ids (10 + sail id)
