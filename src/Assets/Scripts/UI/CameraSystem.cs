@@ -9,6 +9,9 @@ namespace Controllers
     {
         [SerializeField] private GameObject[] m_cameras = new GameObject[0];
 
+        // Opened to prepare a race (boat options) rather than to watch a boat
+        public bool inPrepCourse;
+
         public GameObject activeCamera
         {
             get
