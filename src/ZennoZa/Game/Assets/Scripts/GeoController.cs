@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sets the viewer scene from the watched boat: the boat's heading and sails' side, the wind's direction and the weather
+/// Sets the viewer scene from the watched boat: the boat's heading, the wind's direction and the weather
 /// </summary>
 public class GeoController : MonoBehaviour
 {
@@ -27,13 +27,7 @@ public class GeoController : MonoBehaviour
     {
         Transform boat = Helper.SceneIndex.boat;
         if (boat != null)
-        {
             boat.rotation = Quaternion.Euler(0f, m_player.heading, 0f);
-            // Sails to leeward: mirrored on port tack
-            Vector3 scale = boat.localScale;
-            scale.z = m_player.twa < 0f ? -Mathf.Abs(scale.z) : Mathf.Abs(scale.z);
-            boat.localScale = scale;
-        }
         if (m_windTransform != null)
             m_windTransform.rotation = Quaternion.Euler(0f, m_player.twd, 0f);
 
