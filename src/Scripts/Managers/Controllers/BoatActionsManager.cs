@@ -92,6 +92,11 @@ public class BoatActionsManager : Singleton<BoatActionsManager>
 
     private void _OnActionsSent(ResponseSendBoatAction response)
     {
+        if (response == null || !response.IsValid)
+        {
+            _OnActionsError(response);
+            return;
+        }
         List<BoatAction> sentActions = m_sentActions;
         m_sentActions = null;
         int count = sentActions != null ? sentActions.Count : 0;
