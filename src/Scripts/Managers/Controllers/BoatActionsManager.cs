@@ -61,7 +61,7 @@ public class BoatActionsManager : Singleton<BoatActionsManager>
         m_sentActions = new List<BoatAction>();
         foreach (BoatAction boatAction in m_pendingActions.Values)
         {
-            actionsData.Add(_ToServerFormat(boatAction));
+            actionsData.AddRange(_ToServerFormat(boatAction));
             m_sentActions.Add(boatAction.Copy());
         }
         m_pendingActions.Clear();
@@ -152,39 +152,53 @@ public class BoatActionsManager : Singleton<BoatActionsManager>
     }
 
     /// <summary>
-    /// { type, value, autoTwa, qty, values : [{ lat, lon, idx, heading, autoTwa, ts }] }
+    /// The actions in the shape the server gives them back (BoatActionServerFormat): { _id : { action, ts }, ... },
+    /// a program being one heading action a step; waypoints or programs cleared are sent with no position or step
     /// </summary>
-    private static GSData _ToServerFormat(BoatAction boatAction)
+    private static List<GSData> _ToServerFormat(BoatAction boatAction)
     {
-        GSRequestData data = new GSRequestData().AddString("type", boatAction.type.ToString());
+        List<GSData> actions = new List<GSData>();
         switch (boatAction.type)
         {
             case BoatActionType.heading:
-                data.AddNumber("value", boatAction.value).AddBoolean("autoTwa", boatAction.autoTwa.HasValue && boatAction.autoTwa.Value);
+                actions.Add(_NewAction(BoatActionType.heading, boatAction.ts)
+                    .AddNumber("deg", boatAction.value).AddBoolean("autoTwa", boatAction.autoTwa.HasValue && boatAction.autoTwa.Value).AddBoolean("isProg", false));
+                break;
+            case BoatActionType.prog:
+                int numProgs = boatAction.values != null ? boatAction.values.Length : 0;
+                for (int i = 0; i < numProgs; i++)
+                {
+                    BoatAction.Value prog = boatAction.values[i];
+                    actions.Add(_NewAction(BoatActionType.heading, prog.ts)
+                        .AddNumber("deg", prog.heading).AddBoolean("autoTwa", prog.autoTwa.HasValue && prog.autoTwa.Value).AddBoolean("isProg", true));
+                }
+                // No step left: the programs are cleared
+                if (numProgs == 0)
+                    actions.Add(_NewAction(BoatActionType.prog, boatAction.ts));
                 break;
             case BoatActionType.sail:
-                data.AddNumber("value", (int)boatAction.value).AddNumber("qty", boatAction.qty);
+                actions.Add(_NewAction(BoatActionType.sail, boatAction.ts).AddNumber("sail_id", (int)boatAction.value).AddNumber("qty", boatAction.qty));
                 break;
             case BoatActionType.stealth:
-                data.AddNumber("qty", boatAction.qty);
+                actions.Add(_NewAction(BoatActionType.stealth, boatAction.ts).AddNumber("qty", boatAction.qty));
                 break;
             case BoatActionType.wp:
-            case BoatActionType.prog:
-                List<GSData> values = new List<GSData>();
-                int length = boatAction.values != null ? boatAction.values.Length : 0;
-                for (int i = 0; i < length; i++)
+                List<GSData> positions = new List<GSData>();
+                int numWaypoints = boatAction.values != null ? boatAction.values.Length : 0;
+                for (int i = 0; i < numWaypoints; i++)
                 {
-                    BoatAction.Value v = boatAction.values[i];
-                    GSRequestData valueData = new GSRequestData();
-                    if (boatAction.type == BoatActionType.wp)
-                        valueData.AddNumber("lat", v.lat).AddNumber("lon", v.lon).AddNumber("idx", v.idx);
-                    else
-                        valueData.AddNumber("heading", v.heading).AddBoolean("autoTwa", v.autoTwa.HasValue && v.autoTwa.Value).AddNumber("ts", v.ts);
-                    values.Add(valueData);
+                    BoatAction.Value waypoint = boatAction.values[i];
+                    positions.Add(new GSRequestData().AddNumber("lat", waypoint.lat).AddNumber("lon", waypoint.lon).AddNumber("idx", waypoint.idx));
                 }
-                data.AddObjectList("values", values);
+                actions.Add(_NewAction(BoatActionType.wp, boatAction.ts).AddObjectList("pos", positions));
                 break;
         }
-        return data;
+        return actions;
+    }
+
+    private static GSRequestData _NewAction(BoatActionType type, long tsMS)
+    {
+        GSRequestData id = new GSRequestData().AddString("action", type.ToString()).AddNumber("ts", tsMS);
+        return new GSRequestData().AddObject("_id", id);
     }
 }
