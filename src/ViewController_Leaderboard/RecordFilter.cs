@@ -13,7 +13,7 @@ public class RecordFilter
 	// Due to the GameSparks not returning records with partition != global when stats comes from finished race :
 	// Use CurrentStatus == Status.Current if you want to query when race IS NOT Finished
 	// Use CurrentStatus == Status.Final if you want to query when race IS Finished
-	public enum Status { Current = 0, Final = 1 }
+	public enum Status { Current = 0, Final = 1, VALIDATED = 2 }
 	#endregion
 
 	#region Members

@@ -2,7 +2,7 @@ using Services.GameSparks;
 using System;
 
 [Serializable]
-public struct PartitionSelector
+public class PartitionSelector
 {
     public ToggleScaleWithIcon selectorButton;
     public LeaderboardPartition selectorPartition;
