@@ -443,12 +443,12 @@ public class TeamsScreenPanelTeam : TeamScreenPanel
 					if (CurrentData.IsOwner)
 					{
 						m_buttonsGroupMakeCoach.gameObject.SetActive(true);
-						m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamesMemberRole.Owner);
+						m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamRole.coach);
 					}
 					else if (CurrentData.IsCoOwner)
 					{
 						m_buttonsGroupMakeCoach.gameObject.SetActive(false);
-						m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamesMemberRole.CoOwner);
+						m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamRole.cocoach);
 					}
 					else
 					{
@@ -460,11 +460,11 @@ public class TeamsScreenPanelTeam : TeamScreenPanel
 				{
 					if (CurrentData.IsOwner)
 					{
-						displayer.IsClickable = member.Role < TeamesMemberRole.Owner;
+						displayer.IsClickable = member.Role < TeamRole.coach;
 					}
 					else if (CurrentData.IsCoOwner)
 					{
-						displayer.IsClickable = member.Role < TeamesMemberRole.CoOwner;
+						displayer.IsClickable = member.Role < TeamRole.cocoach;
 					}
 					else
 					{
