@@ -127,8 +127,8 @@ public class NewsBannerAnim : Singleton<NewsBannerAnim>
     {
         if (m_popupNews != null)
         {
-            NewsUnreadSignal button = m_popupNews.GetButtonNews;
-            if (button != null && button.NumToDisplay <= 0)
+            BtnNotif button = m_popupNews.GetButtonNews;
+            if (button != null && button.Value <= 0)
             {
                 _newsText = null;
             }
