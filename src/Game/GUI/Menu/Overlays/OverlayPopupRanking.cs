@@ -68,7 +68,7 @@ public class OverlayPopupRanking : OverlayPopupBase
     [Header("Search")]
     [SerializeField] private GameObject searchButton;
     [SerializeField] private SocialButtonSearchField searchInput;
-    [SerializeField] private SocialButtonSelectUser[] searchResults;
+    [SerializeField] private ChatButtonSelectUser[] searchResults;
 
     private RankingHelper rankingHelper;
 
@@ -1207,7 +1207,7 @@ public class OverlayPopupRanking : OverlayPopupBase
 
         for (int i = 0; i < searchResults.Length; i++)
         {
-            SocialButtonSelectUser searchResult = searchResults[i];
+            ChatButtonSelectUser searchResult = searchResults[i];
             if (searchResult != null && searchResult.OnClickEvent != null)
                 searchResult.OnClickEvent -= _OnUserSearchedClicked;
 

@@ -1259,9 +1259,9 @@ public class PlayerInfosPopupManager : MonoBehaviour
         {
             bool isAlreadyInSocial = Singleton<LobbyPopupManager>.Instance.IsPopupOpen<OverlayPopupSocial>("PopupSocial");
             messagePanel.SetActive(!isAlreadyInSocial);
-            if (messagePanel.GetComponentInChildren<SocialButtonInfoChat>())
+            if (messagePanel.GetComponentInChildren<BtnSocial>())
             {
-                messagePanel.GetComponentInChildren<SocialButtonInfoChat>().SetIdPlayer(response.Id);
+                messagePanel.GetComponentInChildren<BtnSocial>().SetIdPlayer(response.Id);
             }
         }
     }
