@@ -23,12 +23,12 @@ public class LeaderboardItem
 
 	public LeaderboardItem FromLeaderboardData(LeaderboardDataResponse._LeaderboardData data)
 	{
-		return FromGSData(data != null ? data.BaseData : null);
+		return FromGSData(data);
 	}
 
 	public LeaderboardItem FromAroundMeLeaderboardData(AroundMeLeaderboardResponse._LeaderboardData data)
 	{
-		return FromGSData(data != null ? data.BaseData : null);
+		return FromGSData(data);
 	}
 
 	public LeaderboardItem FromGSData(GSData data)
