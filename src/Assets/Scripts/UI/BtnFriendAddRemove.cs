@@ -209,7 +209,7 @@ public class BtnFriendAddRemove : MonoBehaviour
                         {
                             player = Game.Instance.PlayersManager.Add(boatState);
                             player.IsFollowee = true;
-                            ((Game.Instance.FSM.CurrState as StateInGame).ResetBoatByUser(player, true));
+                            (Game.Instance.FSM.CurrState as StateInGame).ResetBoatByUser(player, true);
                         }
                     }
                     else

@@ -50,9 +50,9 @@ public class AvatarMarker : MonoBehaviour
     public void DisplayAvatarWithDefaultUrl(string defaultImageUrl)
     {
         if (gameObject.activeInHierarchy)
-            m_ownAvatar = new AvatarHandler(this, GetComponent<Image>(), null, "default", null, true, defaultImageUrl: defaultImageUrl);
+            m_ownAvatar = new AvatarHandler(this, GetComponent<Image>(), null, "default", null, true, _defaultImageUrl: defaultImageUrl);
         else
-            m_ownAvatar = new AvatarHandler(this, GetComponent<Image>(), defaultImageUrl: defaultImageUrl);
+            m_ownAvatar = new AvatarHandler(this, GetComponent<Image>(), _defaultImageUrl: defaultImageUrl);
     }
 
     public void DisplayAvatarWithHash(string hash, string pict = "default")

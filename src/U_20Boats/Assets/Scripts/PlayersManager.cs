@@ -64,6 +64,12 @@ public class PlayersManager
         }
     }
 
+    // A boat joining the race's opponents (a followed player's boat)
+    public PlayerBase Add(DataBoatState boatState)
+    {
+        return Add(boatState, PlayerType.Opponent);
+    }
+
     public PlayerBase Add(DataBoatState boatState, PlayerType playerType, GameObject boatGameObject = null, string displayName = null)
     {
         if (boatState == null) return null;

@@ -11,6 +11,8 @@ namespace Services.GameSparks
 	public class RequestBase<T> where T : ResponseBase<T>, new()
 	{	
 		//static
+		public const float CallRateTwoS = 2.0f;
+		public const float CallRateOneHourS = 60.0f * 60.0f;
 		private static Dictionary<string, CachedResponse> CachedResponses = new Dictionary<string, CachedResponse>();
 		
 		//nested

@@ -365,7 +365,7 @@ public class OverlayPopupRanking : OverlayPopupBase
                     countryImage.color = Color.white;
                     countryImageSet = true;
                     m_setupStatus.OnSetup(SetupStatus.Type.CountryImage);
-                }, true, disableCache: true));
+                }, true, preventLoadFromCache: true));
 
                 Game.Instance.GameSparksManager.GetCountries(response => OnCountriesRetrieved(response, Game.Instance.PlayerDetails.country));
             }
@@ -392,7 +392,7 @@ public class OverlayPopupRanking : OverlayPopupBase
                     emblemImage.preserveAspect = true;
                     m_emblemSetup.OnSet();
                     m_setupStatus.OnSetup(SetupStatus.Type.EmblemImage);
-                }, true, disableCache: true));
+                }, true, preventLoadFromCache: true));
             }
             else
             {

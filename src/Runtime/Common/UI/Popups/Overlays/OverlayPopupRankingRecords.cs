@@ -126,7 +126,7 @@ public class OverlayPopupRankingRecords : OverlayPopupBase
             }
         }
 
-        if (m_raceInfos.status > RaceLegStatus.RACING || m_raceInfos.state >= StateInRace.racingFinish || m_raceInfos.state <= StateInRace.racingWaitingStart)
+        if (m_raceInfos.status > LegStatus.started || m_raceInfos.state >= StateInRace.racingFinish || m_raceInfos.state <= StateInRace.racingWaitingStart)
         {
             m_slider.ForceSecondChoice();
             m_slider.IsEnabled = false;
@@ -300,7 +300,7 @@ public class OverlayPopupRankingRecords : OverlayPopupBase
         bool isPast = TimeUtils.IsPast(startStamp, out remaingTimeS);
 
         // No race on play
-        if (m_raceInfos.status == RaceLegStatus.NOT_STARTED)
+        if (m_raceInfos.status == LegStatus.future)
         {
             if (!isPast)
             {
