@@ -266,6 +266,22 @@ public static class ImageUtils
         return true;
     }
 
+    // Same, and may size the image's width to the texture's aspect ratio (its height kept)
+    public static bool SetTextureToImage(Texture2D texture, Image image, bool shouldPreserveAspect, bool isOverrideSprite, bool fitAspectRatio)
+    {
+        if (!SetTextureToImage(texture, image, shouldPreserveAspect, isOverrideSprite))
+        {
+            return false;
+        }
+
+        if (fitAspectRatio && texture != null && texture.height > 0)
+        {
+            RectTransform rectTransform = image.rectTransform;
+            rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rectTransform.rect.height * texture.width / texture.height);
+        }
+        return true;
+    }
+
     public static Color GetColorFromFirstPixel(Texture2D tex, bool eraseColor = false)
     {
         if (tex != null && tex.height > 0)

@@ -52,7 +52,7 @@ public class AvatarMarker : MonoBehaviour
         if (gameObject.activeInHierarchy)
             m_ownAvatar = new AvatarHandler(this, GetComponent<Image>(), null, "default", null, true, _defaultImageUrl: defaultImageUrl);
         else
-            m_ownAvatar = new AvatarHandler(this, GetComponent<Image>(), _defaultImageUrl: defaultImageUrl);
+            m_ownAvatar = new AvatarHandler(this, GetComponent<Image>(), null, _defaultImageUrl: defaultImageUrl);
     }
 
     public void DisplayAvatarWithHash(string hash, string pict = "default")
