@@ -230,11 +230,10 @@ public class TeamsScreen : Singleton<TeamsScreen>
 			}
 		}
 
+		// each panel shows its own loading while it waits for the server
 		bool isShown = false;
-		ShowLoading();
 		System.Action<bool> onShown = result => isShown = result;
 		yield return teamId != null ? panel.Show(teamId, onShown) : panel.Show(onShown);
-		HideLoading();
 
 		// no team to show: the player may create one
 		if (!isShown && panel == m_panelTeam && teamId == null)
