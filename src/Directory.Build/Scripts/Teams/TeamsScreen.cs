@@ -236,7 +236,7 @@ public class TeamsScreen : Singleton<TeamsScreen>
 		yield return teamId != null ? panel.Show(teamId, onShown) : panel.Show(onShown);
 
 		// no team to show: the player may create one
-		if (!isShown && panel == m_panelTeam && _PlayerTeamId == null)
+		if (!isShown && panel == m_panelTeam && teamId == null && _PlayerTeamId == null)
 		{
 			panel.gameObject.SetActive(false);
 			m_panelCreate.Reset();
