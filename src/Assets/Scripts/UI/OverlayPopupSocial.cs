@@ -93,7 +93,8 @@ public class OverlayPopupSocial : OverlayPopupBase
 			m_followees.Add(player);
 		}
 
-		if (m_currentList == ListType.Followed)
+		// the list is shown again only when the popup is (the rankings ask the followees of a hidden popup)
+		if (IsShown && m_currentList == ListType.Followed)
 		{
 			_ShowPlayers(m_followees);
 		}
@@ -179,7 +180,8 @@ public class OverlayPopupSocial : OverlayPopupBase
 		m_followees = response != null && response.IsValid ? response.res : new List<SocialInfoPlayer>();
 		AreFolloweesRetrieved = true;
 
-		if (m_currentList == ListType.Followed)
+		// the list is shown again only when the popup is (the rankings ask the followees of a hidden popup)
+		if (IsShown && m_currentList == ListType.Followed)
 		{
 			_ShowPlayers(m_followees);
 		}
