@@ -56,8 +56,6 @@ public class OverlayPopupSocial : OverlayPopupBase
 
 	public List<string> FriendsIdsList { get { return m_followees.ConvertAll(player => player._id); } }
 
-	public ListType CurrentList { get { return m_currentList; } }
-
 	private void Awake()
 	{
 		m_tabs.RemoveAndAddListener(_OnTabSelected);

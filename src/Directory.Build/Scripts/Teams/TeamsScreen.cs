@@ -47,8 +47,6 @@ public class TeamsScreen : Singleton<TeamsScreen>
 
 	public float AnimationTimeS { get { return m_animationTimeS; } }
 
-	public Tab CurrentTab { get { return m_currentTab; } }
-
 	/// <summary> On: the player's team is being modified in the create panel; off: back to the team's page </summary>
 	public bool EditMode
 	{

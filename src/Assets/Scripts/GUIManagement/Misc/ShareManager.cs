@@ -22,7 +22,7 @@ public class ShareManager : MonoBehaviour
 
 	private Texture2D m_screenshot = null;
 
-	public string ScreenshotPath { get { return Path.Combine(Application.persistentDataPath, ScreenshotFileName); } }
+	private string _ScreenshotPath { get { return Path.Combine(Application.persistentDataPath, ScreenshotFileName); } }
 
 	private void Awake()
 	{
@@ -71,7 +71,7 @@ public class ShareManager : MonoBehaviour
 			return;
 		}
 
-		string path = ScreenshotPath;
+		string path = _ScreenshotPath;
 		File.WriteAllBytes(path, m_screenshot.EncodeToPNG());
 		Debug.LogFormat("[ShareManager] Screenshot saved to {0}", path);
 		Application.OpenURL("file://" + path);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Text;
 
 namespace Services.GameSparks
 {
@@ -49,13 +48,6 @@ namespace Services.GameSparks
 
 			IsValid = true;
 			return this;
-		}
-
-		public override string ToString()
-		{
-			StringBuilder sb = new StringBuilder("SocialPlayers: ");
-			foreach (SocialInfoPlayer player in res) sb.Append("-- ").Append(player);
-			return sb.ToString();
 		}
 	}
 }
