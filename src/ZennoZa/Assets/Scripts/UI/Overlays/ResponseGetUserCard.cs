@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace Services.GameSparks
 {
@@ -17,7 +16,6 @@ namespace Services.GameSparks
 
 		// player
 		public string displayName;
-		public string userName;
 		public string country;
 		public string gravatarHash;
 		public string avatarPict = "default";
@@ -72,7 +70,6 @@ namespace Services.GameSparks
 
 			Id = _GetString(card, "_id") ?? Id;
 			displayName = _GetString(card, "displayName");
-			userName = _GetString(card, "userName");
 			country = _GetString(card, "country");
 			Dictionary<string, object> avatar = card.TryGetValue("avatar", out o) ? o as Dictionary<string, object> : null;
 			gravatarHash = avatar != null ? _GetString(avatar, "gravatarHash") : null;
@@ -187,17 +184,6 @@ namespace Services.GameSparks
 			boatState.legStartDate = legStartDate;
 			boatState.lastCalcDate = lastCalcDate;
 			return boatState;
-		}
-
-		public override string ToString()
-		{
-			return new StringBuilder("UserCard: ").Append(Id)
-				.Append(", displayName: ").Append(displayName)
-				.Append(", type: ").Append(type)
-				.Append(", state: ").Append(state)
-				.Append(", rank: ").Append(rank)
-				.Append(", VSR: ").Append(VSR)
-				.ToString();
 		}
 
 		private static string _GetString(Dictionary<string, object> dict, string key)
