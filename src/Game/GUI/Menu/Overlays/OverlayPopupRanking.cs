@@ -68,7 +68,7 @@ public class OverlayPopupRanking : OverlayPopupBase
     [Header("Search")]
     [SerializeField] private GameObject searchButton;
     [SerializeField] private SocialButtonSearchField searchInput;
-    [SerializeField] private SocialButtonSelectUser[] searchResults;
+    [SerializeField] private ChatButtonSelectUser[] searchResults;
 
     private RankingHelper rankingHelper;
 
@@ -365,7 +365,7 @@ public class OverlayPopupRanking : OverlayPopupBase
                     countryImage.color = Color.white;
                     countryImageSet = true;
                     m_setupStatus.OnSetup(SetupStatus.Type.CountryImage);
-                }, true, disableCache: true));
+                }, true, preventLoadFromCache: true));
 
                 Game.Instance.GameSparksManager.GetCountries(response => OnCountriesRetrieved(response, Game.Instance.PlayerDetails.country));
             }
@@ -392,7 +392,7 @@ public class OverlayPopupRanking : OverlayPopupBase
                     emblemImage.preserveAspect = true;
                     m_emblemSetup.OnSet();
                     m_setupStatus.OnSetup(SetupStatus.Type.EmblemImage);
-                }, true, disableCache: true));
+                }, true, preventLoadFromCache: true));
             }
             else
             {
@@ -1207,7 +1207,7 @@ public class OverlayPopupRanking : OverlayPopupBase
 
         for (int i = 0; i < searchResults.Length; i++)
         {
-            SocialButtonSelectUser searchResult = searchResults[i];
+            ChatButtonSelectUser searchResult = searchResults[i];
             if (searchResult != null && searchResult.OnClickEvent != null)
                 searchResult.OnClickEvent -= _OnUserSearchedClicked;
 
