@@ -1,0 +1,40 @@
+/// <summary>
+/// String helpers used for the logs: wraps a text in a rich text color tag.
+/// </summary>
+public static class StringExtension
+{
+  /// <summary>
+  /// "text".ColorTo("ff4000ff") => "&lt;color=#ff4000ff&gt;text&lt;/color&gt;"
+  /// </summary>
+  public static string ColorTo(this string text, string color)
+  {
+    return string.Format("<color=#{0}>{1}</color>", color, text);
+  }
+
+  public static string ColorTo(this string text, ColorType colorType)
+  {
+    return ColorTo(text, ColorTypeToHex(colorType));
+  }
+
+  /// <summary>
+  /// Hex color (rrggbbaa) of a log color type
+  /// </summary>
+  private static string ColorTypeToHex(ColorType colorType)
+  {
+    switch (colorType)
+    {
+      case ColorType.Error:   return "ff4000ff";
+      case ColorType.Warning: return "ffce00ff";
+      case ColorType.Success: return "addb00ff";
+      case ColorType.Loaded:  return "addb00ff";
+      case ColorType.Message: return "d440a1ff";
+      default:                return "7a92ffff";
+    }
+  }
+}
+
+// The extension methods stay in the global namespace (called without using);
+// the namespace is declared for the files importing it.
+namespace Helper.Extensions
+{
+}

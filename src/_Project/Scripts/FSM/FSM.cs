@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Main game state machine: holds the states by name and runs the current one.
+/// </summary>
+public class FSM : MonoBehaviour
+{
+  private readonly Dictionary<string, State> m_states = new Dictionary<string, State>();
+
+  /// <summary>
+  /// Called after each change with the previous and the new state
+  /// </summary>
+  public Action<State, State> SignalOnStateChanged;
+
+  public State CurrState { get; private set; }
+  public State PrevState { get; private set; }
+
+  /// <summary>
+  /// True once the states are added
+  /// </summary>
+  public bool IsInitialized
+  {
+    get { return m_states.Count > 0; }
+  }
+
+  public void AddState(State state)
+  {
+    if (state == null) return;
+
+    state.FSM = this;
+    m_states[state.Name] = state;
+  }
+
+  public T GetState<T>() where T : State
+  {
+    foreach (State state in m_states.Values)
+    {
+      if (state is T) return (T)state;
+    }
+    return null;
+  }
+
+  /// <summary>
+  /// Leave the current state (End) and enter the named one (Begin with arg).
+  /// Changing to the current state only begins it again when push is set.
+  /// </summary>
+  public bool ChangeState(string name, object arg = null, bool push = false)
+  {
+    State next;
+    if (string.IsNullOrEmpty(name) || !m_states.TryGetValue(name, out next))
+    {
+      Debug.LogErrorFormat("[FSM] Unknown state {0}".ColorTo("ff4000ff"), name);
+      return false;
+    }
+
+    if (next == CurrState && !push)
+    {
+      Debug.LogFormat("[FSM] Already in state {0}".ColorTo("ffce00ff"), name);
+      return false;
+    }
+
+    State prev = CurrState;
+    if (prev != null) prev.End();
+
+    PrevState = prev;
+    CurrState = next;
+    Debug.LogFormat("[FSM] {0} -> {1}".ColorTo("7a92ffff"), prev != null ? prev.Name : "none", name);
+
+    if (SignalOnStateChanged != null) SignalOnStateChanged(prev, next);
+
+    next.Begin(arg);
+    return true;
+  }
+
+  /// <summary>
+  /// Go to the given state, or to the fallback state of the current one
+  /// </summary>
+  public bool FallbackState(object arg = null, string stateName = null)
+  {
+    if (string.IsNullOrEmpty(stateName))
+    {
+      stateName = (CurrState != null) ? CurrState.FallbackState() : null;
+    }
+    return ChangeState(stateName, arg, true);
+  }
+
+  void Update()
+  {
+    if (CurrState != null) CurrState.Update();
+  }
+}
