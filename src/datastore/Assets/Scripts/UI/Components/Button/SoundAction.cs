@@ -1,0 +1,17 @@
+/// <summary>
+/// Interface sounds the SoundsManager plays (buttons, popups, transitions...)
+/// </summary>
+public enum SoundAction
+{
+  None,
+  tap,
+  defaultClick,
+  hover,
+  popSlide,
+  whoosh,
+  whooshReversed,
+  menuErrorBackReturn,
+  friendlyConfirmButton,
+  flippingCoin,
+  shuffleTiles
+}
