@@ -3,7 +3,6 @@
 /// </summary>
 public enum SoundAction
 {
-  None,
   tap,
   defaultClick,
   hover,
