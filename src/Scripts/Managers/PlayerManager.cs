@@ -1,4 +1,3 @@
-using Types;
 using UnityEngine;
 
 /// <summary>
