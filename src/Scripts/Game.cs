@@ -411,7 +411,7 @@ public class Game : MonoBehaviour
     {
       var game = Instance;
       var reducedModeManager = (game != null) ? game.ReducedModeManager : null;
-      if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.Mode.Classic)
+      if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.Mode.Normal)
       {
       if (stateInGame != null && Singleton<RankingDisplay>.Instance != null && Singleton<RankingDisplay>.Instance.localRank > 0)
       {

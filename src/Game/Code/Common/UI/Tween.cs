@@ -8,6 +8,17 @@ using UnityEngine;
 /// </summary>
 public class Tween
 {
+  /// <summary>
+  /// Tween settings set in a scene
+  /// </summary>
+  [Serializable]
+  public struct Setup
+  {
+    public Transitions.Type TransitionType;
+    public float TimeS;
+    public float DelayS;
+  }
+
   enum Kind
   {
     None,
@@ -19,7 +30,8 @@ public class Tween
 
   private Transform m_transform;
   private Kind m_kind;
-  private bool m_useUnscaledTime;
+  private bool m_fixedSpeed;
+  private bool m_isShortestRotation;
   private Vector3 m_from;
   private Vector3 m_to;
   private Action<float> m_function;
@@ -42,6 +54,14 @@ public class Tween
     get { return Transitions.getTransition(m_transitionType, RegularPercent); }
   }
 
+  /// <summary>
+  /// True once done (or never started)
+  /// </summary>
+  public bool IsFinished
+  {
+    get { return !m_isRunning; }
+  }
+
   public Tween(GameObject target)
   {
     m_transform = target != null ? target.transform : null;
@@ -52,35 +72,38 @@ public class Tween
   }
 
   /// <summary>
-  /// Move from the current position. useUnscaledTime: run on real time (UI), not game time
+  /// Move from the current position.
+  /// doFixSpeed: keep the speed whatever the game time scale (run on real frame time)
   /// </summary>
-  public void TweenPos(Vector3 to, Transitions.Type type, float timeS, float delayS = 0f, bool useUnscaledTime = false)
+  public void TweenPos(Vector3 to, Transitions.Type type, float timeS, float delayS = 0f, bool doFixSpeed = false)
   {
-    TweenPos(_GetPosition(), to, type, timeS, delayS, useUnscaledTime);
+    TweenPos(_GetPosition(), to, type, timeS, delayS, doFixSpeed);
   }
 
-  public void TweenPos(Vector3 from, Vector3 to, Transitions.Type type, float timeS, float delayS = 0f, bool useUnscaledTime = false)
+  public void TweenPos(Vector3 from, Vector3 to, Transitions.Type type, float timeS, float delayS = 0f, bool doFixSpeed = false)
   {
-    _Start(Kind.Position, from, to, type, timeS, delayS, useUnscaledTime);
+    _Start(Kind.Position, from, to, type, timeS, delayS, doFixSpeed);
   }
 
-  public void TweenScale(Vector3 to, Transitions.Type type, float timeS, float delayS = 0f, bool useUnscaledTime = false)
+  public void TweenScale(Vector3 to, Transitions.Type type, float timeS, float delayS = 0f, bool doFixSpeed = false)
   {
-    TweenScale(m_transform != null ? m_transform.localScale : Vector3.one, to, type, timeS, delayS, useUnscaledTime);
+    TweenScale(m_transform != null ? m_transform.localScale : Vector3.one, to, type, timeS, delayS, doFixSpeed);
   }
 
-  public void TweenScale(Vector3 from, Vector3 to, Transitions.Type type, float timeS, float delayS = 0f, bool useUnscaledTime = false)
+  public void TweenScale(Vector3 from, Vector3 to, Transitions.Type type, float timeS, float delayS = 0f, bool doFixSpeed = false)
   {
-    _Start(Kind.Scale, from, to, type, timeS, delayS, useUnscaledTime);
+    _Start(Kind.Scale, from, to, type, timeS, delayS, doFixSpeed);
   }
 
   /// <summary>
-  /// Rotate from the current local euler angles to the given ones
+  /// Rotate from the current local euler angles to the given ones;
+  /// isShortestRotation turns the shortest way instead of angle by angle
   /// </summary>
-  public void TweenRotation(Vector3 toEuler, Transitions.Type type, float timeS, float delayS = 0f, bool useUnscaledTime = false)
+  public void TweenRotation(Vector3 toEuler, Transitions.Type type, float timeS, float delayS = 0f, bool doFixSpeed = false, bool isShortestRotation = false)
   {
     Vector3 from = m_transform != null ? m_transform.localEulerAngles : Vector3.zero;
-    _Start(Kind.Rotation, from, toEuler, type, timeS, delayS, useUnscaledTime);
+    _Start(Kind.Rotation, from, toEuler, type, timeS, delayS, doFixSpeed);
+    m_isShortestRotation = isShortestRotation;
   }
 
   /// <summary>
@@ -99,7 +122,7 @@ public class Tween
   {
     if (!m_isRunning) return false;
 
-    m_elapsedS += m_useUnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+    m_elapsedS += m_fixedSpeed ? Time.unscaledDeltaTime : Time.deltaTime;
     if (m_elapsedS < m_delayS) return true;
 
     RegularPercent = m_timeS > 0f ? Mathf.Clamp01((m_elapsedS - m_delayS) / m_timeS) : 1f;
@@ -134,7 +157,7 @@ public class Tween
     m_transform = null;
   }
 
-  private void _Start(Kind kind, Vector3 from, Vector3 to, Transitions.Type type, float timeS, float delayS, bool useUnscaledTime)
+  private void _Start(Kind kind, Vector3 from, Vector3 to, Transitions.Type type, float timeS, float delayS, bool doFixSpeed)
   {
     m_kind = kind;
     m_from = from;
@@ -142,7 +165,8 @@ public class Tween
     m_transitionType = type;
     m_timeS = Mathf.Max(0f, timeS);
     m_delayS = Mathf.Max(0f, delayS);
-    m_useUnscaledTime = useUnscaledTime;
+    m_fixedSpeed = doFixSpeed;
+    m_isShortestRotation = false;
     m_elapsedS = 0f;
     RegularPercent = 0f;
     m_isRunning = true;
@@ -163,7 +187,9 @@ public class Tween
         if (m_transform != null) m_transform.localScale = value;
         break;
       case Kind.Rotation:
-        if (m_transform != null) m_transform.localEulerAngles = value;
+        if (m_transform == null) break;
+        if (m_isShortestRotation) m_transform.localRotation = Quaternion.Slerp(Quaternion.Euler(m_from), Quaternion.Euler(m_to), percent);
+        else m_transform.localEulerAngles = value;
         break;
     }
   }

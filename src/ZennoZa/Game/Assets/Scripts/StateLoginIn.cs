@@ -230,7 +230,7 @@ public class StateLoginIn : State
     {
         Game game = Game.Instance;
         var reducedModeManager = (game != null) ? game.ReducedModeManager : null;
-        if ((reducedModeManager == null) || (reducedModeManager.CurrentMode == OwnedRaceAvailability.Ok))
+        if ((reducedModeManager == null) || (reducedModeManager.CurrentMode == ReducedModeManager.Mode.Normal))
         {
             const string sentOnceKeyBase = "langSentToServerOnce_{0}";
             string prefKey = null;
