@@ -33,8 +33,3 @@ public static class StringExtension
   }
 }
 
-// The extension methods stay in the global namespace (called without using);
-// the namespace is declared for the files importing it.
-namespace Helper.Extensions
-{
-}
