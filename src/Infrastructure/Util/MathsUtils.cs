@@ -1,10 +1,28 @@
 using UnityEngine;
 
 /// <summary>
-/// Interpolation helpers
+/// Angle and interpolation helpers
 /// </summary>
 public static class MathsUtils
 {
+  /// <summary>
+  /// Angle in [0, 360[
+  /// </summary>
+  public static float ClampAngle360(float angleDegrees)
+  {
+    float angle = angleDegrees % 360f;
+    return angle < 0f ? angle + 360f : angle;
+  }
+
+  /// <summary>
+  /// Angle in ]-180, 180]
+  /// </summary>
+  public static float ClampAngle180(float angleDegrees)
+  {
+    float angle = ClampAngle360(angleDegrees);
+    return angle > 180f ? angle - 360f : angle;
+  }
+
   /// <summary>
   /// Move a displayed amount toward its target (faster when far), reaching it exactly at the end
   /// </summary>
