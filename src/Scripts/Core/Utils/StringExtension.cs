@@ -1,5 +1,5 @@
 /// <summary>
-/// String helpers used for the logs: wraps a text in a rich text color tag.
+/// String helpers used for the logs: rich text color and bold tags.
 /// </summary>
 public static class StringExtension
 {
@@ -14,6 +14,11 @@ public static class StringExtension
   public static string ColorTo(this string text, ColorType colorType)
   {
     return ColorTo(text, ColorTypeToHex(colorType));
+  }
+
+  public static string Bold(this string text)
+  {
+    return string.Format("<b>{0}</b>", text);
   }
 
   /// <summary>
