@@ -94,7 +94,7 @@ public class DataPlayerDetails
   }
 
   /// <summary>
-  /// A registered player has an e-mail account; a guest played from the device only
+  /// A registered player has an e-mail account; a guest plays from the device only
   /// </summary>
   public bool IsRegistered
   {
@@ -121,11 +121,14 @@ public class DataPlayerDetails
       Location.Country = location.GetString("country");
     }
 
+    // The account's e-mail: given by the server, else the one the player signed in with
+    string signInEmail = PlayerPrefs.GetString(GSPlayerPrefKeys.GameSparksEmailKey, string.Empty);
+    Email = string.IsNullOrEmpty(signInEmail) ? null : signInEmail;
+
     GSData scriptData = response.ScriptData;
-    if (scriptData == null) scriptData = data.GetGSData("scriptData");
     if (scriptData == null) return;
 
-    Email                   = scriptData.GetString("email");
+    Email                   = scriptData.GetString("email") ?? Email;
     country                 = scriptData.GetString("country") ?? Location.Country;
     registered              = scriptData.GetLong("registered") ?? 0;
     isSurveyAnswered        = scriptData.GetBoolean("isSurveyAnswered") ?? false;
