@@ -1,4 +1,4 @@
-using Constants;
+using static Constants;
 using System.Collections.Generic;
 using UnityEngine;
 using Services.GameSparks;
@@ -145,7 +145,7 @@ public abstract class PlayerBase
     public virtual bool         IsUsingMetric       { get; set; }
     public virtual string       Name                { get; set; }
     public virtual string       Country             { get; set; }
-    public Color                Color1              => m_boatState != null && m_boatState.boat.display.Color1.HasValue        ? m_boatState.boat.display.Color1.Value : Constants.Constants.MainColorBoatDefault;
+    public Color                Color1              => m_boatState != null && m_boatState.boat.display.Color1.HasValue        ? m_boatState.boat.display.Color1.Value : Constants.MainColorBoatDefault;
     public Color?               Color2              => m_boatState != null ? m_boatState.boat.display.Color2 : null;
 
     public List<SailsId>        OwnedSails          {
