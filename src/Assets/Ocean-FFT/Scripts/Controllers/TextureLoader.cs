@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using UnityEngine.UI;
-using StringExtension = Helper.Extensions.StringExtension;
+using StringExtension = global::StringExtension;
 
 
 namespace Controllers
