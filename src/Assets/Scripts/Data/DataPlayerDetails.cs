@@ -65,7 +65,6 @@ public class DataPlayerDetails
   /// </summary>
   public class LocationData
   {
-    public string City;
     public string Country;
   }
 
@@ -115,11 +114,7 @@ public class DataPlayerDetails
     Name   = data.GetString("displayName");
 
     GSData location = data.GetGSData("location");
-    if (location != null)
-    {
-      Location.City    = location.GetString("city");
-      Location.Country = location.GetString("country");
-    }
+    if (location != null) Location.Country = location.GetString("country");
 
     // The account's e-mail: given by the server, else the one the player signed in with
     string signInEmail = PlayerPrefs.GetString(GSPlayerPrefKeys.GameSparksEmailKey, string.Empty);

@@ -44,8 +44,7 @@ public static partial class Constants
   public enum FlagResolution
   {
     FR32 = 32,
-    FR64 = 64,
-    FR128 = 128
+    FR64 = 64
   }
 
   public enum GenderType
