@@ -9,8 +9,12 @@ public class FSM : MonoBehaviour
 {
   private readonly Dictionary<string, State> m_states = new Dictionary<string, State>();
 
+  // State change pushed for the next frame
+  private string m_pushedStateName;
+  private object m_pushedStateArg;
+
   /// <summary>
-  /// Called after each change with the previous and the new state
+  /// Called on each change with the previous and the new state (before the new one begins)
   /// </summary>
   public Action<State, State> SignalOnStateChanged;
 
@@ -43,25 +47,29 @@ public class FSM : MonoBehaviour
   }
 
   /// <summary>
-  /// Leave the current state (End) and enter the named one (Begin with arg).
-  /// Changing to the current state only begins it again when push is set.
+  /// Leave the current state (End) and enter the named one (Begin with arg), even when it is the current one.
+  /// push: the change is pushed to the next frame, out of the running callbacks (the last pushed one wins).
   /// </summary>
   public bool ChangeState(string name, object arg = null, bool push = false)
   {
-    State next;
-    if (string.IsNullOrEmpty(name) || !m_states.TryGetValue(name, out next))
+    if (string.IsNullOrEmpty(name) || !m_states.ContainsKey(name))
     {
       Debug.LogErrorFormat("[FSM] Unknown state {0}".ColorTo("ff4000ff"), name);
       return false;
     }
 
-    if (next == CurrState && !push)
+    if (push)
     {
-      Debug.LogFormat("[FSM] Already in state {0}".ColorTo("ffce00ff"), name);
-      return false;
+      m_pushedStateName = name;
+      m_pushedStateArg = arg;
+      return true;
     }
 
+    m_pushedStateName = null;
+    m_pushedStateArg = null;
+
     State prev = CurrState;
+    State next = m_states[name];
     if (prev != null) prev.End();
 
     PrevState = prev;
@@ -83,11 +91,13 @@ public class FSM : MonoBehaviour
     {
       stateName = (CurrState != null) ? CurrState.FallbackState() : null;
     }
-    return ChangeState(stateName, arg, true);
+    return ChangeState(stateName, arg);
   }
 
   void Update()
   {
+    if (m_pushedStateName != null) ChangeState(m_pushedStateName, m_pushedStateArg);
+
     if (CurrState != null) CurrState.Update();
   }
 }

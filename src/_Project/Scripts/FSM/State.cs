@@ -25,6 +25,14 @@ public class State
   public FSM FSM { get; set; }
 
   /// <summary>
+  /// True while the machine is in this state
+  /// </summary>
+  public bool IsCurrent
+  {
+    get { return FSM != null && FSM.CurrState == this; }
+  }
+
+  /// <summary>
   /// Race infos of the race the state is about (none by default)
   /// </summary>
   public virtual RaceLegInfos RaceInfos
