@@ -118,6 +118,12 @@ public class Localizator : MonoBehaviour
 		return null;
 	}
 
+	public bool IsLoaded(string language)
+	{
+		List<int> mii;
+		return language != null && m_loadedMIIDs.TryGetValue(language, out mii) && mii.Count > 0;
+	}
+
 	public bool IsLoaded(string language, int MIId)
 	{
 		List<int> mii;

@@ -1,11 +1,16 @@
+using System.Collections.Generic;
+using Services.GameSparks;
 using UnityEngine;
 
 /// <summary>
 /// The local player's account: details loaded at login, editable user infos,
-/// lobby branding, and the race problems shown to them.
+/// lobby branding, details of the legs of the race list, and the race problems shown to them.
 /// </summary>
 public class PlayerManager : MonoBehaviour
 {
+  // Details of the legs of the last race list, by "raceId_legNum"
+  private Dictionary<string, RaceLegInfosDetails> m_legInfosDetails = new Dictionary<string, RaceLegInfosDetails>();
+
   /// <summary>
   /// Account details (null until loaded)
   /// </summary>
@@ -34,6 +39,48 @@ public class PlayerManager : MonoBehaviour
   }
 
   /// <summary>
+  /// Keep the details of the legs the race list gives
+  /// </summary>
+  public void OnLegListReceived(ResponseGetLegsList response)
+  {
+    if (response == null || !response.IsValid) return;
+
+    m_legInfosDetails = response.LegInfosDetails;
+  }
+
+  /// <summary>
+  /// Details of a leg of the race list (null when unknown)
+  /// </summary>
+  public RaceLegInfosDetails? GetRaceLegInfoDetails(int raceId, int legNum)
+  {
+    RaceLegInfosDetails details;
+    return m_legInfosDetails.TryGetValue(string.Format("{0}_{1}", raceId, legNum), out details) ? details : (RaceLegInfosDetails?)null;
+  }
+
+  /// <summary>
+  /// Details of the leg the game is in
+  /// </summary>
+  public RaceLegInfosDetails? GetCurrentRaceLegInfoDetails()
+  {
+    RaceLegInfos raceInfos = _CurrentRaceInfos;
+    return raceInfos != null ? GetRaceLegInfoDetails(raceInfos.raceId, raceInfos.legNum) : null;
+  }
+
+  /// <summary>
+  /// The player's boat ran aground in the current race
+  /// </summary>
+  public void ForceAground()
+  {
+    RaceLegInfos raceInfos = _CurrentRaceInfos;
+    if (raceInfos == null) return;
+
+    raceInfos.problem = RaceProblem.aground;
+    Game game = Game.Instance;
+    RaceLegInfos listedLeg = (game != null && game.RaceListManager != null) ? game.RaceListManager.GetLegInfos(raceInfos.raceId, raceInfos.legNum) : null;
+    if (listedLeg != null) listedLeg.problem = RaceProblem.aground;
+  }
+
+  /// <summary>
   /// Clear the given problems (aground, bad sail...) from the player's legs once shown or solved
   /// </summary>
   public void RemoveAllProblemFlags(params RaceProblem[] problems)
@@ -50,9 +97,15 @@ public class PlayerManager : MonoBehaviour
         _RemoveProblem(leg, problems);
       }
     }
-    if (game.FSM != null && game.FSM.CurrState != null)
+    _RemoveProblem(_CurrentRaceInfos, problems);
+  }
+
+  private RaceLegInfos _CurrentRaceInfos
+  {
+    get
     {
-      _RemoveProblem(game.FSM.CurrState.RaceInfos, problems);
+      Game game = Game.Instance;
+      return (game != null && game.FSM != null && game.FSM.CurrState != null) ? game.FSM.CurrState.RaceInfos : null;
     }
   }
 

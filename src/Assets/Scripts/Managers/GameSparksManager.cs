@@ -328,7 +328,7 @@ public class GameSparksManager : MonoBehaviour
 
   public void GetLeaderboard(Action<ResponseGetLeaderboard> callback, LeaderboardFilter filter, Action<ResponseGetLeaderboard> RCErrorHandler = null, Action<ResponseGetLeaderboard> GSErrorHandler = null)
   {
-    if (Game.Instance.ReducedModeManager.CurrentMode == ReducedModeManager.Mode.None)
+    if (Game.Instance.ReducedModeManager.CurrentMode == ReducedModeManager.Mode.Normal)
     {
       RequestGetLeaderboard.Call(callback, filter, RCErrorHandler, GSErrorHandler);
     }
@@ -619,12 +619,12 @@ public class GameSparksManager : MonoBehaviour
 
   public void VerifyReceiptAndroid(Action<ResponseVerifyReceipt> callback, string android_signature, string android_signedData, string shortCode, ReceiptAdditionalDataAndroid subscriptionDataAndroid, int raceId = 0, int legNum = 0, Action<ResponseVerifyReceipt> RCErrorHandler = null, Action<ResponseVerifyReceipt> GSErrorHandler = null)
   {
-    RequestVerifyReceipt.Call(callback, android_signature, android_signedData, (string) null, shortCode, subscriptionDataAndroid, (string) null, raceId, legNum, RCErrorHandler, GSErrorHandler);
+    RequestVerifyReceipt.Call(callback, android_signature, android_signedData, (string) null, shortCode, subscriptionDataAndroid, (ReceiptAdditionalDataIOS) null, raceId, legNum, RCErrorHandler, GSErrorHandler);
   }
 
   public void VerifyReceiptAndroid(Action<ResponseVerifyReceiptSubscriptions> callback, string android_signature, string android_signedData, string shortCode, ReceiptAdditionalDataAndroid subscriptionDataAndroid, Action<ResponseVerifyReceiptSubscriptions> RCErrorHandler = null, Action<ResponseVerifyReceiptSubscriptions> GSErrorHandler = null)
   {
-    RequestVerifyReceiptSubscriptions.Call(callback, android_signature, android_signedData, (string) null, shortCode, "Androïd", subscriptionDataAndroid, (string) null, RCErrorHandler, GSErrorHandler);
+    RequestVerifyReceiptSubscriptions.Call(callback, android_signature, android_signedData, (string) null, shortCode, "Androïd", subscriptionDataAndroid, (ReceiptAdditionalDataIOS) null, RCErrorHandler, GSErrorHandler);
   }
 
   public bool SendBoatActions(Action<ResponseSendBoatAction> callback, GSRequestData actionsData, Action<ResponseSendBoatAction> RCErrorHandler = null, Action<ResponseSendBoatAction> GSErrorHandler = null)
@@ -647,13 +647,13 @@ public class GameSparksManager : MonoBehaviour
 
   public void GetFleet(Action<ResponseGetOpponents> callback, int raceId, int legNum, List<string> boatIds = null, Action<ResponseGetOpponents> RCErrorHandler = null, Action<ResponseGetOpponents> GSErrorHandler = null)
   {
-    RequestGetFleet.Call(callback, raceId, legNum, (List<FleetFilter>) null, (List<FleetFilter>) null, RCErrorHandler, GSErrorHandler);
+    RequestGetFleet.Call(callback, raceId, legNum, boatIds, (List<FleetFilter>) null, RCErrorHandler, GSErrorHandler);
   }
 
   public void GetNearestFleet(Action<ResponseGetOpponents> callback, int raceId, int legNum, Action<ResponseGetOpponents> RCErrorHandler = null, Action<ResponseGetOpponents> GSErrorHandler = null)
   {
     List<FleetFilter> filters = new List<FleetFilter>() { FleetFilter.nearest };
-    RequestGetFleet.Call(callback, raceId, legNum, (List<FleetFilter>) null, filters, RCErrorHandler, GSErrorHandler);
+    RequestGetFleet.Call(callback, raceId, legNum, (List<string>) null, filters, RCErrorHandler, GSErrorHandler);
   }
 
   public void RefloatBoat(Action<ResponseRefloatBoat> callback, int raceId, int legNum)

@@ -1,5 +1,5 @@
 /// <summary>
-/// String helpers used for the logs: rich text color and bold tags.
+/// String helpers: rich text color and bold tags for the logs, search text cleaning.
 /// </summary>
 public static class StringExtension
 {
@@ -19,6 +19,21 @@ public static class StringExtension
   public static string Bold(this string text)
   {
     return string.Format("<b>{0}</b>", text);
+  }
+
+  /// <summary>
+  /// Search text sent to the server: trimmed, letters, digits, spaces and _ - . @ only
+  /// </summary>
+  public static string Sanitize(this string text)
+  {
+    if (string.IsNullOrEmpty(text)) return string.Empty;
+
+    System.Text.StringBuilder sb = new System.Text.StringBuilder(text.Length);
+    foreach (char c in text)
+    {
+      if (char.IsLetterOrDigit(c) || c == ' ' || c == '_' || c == '-' || c == '.' || c == '@') sb.Append(c);
+    }
+    return sb.ToString().Trim();
   }
 
   /// <summary>

@@ -72,7 +72,7 @@ public static class VRStringUtils
     return _FormatDuration(durationS, localizator, maxUnits, showZeroUnits, true);
   }
 
-  public static string FormatDurationNoSeconds(long durationS, Localizator localizator, bool showZeroUnits = true)
+  public static string FormatDurationNoSeconds(this long durationS, Localizator localizator, bool showZeroUnits = true)
   {
     return _FormatDuration(durationS, localizator, 0, showZeroUnits, false);
   }

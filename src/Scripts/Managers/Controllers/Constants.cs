@@ -126,7 +126,7 @@ public static partial class Constants
   /// Open an url, after the player's confirmation in the info popup when asked.
   /// target: browser window of web builds ("_blank")
   /// </summary>
-  public static void OpenURL(string url, bool shouldConfirm, string title, string message, string target)
+  public static void OpenURL(string url, bool shouldConfirm, string title, string message, string target = "_blank")
   {
     if (string.IsNullOrEmpty(url)) return;
 

@@ -31,6 +31,18 @@ public class EnterRaceData
     StartData.FromDefault();
   }
 
+  /// <summary>
+  /// Take a fresh boat state; one without leg details keeps the known ones
+  /// </summary>
+  public void OnNewBoatState(ResponseGetBoatState response)
+  {
+    if (response == null) return;
+
+    if (response.leg == null) response.leg = LegInfos;
+    else LegInfos = response.leg;
+    CurrentBoatState = response;
+  }
+
   public int RaceId
   {
     get { return RaceInfos != null ? RaceInfos.raceId : 0; }

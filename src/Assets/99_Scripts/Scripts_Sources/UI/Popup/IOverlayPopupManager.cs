@@ -8,4 +8,6 @@ public interface IOverlayPopupManager
   void OpenPopup(OverlayPopupBase popup, object data, float delayS = 0f);
 
   void ClosePopup(OverlayPopupBase popup);
+
+  void CloseAllPopups();
 }

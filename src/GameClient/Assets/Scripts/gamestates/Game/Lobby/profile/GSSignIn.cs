@@ -390,7 +390,7 @@ public class GSSignIn : BasicForm
     {
         SetErrorText(string.Empty);
         Game.Instance.SetGlobalBlockerVisible(true);
-        Game.Instance.GameSparksManager.SignUpWithMail(OnMailSent, email.text.Trim(), OnMailSentError, OnMailSentError, resubmit: true);
+        Game.Instance.GameSparksManager.SignUpWithMail(OnMailSent, email.text.Trim(), OnMailSentError, OnMailSentError, shouldCheckAntispam: true);
     }
 
     private void _OnCancelSignUpClicked()
