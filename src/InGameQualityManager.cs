@@ -1,45 +1,44 @@
-using System;
 using UnityEngine;
 
-// The graphics quality preset in force (tag "InGameQualityManager"), read by the
-// components that draw less on low presets; the settings change it
+/// <summary>
+/// Graphics quality of the race scene (tag "InGameQualityManager"), from the player's preferences;
+/// the map and 3D views read the current preset.
+/// </summary>
 public class InGameQualityManager : MonoBehaviour
 {
-    // In the order of Constants.QualitySetting, lowest first
-    public enum Presets
-    {
-        VeryLow,
-        Low,
-        Medium,
-        High
-    }
+  public enum Presets
+  {
+    VeryLow,
+    Low,
+    Medium,
+    High
+  }
 
-    public Presets CurrentPreset { get; private set; } = Presets.High;
+  public Presets CurrentPreset { get; private set; } = Presets.High;
 
-    public bool IsOnHighestPreset
-    {
-        get { return CurrentPreset == Presets.High; }
-    }
+  public bool IsOnHighestPreset
+  {
+    get { return CurrentPreset == Presets.High; }
+  }
 
-    private void Awake()
+  void Awake()
+  {
+    Game game = Game.Instance;
+    if (game != null && game.Preferences != null)
     {
-        // The player's saved choice
-        Game game = Game.Instance;
-        if (game != null && game.Preferences != null)
-        {
-            CurrentPreset = _ToPreset(game.Preferences.QualitySetting);
-        }
+      ChangePreset((Constants.QualitySetting)game.Preferences.QualitySetting);
     }
+  }
 
-    public void ChangePreset(Constants.QualitySetting quality)
+  public void ChangePreset(Constants.QualitySetting quality)
+  {
+    switch (quality)
     {
-        CurrentPreset = _ToPreset((int)quality);
-        Debug.LogFormat("[InGameQualityManager] Quality preset set to {0}", CurrentPreset);
+      case Constants.QualitySetting.VeryLow: CurrentPreset = Presets.VeryLow; break;
+      case Constants.QualitySetting.Low:     CurrentPreset = Presets.Low; break;
+      case Constants.QualitySetting.Medium:  CurrentPreset = Presets.Medium; break;
+      default:                               CurrentPreset = Presets.High; break;
     }
-
-    private static Presets _ToPreset(int index)
-    {
-        int max = Enum.GetValues(typeof(Presets)).Length - 1;
-        return (Presets)Mathf.Clamp(index, 0, max);
-    }
+    Debug.LogFormat("[InGameQualityManager] Preset {0}".ColorTo("7a92ffff"), CurrentPreset);
+  }
 }
