@@ -34,3 +34,8 @@ namespace Utils
 namespace Loading
 {
 }
+
+// GameSparks requests base (RequestBase)
+namespace Services.VSR
+{
+}
