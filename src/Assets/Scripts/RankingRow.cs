@@ -144,9 +144,9 @@ public class RankingRow : MonoBehaviour
 
 				if (this.gameObject.activeInHierarchy)
 				{
-					this.StartCoroutine(VRO.ImageUtils.LoadImage(url, delegate (Texture2D texture)
+					this.StartCoroutine(ImageUtils.LoadImage(url, delegate (Texture2D texture)
 					{
-						VRO.ImageUtils.SetTextureToImage(texture, this.flag, false, false, 100f);
+						ImageUtils.SetTextureToImage(texture, this.flag, false, false, 100f);
 						this.flag.enabled = true;
 						this.flag.preserveAspect = true;
 						this.currentCountry = this.currentRankDisplayed.countryDisplayed;

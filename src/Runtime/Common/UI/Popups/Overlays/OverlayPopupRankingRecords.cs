@@ -601,7 +601,7 @@ public class OverlayPopupRankingRecords : OverlayPopupBase
             if (m_filter.CurrentPartition == Services.GameSparks.LeaderboardPartition.world)
             {
                 m_rankingTitle.text += " - <color=#355262>" + string.Format(Game.Instance.Localizator.GetLoc("vro.app.general.skippers", "{0} skippers"),
-                                                                                                        m_raceInfos.nbTotalSkippers.FormatInt()) + "</color>";
+                                                                                                        VRStringUtils.FormatInt(m_raceInfos.nbTotalSkippers)) + "</color>";
             }
         }
     }

@@ -611,7 +611,7 @@ public class RecordButtons : Singleton<RecordButtons>
 				ActionMessages actionMessages = Singleton<ActionMessages>.Instance;
 				if( actionMessages != null )
 				{
-					actionMessages.PushActionType( "RecordAttemptStarted" );
+					actionMessages.PushActionType( "RecordAttemptStarted", ActionMessage.Type.Regular );
 				}
 			}
 		}
