@@ -17,12 +17,15 @@ public static partial class Constants
   public const int kHour = 3600;
 
   #region urls
-  public const string REMOTE_FLAGS_BASE_IMG_URL = "https://static.sailgame.example/offshore/flags";
-  public const string MAP_DATA_BASE_URL         = "https://static.sailgame.example/offshore/map";
-  public const string WIND_REFERENCES_URL       = "https://static.sailgame.example/offshore/winds/references.txt?ts=";
+  // Base of the game's static files (flags, map tiles, winds, localization); the setting GAME_CDN_URL points
+  // it at another place, such as a file:// folder on this machine
+  public static readonly string CDN_BASE_URL = Environment.GetEnvironmentVariable("GAME_CDN_URL") ?? "https://static.sailgame.example/offshore";
+  public static readonly string REMOTE_FLAGS_BASE_IMG_URL = CDN_BASE_URL + "/flags";
+  public static readonly string MAP_DATA_BASE_URL         = CDN_BASE_URL + "/map";
+  public static readonly string WIND_REFERENCES_URL       = CDN_BASE_URL + "/winds/references.txt?ts=";
   // %version% and %language% are replaced by the localization id and language code
-  public const string DEFAULT_LOCA_URL_XML      = "https://static.sailgame.example/offshore/loca/%version%/%language%.xml";
-  public const string DEFAULT_LOCA_URL_JSON     = "https://static.sailgame.example/offshore/loca/%version%/%language%.json";
+  public static readonly string DEFAULT_LOCA_URL_XML      = CDN_BASE_URL + "/loca/%version%/%language%.xml";
+  public static readonly string DEFAULT_LOCA_URL_JSON     = CDN_BASE_URL + "/loca/%version%/%language%.json";
   #endregion
 
   #region colors
