@@ -13,7 +13,7 @@ public class RaceTrajectoryArrow : MonoBehaviour
 	private int m_curveIndex = -1;
 
 	private float m_currentRatio = 0.0f;
-	private RaceCourseTrajectoryHelper m_raceCourseTrajectoryHelper = null;
+	private RaceCourseTrajectoryHelper m_raceCourseTrajectoryHelper = default;
 	private MapDisplayGrid m_grid = null;
 	private GameObject m_arrowChild;
 

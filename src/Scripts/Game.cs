@@ -12,6 +12,9 @@ using UnityEngine.UI;
 public class Game : MonoBehaviour
 {
   const long ReturnToLobbyDelayS = 3600;  // 1 hour
+
+  // Orange of the log messages (rrggbbaa, for StringExtension.ColorTo)
+  public const string kColorOrange = "ff4000ff";
   
   public static DataServerSettings ServerSettings;
 

@@ -197,7 +197,7 @@ public abstract class PlayerBase
             if (curCheckpointGroup < checkpointGroupToComplete)
                 continue;
 
-            if (checkpoints[curCheckpointIndex].display == CheckpointDisplay.never)
+            if (checkpoints[curCheckpointIndex].display == CheckpointInfos.Display.none)
                 continue;
 
             return checkpoints[curCheckpointIndex];
@@ -267,7 +267,7 @@ public abstract class PlayerBase
         Game game = Game.Instance;
 
         ReducedModeManager reducedModeManager = game != null ? game.ReducedModeManager : null;
-        if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.eMode.OFF)
+        if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.Mode.Normal)
         {
             if (!trackServiceRunning)
             {

@@ -34,6 +34,7 @@ public class MapDisplayGrid : Singleton<MapDisplayGrid>
 	[SerializeField] private bool  m_isInAutoCenterMode       = false;
 	private float m_autoCenterBotLeftLatitude  = 0f;
 	private float m_autoCenterBotLeftLongitude = 0f;
+	private int   m_autoCenterSetFrame         = -1; // frame of the last CenterOnPosition
 	private bool  m_isRefreshing               = false;
 	private bool  m_hasPushRefresh             = false;
 	
@@ -404,6 +405,7 @@ public class MapDisplayGrid : Singleton<MapDisplayGrid>
 		m_velMove = Vector2.zero;
 		VelZoom = 0;
 		m_isInAutoCenterMode = true;
+		m_autoCenterSetFrame = Time.frameCount;
 	}
 
 	public bool CenterOnWorldPosition( Vector3 worldPosition, bool shouldCheckIfNeeded = true )
@@ -454,8 +456,12 @@ public class MapDisplayGrid : Singleton<MapDisplayGrid>
 		m_autoZoom = new Tween( this );
 	}
 
-	public void CancelCenterOn( bool shouldResetVel = false )
+	public void CancelCenterOn( bool shouldResetVel = false, bool dontCancelIfJustSet = false )
 	{
+		// a centering asked for on this very frame is kept
+		if ( dontCancelIfJustSet && m_isInAutoCenterMode && m_autoCenterSetFrame == Time.frameCount )
+			return;
+
 		m_cameraEffects.ShouldBlur = m_velZoom == 0;
 
 		if ( !m_isInAutoCenterMode )
@@ -864,7 +870,7 @@ public class MapDisplayGrid : Singleton<MapDisplayGrid>
 			i = -1;
 			while ( ++i < legInfos.checkpoints.Count )
 			{
-				if ( legInfos.checkpoints[ i ].display != CheckpointInfos.TYPE.NONE )
+				if ( legInfos.checkpoints[ i ].display != CheckpointInfos.Display.none )
 					coords.Add( new Vector2( legInfos.checkpoints[ i ].start.lat, legInfos.checkpoints[ i ].start.lon ) );
 			}
 		}

@@ -608,7 +608,7 @@ public class ProgramControlManager : SelectableControlManager<ProgramControlMana
 
         bool isRaceNotStarted = false;
         if (Game.Instance != null && Game.Instance.FSM != null && Game.Instance.FSM.CurrState != null) {
-            if(Game.Instance.FSM.CurrState.RaceInfos.raceType == RaceType.record && Game.Instance.FSM.CurrState.RaceInfos.state < Game.RaceState.running){
+            if(Game.Instance.FSM.CurrState.RaceInfos.raceType == RaceType.record && Game.Instance.FSM.CurrState.RaceInfos.state < StateInRace.racing){
                 isRaceNotStarted = true;
             }
         }

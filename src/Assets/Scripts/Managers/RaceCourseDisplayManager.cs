@@ -134,7 +134,7 @@ internal struct CheckpointsHelper
 		targetComp.IsValidated = Infos.group >= 0 && (!nextCheckpoint.HasValue || Infos.group < nextCheckpoint.Value.group);
 
 		// Update arrows
-		if (targetComp.IsValidated || side == CheckpointInfos.Side.center || !nextCheckpoint.HasValue || Infos.group != nextCheckpoint.Value.group)
+		if (targetComp.IsValidated || side == CheckpointInfos.Side.none || !nextCheckpoint.HasValue || Infos.group != nextCheckpoint.Value.group)
 			targetArrows.SetEnabled(false);
 		else
 		{

@@ -58,7 +58,7 @@ public class RecordGhostManager : Singleton<RecordGhostManager>
 
 		if (_Me.trajectoryPoints != null && _Me.trajectoryPoints.Count > 0)
 		{
-			long attemptStartDateMS = _Me.State == Race.StateInRace.arrived ? 0 : _Me.trajectoryPoints[0].timeStamp;
+			long attemptStartDateMS = _Me.State == StateInRace.arrived ? 0 : _Me.trajectoryPoints[0].timeStamp;
 
 			bool refreshed = false;
 			refreshed = _Refresh(m_ghostPlayerBest, attemptStartDateMS) || refreshed;
@@ -170,7 +170,7 @@ public class RecordGhostManager : Singleton<RecordGhostManager>
 		int legNum = currentState.RaceInfos.legNum;
 
 		ReducedModeManager reducedModeManager = g != null ? g.ReducedModeManager : null;
-		if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.Mode.DISABLED)
+		if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.Mode.Normal)
 		{
 			gs.GetBoatTracks
 			(

@@ -135,7 +135,7 @@ public class BtnNearFleet : Singleton<BtnNearFleet>
         if (!m_shouldAllowInRecord)
         {            
             StateInGame state = Game.Instance != null && Game.Instance.FSM != null ? Game.Instance.FSM.CurrState as StateInGame : null;
-            m_toggleRadar.IsEnabled = (state != null && state.RaceInfos.raceType == Game.RaceType.RACETYPE_RECORD && m_isEnabled);
+            m_toggleRadar.IsEnabled = (state != null && state.RaceInfos.raceType == RaceType.record && m_isEnabled);
             
         }
         else

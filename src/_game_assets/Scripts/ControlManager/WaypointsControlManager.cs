@@ -313,7 +313,7 @@ public class WaypointsControlManager : SelectableControlManager<WaypointsControl
         if (Game.Instance != null && Game.Instance.FSM != null
             && Game.Instance.FSM.CurrState != null
             && Game.Instance.FSM.CurrState.RaceInfos.raceType == RaceType.record
-            && Game.Instance.FSM.CurrState.RaceInfos.state < RaceState.Enum.Running)
+            && Game.Instance.FSM.CurrState.RaceInfos.state < StateInRace.racing)
         {
             forbidActiveToggle = true;
         }

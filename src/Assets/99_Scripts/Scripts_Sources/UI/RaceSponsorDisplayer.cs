@@ -41,7 +41,7 @@ public class RaceSponsorDisplayer : MonoBehaviour
 							component.RemoveAllClickListeners();
 							if (sponsorType == SponsorUrlType.logo && !string.IsNullOrEmpty(raceData.RaceInfos.raceLogoLink))
 							{
-								component.AddClickListener(delegate
+								component.AddClickListener(delegate ()
 								{
 									Constants.OpenURL(raceData.RaceInfos.raceLogoLink, true, Game.Instance.Localizator.GetLoc("vro.app.general.Warning", "Warning"), Game.Instance.Localizator.GetLoc("vro.app.general.externalPage", "You will be redirected to an external page"), "_blank");
 								});
@@ -49,7 +49,7 @@ public class RaceSponsorDisplayer : MonoBehaviour
 							}
 							else if (sponsorType != SponsorUrlType.logo && !string.IsNullOrEmpty(raceData.RaceInfos.raceBrandingLink))
 							{
-								component.AddClickListener(delegate
+								component.AddClickListener(delegate ()
 								{
 									Constants.OpenURL(raceData.RaceInfos.raceBrandingLink, true, Game.Instance.Localizator.GetLoc("vro.app.general.Warning", "Warning"), Game.Instance.Localizator.GetLoc("vro.app.general.externalPage", "You will be redirected to an external page"), "_blank");
 								});

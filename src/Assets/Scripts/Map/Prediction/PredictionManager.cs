@@ -268,7 +268,7 @@ public class PredictionManager : MonoBehaviour {
 		var me = Game.Instance.PlayersManager.Me;
 		var fsmState = Game.Instance.FSM.CurrState as StateInGame;
 
-		if( me == null || me.State >= PlayerMe.MeState.RACE_ENDED || (fsmState != null && fsmState.RaceInfos != null && fsmState.RaceInfos.status == LegStatus.ended) ) {
+		if( me == null || me.State >= StateInRace.arrived || (fsmState != null && fsmState.RaceInfos != null && fsmState.RaceInfos.status == LegStatus.ended) ) {
 			m_isRefreshing = false;
 			return;
 		}

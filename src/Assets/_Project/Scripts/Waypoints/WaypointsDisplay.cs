@@ -87,7 +87,8 @@ public class WaypointsDisplay : MonoBehaviour
     }
     #endregion
     /// <param name="shouldRefreshETAInfos">should we refresh the ETA after this refresh?</param>
-    public void Refresh(bool shouldRefreshETAInfos = false)
+    /// <param name="ignoreChanges">a waypoint added by this refresh does not ask for the ETA refresh (only shouldRefreshETAInfos does)</param>
+    public void Refresh(bool shouldRefreshETAInfos = false, bool ignoreChanges = false)
     {
         int coordsCount = this.wpControlManager.Count;
         int waypointsCount = m_waypoints.Count;
@@ -124,7 +125,8 @@ public class WaypointsDisplay : MonoBehaviour
                 wpController.Index = index;
 				waypointsCount++;
 
-                shouldRefreshETAInfos = true;
+                if (!ignoreChanges)
+                    shouldRefreshETAInfos = true;
             }
             else
             {

@@ -67,7 +67,7 @@ public class StateInGameLoading : State
     void _Load()
     {
         DataPlayerDetails details = Game.Instance.PlayerDetails;
-        Player player = Game.Instance.PlayersManager.Add(m_enterRaceData.CurrentBoatState.boatState, PlayerType.Me, null, details != null ? details.DisplayName : null);
+        PlayerBase player = Game.Instance.PlayersManager.Add(m_enterRaceData.CurrentBoatState.boatState, PlayerType.Me, null, details != null ? details.DisplayName : null);
         if (player == null)
         {
             Debug.LogError("[StateInGameLoading][_Load] Error adding main player".ColorTo(ColorType.Error));

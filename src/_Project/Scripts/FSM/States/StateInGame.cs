@@ -227,7 +227,7 @@ public class StateInGame : State
                 {
                     var g = Game.Instance;
                     var rm = g != null ? g.ReducedModeManager : null;
-                    if ((rm == null || rm.CurrentMode == ReducedMode.ModeNone) && Game.Instance.GameSparksManager != null)
+                    if ((rm == null || rm.CurrentMode == ReducedModeManager.Mode.Normal) && Game.Instance.GameSparksManager != null)
                     {
                         Game.Instance.GameSparksManager.GetFleet(_OnGetFleet, m_enterRaceData.RaceId, m_enterRaceData.LegNum);
                     }
@@ -1054,7 +1054,7 @@ public class StateInGame : State
         {
             var g = Game.Instance;
             var rm = g != null ? g.ReducedModeManager : null;
-            if (rm == null || rm.CurrentMode == ReducedMode.ModeNone)
+            if (rm == null || rm.CurrentMode == ReducedModeManager.Mode.Normal)
             {
                 if (Game.Instance != null && Game.Instance.PlayerDetails != null && !Game.Instance.PlayerDetails.isSurveyAnswered 
                     && TimeUtils.UnixTimeStampNowServer > Game.Instance.PlayerDetails.registered / 1000 + TimeUtils.DaysToSeconds(10))

@@ -68,7 +68,7 @@ public class WaypointsInfosController : MonoBehaviour
             return;
 
         if (idx < m_waypointsETAs.Angles.Length)
-            m_textAngle.text = m_waypointsETAs.Angles[idx].FloatToString(0, 3) + "°";
+            m_textAngle.text = VRStringUtils.FloatToString(m_waypointsETAs.Angles[idx], 0, 3) + "°";
         if(idx < m_waypointsETAs.Distances.Length)
         {
             PlayerPreferences preferences = Game.Instance.Preferences;
@@ -78,7 +78,7 @@ public class WaypointsInfosController : MonoBehaviour
             if (isMetric)
                 distance *= 1.852f;
 
-            m_textDistance.text = distance.FloatToString(0, 2, false, true, false) + " " + Game.Instance.Localizator.GetLoc(isMetric ? "vro.app.general.Km" : "vro.app.general.Mille", string.Empty);
+            m_textDistance.text = VRStringUtils.FloatToString(distance, 0, 2, false, true, false) + " " + Game.Instance.Localizator.GetLoc(isMetric ? "vro.app.general.Km" : "vro.app.general.Mille", string.Empty);
         }
     }
 

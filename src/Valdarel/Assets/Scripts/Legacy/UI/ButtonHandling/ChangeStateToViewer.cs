@@ -285,7 +285,7 @@ public class ChangeStateToViewer : MonoBehaviour
     {
         Game         game                = Game.Instance;
         ReducedModeManager reducedModeManager  = game != null ? game.ReducedModeManager : null;
-        if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.ReducedMode.Normal)
+        if (reducedModeManager == null || reducedModeManager.CurrentMode == ReducedModeManager.Mode.Normal)
         {
             if (!m_canUpdateVisibility)
             {

@@ -73,7 +73,7 @@ public class OverlayPopupMainControlsPopup : OverlayPopupBase
             secondaryControlsPopup.CloseAllPopups();
         }
 
-        if (Game.Instance != null && Game.Instance.FSM != null && Game.Instance.FSM.CurrState != null && (Game.Instance.FSM.CurrState.RaceInfos.state >= LegStatus.started))
+        if (Game.Instance != null && Game.Instance.FSM != null && Game.Instance.FSM.CurrState != null && (Game.Instance.FSM.CurrState.RaceInfos.status >= LegStatus.started))
         {
 
             LegButtons.SetActive(false);
