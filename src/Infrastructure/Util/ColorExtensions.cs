@@ -37,4 +37,14 @@ public static class ColorExtensions
     if (alpha >= 0 && alpha < 256) result.a = alpha / 255f;
     return result;
   }
+
+  /// <summary>
+  /// Hexa string of the color, which FromHexa reads back: prefix then "RRGGBB", and "AA" when withAlpha ("#00C800FF")
+  /// </summary>
+  public static string ToHexa(this Color color, string prefix, bool withAlpha)
+  {
+    Color32 c = color;
+    string hexa = prefix + c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
+    return withAlpha ? hexa + c.a.ToString("X2") : hexa;
+  }
 }

@@ -232,7 +232,7 @@ public class OverlayPopupEnterChallenge : OverlayPopupBase
             if (_Data.RaceInfos.payPerPlay)
             {
                 //Open pay per play popup if payPerPlay is true
-                LobbyPopupManager.Instance.OpenPopup(fullPackPopup, false);
+                LobbyPopupManager.Instance.OpenPopup(fullPackPopup, false, 0f);
 
                 yield return new WaitUntil(() => fullPackPopup.isPurchaseConfirmed == true);
 

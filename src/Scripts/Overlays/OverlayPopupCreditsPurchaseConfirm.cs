@@ -70,7 +70,7 @@ public class OverlayPopupCreditsPurchaseConfirm : OverlayPopupBase
         }
 
         MathsUtils.AnimateAmount(ref m_displayedAmount, m_targetAmount, Time.deltaTime, m_amountAnimSpeed);
-        m_mainLabel.text = string.Format(m_formatText, m_displayedAmount.DoubleToString());
+        m_mainLabel.text = string.Format(m_formatText, VRStringUtils.DoubleToString(m_displayedAmount));
     }
 
     //*************************************************************************

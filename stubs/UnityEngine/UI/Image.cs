@@ -15,6 +15,16 @@ namespace UnityEngine.UI
         public Type type { get; set; }
         public float fillAmount { get { return m_fillAmount; } set { m_fillAmount = Mathf.Clamp01(value); } }
         public bool preserveAspect { get; set; }
+
+        /// <summary>Sizes the image to the pixels of the sprite shown (the canvas' 100 pixels a unit), as Unity does.</summary>
+        public void SetNativeSize()
+        {
+            Sprite shown = overrideSprite;
+            if (shown == null) { return; }
+            float scale = 100f / shown.pixelsPerUnit;
+            rectTransform.anchorMax = rectTransform.anchorMin;
+            rectTransform.sizeDelta = new Vector2(shown.rect.width * scale, shown.rect.height * scale);
+        }
     }
 
     public class RawImage : Graphic

@@ -8,6 +8,9 @@ public static class ImageUtils
 {
     private static Dictionary<string, Texture2D> TextureCache = new Dictionary<string, Texture2D>();
 
+    // A thumbnail's larger side, in pixels
+    private const int THUMBNAIL_MAX_SIZE = 128;
+
     public static void LoadImage(MonoBehaviour caller, string url, Image targetImage = null, ImageLoaderOptions options = null)
     {
         if (options == null)
@@ -40,7 +43,9 @@ public static class ImageUtils
         }
     }
 
-    public static IEnumerator LoadImage(string url, Action<Texture2D> callback = null, bool shouldUseMipmaps = true, bool shouldCallCallbackOnFailure = false, bool shouldCacheRuntime = false, bool preventLoadFromCache = false, string customCacheKey = null)
+    // storageDisabled: no copy of the file kept on disk. useThumbnail: the texture given back is reduced to a thumbnail
+    // (its aspect kept when preserveAspect), unless setNativeSize keeps the texture's native size
+    public static IEnumerator LoadImage(string url, Action<Texture2D> callback = null, bool shouldUseMipmaps = true, bool shouldCallCallbackOnFailure = false, bool shouldCacheRuntime = false, bool preventLoadFromCache = false, string customCacheKey = null, bool storageDisabled = false, bool useThumbnail = false, bool setNativeSize = false, bool preserveAspect = false)
     {
         Texture2D textureHandle = null;
         Texture2D cachedTexture = null;
@@ -71,7 +76,7 @@ public static class ImageUtils
 
                 string filePath = string.Empty;
 
-                cacheFiles = true;
+                cacheFiles = !storageDisabled;
 
                 if (cacheFiles)
                 {
@@ -148,6 +153,11 @@ public static class ImageUtils
                 ImageUtils.TextureCache[customCacheKey] = cachedTexture;
             }
 
+            if (useThumbnail && !setNativeSize)
+            {
+                textureHandle = ImageUtils.MakeThumbnail(textureHandle, preserveAspect);
+            }
+
             if (callback != null)
             {
                 callback(textureHandle);
@@ -205,6 +215,41 @@ public static class ImageUtils
             customCacheKey);
     }
 
+    // The texture reduced to a thumbnail (larger side THUMBNAIL_MAX_SIZE), its aspect kept or squared; a smaller texture is kept
+    private static Texture2D MakeThumbnail(Texture2D texture, bool preserveAspect)
+    {
+        int width = texture.width;
+        int height = texture.height;
+        if (width <= THUMBNAIL_MAX_SIZE && height <= THUMBNAIL_MAX_SIZE)
+        {
+            return texture;
+        }
+
+        int thumbWidth = THUMBNAIL_MAX_SIZE;
+        int thumbHeight = THUMBNAIL_MAX_SIZE;
+        if (preserveAspect)
+        {
+            float scale = (float)THUMBNAIL_MAX_SIZE / Mathf.Max(width, height);
+            thumbWidth = Mathf.Max(1, Mathf.RoundToInt(width * scale));
+            thumbHeight = Mathf.Max(1, Mathf.RoundToInt(height * scale));
+        }
+
+        Color[] pixels = new Color[thumbWidth * thumbHeight];
+        for (int y = 0; y < thumbHeight; y++)
+        {
+            for (int x = 0; x < thumbWidth; x++)
+            {
+                pixels[y * thumbWidth + x] = texture.GetPixel(x * width / thumbWidth, y * height / thumbHeight);
+            }
+        }
+
+        Texture2D thumbnail = new Texture2D(thumbWidth, thumbHeight, texture.format, false);
+        thumbnail.SetPixels(pixels);
+        thumbnail.wrapMode = TextureWrapMode.Clamp;
+        thumbnail.Apply();
+        return thumbnail;
+    }
+
     public static bool SetTextureToSprite(ref Sprite sprite, Texture2D texture, float pixelsPerUnit = 10f)
     {
         if (texture == null)
@@ -219,7 +264,7 @@ public static class ImageUtils
         return true;
     }
 
-    public static bool SetTextureToImage(Texture2D texture, Image image, bool shouldPreserveAspect = true, bool isOverrideSprite = false, float pixelsPerUnit = 100f, bool setAsEnabled = true, bool shouldDisableIfEmpty = false)
+    public static bool SetTextureToImage(Texture2D texture, Image image, bool shouldPreserveAspect = true, bool isOverrideSprite = false, float pixelsPerUnit = 100f, bool setAsEnabled = true, bool shouldDisableIfEmpty = false, bool setNativeSize = false)
     {
         if (image == null)
         {
@@ -257,6 +302,11 @@ public static class ImageUtils
         else
         {
             image.sprite = sprite;
+        }
+
+        if (setNativeSize)
+        {
+            image.SetNativeSize();
         }
 
         if (setAsEnabled)

@@ -42,6 +42,13 @@ public class Boat3DDisplay : MonoBehaviour {
 
     private InGameQualityManager m_inGameQualityManager;
 
+    // Generic procedural animation of the shown model: a swell's slow roll and pitch (degrees, and periods in seconds)
+    private bool m_useGenericProceduralAnims = false;
+    private const float PROCEDURAL_ROLL_DEG = 3f;
+    private const float PROCEDURAL_ROLL_PERIOD_S = 6f;
+    private const float PROCEDURAL_PITCH_DEG = 1.5f;
+    private const float PROCEDURAL_PITCH_PERIOD_S = 4f;
+
     public Mode DisplayMode {
         get {
             return m_displayMode;
@@ -114,6 +121,12 @@ public class Boat3DDisplay : MonoBehaviour {
         if (m_currBoatGo == null)
             return;
 
+        if (m_useGenericProceduralAnims) {
+            float roll = PROCEDURAL_ROLL_DEG * Mathf.Sin(2f * Mathf.PI * Time.time / PROCEDURAL_ROLL_PERIOD_S);
+            float pitch = PROCEDURAL_PITCH_DEG * Mathf.Sin(2f * Mathf.PI * Time.time / PROCEDURAL_PITCH_PERIOD_S);
+            m_currBoatGo.transform.localRotation = Quaternion.Euler(new Vector3(pitch, 0, roll));
+        }
+
         if (DisplayMode == Mode.Rotation) {
             if (m_positionTween != null) {
                 if (m_positionTween.Update() == false) {
@@ -174,8 +187,9 @@ public class Boat3DDisplay : MonoBehaviour {
         SetModel(null);
     }
 
-    public bool SetModel(GameObject boatGo, float forcedYRotation = float.NaN, bool shouldResetToStartPosition = false, bool canShowLoading = true) {
+    public bool SetModel(GameObject boatGo, float forcedYRotation = float.NaN, bool shouldResetToStartPosition = false, bool canShowLoading = true, bool useGenericProceduralAnims = false) {
         loadingIcon.SetActive(false);
+        m_useGenericProceduralAnims = useGenericProceduralAnims;
 
         if (!float.IsNaN(forcedYRotation)) {
             var localRot = transform.localRotation.eulerAngles;

@@ -24,5 +24,22 @@ namespace Controllers
                 return null;
             }
         }
+
+        // Where the active camera goes for each view of the race preparation (indexed by CameraTargets.Type)
+        [SerializeField] private Transform[] m_targets = new Transform[0];
+
+        /// <summary>
+        /// Moves the active camera to the view of the boat that the race preparation shows
+        /// </summary>
+        public void SetCamera(CameraTargets.Type target)
+        {
+            int index = (int)target;
+            GameObject camera = activeCamera;
+            if (camera == null || index >= m_targets.Length || m_targets[index] == null)
+                return;
+
+            camera.transform.position = m_targets[index].position;
+            camera.transform.rotation = m_targets[index].rotation;
+        }
     }
 }

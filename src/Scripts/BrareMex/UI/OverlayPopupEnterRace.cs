@@ -91,7 +91,7 @@ public class OverlayPopupEnterRace : OverlayPopupBase
 	{
 		if (!string.IsNullOrEmpty(m_inputfieldPartner.text) && partnerCodeValidated)
 		{
-			Singleton<LobbyPopupManager>.Instance.OpenPopupByTag("PopupInfoGeneric", new PopupInfoParams(PopupInfoOptionButtons.OKAndCancel, "vro.app.information.brandingCodeCancelTitle", "Warning", "vro.app.information.brandingCodeCancelContent", "If you don't enter the race now, your branding code will not be taken into account", m_bIsLocTrad: false, null, null, delegate(bool choice)
+			Singleton<LobbyPopupManager>.Instance.OpenPopupByTag("PopupInfoGeneric", new PopupInfoParams(PopupInfoOptionButtons.OKAndCancel, "vro.app.information.brandingCodeCancelTitle", "Warning", "vro.app.information.brandingCodeCancelContent", "If you don't enter the race now, your branding code will not be taken into account", _error: false, null, null, delegate(bool choice)
 			{
 				if (choice)
 				{
@@ -246,7 +246,7 @@ public class OverlayPopupEnterRace : OverlayPopupBase
 				}
 				else
 				{
-					Singleton<LobbyPopupManager>.Instance.OpenPopupByTag("PopupInfoGeneric", new PopupInfoParams(PopupInfoOptionButtons.OKOnly, "vro.app.general.ERROR", "ERROR", null, response.ErrorMessageClean, m_bIsLocTrad: true));
+					Singleton<LobbyPopupManager>.Instance.OpenPopupByTag("PopupInfoGeneric", new PopupInfoParams(PopupInfoOptionButtons.OKOnly, "vro.app.general.ERROR", "ERROR", null, response.ErrorMessageClean, _error: true));
 				}
 			}
 			partnerCodeResponse = 2;
@@ -256,7 +256,7 @@ public class OverlayPopupEnterRace : OverlayPopupBase
 			Singleton<LobbyPopupManager>.Instance.OpenPopupByTag("PopupPartnerCode", response);
 			if (response.partnerCredits.HasValue)
 			{
-				partnerCredits = response.partnerCredits.Value;
+				partnerCredits = (long)response.partnerCredits.Value;
 			}
 			m_inputfieldPartner.interactable = false;
 			m_btnCheckCodePartner.IsEnabled = false;

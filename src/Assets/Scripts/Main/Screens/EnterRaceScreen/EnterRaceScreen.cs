@@ -286,7 +286,7 @@ public class EnterRaceScreen : Singleton<EnterRaceScreen>
             {
                 ImageUtils.SetTextureToImage(
                     texture, m_raceCourseImage,
-                    setNativeSize: true, preserveAspect: true, pixelToUnitSize: 100f);
+                    setNativeSize: true, shouldPreserveAspect: true, pixelsPerUnit: 100f);
                 m_raceCourseImage.gameObject.SetActive(true);
             }
         }, setNativeSize: true, preserveAspect: true);
@@ -487,7 +487,7 @@ public class EnterRaceScreen : Singleton<EnterRaceScreen>
             }
             else
             {
-                Singleton<LobbyPopupManager>.Instance.OpenPopup(m_popupPartnerCode, response);
+                Singleton<LobbyPopupManager>.Instance.OpenPopup(m_popupPartnerCode, response, 0f);
             }
         }
     }
@@ -590,7 +590,7 @@ public class EnterRaceScreen : Singleton<EnterRaceScreen>
                 }
                 ImageUtils.SetTextureToImage(
                     texture, imageCpy,
-                    setNativeSize: true, preserveAspect: true, pixelToUnitSize: 100f);
+                    setNativeSize: true, shouldPreserveAspect: true, pixelsPerUnit: 100f);
                 isLogoImageLoaded = true;
             }, setNativeSize: true, preserveAspect: false);
 

@@ -75,7 +75,7 @@ public class TutorialStepHelper1 : TutorialStepBase
 		base.gameObject.SetActive(value: true);
 		m_arrow1.SetActive(value: true);
 		bool isPurchasedClicked = false;
-		m_buttonPurchase.AddClickListener(delegate
+		m_buttonPurchase.AddClickListener(delegate ()
 		{
 			isPurchasedClicked = true;
 		});
@@ -131,7 +131,7 @@ public class TutorialStepHelper1 : TutorialStepBase
 		Singleton<TutorialWind>.Instance.DrawSuggestion(twa, heading, isInFoc: false);
 		m_arrow2.SetActive(value: true);
 		bool isValidateClicked = false;
-		m_buttonValidate.AddClickListener(delegate
+		m_buttonValidate.AddClickListener(delegate ()
 		{
 			isValidateClicked = true;
 		});

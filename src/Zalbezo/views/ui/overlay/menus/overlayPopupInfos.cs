@@ -70,6 +70,14 @@ public struct PopupInfoParams
         MainReplacements = mainReplacements != null ? mainReplacements : new string[0];
         SecondaryReplacements = secondaryReplacements != null ? secondaryReplacements : new string[0];
     }
+
+    // Title and main text by localization tags, the main text with no default
+    public PopupInfoParams(PopupInfoOptionButtons buttonsOption,
+        string titleLocalizationTag, string titleDefault,
+        string mainTextLocalizationTag
+    ) : this(buttonsOption, titleLocalizationTag, titleDefault, mainTextLocalizationTag, string.Empty)
+    {
+    }
 }
 
 public class OverlayPopupInfos: OverlayPopupBase
