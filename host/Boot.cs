@@ -1,5 +1,8 @@
-// The start scene as Unity would load it: registers the scenes and prefabs that the game's code
-// loads by name, then loads the first scene and runs a first frame.
+// The start as Unity would run it: the settings that point the game at this machine, the scenes and
+// prefabs that the game's code loads by name (Scenes), then the first scene with its Game object.
+using System;
+using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -9,18 +12,29 @@ namespace Host
     {
         public const string FirstScene = "Start";
 
-        /// <summary>Registers everything and loads the first scene.</summary>
-        public static void Start()
+        /// <summary>The stand-in server's data folder (its answers and the game's static files under cdn/).</summary>
+        public static string DataFolder { get { return GameSparks.StandIn.Server.DataFolder; } }
+
+        /// <summary>Points the game's static files at the server's data folder, unless a setting already points them.</summary>
+        public static void Configure()
         {
-            Engine.Reset();
-            Register();
-            SceneManager.StartFirstScene(FirstScene);
-            Engine.Step();
+            if (Environment.GetEnvironmentVariable("GAME_CDN_URL") == null)
+            {
+                Environment.SetEnvironmentVariable("GAME_CDN_URL", new Uri(Path.Combine(DataFolder, "cdn")).AbsoluteUri);
+            }
         }
 
-        static void Register()
+        /// <summary>Registers everything and loads the first scene, as a fresh start of the program.</summary>
+        public static void Start()
         {
-            Engine.RegisterScene(FirstScene, () => { new GameObject("Main Camera"); });
+            Configure();
+            Engine.Reset();
+            GameSparks.StandIn.Server.Reset();
+            // A new process: the game's "already created" guard starts unset.
+            typeof(Game).GetField("m_isCreated", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            Scenes.Register();
+            SceneManager.StartFirstScene(FirstScene);
+            Engine.Step();
         }
     }
 }

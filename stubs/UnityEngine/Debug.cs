@@ -35,7 +35,13 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-        public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
+        public static void LogException(Exception exception)
+        {
+            string stack = exception.StackTrace ?? "";
+            string where = Array.Find(stack.Split('\n'), l => !l.Contains("UnityEngine.")) ?? "";
+            where = where.Trim();
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (where.Length > 0 ? " (" + where + ")" : ""), stack);
+        }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
         public static void LogAssertion(object message) { Write(LogType.Assert, message); }
         public static void Assert(bool condition) { if (!condition) { Write(LogType.Assert, "Assertion failed"); } }
