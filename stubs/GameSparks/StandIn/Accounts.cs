@@ -75,6 +75,15 @@ namespace GameSparks.StandIn
             s_nextId = 0;
             s_random = new System.Random(1);
             Mails.Clear();
+            // The sample world's registered players: Accounts.json in the data folder, [{email, password, displayName}]
+            string seed = System.IO.Path.Combine(DataFolder, "Accounts.json");
+            if (System.IO.File.Exists(seed) && GameSparks.Core.GSJson.Parse(System.IO.File.ReadAllText(seed)) is List<object> list)
+            {
+                foreach (Dictionary<string, object> a in list.OfType<Dictionary<string, object>>())
+                {
+                    AddAccount(Text(a, "email"), Text(a, "password"), Text(a, "displayName"));
+                }
+            }
         }
 
         static Account NewAccount()

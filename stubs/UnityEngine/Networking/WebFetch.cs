@@ -36,7 +36,11 @@ namespace UnityEngine.Networking
         void ReadFile(string url)
         {
             // file:///path and file:////path (a prefix before an absolute path) both name /path
-            string path = "/" + Uri.UnescapeDataString(url.Substring("file:".Length)).TrimStart('/');
+            // (a query such as "?v=2" is not part of the file's name)
+            string local = url.Substring("file:".Length);
+            int query = local.IndexOf('?');
+            if (query >= 0) { local = local.Substring(0, query); }
+            string path = "/" + Uri.UnescapeDataString(local).TrimStart('/');
             try { m_data = File.ReadAllBytes(path); }
             catch (Exception e) { Fail(e.Message); }
         }
