@@ -36,6 +36,7 @@ namespace GameSparks.StandIn
         {
             ResetAccounts();
             s_nextMessage = 0;
+            RequestsReceived = 0;
             GS.ResetState();
         }
 
@@ -69,6 +70,7 @@ namespace GameSparks.StandIn
         /// <summary>A request arrives; its answer goes back on a later frame.</summary>
         internal static void Receive(string json, Action<string> reply)
         {
+            RequestsReceived++;
             var request = GSJson.Parse(json) as Dictionary<string, object> ?? new Dictionary<string, object>();
             string type = Text(request, "@class")?.TrimStart('.') ?? "";
             Dictionary<string, object> answer;
