@@ -12,10 +12,10 @@ namespace Game.Tests
             Boot.Start();
             var output = new StringWriter();
             var commands = new Commands(output);
+            Assert.True(commands.Execute("wait 6"));
             Assert.True(commands.Execute("tree"));
-            Assert.True(commands.Execute("wait 1"));
             Assert.False(commands.Execute("quit"));
-            Assert.Contains("Main Camera", output.ToString());
+            Assert.Contains("PopupWelcome", output.ToString());
         }
     }
 }
