@@ -19,6 +19,7 @@ namespace GameSparks.StandIn
             public string DeviceId;     // the device a guest was made on
             public bool Confirmed;      // has signed in with its password
             public string PendingEmail; // asked for by User_ChangeEmail, set once confirmed
+            public long RegisteredMs;   // when the account got its e-mail (unix ms)
         }
 
         static readonly List<Account> s_accounts = new List<Account>();
@@ -177,7 +178,10 @@ namespace GameSparks.StandIn
         {
             var details = ReadData("AccountDetailsRequest") as Dictionary<string, object> ?? new Dictionary<string, object>();
             var scriptData = details.TryGetValue("scriptData", out object sd) && sd is Dictionary<string, object> d ? d : new Dictionary<string, object>();
-            scriptData["registered"] = Registered(s_session);
+            // the game reads the registration time (ms, 0 for a guest) and the account's e-mail
+            if (Registered(s_session) && s_session.RegisteredMs == 0) { s_session.RegisteredMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+            scriptData["registered"] = Registered(s_session) ? s_session.RegisteredMs : 0L;
+            if (Registered(s_session)) { scriptData["email"] = s_session.UserName; }
             details["scriptData"] = scriptData;
             details["userId"] = s_session.Id;
             details["displayName"] = s_session.DisplayName;
