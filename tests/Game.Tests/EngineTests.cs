@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
     /// <summary>What the game's scripts rely on from the engine, through first-commit components.</summary>
     public class EngineTests

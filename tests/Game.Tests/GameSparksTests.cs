@@ -6,7 +6,7 @@ using Services.GameSparks;
 using UnityEngine;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
     /// <summary>The game's request/response layer (GameSparksManager, RequestBase, MessagesManager) on the stand-in server.</summary>
     public class GameSparksTests

@@ -2,7 +2,7 @@ using System.IO;
 using Host;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
     public class HostTests
     {

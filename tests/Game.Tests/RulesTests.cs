@@ -1,6 +1,6 @@
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
     /// <summary>The rules that jobs rest on: validators, parsing and sailing maths.</summary>
     public class RulesTests
