@@ -16,6 +16,7 @@ namespace GameSparks.StandIn
             public string UserName;     // the e-mail address; null for a guest
             public string Password;
             public string DisplayName;
+            public bool NameChosen;     // the player has given the display name (a guest starts with one made up)
             public string DeviceId;     // the device a guest was made on
             public bool Confirmed;      // has signed in with its password
             public string PendingEmail; // asked for by User_ChangeEmail, set once confirmed
@@ -49,6 +50,7 @@ namespace GameSparks.StandIn
             account.UserName = email;
             account.Password = password;
             account.DisplayName = displayName;
+            account.NameChosen = !string.IsNullOrEmpty(displayName);
             account.Confirmed = true;
             return account.Id;
         }
@@ -152,11 +154,11 @@ namespace GameSparks.StandIn
         static Dictionary<string, object> Authenticate(string email, string password)
         {
             Account account = ByEmail(email);
-            if (account == null || account.Password != password)
+            // an address signed up by mail is known to authentication once User_SignIn has confirmed it
+            if (account == null || account.Password != password || !account.Confirmed)
             {
                 return Unrecognised();
             }
-            account.Confirmed = true;
             return SignedIn(account, false);
         }
 
@@ -169,6 +171,7 @@ namespace GameSparks.StandIn
             {
                 guest = NewAccount();
                 guest.DeviceId = deviceId;
+                guest.DisplayName = "Sailor" + s_nextId;
             }
             return SignedIn(guest, newPlayer);
         }
@@ -203,6 +206,7 @@ namespace GameSparks.StandIn
             if (displayName != null)
             {
                 s_session.DisplayName = displayName;
+                s_session.NameChosen = true;
             }
             return new Dictionary<string, object>();
         }
@@ -247,7 +251,8 @@ namespace GameSparks.StandIn
             {
                 return Rc("ERR106", "Wrong password");
             }
-            if (string.IsNullOrEmpty(account.DisplayName))
+            account.Confirmed = true;
+            if (!account.NameChosen)
             {
                 s_session = account;
                 return Ok("result", "SetDisplayName");
@@ -321,6 +326,7 @@ namespace GameSparks.StandIn
             if (name != null)
             {
                 s_session.DisplayName = name;
+                s_session.NameChosen = true;
             }
             return Ok();
         }
