@@ -38,6 +38,7 @@ namespace GameSparks.StandIn
             s_nextMessage = 0;
             RequestsReceived = 0;
             GS.ResetState();
+            UnityEngine.Networking.WebFetch.InProcess = Callback;
         }
 
         /// <summary>Pushes a ScriptMessage to the connected player: extCode and its data as JSON.</summary>

@@ -1,7 +1,8 @@
 // Stand-in for the transport under UnityWebRequest and WWW (Unity cannot run here): a file:// URL
-// reads the file; http(s) goes through HttpClient on a background task. Either way the request ends
-// on a later frame of the Engine loop, which takes the answer (waiting for it if need be, so runs
-// stay repeatable). With no network here, http(s) ends in a connection error.
+// reads the file; a stand-in service's URL is answered in process (InProcess); other http(s) goes
+// through HttpClient on a background task. Either way the request ends on a later frame of the Engine
+// loop, which takes the answer (waiting for it if need be, so runs stay repeatable). With no network
+// here, http(s) ends in a connection error.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -23,10 +24,15 @@ namespace UnityEngine.Networking
         internal bool m_networkError;
         internal bool m_isDone;
 
+        /// <summary>Stand-in setting: answers the URLs of a stand-in service in process (null: not one of them).</summary>
+        internal static Func<string, byte[], byte[]> InProcess;
+
         internal WebFetch(string url, string method, byte[] body, string contentType, Action onDone)
         {
             m_onDone = onDone;
-            if (url != null && url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) { ReadFile(url); }
+            byte[] local = url != null && InProcess != null ? InProcess(url, body) : null;
+            if (local != null) { m_data = local; }
+            else if (url != null && url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) { ReadFile(url); }
             else { m_task = Task.Run(() => Send(url, method, body, contentType)); }
             Engine.RunLater(Finish);
         }
