@@ -1,4 +1,7 @@
+using System.Linq;
 using GameSparks.Core;
+using GameSparks.StandIn;
+using UnityEngine;
 using Xunit;
 
 namespace GameTests
@@ -6,6 +9,22 @@ namespace GameTests
     /// <summary>START: the program's start and the login jobs, from the host's boot.</summary>
     public class StartTests
     {
+        const string Welcome = "Popups/PopupWelcome/m_container";
+
+        /// <summary>Signs up a new address from the welcome popup (news yes, partners no thanks, terms accepted) to the confirmation screen; gives the code mailed.</summary>
+        static string SignUp(Play play, string email)
+        {
+            play.Do("click " + Welcome + "/BtnSignUp", "wait 1", "type " + Welcome + "/SignUp/email " + email,
+                "click " + Welcome + "/SignUp/toggleVirtual/m_toggleOn", "click " + Welcome + "/SignUp/togglePartner/m_toggleOff",
+                "click " + Welcome + "/SignUp/toggleCGU", "click " + Welcome + "/SignUp/confirmButton", "wait 1");
+            // the partners' choice is a yes/no question: "no" is an answer, not a choice left open
+            Assert.Equal("Please choose whether to receive the partners' news", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "click " + Welcome + "/SignUp/togglePartner/m_toggleOn",
+                "click " + Welcome + "/SignUp/confirmButton", "wait 6");
+            string mail = Server.Mails.Last(m => m.Key == email).Value;
+            return mail.Substring(mail.LastIndexOf(' ') + 1);
+        }
+
         [Fact]
         public void LoginWithEmailAndPasswordLoadsThePlayer()
         {
@@ -14,6 +33,66 @@ namespace GameTests
             Assert.True(GS.Authenticated);
             Assert.Equal("Skipper", Game.Instance.PlayerDetails.DisplayName);
             Assert.True(Game.Instance.PlayerDetails.IsRegistered);
+            Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
+        }
+
+        [Fact]
+        public void AddressWithoutAtShowsIncorrectEmailAndSendsNothing()
+        {
+            var play = new Play();
+            int sent = Server.RequestsReceived;
+            play.Login(email: "skipperexample.com");
+            Assert.Equal("Incorrect e-mail address", Play.Shown(Play.SignIn + "/errorText"));
+            Assert.Equal(sent, Server.RequestsReceived);
+        }
+
+        [Fact]
+        public void SignUpConfirmThenDisplayNameReachesTheLobby()
+        {
+            var play = new Play();
+            string code = SignUp(play, "newsailor@example.com");
+            Assert.Equal("An e-mail was sent to newsailor@example.com\\nwith your connection code", Play.Shown(Welcome + "/SignUpConfirm/confirmationText"));
+            play.Do("click " + Welcome + "/SignUpConfirm/confirmButton", "wait 1", "type " + Play.SignIn + "/password " + code,
+                "click " + Play.SignIn + "/confirmButton", "wait 6", "type " + Welcome + "/SetUserDetails/nameInputField Newbie",
+                "click " + Welcome + "/SetUserDetails/confirmButton", "wait 8");
+            Assert.Equal("Newbie", Game.Instance.PlayerDetails.DisplayName);
+            Assert.True(Game.Instance.PlayerDetails.IsRegistered);
+            Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
+        }
+
+        [Fact]
+        public void GuestPlaysAndIsAskedToRegister()
+        {
+            var play = new Play();
+            PlayerPrefs.SetString("NextRegisterAsk", "0"); // a guest who was asked before, a while ago
+            play.Do("click " + Welcome + "/BtnGuest", "wait 14");
+            Assert.True(Game.Instance.PlayerDetails.IsGuest);
+            Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
+            play.Do("click Popups/PopupInfoGuest/m_container/BtnSignUp", "wait 1");
+            Assert.Null(Play.Shown("Popups/PopupInfoGuest/m_container"));
+            Assert.NotNull(Play.Shown(Welcome + "/SignUp/email"));
+        }
+
+        [Fact]
+        public void ResendTheSignUpMailCancelItAndResetThePassword()
+        {
+            var play = new Play();
+            SignUp(play, "newsailor@example.com");
+            play.Do("click " + Welcome + "/SignUpConfirm/confirmButton", "wait 1", "click " + Play.SignIn + "/resendObject/resendButton", "wait 1");
+            Assert.Single(Server.Mails); // too soon after the first: the anti-spam delay holds it
+            Game.ServerSettings.deltaTS += 30;
+            play.Do("click " + Play.SignIn + "/resendObject/resendButton", "wait 1");
+            Assert.Equal("The e-mail was sent again", Play.Shown(Play.SignIn + "/errorText"));
+            Assert.Equal(2, Server.Mails.Count(m => m.Key == "newsailor@example.com"));
+
+            play.Do("click " + Play.SignIn + "/resendObject/m_cancelSignUpButton", "wait 1");
+            Assert.Null(Play.Shown(Play.SignIn + "/resendObject"));
+            Assert.Equal("", Play.Shown(Play.SignIn + "/email"));
+
+            play.Do("type " + Play.SignIn + "/email skipper@example.com", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1",
+                "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
+            Assert.Equal("An e-mail was sent to reset your password", Play.Shown(Play.SignIn + "/errorText"));
+            Assert.StartsWith("Your new password", Server.Mails.Last().Value);
         }
 
         [Fact]
