@@ -47,14 +47,32 @@ namespace GameSparks.Core
             s_connecting = true;
             Engine.RunLater(() =>
             {
-                if (!s_connecting || Available)
+                if (!s_connecting || Available || Server.NetworkDown)
                 {
-                    return;
+                    return; // a connection asked while the network is down comes up with it (NetworkUp)
                 }
                 s_connecting = false;
                 Available = true;
                 GameSparksAvailable?.Invoke(true);
             });
+        }
+
+        /// <summary>The network went down (Server.SetNetwork): the connection drops and waits for it.</summary>
+        internal static void NetworkLost()
+        {
+            bool wanted = Available || s_connecting;
+            Disconnect();
+            s_connecting = wanted;
+        }
+
+        /// <summary>The network is back: the connection wanted comes up a frame later.</summary>
+        internal static void NetworkBack()
+        {
+            if (s_connecting)
+            {
+                s_connecting = false;
+                Connect();
+            }
         }
 
         static void Disconnect()

@@ -37,6 +37,7 @@ namespace GameSparks.StandIn
             ResetAccounts();
             s_nextMessage = 0;
             RequestsReceived = 0;
+            NetworkDown = false;
             GS.ResetState();
             UnityEngine.Networking.WebFetch.InProcess = Callback;
         }
@@ -53,6 +54,17 @@ namespace GameSparks.StandIn
                 { "data", GSJson.Parse(dataJson) },
             };
             Push(message);
+        }
+
+        /// <summary>True while the network between the game and the server is down (SetNetwork).</summary>
+        public static bool NetworkDown { get; private set; }
+
+        /// <summary>Takes the network down (the connection drops, the session with it) or brings it back (the game's connection comes up again, without a session).</summary>
+        public static void SetNetwork(bool up)
+        {
+            NetworkDown = !up;
+            if (up) { GS.NetworkBack(); }
+            else { GS.NetworkLost(); s_session = null; }
         }
 
         /// <summary>Ends the player's session and tells the game so.</summary>
