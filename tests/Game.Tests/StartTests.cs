@@ -133,5 +133,24 @@ namespace GameTests
             Assert.IsType<StateLoginIn>(Game.Instance.FSM.CurrState);
             Assert.NotNull(Play.Shown(Play.SignIn + "/email"));
         }
+
+        [Fact]
+        public void InterfaceShowsTheChosenLanguageAndKeepsIt()
+        {
+            var play = new Play();
+            Assert.Equal("Welcome aboard", Play.Shown(Welcome + "/Title"));
+            Localizator localizator = Game.Instance.Localizator;
+            Assert.False(localizator.SwitchLanguage("DE")); // not one of the game's languages: nothing changes
+            // as the settings' language choice does
+            Assert.True(localizator.SwitchLanguage("FR"));
+            localizator.Load("FR", 50);
+            play.Do("wait 1");
+            Assert.Equal("Bienvenue à bord", Play.Shown(Welcome + "/Title"));
+            Assert.Equal("Jouer en invité", Play.Shown(Welcome + "/BtnGuest/Label"));
+
+            Host.Boot.Start(); // the next launch speaks French from the start
+            play.Do("wait 6");
+            Assert.Equal("Bienvenue à bord", Play.Shown(Welcome + "/Title"));
+        }
     }
 }
