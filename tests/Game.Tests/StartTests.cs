@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using GameSparks.Core;
 using GameSparks.StandIn;
@@ -151,6 +152,68 @@ namespace GameTests
             Host.Boot.Start(); // the next launch speaks French from the start
             play.Do("wait 6");
             Assert.Equal("Bienvenue à bord", Play.Shown(Welcome + "/Title"));
+        }
+
+        [Fact]
+        public void InfoPopupQuestionWindowAndErrorToast()
+        {
+            var play = new Play();
+            play.Do("type " + Play.SignIn + "/email skipper@example.com", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1");
+            Assert.Equal("Reset the password", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelTitle"));
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonCancel", "wait 3");
+            Assert.Null(Play.Shown("Popups/PopupInfoGeneric/m_container"));
+            Assert.Empty(Server.Mails);
+
+            bool confirmed = false;
+            PopupWindow.Instance.Show("Leave the race?", () => confirmed = true);
+            Assert.Equal("Leave the race?", Play.Shown("PopupWindow/popupGameObject/questionText"));
+            play.Do("click PopupWindow/popupGameObject/cancelButton");
+            Assert.False(confirmed);
+            Assert.Null(Play.Shown("PopupWindow/popupGameObject"));
+            PopupWindow.Instance.Show("Leave the race?", () => confirmed = true);
+            play.Do("click PopupWindow/popupGameObject/confirmButton");
+            Assert.True(confirmed);
+            Assert.Null(Play.Shown("PopupWindow/popupGameObject"));
+
+            Singleton<ErrorLogDisplayer>.Instance.ShowTag("gamesparks.errors.ERR000", "Error");
+            play.Do("wait 1");
+            Assert.Equal("An error occurred", Play.Shown("ErrorLogDisplayer/Toast/m_label"));
+            play.Do("wait 4");
+            Assert.Null(Play.Shown("ErrorLogDisplayer/Toast"));
+        }
+
+        [Theory]
+        [InlineData(false, true)]
+        [InlineData(true, false)]
+        public void RaceListFlagsTurnOnMaintenanceOrReducedMode(bool maintenance, bool panic)
+        {
+            Host.Boot.Configure(); // the static files stay in the sample data's folder
+            string folder = Path.Combine(Path.GetTempPath(), "start-tests-" + System.Guid.NewGuid().ToString("N"));
+            string original = Server.DataFolder;
+            Directory.CreateDirectory(folder);
+            foreach (string file in Directory.GetFiles(original, "*.json")) { File.Copy(file, Path.Combine(folder, Path.GetFileName(file))); }
+            string list = Path.Combine(folder, "Leg_GetList.json");
+            File.WriteAllText(list, File.ReadAllText(list).Replace("\"panicMode\": false", "\"panicMode\": " + (panic ? "true" : "false"))
+                .Replace("\"maintenanceMode\": false", "\"maintenanceMode\": " + (maintenance ? "true" : "false")));
+            try
+            {
+                Server.DataFolder = folder;
+                var play = new Play();
+                play.Login();
+                Assert.Equal(maintenance ? "Maintenance" : "Lobby", Game.Instance.SceneController.NextSceneName);
+                Assert.Equal(panic, Game.Instance.ReducedModeManager.IsInReducedMode);
+                if (panic)
+                {
+                    Game.Instance.ReducedModeManager.ShowInfoPopup(); // what a disabled button's tap does
+                    play.Do("wait 1");
+                    Assert.Equal("This feature is temporarily deactivated", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+                }
+            }
+            finally
+            {
+                Server.DataFolder = original;
+                Directory.Delete(folder, true);
+            }
         }
     }
 }
