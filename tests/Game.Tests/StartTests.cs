@@ -215,5 +215,15 @@ namespace GameTests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void TermsOfUseAndWebsiteLinksOpenTheirUrl()
+        {
+            var play = new Play();
+            play.Do("click " + Welcome + "/BtnWebsite");
+            Assert.Equal("https://www.sailgame.example", Application.LastOpenedURL);
+            play.Do("click " + Welcome + "/BtnSignUp", "wait 1", "click " + Welcome + "/SignUp/BtnCGU");
+            Assert.Equal("https://static.sailgame.example/ressources/CGU.htm?lang=en", Application.LastOpenedURL); // the link of the interface's language
+        }
     }
 }
