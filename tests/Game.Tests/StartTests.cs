@@ -69,6 +69,7 @@ namespace GameTests
             play.Do("click " + Welcome + "/BtnGuest", "wait 14");
             Assert.True(Game.Instance.PlayerDetails.IsGuest);
             Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
+            Assert.Equal("Register to keep your boat, your races and your credits on every device", Play.Shown("Popups/PopupInfoGuest/m_container/Message"));
             play.Do("click Popups/PopupInfoGuest/m_container/BtnSignUp", "wait 1");
             Assert.Null(Play.Shown("Popups/PopupInfoGuest/m_container"));
             Assert.NotNull(Play.Shown(Welcome + "/SignUp/email"));
