@@ -226,5 +226,16 @@ namespace GameTests
             play.Do("click " + Welcome + "/BtnSignUp", "wait 1", "click " + Welcome + "/SignUp/BtnCGU");
             Assert.Equal("https://static.sailgame.example/ressources/CGU.htm?lang=en", Application.LastOpenedURL); // the link of the interface's language
         }
+
+        [Theory]
+        [InlineData("FR", "FR")]
+        [InlineData("es", "es")]
+        [InlineData("DE", "EN")]
+        [InlineData("", "EN")]
+        [InlineData(null, "EN")]
+        public void OnlyTheGamesLanguagesAreKeptOthersFallBackToEnglish(string asked, string kept)
+        {
+            Assert.Equal(kept, Languages.setApproved(asked));
+        }
     }
 }
