@@ -57,6 +57,7 @@ namespace GameTests
                 "click " + Play.SignIn + "/confirmButton", "wait 6", "type " + Welcome + "/SetUserDetails/nameInputField Newbie",
                 "click " + Welcome + "/SetUserDetails/confirmButton", "wait 8");
             Assert.Equal("Newbie", Game.Instance.PlayerDetails.DisplayName);
+            Assert.Null(Play.Shown(Welcome));
             Assert.True(Game.Instance.PlayerDetails.IsRegistered);
             Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
         }
