@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 namespace GameTests
@@ -14,6 +15,14 @@ namespace GameTests
         public void EmailValidation(string email, bool valid)
         {
             Assert.Equal(valid, RegexUtils.IsValidEmail(email));
+        }
+
+        [Fact]
+        public void GreatCircleDistanceInNauticalMiles()
+        {
+            // one degree of the equator is 60 miles; Nantes to Pointe-a-Pitre about 3473 miles
+            Assert.InRange(SphericalTrigo.GetDistOrthoMiles(new Vector2(0f, 0f), new Vector2(1f, 0f)), 59.9f, 60.1f);
+            Assert.InRange(SphericalTrigo.GetDistOrthoMiles(new Vector2(-1.55f, 47.2f), new Vector2(-61.53f, 16.24f)), 3465f, 3481f);
         }
     }
 }
