@@ -1,4 +1,7 @@
+using System.Linq;
 using GameSparks.Core;
+using GameSparks.StandIn;
+using UnityEngine;
 using Xunit;
 
 namespace GameTests
@@ -6,6 +9,22 @@ namespace GameTests
     /// <summary>START: the program's start and the login jobs, from the host's boot.</summary>
     public class StartTests
     {
+        const string Welcome = "Popups/PopupWelcome/m_container";
+
+        /// <summary>Signs up a new address from the welcome popup (news yes, partners no thanks, terms accepted) to the confirmation screen; gives the code mailed.</summary>
+        static string SignUp(Play play, string email)
+        {
+            play.Do("click " + Welcome + "/BtnSignUp", "wait 1", "type " + Welcome + "/SignUp/email " + email,
+                "click " + Welcome + "/SignUp/toggleVirtual/m_toggleOn", "click " + Welcome + "/SignUp/togglePartner/m_toggleOff",
+                "click " + Welcome + "/SignUp/toggleCGU", "click " + Welcome + "/SignUp/confirmButton", "wait 1");
+            // the partners' choice is a yes/no question: "no" is an answer, not a choice left open
+            Assert.Equal("Please choose whether to receive the partners' news", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "click " + Welcome + "/SignUp/togglePartner/m_toggleOn",
+                "click " + Welcome + "/SignUp/confirmButton", "wait 6");
+            string mail = Server.Mails.Last(m => m.Key == email).Value;
+            return mail.Substring(mail.LastIndexOf(' ') + 1);
+        }
+
         [Fact]
         public void LoginWithEmailAndPasswordLoadsThePlayer()
         {
@@ -14,6 +33,66 @@ namespace GameTests
             Assert.True(GS.Authenticated);
             Assert.Equal("Skipper", Game.Instance.PlayerDetails.DisplayName);
             Assert.True(Game.Instance.PlayerDetails.IsRegistered);
+            Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
+        }
+
+        [Fact]
+        public void AddressWithoutAtShowsIncorrectEmailAndSendsNothing()
+        {
+            var play = new Play();
+            int sent = Server.RequestsReceived;
+            play.Login(email: "skipperexample.com");
+            Assert.Equal("Incorrect e-mail address", Play.Shown(Play.SignIn + "/errorText"));
+            Assert.Equal(sent, Server.RequestsReceived);
+        }
+
+        [Fact]
+        public void SignUpConfirmThenDisplayNameReachesTheLobby()
+        {
+            var play = new Play();
+            string code = SignUp(play, "newsailor@example.com");
+            Assert.Equal("An e-mail was sent to newsailor@example.com\\nwith your connection code", Play.Shown(Welcome + "/SignUpConfirm/confirmationText"));
+            play.Do("click " + Welcome + "/SignUpConfirm/confirmButton", "wait 1", "type " + Play.SignIn + "/password " + code,
+                "click " + Play.SignIn + "/confirmButton", "wait 6", "type " + Welcome + "/SetUserDetails/nameInputField Newbie",
+                "click " + Welcome + "/SetUserDetails/confirmButton", "wait 8");
+            Assert.Equal("Newbie", Game.Instance.PlayerDetails.DisplayName);
+            Assert.True(Game.Instance.PlayerDetails.IsRegistered);
+            Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
+        }
+
+        [Fact]
+        public void GuestPlaysAndIsAskedToRegister()
+        {
+            var play = new Play();
+            PlayerPrefs.SetString("NextRegisterAsk", "0"); // a guest who was asked before, a while ago
+            play.Do("click " + Welcome + "/BtnGuest", "wait 14");
+            Assert.True(Game.Instance.PlayerDetails.IsGuest);
+            Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
+            play.Do("click Popups/PopupInfoGuest/m_container/BtnSignUp", "wait 1");
+            Assert.Null(Play.Shown("Popups/PopupInfoGuest/m_container"));
+            Assert.NotNull(Play.Shown(Welcome + "/SignUp/email"));
+        }
+
+        [Fact]
+        public void ResendTheSignUpMailCancelItAndResetThePassword()
+        {
+            var play = new Play();
+            SignUp(play, "newsailor@example.com");
+            play.Do("click " + Welcome + "/SignUpConfirm/confirmButton", "wait 1", "click " + Play.SignIn + "/resendObject/resendButton", "wait 1");
+            Assert.Single(Server.Mails); // too soon after the first: the anti-spam delay holds it
+            Game.ServerSettings.deltaTS += 30;
+            play.Do("click " + Play.SignIn + "/resendObject/resendButton", "wait 1");
+            Assert.Equal("The e-mail was sent again", Play.Shown(Play.SignIn + "/errorText"));
+            Assert.Equal(2, Server.Mails.Count(m => m.Key == "newsailor@example.com"));
+
+            play.Do("click " + Play.SignIn + "/resendObject/m_cancelSignUpButton", "wait 1");
+            Assert.Null(Play.Shown(Play.SignIn + "/resendObject"));
+            Assert.Equal("", Play.Shown(Play.SignIn + "/email"));
+
+            play.Do("type " + Play.SignIn + "/email skipper@example.com", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1",
+                "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
+            Assert.Equal("An e-mail was sent to reset your password", Play.Shown(Play.SignIn + "/errorText"));
+            Assert.StartsWith("Your new password", Server.Mails.Last().Value);
         }
 
         [Fact]
@@ -23,6 +102,55 @@ namespace GameTests
             play.Login(password: "wrong");
             Assert.Null(Game.Instance.PlayerDetails);
             Assert.NotNull(Play.Shown(Play.SignIn + "/email"));
+        }
+
+        [Fact]
+        public void LostConnectionRetriesBackToTheLobbyAndASessionEndReturnsToLogin()
+        {
+            var play = new Play();
+            play.Login();
+            Server.SetNetwork(false);
+            Game.Instance.GameSparksManager.LoadUserDetails(r => { }); // the lobby's next request times out
+            play.Do("wait 2");
+            Assert.NotNull(Play.Shown("DisconnectedScreen/m_container/m_btnRetry"));
+            Assert.Equal("Retry", Play.Shown("MNPopup/Retry/Text"));
+
+            Server.SetNetwork(true);
+            play.Do("wait 1", "click MNPopup/Retry", "wait 8");
+            Assert.Null(Play.Shown("DisconnectedScreen/m_container"));
+            Assert.True(GS.Authenticated);
+            Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
+
+            Server.PushSessionTerminated();
+            play.Do("wait 4");
+            Assert.Equal("You have been disconnected, please sign in again", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 2");
+            Assert.IsType<StateLoginIn>(Game.Instance.FSM.CurrState);
+            Assert.Equal("skipper@example.com", Play.Shown(Play.SignIn + "/email"));
+
+            Input.PressKey(KeyCode.Escape); // signed out: Escape starts the login again
+            play.Do("wait 2");
+            Assert.IsType<StateLoginIn>(Game.Instance.FSM.CurrState);
+            Assert.NotNull(Play.Shown(Play.SignIn + "/email"));
+        }
+
+        [Fact]
+        public void InterfaceShowsTheChosenLanguageAndKeepsIt()
+        {
+            var play = new Play();
+            Assert.Equal("Welcome aboard", Play.Shown(Welcome + "/Title"));
+            Localizator localizator = Game.Instance.Localizator;
+            Assert.False(localizator.SwitchLanguage("DE")); // not one of the game's languages: nothing changes
+            // as the settings' language choice does
+            Assert.True(localizator.SwitchLanguage("FR"));
+            localizator.Load("FR", 50);
+            play.Do("wait 1");
+            Assert.Equal("Bienvenue à bord", Play.Shown(Welcome + "/Title"));
+            Assert.Equal("Jouer en invité", Play.Shown(Welcome + "/BtnGuest/Label"));
+
+            Host.Boot.Start(); // the next launch speaks French from the start
+            play.Do("wait 6");
+            Assert.Equal("Bienvenue à bord", Play.Shown(Welcome + "/Title"));
         }
     }
 }
