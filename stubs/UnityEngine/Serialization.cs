@@ -62,6 +62,8 @@ namespace UnityEngine
                 if (!(value is Object) && value != null)
                 {
                     if (!f.FieldType.IsValueType && f.FieldType != typeof(string) && !f.FieldType.IsArray && !(value is IList) && f.FieldType.IsSerializable) { ApplyDefaults(value, owner, depth + 1); }
+                    // a [Serializable] struct of the game: its fields filled in the boxed copy, which is stored back
+                    else if (f.FieldType.IsValueType && !f.FieldType.IsPrimitive && !f.FieldType.IsEnum && f.FieldType.IsSerializable && f.FieldType.Assembly != s_stubs) { ApplyDefaults(value, owner, depth + 1); f.SetValue(target, value); }
                     continue;
                 }
                 object made = DefaultFor(f.FieldType, f.Name, owner, depth);
@@ -204,6 +206,13 @@ namespace UnityEngine
                 var list = (IList)Activator.CreateInstance(t);
                 foreach (object item in (IList)v) { list.Add(CopyValue(item, map, depth + 1)); }
                 return list;
+            }
+            if (t.IsValueType && t.IsSerializable && t.Assembly != s_stubs)
+            {
+                // a [Serializable] struct of the game: its references pointed at the copies too
+                object boxed = Activator.CreateInstance(t);
+                CopyFields(v, boxed, map);
+                return boxed;
             }
             if (t.IsValueType || !t.IsSerializable || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) { return v; }
             object made = Activator.CreateInstance(t, true);

@@ -8,14 +8,14 @@ using UnityEngine;
 public struct DataServerSettings
 {
     // Default values
-    const string DefaultBoatSkinDir = "http://static.sailgame.example/offshore/boatSkin";
-    const string DefaultRaceImageDir = "https://static.sailgame.example/offshore/leg";
-    const string DefaultChampionImageDir = "http://static.sailgame.example/offshore/champion";
+    static readonly string DefaultBoatSkinDir = Constants.CDN_BASE_URL + "/boatSkin";
+    static readonly string DefaultRaceImageDir = Constants.CDN_BASE_URL + "/leg";
+    static readonly string DefaultChampionImageDir = Constants.CDN_BASE_URL + "/champion";
     const string VersionPlaceholder = "%version%";
     const string DefaultAssetBundleDir = "http://static.sailgame.example/ressources/WebGL/vro/AssetBundles/%version%";
     const string DefaultAssetBundleVersion = "20170927";
-    const string DefaultRaceSponsorDir = "https://static.sailgame.example/offshore/sponsor";
-    const string DefaultLegBrandingDir = "https://static.sailgame.example/offshore/branding";
+    static readonly string DefaultRaceSponsorDir = Constants.CDN_BASE_URL + "/sponsor";
+    static readonly string DefaultLegBrandingDir = Constants.CDN_BASE_URL + "/branding";
     const int DefaultWindPreviewDuration = 60 * 60;
     const int DefaultMaxNumMembersInTeam = 50;
     // gsdata keys
