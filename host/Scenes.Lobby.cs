@@ -14,8 +14,11 @@ namespace Host
             {
                 GameObject lobby = Obj("Lobby", null);
                 GameObject list = Child(lobby, "RaceList", null, typeof(RaceListView));
-                LobbyPrefabField(list.GetComponent<RaceListView>(), "raceLauncherPrefab", "Prefabs/Lobby/RaceLauncherButton");
+                LobbyField(list.GetComponent<RaceListView>(), "raceLauncherPrefab", Resources.Load<GameObject>("Prefabs/Lobby/RaceLauncherButton"));
                 Child(lobby, "RaceGlobalCounter", null, typeof(RaceGlobalCounter));
+                Set(Child(lobby, "BtnSchedule", null, typeof(Button), typeof(BtnSchedule)).GetComponent<BtnSchedule>(), "popupTag", "PopupSchedule");
+                GameObject history = Child(lobby, "BtnLegHistory", null, typeof(CanvasGroup), typeof(ButtonScaleOnMouse), typeof(LegHistoryButton));
+                history.GetComponent<ButtonScaleOnMouse>().AddClickListener(history.GetComponent<LegHistoryButton>().OnClick);
             });
             Engine.RegisterScene("Maintenance", () => { Obj("Maintenance", null); });
         }
@@ -23,13 +26,39 @@ namespace Host
         static void PopupsLobby(GameObject popups)
         {
             Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos");
+
+            // the schedule: its list holds a title and a row, the first of each, copied for the others
+            OverlayPopupLegSchedule schedule = Popup<OverlayPopupLegSchedule>(popups, "PopupSchedule");
+            GameObject scheduleList = Field<RectTransform>(schedule, "listRoot").gameObject;
+            LobbyField(schedule, "raceScheduleTitlePrefab", Child(scheduleList, "RaceScheduleTitle", null, typeof(RaceHistoryTitle)));
+            GameObject scheduleRow = Child(scheduleList, "RaceSchedule", null, typeof(RaceScheduleDisplay));
+            LobbyField(scheduleRow.GetComponent<RaceScheduleDisplay>(), "VSRrank", Child(Child(scheduleRow, "VSR", null), "VSRrank", null, typeof(Text)).GetComponent<Text>());
+            LobbyField(schedule, "raceSchedulePrefab", scheduleRow);
+            Field<ButtonScaleOnMouse>(schedule, "prevPage").AddClickListener(schedule.OnPagePrevious);
+            Field<ButtonScaleOnMouse>(schedule, "nextPage").AddClickListener(schedule.OnPageNext);
+
+            // the history: the same list, each row with its multi-leg button and its full ranking button
+            OverlayPopupLegHistory history = Popup<OverlayPopupLegHistory>(popups, "PopupLegHistory");
+            GameObject historyList = Field<RectTransform>(history, "listRoot").gameObject;
+            LobbyField(history, "raceHistoryTitlePrefab", Child(historyList, "RaceHistoryTitle", null, typeof(RaceHistoryTitle)));
+            GameObject historyRow = Child(historyList, "RaceHistory", null, typeof(RaceHistoryDisplay));
+            RaceHistoryDisplay row = historyRow.GetComponent<RaceHistoryDisplay>();
+            LobbyField(row, "priceLevel", Child(Child(historyRow, "Price", null), "priceLevel", null, typeof(Text)).GetComponent<Text>());
+            LobbyField(row, "multiLegButton", Child(historyRow, "multiLegButton", null, typeof(ToggleScaleWithIcon)));
+            row.multiLegButton.GetComponent<ToggleScaleWithIcon>().AddClickListener(() => history.OnClickOnMultiLegButton(row));
+            OnClick(Child(historyRow, "BtnFullRanking", null, typeof(Button)), () => history.OnShowFullRanking(row));
+            LobbyField(history, "raceHistoryPrefab", historyRow);
+            Field<ButtonScaleOnMouse>(history, "prevPage").AddClickListener(history.OnPagePrevious);
+            Field<ButtonScaleOnMouse>(history, "nextPage").AddClickListener(history.OnPageNext);
+            Field<MultiLegBubble>(history, "multiLegBubble").gameObject.SetActive(false);
         }
 
-        /// <summary>A field that holds a prefab (an asset outside the scene), in place of the blank child the stand-in gave it.</summary>
-        static void LobbyPrefabField(Component target, string field, string prefabPath)
+        /// <summary>A field that the scene points at an object placed elsewhere (a list's first item, a label in its box), in place of the blank child the stand-in gave it.</summary>
+        static void LobbyField(Component target, string field, Object value)
         {
-            Object.DestroyImmediate(Field<GameObject>(target, field));
-            Set(target, field, Resources.Load<GameObject>(prefabPath));
+            Object blank = Field<Object>(target, field);
+            Object.DestroyImmediate(blank is Component c ? c.gameObject : blank);
+            Set(target, field, value);
         }
     }
 }

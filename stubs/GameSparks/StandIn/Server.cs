@@ -126,6 +126,12 @@ namespace GameSparks.StandIn
             {
                 return run(attributes);
             }
+            // an answer kept for one of the request's values comes first: <EventKey>.<attribute>=<value>.json
+            foreach (KeyValuePair<string, object> attribute in attributes)
+            {
+                object variant = attribute.Key == "eventKey" || attribute.Key.StartsWith("@") || attribute.Value == null ? null : ReadData(eventKey + "." + attribute.Key + "=" + attribute.Value);
+                if (variant != null) { return Script(variant); }
+            }
             object scriptData = ReadData(eventKey);
             return scriptData != null ? Script(scriptData) : Error("error", "unknown event " + eventKey);
         }
