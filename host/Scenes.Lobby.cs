@@ -19,13 +19,45 @@ namespace Host
                 Set(Child(lobby, "BtnSchedule", null, typeof(Button), typeof(BtnSchedule)).GetComponent<BtnSchedule>(), "popupTag", "PopupSchedule");
                 GameObject history = Child(lobby, "BtnLegHistory", null, typeof(CanvasGroup), typeof(ButtonScaleOnMouse), typeof(LegHistoryButton));
                 history.GetComponent<ButtonScaleOnMouse>().AddClickListener(history.GetComponent<LegHistoryButton>().OnClick);
+                EnterRace(lobby);
             });
             Engine.RegisterScene("Maintenance", () => { Obj("Maintenance", null); });
+        }
+
+        /// <summary>The screen entering a race: its details, the partner code form, then the gift and the boat preparation; hidden until a race is picked.</summary>
+        static void EnterRace(GameObject lobby)
+        {
+            EnterRaceScreen screen = Singleton<EnterRaceScreen>(Child(lobby, "EnterRaceScreen", null));
+            Field<GameObject>(screen, "m_overallContainer").SetActive(false);
+            UIValidator validator = Field<UIValidator>(screen, "m_partnerCodeUIValidator");
+            Set(validator, "m_fields", new[] { Field<InputField>(screen, "m_inputfieldPartnerCode") });
+            LobbyLabelBoxes(screen.gameObject);
+        }
+
+        /// <summary>A popup's close button.</summary>
+        static void LobbyCloseButton(OverlayPopupBase popup)
+        {
+            OnClick(Child(popup.gameObject, "BtnClose", null, typeof(Button)), popup.Close);
+        }
+
+        /// <summary>Each label of an object in its own box, which the game shows or hides with the label.</summary>
+        static void LobbyLabelBoxes(GameObject owner)
+        {
+            foreach (Text label in owner.GetComponentsInChildren<Text>(true))
+            {
+                if (label.transform.parent != owner.transform) { continue; }
+                GameObject box = Child(owner, label.name + "Box", null);
+                label.transform.SetParent(box.transform, false);
+            }
         }
 
         static void PopupsLobby(GameObject popups)
         {
             Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos");
+            LobbyCloseButton(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
+            OverlayPopupGuestBrandingCode guestBranding = Popup<OverlayPopupGuestBrandingCode>(popups, "PopupGuestBranding");
+            OnClick(Child(guestBranding.gameObject, "BtnConnection", null, typeof(Button)), guestBranding.OnClickOnConnection);
+            LobbyCloseButton(guestBranding);
 
             // the schedule: its list holds a title and a row, the first of each, copied for the others
             OverlayPopupLegSchedule schedule = Popup<OverlayPopupLegSchedule>(popups, "PopupSchedule");

@@ -14,6 +14,7 @@ namespace GameSparks.StandIn
     {
         static string s_dataFolder;
         static int s_nextMessage;
+        static readonly List<string> s_eventsReceived = new List<string>();   // the session's event keys, the latest first
 
         /// <summary>Where the answers' JSON files are: this setting, else $GAMESPARKS_DATA, else GameSparks/server beside the program.</summary>
         public static string DataFolder
@@ -36,6 +37,7 @@ namespace GameSparks.StandIn
         {
             ResetAccounts();
             s_nextMessage = 0;
+            s_eventsReceived.Clear();
             RequestsReceived = 0;
             GS.ResetState();
         }
@@ -126,12 +128,22 @@ namespace GameSparks.StandIn
             {
                 return run(attributes);
             }
-            // an answer kept for one of the request's values comes first: <EventKey>.<attribute>=<value>.json
+            // an answer kept for one of the request's values comes first: <EventKey>.<attribute>=<value>.json,
+            // and before it the one kept for after another event of the session: <EventKey>.<attribute>=<value>.after.<OtherEventKey>.json
+            s_eventsReceived.Remove(eventKey);
             foreach (KeyValuePair<string, object> attribute in attributes)
             {
-                object variant = attribute.Key == "eventKey" || attribute.Key.StartsWith("@") || attribute.Value == null ? null : ReadData(eventKey + "." + attribute.Key + "=" + attribute.Value);
-                if (variant != null) { return Script(variant); }
+                if (attribute.Key == "eventKey" || attribute.Key.StartsWith("@") || attribute.Value == null) { continue; }
+                string name = eventKey + "." + attribute.Key + "=" + attribute.Value;
+                foreach (string earlier in s_eventsReceived)
+                {
+                    object after = ReadData(name + ".after." + earlier);
+                    if (after != null) { s_eventsReceived.Insert(0, eventKey); return Script(after); }
+                }
+                object variant = ReadData(name);
+                if (variant != null) { s_eventsReceived.Insert(0, eventKey); return Script(variant); }
             }
+            s_eventsReceived.Insert(0, eventKey);
             object scriptData = ReadData(eventKey);
             return scriptData != null ? Script(scriptData) : Error("error", "unknown event " + eventKey);
         }
