@@ -8,6 +8,7 @@ namespace GameTests
     public class LobbyTests
     {
         const string FirstCard = "Lobby/RaceList/RaceLauncherButton(Clone)";
+        const string Enter = "Lobby/EnterRaceScreen";
 
         static Play InLobby()
         {
@@ -20,14 +21,17 @@ namespace GameTests
         public void RaceListShowsACardPerRaceAndTheSkippersTotalAndRefreshesOnItsTimer()
         {
             var play = InLobby();
-            RaceLauncherButton[] cards = Object.FindObjectsOfType<RaceLauncherButton>();
             // the entry without a race id is left out
+            RaceLauncherButton[] cards = Object.FindObjectsOfType<RaceLauncherButton>();
             Assert.Equal(2, cards.Length);
-            Assert.Equal("La Rochelle - Gustavia", Play.Shown(FirstCard + "/m_RaceTitle"));
-            Assert.Equal("Race currently running", Play.Shown(FirstCard + "/m_mainLabel"));
+            Assert.Equal("Cherbourg - Brighton", Play.Shown(FirstCard + "/m_RaceTitle"));
+            Assert.StartsWith("Start in ", Play.Shown(FirstCard + "/m_mainLabel"));
             Assert.Equal("Subscribe!", Play.Shown(FirstCard + "/m_secondaryLabel"));
-            Assert.Equal("1250 skippers", Play.Shown(FirstCard + "/m_PlayerNumTitle"));
-            Assert.Equal("2", Play.Shown(FirstCard + "/m_vsrRank"));
+            Assert.Equal("340 skippers", Play.Shown(FirstCard + "/m_PlayerNumTitle"));
+            Assert.Equal("1", Play.Shown(FirstCard + "/m_vsrRank"));
+            string racing = Host.Commands.Shown(cards[1].transform.Find("m_mainLabel").gameObject);
+            Assert.Equal("In race", racing);
+            // only the running race's skippers count
             Assert.Equal("1 250", Play.Shown("Lobby/RaceGlobalCounter/nbBoatsTotal").Trim());
 
             int requests = GameSparks.StandIn.Server.RequestsReceived;
@@ -41,10 +45,39 @@ namespace GameTests
         {
             var play = InLobby();
             play.Do("click " + FirstCard + "/m_buttonInfos", "wait 3");
-            Assert.Equal("La Rochelle - Gustavia", Play.Shown("Popups/PopupRaceInfos/m_labelTitle"));
-            Assert.Contains("= 1250 skippers", play.Tree());
-            Assert.Contains("Gustavia", play.Tree());
-            Assert.Contains("3550 nm", play.Tree());
+            Assert.Equal("Cherbourg - Brighton", Play.Shown("Popups/PopupRaceInfos/m_labelTitle"));
+            string tree = play.Tree();
+            Assert.Contains("= 340 skippers", tree);
+            Assert.Contains("\"Brighton\"", tree);
+            Assert.Contains("110 nm", tree);
+        }
+
+        [Fact]
+        public void EnterARaceWithAPartnerCodeCheckedByTheServerThenPrepareTheBoat()
+        {
+            var play = InLobby();
+            play.Do("click " + FirstCard + "/m_button", "wait 3");
+            Assert.IsType<StateEnterRace>(Game.Instance.FSM.CurrState);
+            Assert.Equal("Channel Sprint", Play.Shown(Enter + "/m_labelRaceNameBox/m_labelRaceName"));
+            Assert.Equal("110 nm", Play.Shown(Enter + "/m_labelDistBox/m_labelDist"));
+
+            // a code the server does not know: refused, the field emptied
+            play.Do("type " + Enter + "/m_inputfieldPartnerCode WRONG", "click " + Enter + "/m_playButton", "wait 2");
+            Assert.Equal("", Play.Shown(Enter + "/m_inputfieldPartnerCode"));
+            Assert.Null(Play.Shown(Enter + "/m_contentGiftContainer"));
+
+            play.Do("type " + Enter + "/m_inputfieldPartnerCode Channel27", "click " + Enter + "/m_playButton", "wait 2");
+            Assert.Equal("Offshore Racing Club", Play.Shown("Popups/PopupPartnerCode/brandingNameLabel"));
+            play.Do("click Popups/PopupPartnerCode/BtnClose", "wait 2");
+            Assert.Equal("300", Play.Shown(Enter + "/m_giftCreditsAnim/m_labelAmount"));
+
+            // entered: on to the race's loading with the boat the server gives for race 2
+            EnterRaceData loading = null;
+            Game.Instance.FSM.SignalOnStateChanged += (from, to) => { if (to is StateInGameLoading && from is StateEnterRace entering) { loading = entering.EnterRaceData; } };
+            play.Do("click " + Enter + "/m_prepareBoatButton", "wait 0.5");
+            Assert.NotNull(loading);
+            Assert.Equal(2, loading.CurrentBoatState.boatState._id.race_id);
+            Assert.True(loading.CurrentBoatState.justEntered);
         }
 
         [Fact]
