@@ -1,5 +1,7 @@
 // The Unity project's content for the social, ranking and teams popups, as the host registers it.
+using HubServices;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -7,6 +9,58 @@ namespace Host
     {
         static void PopupsSocial(GameObject popups)
         {
+            // the lobby's top-bar buttons of these popups (they live with the popup manager, across scenes)
+            GameObject bar = Child(popups, "SocialBar", null);
+            Set(Child(bar, "BtnSocial", null, typeof(Button), typeof(CanvasGroup), typeof(BtnSocial)).GetComponent<BtnSocial>(), "popupTag", "PopupSocial");
+
+            // the social popup: followed / followers / blocked tabs, the search field, a row template
+            OverlayPopupSocial social = Popup<OverlayPopupSocial>(popups, "PopupSocial");
+            Tabs(Field<TogglesGroup>(social, "m_tabs"), "Followed", "Followers", "Blocked");
+            SearchField(Field<SocialButtonSearchField>(social, "m_searchField"));
+            PlayerRow(Field<ChatButtonSelectUser>(social, "m_rowTemplate"));
+            Asset(social, "m_playerInfosPopupPrefab", PlayerCardPrefab());
+        }
+
+        /// <summary>The player card prefab (PlayerInfosPopup): outside a race it has no map grid to centre.</summary>
+        static PlayerInfosPopupManager PlayerCardPrefab()
+        {
+            Engine.RegisterPrefab("Prefabs/Social/PlayerInfosPopup", () =>
+            {
+                PlayerInfosPopupManager card = Obj("PlayerInfosPopup", "PopupPlayerInfos", typeof(PlayerInfosPopupManager)).GetComponent<PlayerInfosPopupManager>();
+                Asset<MapDisplayGrid>(card, "grid", null);
+                return card.gameObject;
+            });
+            return Resources.Load<PlayerInfosPopupManager>("Prefabs/Social/PlayerInfosPopup");
+        }
+
+        /// <summary>A serialised field that holds a prefab (an asset): the blank child the stand-in gave it goes.</summary>
+        static void Asset<T>(object target, string field, T prefab) where T : Component
+        {
+            T blank = Field<T>(target, field);
+            if (blank != null) { Object.DestroyImmediate(blank.gameObject); }
+            Set(target, field, prefab);
+        }
+
+        /// <summary>A tabs group's toggles, one child each.</summary>
+        static void Tabs(TogglesGroup group, params string[] names)
+        {
+            var toggles = new ToggleScaleWithIcon[names.Length];
+            for (int i = 0; i < names.Length; i++) { toggles[i] = Child(group.gameObject, names[i], null, typeof(ToggleScaleWithIcon)).GetComponent<ToggleScaleWithIcon>(); }
+            Set(group, "m_toggles", toggles);
+        }
+
+        /// <summary>A text field with its send button, named "input" and "send".</summary>
+        static void SearchField(SocialButtonSearchField field)
+        {
+            Field<InputField>(field, "m_inputField").gameObject.name = "input";
+            Field<ButtonScaleOnMouse>(field, "m_button").gameObject.name = "send";
+        }
+
+        /// <summary>A player row: its name label, an avatar.</summary>
+        static void PlayerRow(ChatButtonSelectUser row)
+        {
+            row.gameObject.name = "Player";
+            if (row.GetComponent<ButtonScaleOnMouse>() == null) { row.ButtonScaleListener = row.gameObject.AddComponent<ButtonScaleOnMouse>(); }
         }
     }
 }
