@@ -1,0 +1,27 @@
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>SOCIAL, RANK and TEAMS: the social popup, rankings and teams, from the host's boot.</summary>
+    public class SocialTests
+    {
+        const string Social = "Popups/PopupSocial";
+
+        [Fact]
+        public void SocialPopupListsFollowedPlayersAndSearchesByName()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnSocial", "wait 2");
+            Assert.Equal("Rival", Play.Shown(Social + "/Player/ModelNameLabel"));
+            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
+
+            // under three letters the game does not search: no one is listed
+            play.Do("type " + Social + "/m_searchField/input Ri", "click " + Social + "/m_searchField/send", "wait 2");
+            Assert.Null(Play.Shown(Social + "/Player"));
+
+            play.Do("type " + Social + "/m_searchField/input Riv", "click " + Social + "/m_searchField/send", "wait 2");
+            Assert.Equal("Rivière\u00A0Noire", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
+        }
+    }
+}
