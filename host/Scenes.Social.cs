@@ -19,6 +19,11 @@ namespace Host
             SearchField(Field<SocialButtonSearchField>(social, "m_searchField"));
             PlayerRow(Field<ChatButtonSelectUser>(social, "m_rowTemplate"));
             Asset(social, "m_playerInfosPopupPrefab", PlayerCardPrefab());
+
+            // the VSR ranking popup: its list holds one row, copied for each player
+            Set(Child(bar, "BtnVSR", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupVSRRanking");
+            OverlayPopupVSRRanking vsr = Popup<OverlayPopupVSRRanking>(popups, "PopupVSRRanking");
+            Child(Field<Transform>(vsr, "rankingListRoot").gameObject, "Row", null, typeof(RankingRow));
         }
 
         /// <summary>The player card prefab (PlayerInfosPopup): outside a race it has no map grid to centre.</summary>

@@ -23,5 +23,20 @@ namespace GameTests
             play.Do("type " + Social + "/m_searchField/input Riv", "click " + Social + "/m_searchField/send", "wait 2");
             Assert.Equal("Rivière\u00A0Noire", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
         }
+    
+        [Fact]
+        public void VsrRankingShowsMyLevelPointsRankAndTheTopList()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnVSR", "wait 3");
+            const string Vsr = "Popups/PopupVSRRanking";
+            Assert.Equal("3rd", Play.Shown(Vsr + "/currentRank"));
+            Assert.Equal("1 250", Play.Shown(Vsr + "/currentPoints"));
+            Assert.Equal("2", Play.Shown(Vsr + "/VSRSlider/currentLevel"));
+            Assert.Equal("La Rochelle - Gustavia", Play.Shown(Vsr + "/lastRaceName"));
+            Assert.Equal("Maud Mistral", Play.Shown(Vsr + "/rankingListRoot/Row/userName"));
+            Assert.Equal("+350", Play.Shown(Vsr + "/rankingListRoot/Row(Clone)/pointsDelta"));
+        }
     }
 }
