@@ -1,5 +1,6 @@
 // The Unity project's content for the social, ranking and teams popups, as the host registers it.
 using HubServices;
+using TalriRia;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,6 +25,33 @@ namespace Host
             Set(Child(bar, "BtnVSR", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupVSRRanking");
             OverlayPopupVSRRanking vsr = Popup<OverlayPopupVSRRanking>(popups, "PopupVSRRanking");
             Child(Field<Transform>(vsr, "rankingListRoot").gameObject, "Row", null, typeof(RankingRow));
+
+            // the teams screen (search, hall of fame, the player's team), shown by its top-bar button
+            GameObject teams = Child(popups, "Teams", null);
+            teams.SetActive(false);
+            TeamsScreen screen = Singleton<TeamsScreen>(teams);
+            Set(screen, "m_tabs", Toggles(teams, "TabSearch", "TabHallOfFame", "TabTeam"));
+            OnClick(Child(bar, "BtnTeams", null, typeof(Button)), () => teams.SetActive(true));
+            OnClick(Child(teams, "BtnClose", null, typeof(Button)), () => teams.SetActive(false));
+            TeamsScreenPanelSearch search = Field<TeamsScreenPanelSearch>(screen, "m_panelSearch");
+            Field<InputField>(search, "m_searchInput").gameObject.name = "input";
+            Field<ButtonScaleOnMouse>(search, "m_btnSearch").gameObject.name = "search";
+            Field<ButtonScaleOnMouse>(search, "m_btnPageNext").gameObject.name = "next";
+            Field<ButtonScaleOnMouse>(search, "m_btnPagePrev").gameObject.name = "prev";
+            GameObject found = Child(search.gameObject, "Results", null);
+            TeamDisplayer team = Child(found, "Team", null, typeof(ButtonScaleOnMouse), typeof(TeamDisplayer)).GetComponent<TeamDisplayer>();
+            Set(team, "m_button", team.GetComponent<ButtonScaleOnMouse>());
+            Field<System.Collections.Generic.List<TeamDisplayer>>(search, "m_teamDisplayers").Add(team);
+            TeamsScreenPanelTeam page = Field<TeamsScreenPanelTeam>(screen, "m_panelTeam");
+            Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());
+        }
+
+        /// <summary>Toggles, one child each.</summary>
+        static ToggleScaleWithIcon[] Toggles(GameObject parent, params string[] names)
+        {
+            var toggles = new ToggleScaleWithIcon[names.Length];
+            for (int i = 0; i < names.Length; i++) { toggles[i] = Child(parent, names[i], null, typeof(ToggleScaleWithIcon)).GetComponent<ToggleScaleWithIcon>(); }
+            return toggles;
         }
 
         /// <summary>The player card prefab (PlayerInfosPopup): outside a race it has no map grid to centre.</summary>
@@ -49,9 +77,7 @@ namespace Host
         /// <summary>A tabs group's toggles, one child each.</summary>
         static void Tabs(TogglesGroup group, params string[] names)
         {
-            var toggles = new ToggleScaleWithIcon[names.Length];
-            for (int i = 0; i < names.Length; i++) { toggles[i] = Child(group.gameObject, names[i], null, typeof(ToggleScaleWithIcon)).GetComponent<ToggleScaleWithIcon>(); }
-            Set(group, "m_toggles", toggles);
+            Set(group, "m_toggles", Toggles(group.gameObject, names));
         }
 
         /// <summary>A text field with its send button, named "input" and "send".</summary>

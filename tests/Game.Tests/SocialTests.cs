@@ -38,5 +38,41 @@ namespace GameTests
             Assert.Equal("Maud Mistral", Play.Shown(Vsr + "/rankingListRoot/Row/userName"));
             Assert.Equal("+350", Play.Shown(Vsr + "/rankingListRoot/Row(Clone)/pointsDelta"));
         }
+    
+        const string TeamSearch = "Popups/Teams/m_panelSearch";
+
+        [Fact]
+        public void TeamSearchListsTeamsPagesAndOpensOne()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3");
+            Assert.Equal("Trade Winds", Play.Shown(TeamSearch + "/Results/Team_0/m_labelName"));
+            Assert.Equal("Restricted", Play.Shown(TeamSearch + "/Results/Team_1/m_labelAccessType"));
+
+            // no page before the first; the server tells there is a next one
+            play.Do("click " + TeamSearch + "/prev", "wait 2");
+            Assert.Equal("Page 1", Play.Shown(TeamSearch + "/m_labelPage"));
+            play.Do("type " + TeamSearch + "/input winds", "click " + TeamSearch + "/next", "wait 2");
+            Assert.Equal("Page 2", Play.Shown(TeamSearch + "/m_labelPage"));
+
+            play.Do("click " + TeamSearch + "/Results/Team_0", "wait 2");
+            Assert.Null(Play.Shown(TeamSearch));
+            Assert.Equal("Trade Winds", Play.Shown("Popups/Teams/m_panelTeam/m_labelTeamName"));
+        }
+
+        [Fact]
+        public void TeamPageShowsItsDetailsAndMembers()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click " + TeamSearch + "/Results/Team_0", "wait 2");
+            const string Page = "Popups/Teams/m_panelTeam";
+            Assert.Equal("Open to every sailor who likes long downwind legs.", Play.Shown(Page + "/m_labelTeamDesc"));
+            Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
+            Assert.Equal("Rival", Play.Shown(Page + "/m_contentTeam/Member_0/m_labelName"));
+            Assert.Equal("Coach", Play.Shown(Page + "/m_contentTeam/Member_0/m_labelRole"));
+            Assert.Equal("5", Play.Shown(Page + "/m_contentTeam/Member_1/m_labelVSRLevel"));
+        }
     }
 }
