@@ -46,6 +46,35 @@ namespace Host
             Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());
         }
 
+        /// <summary>
+        /// The lobby scene's news: the news button with its unread badge, the news popup (three rows) and the
+        /// news ticker. The popup asks the news when it starts, so it stands in the lobby (after the login),
+        /// not with the popup manager of the Loading scene; the Lobby scene calls this on its root.
+        /// </summary>
+        public static void LobbyNews(GameObject lobby)
+        {
+            BtnNews btnNews = Child(lobby, "BtnNews", null, typeof(Button), typeof(BtnNews)).GetComponent<BtnNews>();
+            Set(btnNews, "popupTag", "PopupNews");
+            Set(btnNews, "m_enableForSceneSocial", false);
+            OverlayPopupNews news = Popup<OverlayPopupNews>(lobby, "PopupNews");
+            Asset(news, "m_buttonNews", Child(btnNews.gameObject, "Badge", null, typeof(BtnNotif)).GetComponent<BtnNotif>());
+            var rows = Field<System.Collections.Generic.List<OverlayPopupNews.NewsRow>>(news, "m_rows");
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject root = Child(Field<GameObject>(news, "m_container"), "News" + i, null);
+                rows.Add(new OverlayPopupNews.NewsRow
+                {
+                    Root = root,
+                    Title = Child(root, "Title", null, typeof(Text)).GetComponent<Text>(),
+                    Message = Child(root, "Message", null, typeof(Text)).GetComponent<Text>(),
+                    Date = Child(root, "Date", null, typeof(Text)).GetComponent<Text>(),
+                });
+            }
+            NewsBannerAnim ticker = Singleton<NewsBannerAnim>(Child(lobby, "NewsTicker", null));
+            Field<Text>(ticker, "m_labelNews").gameObject.AddComponent<ContentSizeFitter>();
+            Field<GameObject>(ticker, "m_container").AddComponent<ButtonScaleOnMouse>();
+        }
+
         /// <summary>Toggles, one child each.</summary>
         static ToggleScaleWithIcon[] Toggles(GameObject parent, params string[] names)
         {

@@ -1,3 +1,5 @@
+using Host;
+using UnityEngine;
 using Xunit;
 
 namespace GameTests
@@ -73,6 +75,23 @@ namespace GameTests
             Assert.Equal("Rival", Play.Shown(Page + "/m_contentTeam/Member_0/m_labelName"));
             Assert.Equal("Coach", Play.Shown(Page + "/m_contentTeam/Member_0/m_labelRole"));
             Assert.Equal("5", Play.Shown(Page + "/m_contentTeam/Member_1/m_labelVSRLevel"));
+        }
+    
+        [Fact]
+        public void NewsTickerShowsTheNewestNewsAndThePopupReadsThem()
+        {
+            var play = new Play();
+            // the lobby scene's news (button, popup, ticker), as the Lobby scene holds them
+            Engine.RegisterScene("Lobby", () => Scenes.LobbyNews(Scenes.Obj("Lobby", null)));
+            play.Login();
+            Assert.Equal("The fleet left La Rochelle: follow the leaders from the lobby.", Play.Shown("Lobby/NewsTicker/m_labelNews"));
+            Assert.Equal("2", Play.Shown("Lobby/BtnNews/Badge/m_label"));
+
+            play.Do("click Lobby/BtnNews", "wait 2");
+            Assert.Equal("Start!", Play.Shown("Lobby/PopupNews/m_container/News0/Title"));
+            Assert.Equal("Atlantic Crossing", Play.Shown("Lobby/PopupNews/m_container/News1/Title"));
+            Assert.Null(Play.Shown("Lobby/PopupNews/m_container/News2"));
+            Assert.Null(Play.Shown("Lobby/BtnNews/Badge"));
         }
     }
 }
