@@ -115,6 +115,13 @@ namespace GameSparks.StandIn
                     return ChangeUserDetails(request);
                 case "PushRegistrationRequest":
                     return RegisterPush(Text(request, "pushId"));
+                case "GooglePlayBuyGoodsRequest":
+                    // the store's receipt is checked before the goods are given
+                    if (!UnityEngine.Purchasing.StandInStore.IsGenuine(Text(request, "signedData"), Text(request, "signature")))
+                    {
+                        return Error("verificationError", "INVALID_RECEIPT");
+                    }
+                    break;
             }
             return ReadData(type) as Dictionary<string, object> ?? Error("error", "unknown request " + type);
         }

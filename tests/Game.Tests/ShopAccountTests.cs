@@ -1,0 +1,63 @@
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>SHOP and ACCOUNT: the credits shop and purchases, the account and settings popups, from the host's boot.</summary>
+    public class ShopAccountTests
+    {
+        const string Shop = "Popups/CreditsShop";
+        const string Tiles = Shop + "/m_overlayPopupManager/";
+
+        /// <summary>A new process: the game's answers kept for an hour start empty (Boot does not clear them yet).</summary>
+        static void ForgetCachedAnswers()
+        {
+            ((System.Collections.IDictionary)typeof(Services.GameSparks.RequestBase<Services.GameSparks.ResponseGetPacks>)
+                .GetField("CachedResponses", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        }
+
+        /// <summary>A player's pace: the popups stack by the wall clock's second, which the host's simulated waits do not move.</summary>
+        static void Later() { System.Threading.Thread.Sleep(1100); }
+
+        static Play InTheShop()
+        {
+            ForgetCachedAnswers();
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/ShopMenu/BtnCredits", "wait 3");
+            return play;
+        }
+
+        [Fact]
+        public void CreditsShopShowsTheBalanceThePacksAndTheSubscriptions()
+        {
+            var play = InTheShop();
+            Assert.Equal("250", Play.Shown(Shop + "/m_creditsAmountPermanent/m_label"));
+            Assert.Equal("500", Play.Shown(Tiles + "m_creditsPanel/Pack1/m_labelNumCredits"));
+            Assert.Equal("+50%", Play.Shown(Tiles + "m_creditsPanel/Pack3/m_labelPromo"));
+            Assert.Null(Play.Shown(Tiles + "m_creditsPanel/Pack4")); // the fullpack is not sold in the lobby's shop
+
+            play.Do("click " + Shop + "/m_subscriptionToggle", "wait 2");
+            Assert.Null(Play.Shown(Tiles + "m_creditsPanel"));
+            Assert.Equal("1 year", Play.Shown(Tiles + "m_subscriptionsPanel/Subscription2/m_labelDuration"));
+            Assert.Null(Play.Shown(Tiles + "m_subscriptionsPanel/Subscription3")); // a credits pack in the list is no subscription
+        }
+
+        [Fact]
+        public void BuyingCreditsIsDeclinedUnpaidAndCreditedOnceThePaidReceiptIsVerified()
+        {
+            var play = InTheShop();
+            Later();
+            play.Do("click " + Tiles + "m_creditsPanel/Pack2/m_button", "wait 3");
+            Assert.Equal("The purchase failed", Play.Shown("Popups/PopupInfoGeneric/m_labelMain"));
+            Assert.Equal(250, Game.Instance.PermanentCredits);
+
+            play.Do("click Popups/PopupInfoGeneric/m_buttonOk", "wait 3");
+            StandInStore.MarkNextPurchasePaid("vro.credits.1200");
+            Later();
+            play.Do("click " + Tiles + "m_creditsPanel/Pack2/m_button", "wait 3");
+            Assert.Equal(1450, Game.Instance.PermanentCredits);
+            Assert.Contains("1200 credits added", Play.Shown(Tiles + "m_creditsPurchaseConfirm/m_mainLabel"));
+        }
+    }
+}
