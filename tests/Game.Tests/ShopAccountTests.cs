@@ -1,3 +1,4 @@
+using Host;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -58,6 +59,33 @@ namespace GameTests
             play.Do("click " + Tiles + "m_creditsPanel/Pack2/m_button", "wait 3");
             Assert.Equal(1450, Game.Instance.PermanentCredits);
             Assert.Contains("1200 credits added", Play.Shown(Tiles + "m_creditsPurchaseConfirm/m_mainLabel"));
+        }
+
+        const string Account = "Popups/PopupAccount";
+
+        static string Chosen(string path)
+        {
+            var dropdown = Commands.Resolve(path).GetComponent<UnityEngine.UI.Dropdown>();
+            return dropdown.options[dropdown.value].text;
+        }
+
+        [Fact]
+        public void AccountPopupShowsTheProfileAndSavesItsChangesOnClose()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            Assert.Equal("Anne", Play.Shown(Account + "/m_labelFirstName"));
+            Assert.Equal("skipper@example.com", Play.Shown(Account + "/m_labelEmail"));
+            Assert.Equal("France", Chosen(Account + "/m_dropdownsLocal/m_dropdownCountries"));
+            Assert.Equal("Nouvelle-Aquitaine", Chosen(Account + "/m_dropdownsLocal/m_dropdownRegions"));
+            Assert.Equal("La Rochelle", Chosen(Account + "/m_dropdownsLocal/m_dropdownCities"));
+
+            play.Do("type " + Account + "/m_labelFirstName Annie", "click " + Account + "/m_container/BtnClose", "wait 3");
+            Later();
+            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            Assert.Equal("Annie", Play.Shown(Account + "/m_labelFirstName"));
+            Assert.Equal("Marin", Play.Shown(Account + "/m_labelLastName"));
         }
     }
 }

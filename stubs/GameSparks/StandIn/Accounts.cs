@@ -20,6 +20,7 @@ namespace GameSparks.StandIn
             public bool Confirmed;      // has signed in with its password
             public string PendingEmail; // asked for by User_ChangeEmail, set once confirmed
             public long RegisteredMs;   // when the account got its e-mail (unix ms)
+            public object Personal;     // the profile that User_SetInfos saved (names, gender, locality...)
         }
 
         static readonly List<Account> s_accounts = new List<Account>();
@@ -40,6 +41,7 @@ namespace GameSparks.StandIn
                 { "User_CancelChangeEmail", a => { s_session.PendingEmail = null; return Ok(); } },
                 { "User_DeleteAccount", a => DeleteAccount(Text(a, "password")) },
                 { "User_SetInfos", a => SetInfos(a.TryGetValue("infos", out object infos) ? infos as Dictionary<string, object> : null) },
+                { "User_GetInfos", a => GetInfos() },
             };
 
         /// <summary>Adds a registered account (as if signed up and confirmed); gives its user id.</summary>
@@ -322,7 +324,26 @@ namespace GameSparks.StandIn
             {
                 s_session.DisplayName = name;
             }
+            if (infos != null && infos.TryGetValue("personal", out object personal) && personal != null)
+            {
+                s_session.Personal = personal;
+            }
             return Ok();
+        }
+
+        /// <summary>The file User_GetInfos.json, with the profile the player saved.</summary>
+        static Dictionary<string, object> GetInfos()
+        {
+            var scriptData = ReadData("User_GetInfos") as Dictionary<string, object>;
+            if (scriptData == null)
+            {
+                return Error("error", "unknown event User_GetInfos");
+            }
+            if (s_session.Personal != null && scriptData.TryGetValue("infos", out object infos) && infos is Dictionary<string, object> fields)
+            {
+                fields["personal"] = s_session.Personal;
+            }
+            return Script(scriptData);
         }
     }
 }
