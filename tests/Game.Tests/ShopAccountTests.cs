@@ -87,5 +87,20 @@ namespace GameTests
             Assert.Equal("Annie", Play.Shown(Account + "/m_labelFirstName"));
             Assert.Equal("Marin", Play.Shown(Account + "/m_labelLastName"));
         }
+
+        [Fact]
+        public void LogOutAfterConfirmingGoesBackToTheSignIn()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5", "click " + Account + "/m_btnDisconnect/m_btnMain", "wait 1");
+            Assert.NotNull(Game.Instance.PlayerDetails); // the first tap only asks to confirm
+
+            play.Do("click " + Account + "/m_btnDisconnect/m_btnConfirm", "wait 8");
+            Assert.Null(Game.Instance.PlayerDetails);
+            Assert.IsType<StateLoginIn>(Game.Instance.FSM.CurrState);
+            Assert.Equal("", UnityEngine.PlayerPrefs.GetString(GSPlayerPrefKeys.GameSparksPasswordKey, ""));
+            Assert.NotNull(Play.Shown(Play.SignIn + "/email"));
+        }
     }
 }
