@@ -102,5 +102,29 @@ namespace GameTests
             Assert.Equal("", UnityEngine.PlayerPrefs.GetString(GSPlayerPrefKeys.GameSparksPasswordKey, ""));
             Assert.NotNull(Play.Shown(Play.SignIn + "/email"));
         }
+
+        [Fact]
+        public void SettingsChangeUnitsMusicAndLanguageAndSendTheLanguageOnClose()
+        {
+            var play = new Play();
+            play.Login();
+            var log = new System.Collections.Generic.List<string>();
+            UnityEngine.Application.LogCallback listen = (message, stack, type) => log.Add(message);
+            UnityEngine.Application.logMessageReceived += listen;
+            play.Do("click Popups/AccountMenu/BtnSettings", "wait 3");
+            Assert.False(Game.Instance.Preferences.IsUsingMetric);
+
+            play.Do("click Popups/PopupSettings/m_container/Units/Metric", "click Popups/PopupSettings/m_container/Music/Off", "wait 1");
+            Assert.True(Game.Instance.Preferences.IsUsingMetric);
+            Assert.False(SoundsManager.Instance.MusicEnabled);
+
+            UnityEngine.Transform languages = Commands.Resolve("Popups/PopupSettings/langSettingsRoot").transform;
+            Assert.Equal("FR", Commands.Shown(languages.GetChild(1).Find("m_label").gameObject));
+            UnityEngine.Input.Click(languages.GetChild(1).gameObject);
+            play.Do("wait 3", "click Popups/PopupSettings/m_container/BtnClose", "wait 3");
+            UnityEngine.Application.logMessageReceived -= listen;
+            Assert.Equal("FR", Game.Instance.Localizator.CurrentLanguage.ToUpper());
+            Assert.Contains(log, m => m.Contains("FR") && m.Contains("sent to server"));
+        }
     }
 }
