@@ -1,5 +1,8 @@
 // The Unity project's content for the tutorial slides and race (the Tutorial scene), as the host registers it.
+using System;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -7,6 +10,166 @@ namespace Host
     {
         static void RegisterTutorial()
         {
+            // the hour dots of the tutorial's wind prediction and the dots of its lines
+            Engine.RegisterPrefab("Prefabs/Map/Prediction/PredictionDotTutorial", () => TutorialDot("PredictionDotTutorial"));
+            Engine.RegisterPrefab("Prefabs/Map/Prediction/PredictionDotCircleTutorial", () => TutorialDot("PredictionDotCircleTutorial"));
+            Engine.RegisterPrefab("Prefabs/Misc/DotTutorial", () => Obj("DotTutorial", null, typeof(SpriteRenderer)));
+            Engine.RegisterScene("Tutorial", TutorialScene);
+        }
+
+        static GameObject TutorialDot(string name)
+        {
+            GameObject dot = Obj(name, null, typeof(SpriteRenderer));
+            Child(dot, "Label", null, typeof(TMPro.TextMeshPro));
+            return dot;
+        }
+
+        static void TutorialScene()
+        {
+            Obj("Main Camera", "MainCamera", typeof(Camera));
+
+            // the map: boat, checkpoints (start, two marks, finish), trajectories, wind
+            GameObject map = Obj("Map", null);
+            Singleton<TutorialBoat>(Child(map, "TutorialBoat", null));
+            TutorialCheckpoints checkpoints = Singleton<TutorialCheckpoints>(Child(map, "TutorialCheckpoints", null));
+            checkpoints.StartTarget.transform.position = new Vector3(-60f, -30f, 0f);
+            checkpoints.FinishTarget.transform.position = new Vector3(60f, 30f, 0f);
+            checkpoints.GameObjects = new List<GameObject>();
+            for (int i = 0; i < 2; i++) { checkpoints.GameObjects.Add(Child(checkpoints.gameObject, "CP", null, typeof(Checkpoint), typeof(CheckpointArrows))); }
+            // the first mark 138° from the start, the boat's start heading 135°: a few degrees to set on the compass
+            Set(checkpoints, "m_positions", new[] { new Vector3(-26.54f, -77.16f, 0f), new Vector3(20f, 10f, 0f) });
+            Singleton<TutorialTrajectory>(Child(map, "TutorialTrajectory", null));
+            Singleton<TutorialRaceTrajectory>(Child(map, "TutorialRaceTrajectory", null));
+            TutorialWind wind = Singleton<TutorialWind>(Child(map, "TutorialWind", null));
+            // fake polars (boat speed / 2 by TWA): the jib upwind, the spinnaker downwind
+            Set(wind, "m_fakeVppsFoc", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(45f, 3f), new Keyframe(90f, 4f), new Keyframe(135f, 3.5f), new Keyframe(180f, 2.5f)));
+            Set(wind, "m_fakeVppsSpi", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(45f, 1.5f), new Keyframe(90f, 3.5f), new Keyframe(135f, 5f), new Keyframe(180f, 4f)));
+
+            // the race screen: clock, compass, sail and help buttons, popups, menu
+            GameObject canvas = Obj("Tutorial", null, typeof(Canvas));
+            Singleton<TutorialTime>(Child(canvas, "TutorialTime", null));
+            TutorialCompassController compass = Singleton<TutorialCompassController>(Child(Child(canvas, "CompassContainer", null, typeof(CanvasGroup)), "Compass", null, typeof(Image)));
+            var compassArt = new Texture2D(200, 200);
+            compassArt.SetPixels(Array.ConvertAll(new Color[200 * 200], c => Color.white));
+            compass.GetComponent<Image>().sprite = Sprite.Create(compassArt, new Rect(0f, 0f, 200f, 200f), new Vector2(0.5f, 0.5f));
+            Set(compass, "m_isEnabled", true);
+            // at the screen's bottom right
+            compass.transform.position = new Vector3(1720f, 200f, 0f);
+            GameObject cursor = Field<Transform>(compass, "m_cursorTransform").gameObject;
+            Set(compass, "m_cursorHeadTransform", Child(cursor, "Head", null).transform);
+            Field<Transform>(compass, "m_cursorHeadTransform").localPosition = new Vector3(0f, 100f, 0f);
+            Text sailLabel = Child(canvas, "SailName", null, typeof(Text)).GetComponent<Text>();
+            Image sailIcon = Child(canvas, "SailIcon", null, typeof(Image)).GetComponent<Image>();
+            GameObject btnSails = Child(canvas, "BtnSails", null, typeof(ButtonScaleOnMouse));
+            GameObject btnHelp = Child(Child(canvas, "Help", null), "BtnHelp", null, typeof(ButtonScaleOnMouse));
+            GameObject btnMenu = Child(canvas, "BtnMenu", null, typeof(ButtonScaleOnMouse));
+            TutorialPopup sailPopup = Child(canvas, "SailPopup", null, typeof(TutorialPopup)).GetComponent<TutorialPopup>();
+            GameObject btnBestSail = Child(Field<GameObject>(sailPopup, "m_container"), "BtnBestSail", null, typeof(ButtonScaleOnMouse));
+            TutorialPopup helpPopup = Child(canvas, "HelperPopup", null, typeof(TutorialPopup)).GetComponent<TutorialPopup>();
+            GameObject helpContainer = Field<GameObject>(helpPopup, "m_container");
+            TutorialPopup menu = Child(canvas, "Menu", null, typeof(TutorialPopup)).GetComponent<TutorialPopup>();
+            OnTap(btnMenu, menu.Toggle);
+            GameObject headingInfo = Child(canvas, "InfoHeading", null, typeof(FadeInOnEnable));
+            GameObject headingBig = Child(canvas, "InfoHeadingBig", null, typeof(FadeInOnEnable));
+            headingBig.SetActive(false);
+            Image headingBigBackground = Child(headingBig, "Background", null, typeof(Image)).GetComponent<Image>();
+            Set(compass, "m_labelHeadingBig", Child(headingBig, "Heading", null, typeof(Text)).GetComponent<Text>());
+            GameObject hollowCursor = Child(cursor, "HollowCursor", null);
+
+            // the steps, in their order
+            TutorialController controller = Singleton<TutorialController>(Child(canvas, "TutorialController", null));
+            GameObject steps = controller.gameObject;
+            Set(controller, "m_stepsGameObjectsContainer", steps);
+            T Step<T>(string name) where T : TutorialStepBase
+            {
+                T step = Child(steps, name, null, typeof(T)).GetComponent<T>();
+                GameObject display = Field<GameObject>(step, "m_displayGameObject");
+                display.name = "Display";
+                display.AddComponent<FadeOutToDeactivate>();
+                return step;
+            }
+            void NextOn(TutorialStepBase step) { OnTap(Child(Field<GameObject>(step, "m_displayGameObject"), "BtnContinue", null, typeof(ButtonScaleOnMouse)), step.Next); }
+            void NextAfter(TutorialStepBase step, string anim) { Field<MoveUIElementTo>(step, anim).AddOnFinishedEventListener(step.Next); }
+
+            TutorialStepStart start = Step<TutorialStepStart>("Start");
+            Set(start, "m_labelSail", sailLabel);
+            NextOn(start);
+
+            TutorialStepHeading0 heading0 = Step<TutorialStepHeading0>("Heading0");
+            Set(heading0, "m_hollowCursor", hollowCursor);
+            Set(heading0, "m_infoHeadingBigBackgroundImage", headingBigBackground);
+            Set(heading0, "m_infoHeadingContainer", headingInfo);
+            Set(heading0, "m_infoHeadingBigContainer", headingBig);
+            NextAfter(heading0, "m_endAnim");
+
+            TutorialStepHeading1 heading1 = Step<TutorialStepHeading1>("Heading1");
+            Set(heading1, "m_hollowCursorTransform", hollowCursor.transform);
+            Set(heading1, "m_infoHeadingBigBackgroundImage", headingBigBackground);
+            Set(heading1, "m_infoHeadingContainer", headingInfo);
+            Set(heading1, "m_infoHeadingBigContainer", headingBig);
+            Set(heading1, "m_colorCloseToTarget", Color.green);
+            Set(heading1, "m_colorFarFromTarget", Color.red);
+
+            void Mark(int index)
+            {
+                TutorialStepCheckpointValidation0 sail = Step<TutorialStepCheckpointValidation0>("Sailing" + index);
+                Set(sail, "m_targetCheckPointIndex", index);
+                Set(sail, "m_moveAnims", new[] { Child(Field<GameObject>(sail, "m_displayGameObject"), "TimeLapse", null, typeof(MoveUIElementTo)).GetComponent<MoveUIElementTo>() });
+                Set(sail, "m_shouldEnablePrediction", true);
+                NextOn(sail);
+                Set(Step<TutorialStepCheckpointValidation1>("Validated" + index), "m_targetCheckPointIndex", index);
+            }
+            Mark(0);
+
+            TutorialStepSail0 sail0 = Step<TutorialStepSail0>("Sails");
+            Set(sail0, "m_buttonSails", btnSails.GetComponent<ButtonScaleOnMouse>());
+            Set(sail0, "m_sailPopup", sailPopup);
+            NextAfter(sail0, "m_endAnim");
+
+            TutorialStepSail1 sail1 = Step<TutorialStepSail1>("BestSail");
+            Set(sail1, "m_labelSail", sailLabel);
+            Set(sail1, "m_iconSail", sailIcon);
+            Set(sail1, "m_buttonBestSail", btnBestSail.GetComponent<ButtonScaleOnMouse>());
+            Set(sail1, "m_sailPopup", sailPopup);
+            Set(sail1, "m_labelCurrentSpeed", Child(Field<GameObject>(sailPopup, "m_container"), "CurrentSpeed", null, typeof(Text)).GetComponent<Text>());
+            Set(sail1, "m_labelBestSpeed", Child(Field<GameObject>(sailPopup, "m_container"), "BestSpeed", null, typeof(Text)).GetComponent<Text>());
+
+            TutorialStepHelper0 helper0 = Step<TutorialStepHelper0>("Helper");
+            Set(helper0, "m_buttonHelp", btnHelp.GetComponent<ButtonScaleOnMouse>());
+            Set(helper0, "m_popupHelper", helpPopup);
+            NextAfter(helper0, "m_endAnim");
+
+            TutorialStepHelper1 helper1 = Step<TutorialStepHelper1>("Suggestion");
+            Set(helper1, "m_popupHelp", helpPopup);
+            Set(helper1, "m_btnHelp", btnHelp.GetComponent<ButtonScaleOnMouse>());
+            Set(helper1, "m_labelSail", sailLabel);
+            Set(helper1, "m_iconSail", sailIcon);
+            Set(helper1, "m_nextTargetTransform", checkpoints.GameObjects[1].transform);
+            GameObject purchase = Child(helpContainer, "Purchase", null);
+            GameObject suggestion = Child(helpContainer, "Suggestion", null);
+            Set(helper1, "m_purchaseContainer", purchase);
+            Set(helper1, "m_loadingContainer", Child(helpContainer, "Loading", null));
+            Set(helper1, "m_suggestionContainer", suggestion);
+            Set(helper1, "m_buttonPurchase", Child(purchase, "BtnPurchase", null, typeof(ButtonScaleOnMouse)).GetComponent<ButtonScaleOnMouse>());
+            Set(helper1, "m_buttonValidate", Child(suggestion, "BtnValidate", null, typeof(ButtonScaleOnMouse)).GetComponent<ButtonScaleOnMouse>());
+            foreach (string label in new[] { "m_labelSpeed", "m_labelHeading", "m_labelTwaAngle", "m_labelTwaSide" })
+            {
+                Set(helper1, label, Child(suggestion, label.Substring(7), null, typeof(Text)).GetComponent<Text>());
+            }
+
+            Mark(1);
+            Mark(2);
+
+            TutorialStepArrival arrival = Step<TutorialStepArrival>("Arrival");
+            Set(arrival, "m_buttonMenu", btnMenu.GetComponent<ButtonScaleOnMouse>());
+            Set(arrival, "m_menu", menu);
+            OnTap(Child(Field<GameObject>(menu, "m_container"), "BtnQuit", null, typeof(ButtonScaleOnMouse)), controller.Quit);
+        }
+
+        /// <summary>A ButtonScaleOnMouse's click, wired as the scene's persistent listener would be.</summary>
+        static void OnTap(GameObject button, UnityEngine.Events.UnityAction action)
+        {
+            button.GetComponent<ButtonScaleOnMouse>().AddClickListener(action);
         }
     }
 }

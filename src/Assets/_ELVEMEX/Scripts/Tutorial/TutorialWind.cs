@@ -100,15 +100,15 @@ public class TutorialWind : Singleton<TutorialWind>
 			gameObject.SetActive(value: false);
 			gameObject.transform.SetParent(m_predictionContainer, worldPositionStays: false);
 			m_hourDots.Add(gameObject);
-			m_hourDotsLabels.Add(gameObject.GetComponentInChildren<TMPro.TextMeshPro>());
+			m_hourDotsLabels.Add(gameObject.GetComponentInChildren<TMPro.TextMeshPro>(true));
 			gameObject = Object.Instantiate(gameObject);
 			gameObject.SetActive(value: false);
 			gameObject.transform.SetParent(m_predictionContainer, worldPositionStays: false);
 			m_suggestionHourDots.Add(gameObject);
-			TMPro.TextMeshPro componentInChildren = gameObject.GetComponentInChildren<TMPro.TextMeshPro>();
+			TMPro.TextMeshPro componentInChildren = gameObject.GetComponentInChildren<TMPro.TextMeshPro>(true);
 			m_suggestionHourDotsLabels.Add(componentInChildren);
 			componentInChildren.color = ((num <= 4) ? m_suggestionLineColor : m_suggestionExtraLineColor);
-			gameObject.GetComponentInChildren<SpriteRenderer>().color = componentInChildren.color;
+			gameObject.GetComponentInChildren<SpriteRenderer>(true).color = componentInChildren.color;
 		}
 		m_windDirArrowTransform.localEulerAngles = new Vector3(0f, 0f, 360f - WindAngleDegrees);
 	}
