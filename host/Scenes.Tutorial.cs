@@ -164,6 +164,53 @@ namespace Host
             Set(arrival, "m_buttonMenu", btnMenu.GetComponent<ButtonScaleOnMouse>());
             Set(arrival, "m_menu", menu);
             OnTap(Child(Field<GameObject>(menu, "m_container"), "BtnQuit", null, typeof(ButtonScaleOnMouse)), controller.Quit);
+
+            // the rules, as slides, opened from the menu with the "show next time" choice
+            TutorialSlidesManager slides = TutorialSlides(canvas);
+            OnTap(Child(Field<GameObject>(menu, "m_container"), "BtnRules", null, typeof(ButtonScaleOnMouse)), () => slides.Play(false));
+        }
+
+        /// <summary>Three slides (wind, sails, finish), each with its animated elements and its previous/next buttons; the last one stops.</summary>
+        static TutorialSlidesManager TutorialSlides(GameObject canvas)
+        {
+            TutorialSlidesManager manager = Singleton<TutorialSlidesManager>(Child(canvas, "Slides", null));
+            // what the manager refers to stands on the last slide, not among the slides
+            string[] names = { "Wind", "Sails", "Finish" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                GameObject slide = Child(manager.gameObject, names[i], null, typeof(TutorialSlide));
+                // the slide's move stays for the next time it is shown
+                Set(slide.GetComponent<MoveUIElementTo>(), "m_shouldRemoveComponentOnFinished", false);
+                Child(slide, "Title", null, typeof(Text)).GetComponent<Text>().text = names[i];
+                GameObject element = Child(slide, "Element", null, typeof(TutoBumpsAndMove));
+                Child(element, "Bump", null, typeof(Bump));
+                Set(slide.GetComponent<TutorialSlide>(), "m_loadables", new TutoSlideLoadable[] { element.GetComponent<TutoBumpsAndMove>() });
+                GameObject nav = Child(slide, "Navigation", null, typeof(TutorialSlideNavigationButtons));
+                TutorialSlideNavigationButtons buttons = nav.GetComponent<TutorialSlideNavigationButtons>();
+                UnityEngine.Object.DestroyImmediate(Field<MoveUIElementTo>(buttons, "m_slideRootAnim").gameObject);
+                UnityEngine.Object.DestroyImmediate(Field<TutorialSlidesManager>(buttons, "m_slidesManager").gameObject);
+                Set(buttons, "m_slideRootAnim", slide.GetComponent<MoveUIElementTo>());
+                Set(buttons, "m_slidesManager", manager);
+                OnTap(Field<ButtonScaleOnMouse>(buttons, "m_btnPrevious").gameObject, manager.Previous);
+                OnTap(Field<ButtonScaleOnMouse>(buttons, "m_btnNext").gameObject, manager.Next);
+                if (i == names.Length - 1)
+                {
+                    OnTap(Field<ButtonScaleOnMouse>(buttons, "m_btnStop").gameObject, manager.Stop);
+                    Field<BtnHelp>(manager, "m_btnHelp").transform.SetParent(Child(slide, "Help", null).transform, false);
+                    Field<LocalizedTextEndTutorial>(manager, "m_endTutorialLocalizedTitle").transform.SetParent(slide.transform, false);
+                    GameObject showNextTime = Field<GameObject>(manager, "m_showNextTimeContainerGo");
+                    showNextTime.name = "ShowNextTime";
+                    showNextTime.transform.SetParent(slide.transform, false);
+                    ToggleTutorialShowNextTime toggle = Child(showNextTime, "Toggle", null, typeof(ToggleTutorialShowNextTime)).GetComponent<ToggleTutorialShowNextTime>();
+                    UnityEngine.Object.DestroyImmediate(Field<ToggleScaleWithIcon>(toggle, "m_toggle").gameObject);
+                    Set(toggle, "m_toggle", toggle.GetComponent<ToggleScaleWithIcon>());
+                }
+                else
+                {
+                    UnityEngine.Object.DestroyImmediate(Field<ButtonScaleOnMouse>(buttons, "m_btnStop").gameObject);
+                }
+            }
+            return manager;
         }
 
         /// <summary>A ButtonScaleOnMouse's click, wired as the scene's persistent listener would be.</summary>
