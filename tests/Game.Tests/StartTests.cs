@@ -115,12 +115,12 @@ namespace GameTests
             Server.SetNetwork(false);
             Game.Instance.GameSparksManager.LoadUserDetails(r => { }); // the lobby's next request times out
             play.Do("wait 2");
-            Assert.NotNull(Play.Shown("DisconnectedScreen/m_container/m_btnRetry"));
+            Assert.NotNull(Play.Shown("Popups/DisconnectedScreen/m_container/m_btnRetry"));
             Assert.Equal("Retry", Play.Shown("MNPopup/Retry/Text"));
 
             Server.SetNetwork(true);
             play.Do("wait 1", "click MNPopup/Retry", "wait 8");
-            Assert.Null(Play.Shown("DisconnectedScreen/m_container"));
+            Assert.Null(Play.Shown("Popups/DisconnectedScreen/m_container"));
             Assert.True(GS.Authenticated);
             Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
 
@@ -202,7 +202,7 @@ namespace GameTests
                 Server.DataFolder = folder;
                 var play = new Play();
                 play.Login();
-                Assert.Equal(maintenance ? "Maintenance" : "Lobby", Game.Instance.SceneController.NextSceneName);
+                Assert.Equal(maintenance ? "Maintenance" : "Lobby", Game.Instance.SceneController.CurrSceneName);
                 Assert.Equal(panic, Game.Instance.ReducedModeManager.IsInReducedMode);
                 if (panic)
                 {
