@@ -95,7 +95,8 @@ namespace UnityEngine.SceneManagement
             {
                 if (!p.op.allowSceneActivation) { continue; }
                 s_pending.Remove(p);
-                var scene = new Scene { m_handle = s_nextHandle++, m_name = p.name };
+                // named as registered, however the load spelt it (Unity's names match without case)
+                var scene = new Scene { m_handle = s_nextHandle++, m_name = Engine.s_scenes.Keys.First(k => string.Equals(k, p.name, StringComparison.OrdinalIgnoreCase)) };
                 if (p.mode == LoadSceneMode.Single)
                 {
                     foreach (Scene old in s_loaded.ToList()) { Unload(old); }

@@ -65,5 +65,36 @@ namespace GameTests
             Assert.False(TutorialController.Instance.IsRunning);
             Assert.Equal("StateInLobby", Game.Instance.FSM.CurrState.GetType().Name);
         }
+
+        /// <summary>The viewer button of a racing boat's card (the player card holds it), fed with the card that the server gives.</summary>
+        static ChangeStateToViewer ViewerButtonForCard(Play play, string userId)
+        {
+            Services.GameSparks.ResponseGetUserCard card = null;
+            Game.Instance.GameSparksManager.GetUserCard(c => card = c, userId, 1, 1);
+            play.Do("wait 1");
+            var button = new GameObject("ViewerButton").AddComponent<ChangeStateToViewer>();
+            button.Init(card);
+            return button;
+        }
+
+        [Fact]
+        public void WatchARacingBoatInTheViewerThenLeaveIt()
+        {
+            var play = new Play();
+            play.Login();
+            // the server settings that start the bundles are not asked for in this build (see the report): started as they would
+            Game.Instance.BundleManager.Reinit(Game.ServerSettings.currentAssetBundleUrl);
+            ChangeStateToViewer button = ViewerButtonForCard(play, "000000000000000000000002");
+            Assert.True(button.IsEnabled);
+            play.Do("click ViewerButton/buttonViewer", "wait 6");
+            System.IO.File.WriteAllText("/tmp/jtuto_dbg.txt", play.Tree());
+            Assert.IsType<StateInViewer>(Game.Instance.FSM.CurrState);
+            Assert.Equal("BoatSimulation", Game.Instance.SceneController.CurrSceneName);
+            Assert.NotNull(Play.Shown("BoatSimulation/BoatRoot/imoca_InViewer(Clone)"));
+            Assert.Equal("Rival", Play.Shown("Viewer/ViewerUserController/nickname"));
+
+            play.Do("click Viewer/BtnClose", "wait 2");
+            Assert.Equal("StateInLobby", Game.Instance.FSM.CurrState.GetType().Name);
+        }
     }
 }

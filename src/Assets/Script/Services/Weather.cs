@@ -29,6 +29,7 @@ namespace Natural
         private void Awake()
         {
             weatherParticleSystem = GetComponentInChildren<WeatherParticleSystem>();
+            weatherParticleSystem.Camera = UnityEngine.Camera.main.transform;
             SetSunny();
         }
 
