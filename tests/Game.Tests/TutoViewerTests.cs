@@ -87,14 +87,63 @@ namespace GameTests
             ChangeStateToViewer button = ViewerButtonForCard(play, "000000000000000000000002");
             Assert.True(button.IsEnabled);
             play.Do("click ViewerButton/buttonViewer", "wait 6");
-            System.IO.File.WriteAllText("/tmp/jtuto_dbg.txt", play.Tree());
             Assert.IsType<StateInViewer>(Game.Instance.FSM.CurrState);
             Assert.Equal("BoatSimulation", Game.Instance.SceneController.CurrSceneName);
             Assert.NotNull(Play.Shown("BoatSimulation/BoatRoot/imoca_InViewer(Clone)"));
             Assert.Equal("Rival", Play.Shown("Viewer/ViewerUserController/nickname"));
+            // the server's weather (65% cloud cover) under the cloudy sky
+            Assert.Equal(Natural.Weather.WEATHER.CLOUDY, Object.FindObjectOfType<Natural.Weather>().currentWeather);
+            Assert.Equal(225f, Helper.SceneIndex.boat.eulerAngles.y, 1);
 
             play.Do("click Viewer/BtnClose", "wait 2");
             Assert.Equal("StateInLobby", Game.Instance.FSM.CurrState.GetType().Name);
+        }
+
+        [Fact]
+        public void ViewerFiguresOfTheWatchedBoat()
+        {
+            var play = new Play();
+            play.Login();
+            Services.GameSparks.ResponseGetUserCard card = null;
+            Game.Instance.GameSparksManager.GetUserCard(c => card = c, "000000000000000000000002", 1, 1);
+            play.Do("wait 1");
+            var weather = new DataWeather();
+            weather.FromDefault();
+            weather.temperature.value = 16.5f;
+
+            var hud = new GameObject("Hud").AddComponent<ViewerUserController>();
+            hud.Init(new PlayerViewerData(card, 1, 1), weather);
+            Assert.Equal("Rival", Play.Shown("Hud/nickname"));
+            Assert.Equal("2nd", Play.Shown("Hud/rank"));
+            Assert.Equal("44°30'00\"N - 009°15'00\"W", Play.Shown("Hud/position"));
+            Assert.StartsWith("3210.4", Play.Shown("Hud/distanceRemaining"));
+            Assert.Equal("14.2", Play.Shown("Hud/boatSpeed"));
+            Assert.Equal("18.5", Play.Shown("Hud/windSpeed"));
+            Assert.Equal("-120°", Play.Shown("Hud/windAngle"));
+            Assert.Equal("16.5", Play.Shown("Hud/temperature"));
+        }
+
+        [Theory]
+        [InlineData(0.001, 16.5, 0.65, 1)]
+        [InlineData(0.5, 12.0, 0.9, 2)]
+        [InlineData(0.2, -3.0, 0.1, 3)]
+        [InlineData(0.001, 20.0, 0.1, 0)]
+        public void ServerWeatherGivesTheViewerSky(double precip, double temperature, double cloud, int sky)
+        {
+            var json = new System.Collections.Generic.Dictionary<string, object>
+            {
+                { "rc", "ok" },
+                { "weather", new System.Collections.Generic.Dictionary<string, object>
+                    {
+                        { "precipIntensity", new System.Collections.Generic.Dictionary<string, object> { { "time", 1L }, { "value", precip } } },
+                        { "temperature", new System.Collections.Generic.Dictionary<string, object> { { "time", 1L }, { "value", temperature } } },
+                        { "cloudCover", new System.Collections.Generic.Dictionary<string, object> { { "time", 1L }, { "value", cloud } } },
+                    } },
+            };
+            DataWeather weather = new Services.GameSparks.ResponseGetWeather().FromJsonDict(json).weather;
+            // as StateInViewer ranks them: snow over rain over clouds
+            int got = weather.IsSnowy ? 3 : weather.IsRainy ? 2 : weather.IsCloudy ? 1 : 0;
+            Assert.Equal(sky, got);
         }
     }
 }
