@@ -123,6 +123,10 @@ public class DataPlayerDetails
     GSData scriptData = response.ScriptData;
     if (scriptData == null) return;
 
+    // The game's settings kept by the server (folders, help page, versions...): handed on to the game
+    GSData serverSettings = scriptData.GetGSData("serverSettings");
+    if (serverSettings != null) Game.ServerSettings.FromGSData(serverSettings);
+
     Email                   = scriptData.GetString("email") ?? Email;
     country                 = scriptData.GetString("country") ?? Location.Country;
     registered              = scriptData.GetLong("registered") ?? 0;
