@@ -28,6 +28,8 @@ namespace Host
         static void EnterRace(GameObject lobby)
         {
             EnterRaceScreen screen = Singleton<EnterRaceScreen>(Child(lobby, "EnterRaceScreen", null));
+            // the lobby's 3D boat, which the race entry and the challenge show
+            LobbyField(screen, "m_boat3DDisplay", Child(lobby, "BoatPrep3D", "BoatPrep3D", typeof(Boat3DDisplay)).GetComponent<Boat3DDisplay>());
             Field<GameObject>(screen, "m_overallContainer").SetActive(false);
             UIValidator validator = Field<UIValidator>(screen, "m_partnerCodeUIValidator");
             Set(validator, "m_fields", new[] { Field<InputField>(screen, "m_inputfieldPartnerCode") });
@@ -55,6 +57,10 @@ namespace Host
         {
             Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos");
             LobbyCloseButton(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
+            OverlayPopupEnterChallenge challenge = Popup<OverlayPopupEnterChallenge>(popups, "PopupEnterChallenge");
+            LobbyLabelBoxes(challenge.gameObject);
+            LobbyCloseButton(challenge);
+            LobbyCloseButton(Field<OverlayPopupBuyFullpack>(challenge, "fullPackPopup"));
             OverlayPopupGuestBrandingCode guestBranding = Popup<OverlayPopupGuestBrandingCode>(popups, "PopupGuestBranding");
             OnClick(Child(guestBranding.gameObject, "BtnConnection", null, typeof(Button)), guestBranding.OnClickOnConnection);
             LobbyCloseButton(guestBranding);

@@ -23,7 +23,7 @@ namespace GameTests
             var play = InLobby();
             // the entry without a race id is left out
             RaceLauncherButton[] cards = Object.FindObjectsOfType<RaceLauncherButton>();
-            Assert.Equal(2, cards.Length);
+            Assert.Equal(4, cards.Length);
             Assert.Equal("Cherbourg - Brighton", Play.Shown(FirstCard + "/m_RaceTitle"));
             Assert.StartsWith("Start in ", Play.Shown(FirstCard + "/m_mainLabel"));
             Assert.Equal("Subscribe!", Play.Shown(FirstCard + "/m_secondaryLabel"));
@@ -31,13 +31,13 @@ namespace GameTests
             Assert.Equal("1", Play.Shown(FirstCard + "/m_vsrRank"));
             string racing = Host.Commands.Shown(cards[1].transform.Find("m_mainLabel").gameObject);
             Assert.Equal("In race", racing);
-            // only the running race's skippers count
-            Assert.Equal("1 250", Play.Shown("Lobby/RaceGlobalCounter/nbBoatsTotal").Trim());
+            // only the running races' skippers count
+            Assert.Equal("1 415", Play.Shown("Lobby/RaceGlobalCounter/nbBoatsTotal").Trim());
 
             int requests = GameSparks.StandIn.Server.RequestsReceived;
             play.Do("wait 125");
             Assert.True(GameSparks.StandIn.Server.RequestsReceived > requests);
-            Assert.Equal(2, Object.FindObjectsOfType<RaceLauncherButton>().Length);
+            Assert.Equal(4, Object.FindObjectsOfType<RaceLauncherButton>().Length);
         }
 
         [Fact]
@@ -78,6 +78,35 @@ namespace GameTests
             Assert.NotNull(loading);
             Assert.Equal(2, loading.CurrentBoatState.boatState._id.race_id);
             Assert.True(loading.CurrentBoatState.justEntered);
+        }
+
+        [Fact]
+        public void EnterAFreeChallengeAndAPayPerPlayOneGoesThroughTheFullpackOffer()
+        {
+            var play = InLobby();
+            EnterRaceData loading = null;
+            Game.Instance.FSM.SignalOnStateChanged += (from, to) => { if (to is StateInGameLoading && from is StateEnterRace entering) { loading = entering.EnterRaceData; } };
+
+            Input.Click(Card("Night Sprint").transform.Find("m_button").gameObject);
+            play.Do("wait 3");
+            Assert.Equal("Already 45 skippers!", Play.Shown("Popups/PopupEnterChallenge/m_labelNbRegisteredBox/m_labelNbRegistered"));
+            // pay per play: the fullpack offer (after the challenge's page), unpaid, so the challenge is not entered
+            play.Do("click Popups/PopupEnterChallenge/m_btnStart", "wait 2", "click Popups/PopupEnterChallenge/BtnClose", "wait 4");
+            Assert.True(Host.Scenes.Field<OverlayPopupBuyFullpack>(Object.FindObjectOfType<OverlayPopupEnterChallenge>(), "fullPackPopup").IsShown);
+            Assert.IsType<StateEnterRace>(Game.Instance.FSM.CurrState);
+            Assert.Null(loading);
+            play.Do("click Popups/PopupEnterChallenge/fullPackPopup/BtnClose", "wait 1");
+
+            Input.Click(Card("Round the Solent").transform.Find("m_button").gameObject);
+            play.Do("wait 3");
+            Assert.Equal("Round the Solent", Play.Shown("Popups/PopupEnterChallenge/m_labelRaceTitleBox/m_labelRaceTitle"));
+            play.Do("click Popups/PopupEnterChallenge/m_btnStart", "wait 1");
+            Assert.Equal(10, loading.CurrentBoatState.boatState._id.race_id);
+        }
+
+        static RaceLauncherButton Card(string title)
+        {
+            return System.Array.Find(Object.FindObjectsOfType<RaceLauncherButton>(), c => Host.Commands.Shown(c.transform.Find("m_RaceTitle").gameObject) == title);
         }
 
         [Fact]
