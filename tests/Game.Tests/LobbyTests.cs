@@ -141,6 +141,21 @@ namespace GameTests
             Assert.Equal("21 / 415", Play.Shown("Popups/PopupLegHistory/multiLegBubble/raceRanking"));
         }
 
+        [Fact]
+        public void AnEventOfTheInGameSettingsLeadsToItsRace()
+        {
+            var play = InLobby();
+            play.Do("click Popups/BtnIngameSettingsEvents", "wait 2");
+            const string firstEvent = "Popups/IngameSettingsEvents/m_eventsContentContainer/Event";
+            Assert.Equal("Channel Sprint", Play.Shown(firstEvent + "/m_labelTitle"));
+            Assert.Equal(4, Object.FindObjectsOfType<IngameSettingsEventDisplayer>().Length);
+
+            play.Do("click " + firstEvent + "/BtnAccess", "wait 10");
+            Assert.IsType<StateEnterRace>(Game.Instance.FSM.CurrState);
+            Assert.Equal(2, Game.Instance.FSM.CurrState.RaceInfos.raceId);
+            Assert.Equal("Channel Sprint", Play.Shown(Enter + "/m_labelRaceNameBox/m_labelRaceName"));
+        }
+
         static string Commands(GameObject go) { return Host.Commands.Shown(go); }
     }
 }

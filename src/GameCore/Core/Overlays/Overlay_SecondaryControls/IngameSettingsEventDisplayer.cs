@@ -22,6 +22,10 @@ public class IngameSettingsEventDisplayer : MonoBehaviour
 
         set
         {
+            m_raceInfos = value ?? new RaceLegInfos();
+            m_labelTitle.text = m_raceInfos.raceName;
+            m_labelInfos.text = m_raceInfos.legName;
+            EventImage.OnImageURL(m_raceInfos.raceId > 0 ? m_raceInfos.RaceImageUrl : null);
         }
     }
 

@@ -13,8 +13,11 @@ public class StateLoginIn : State
     bool m_shouldGoToNextState;
     bool m_hasPopupWelcomeBeenShown;
 
+    int m_pushedRaceId;     // the race to go to once logged in (an event of the in-game settings)
+
     public override void Begin(object arg = null)
     {
+        m_pushedRaceId = arg is int ? (int)arg : 0;
         if (!Singleton<DisconnectedScreen>.Instance.CheckNetwork())
         {
             return;
@@ -338,6 +341,6 @@ public class StateLoginIn : State
         {
             return;
         }
-        Game.Instance.FSM.ChangeState("StateInLobby");
+        Game.Instance.FSM.ChangeState("StateInLobby", m_pushedRaceId > 0 ? new StateInLobby.PushedEnterRace { RaceId = m_pushedRaceId, LegNum = 1 } : null);
     }
 }
