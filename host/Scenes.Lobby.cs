@@ -21,7 +21,7 @@ namespace Host
                 history.GetComponent<ButtonScaleOnMouse>().AddClickListener(history.GetComponent<LegHistoryButton>().OnClick);
                 EnterRace(lobby);
             });
-            Engine.RegisterScene("Maintenance", () => { Obj("Maintenance", null); });
+            Engine.RegisterScene("Maintenance", () => { Obj("Maintenance", null, typeof(MaintenanceLocalizedText)); });
         }
 
         /// <summary>The screen entering a race: its details, the partner code form, then the gift and the boat preparation; hidden until a race is picked.</summary>
