@@ -39,7 +39,9 @@ namespace GameSparks.StandIn
             s_nextMessage = 0;
             s_eventsReceived.Clear();
             RequestsReceived = 0;
+            NetworkDown = false;
             GS.ResetState();
+            UnityEngine.Networking.WebFetch.InProcess = Callback;
         }
 
         /// <summary>Pushes a ScriptMessage to the connected player: extCode and its data as JSON.</summary>
@@ -54,6 +56,17 @@ namespace GameSparks.StandIn
                 { "data", GSJson.Parse(dataJson) },
             };
             Push(message);
+        }
+
+        /// <summary>True while the network between the game and the server is down (SetNetwork).</summary>
+        public static bool NetworkDown { get; private set; }
+
+        /// <summary>Takes the network down (the connection drops, the session with it) or brings it back (the game's connection comes up again, without a session).</summary>
+        public static void SetNetwork(bool up)
+        {
+            NetworkDown = !up;
+            if (up) { GS.NetworkBack(); }
+            else { GS.NetworkLost(); s_session = null; }
         }
 
         /// <summary>Ends the player's session and tells the game so.</summary>
@@ -117,6 +130,13 @@ namespace GameSparks.StandIn
                     return ChangeUserDetails(request);
                 case "PushRegistrationRequest":
                     return RegisterPush(Text(request, "pushId"));
+                case "GooglePlayBuyGoodsRequest":
+                    // the store's receipt is checked before the goods are given
+                    if (!UnityEngine.Purchasing.StandInStore.IsGenuine(Text(request, "signedData"), Text(request, "signature")))
+                    {
+                        return Error("verificationError", "INVALID_RECEIPT");
+                    }
+                    break;
             }
             return ReadData(type) as Dictionary<string, object> ?? Error("error", "unknown request " + type);
         }
