@@ -77,7 +77,7 @@ namespace GameTests
             play.Do("click " + Enter + "/m_prepareBoatButton", "wait 0.5");
             Assert.NotNull(loading);
             Assert.Equal(2, loading.CurrentBoatState.boatState._id.race_id);
-            Assert.True(loading.CurrentBoatState.justEntered);
+            Assert.Equal(StateInRace.waiting, loading.CurrentBoatState.boatState.state);
         }
 
         [Fact]
