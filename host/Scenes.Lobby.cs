@@ -21,13 +21,15 @@ namespace Host
                 history.GetComponent<ButtonScaleOnMouse>().AddClickListener(history.GetComponent<LegHistoryButton>().OnClick);
                 EnterRace(lobby);
             });
-            Engine.RegisterScene("Maintenance", () => { Obj("Maintenance", null); });
+            Engine.RegisterScene("Maintenance", () => { Obj("Maintenance", null, typeof(MaintenanceLocalizedText)); });
         }
 
         /// <summary>The screen entering a race: its details, the partner code form, then the gift and the boat preparation; hidden until a race is picked.</summary>
         static void EnterRace(GameObject lobby)
         {
             EnterRaceScreen screen = Singleton<EnterRaceScreen>(Child(lobby, "EnterRaceScreen", null));
+            // the lobby's 3D boat, which the race entry and the challenge show
+            LobbyField(screen, "m_boat3DDisplay", Child(lobby, "BoatPrep3D", "BoatPrep3D", typeof(Boat3DDisplay)).GetComponent<Boat3DDisplay>());
             Field<GameObject>(screen, "m_overallContainer").SetActive(false);
             UIValidator validator = Field<UIValidator>(screen, "m_partnerCodeUIValidator");
             Set(validator, "m_fields", new[] { Field<InputField>(screen, "m_inputfieldPartnerCode") });
@@ -53,8 +55,21 @@ namespace Host
 
         static void PopupsLobby(GameObject popups)
         {
+            // the events of the in-game settings: a page opened by its button, its first event the one its list copies
+            GameObject events = Child(popups, "IngameSettingsEvents", null, typeof(IngameSettingsEventsManager));
+            GameObject eventList = Field<Transform>(events.GetComponent<IngameSettingsEventsManager>(), "m_eventsContentContainer").gameObject;
+            IngameSettingsEventDisplayer firstEvent = Child(eventList, "Event", null, typeof(IngameSettingsEventDisplayer)).GetComponent<IngameSettingsEventDisplayer>();
+            OnClick(Child(firstEvent.gameObject, "BtnAccess", null, typeof(Button)), firstEvent.Access);
+            OnClick(Child(events, "BtnClose", null, typeof(Button)), () => events.SetActive(false));
+            events.SetActive(false);
+            OnClick(Child(popups, "BtnIngameSettingsEvents", null, typeof(Button)), () => events.SetActive(true));
+
             Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos");
             LobbyCloseButton(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
+            OverlayPopupEnterChallenge challenge = Popup<OverlayPopupEnterChallenge>(popups, "PopupEnterChallenge");
+            LobbyLabelBoxes(challenge.gameObject);
+            LobbyCloseButton(challenge);
+            LobbyCloseButton(Field<OverlayPopupBuyFullpack>(challenge, "fullPackPopup"));
             OverlayPopupGuestBrandingCode guestBranding = Popup<OverlayPopupGuestBrandingCode>(popups, "PopupGuestBranding");
             OnClick(Child(guestBranding.gameObject, "BtnConnection", null, typeof(Button)), guestBranding.OnClickOnConnection);
             LobbyCloseButton(guestBranding);
