@@ -1,5 +1,6 @@
 // The host's typed commands: tree, click PATH, type PATH TEXT, wait SECONDS, quit.
 using System;
+using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -68,12 +69,27 @@ namespace Host
             return "";
         }
 
-        /// <summary>Finds an active object by its path from a root (Root/Child/...), or by its name alone.</summary>
+        /// <summary>Finds an active object by its path from a root (Root/Child/...); "Name#2" is the second active
+        /// child of that name (copies of a prefab share their name).</summary>
         public static GameObject Resolve(string path)
         {
-            GameObject go = GameObject.Find(path);
-            if (go == null && !path.Contains("/")) { go = GameObject.Find(path); }
-            return go;
+            Transform found = null;
+            foreach (string part in path.Trim('/').Split('/'))
+            {
+                string name = part;
+                int index = 1, hash = part.LastIndexOf('#');
+                if (hash > 0 && int.TryParse(part.Substring(hash + 1), out index)) { name = part.Substring(0, hash); }
+                int seen = 0;
+                Transform next = null;
+                IEnumerable candidates = found == null ? (IEnumerable)Engine.Roots().Select(g => g.transform) : found;
+                foreach (Transform t in candidates)
+                {
+                    if (t.name == name && t.gameObject.activeSelf && ++seen == index) { next = t; break; }
+                }
+                if (next == null) { return null; }
+                found = next;
+            }
+            return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
         }
 
         void Click(string path)
