@@ -9,6 +9,7 @@ namespace Host
         {
             Account(Popup<OverlayPopupAccount>(popups, "PopupAccount"));
             Settings(Popup<OverlayPopupSettings>(popups, "PopupSettings"));
+            AccountChanges(popups);
             Singleton<SoundsManager>(Child(popups, "SoundsManager", null));
 
             // the menu's account buttons (the lobby's top bar holds them; they live with the popups until it does)
@@ -58,6 +59,55 @@ namespace Host
                 choices[i].settingToggle = Child(root, names[i], null, typeof(ToggleScaleWithLabel)).GetComponent<ToggleScaleWithLabel>();
             }
             return choices;
+        }
+
+        /// <summary>The account's changes: e-mail (then its confirmation), password, user name, account removal; each form's validate button, enabled by its validator.</summary>
+        static void AccountChanges(GameObject popups)
+        {
+            OverlayPopupChangeEmail email = Popup<OverlayPopupChangeEmail>(popups, "PopupChangeEmail");
+            Validated(email, "m_validator", email.OnBtnValidate, "m_inputEmail", "m_inputPassword");
+            OverlayPopupChangeEmailConfirm confirm = Popup<OverlayPopupChangeEmailConfirm>(popups, "PopupChangeEmailConfirm");
+            Object.DestroyImmediate(Field<OverlayPopupChangeEmailConfirm>(email, "m_popupChangeEmailConfirm").gameObject);
+            Set(email, "m_popupChangeEmailConfirm", confirm);
+
+            OverlayPopupChangePassword password = Popup<OverlayPopupChangePassword>(popups, "PopupChangePassword");
+            Object.DestroyImmediate(Field<AllFieldsFilledValidator>(password, "m_validator").gameObject);
+            Set(password, "m_validator", Child(password.gameObject, "m_validator", null, typeof(ChangePasswordValidator)).GetComponent<ChangePasswordValidator>());
+            ChangePasswordValidator passwordValidator = Validated(password, "m_validator", password.OnBtnValidate, "m_inputCurrentPassword", "m_inputNewPassword", "m_inputPasswordConfirmation") as ChangePasswordValidator;
+            Set(passwordValidator, "m_newPassword", Field<UnityEngine.UI.InputField>(password, "m_inputNewPassword"));
+            Set(passwordValidator, "m_passwordConfirmation", Field<UnityEngine.UI.InputField>(password, "m_inputPasswordConfirmation"));
+
+            OverlayPopupChangeUserName userName = Popup<OverlayPopupChangeUserName>(popups, "PopupChangeUserName");
+            Validated(userName, "m_validator", userName.OnBtnValidate, "m_inputNewUserName");
+
+            OverlayPopupDeleteAccount delete = Popup<OverlayPopupDeleteAccount>(popups, "PopupDeleteAccount");
+            Validated(delete, "m_validator", delete.OnBtnValidate, "m_inputPassword");
+            OverlayPopupAccount account = popups.transform.Find("PopupAccount").GetComponent<OverlayPopupAccount>();
+            Object.DestroyImmediate(Field<OverlayPopupAccount>(delete, "m_popupAccount").gameObject);
+            Set(delete, "m_popupAccount", account);
+
+            // the account popup's buttons that open them
+            GameObject changeUserName = Field<GameObject>(account, "m_ButtonChangeUserName");
+            changeUserName.AddComponent<UnityEngine.UI.Button>();
+            Set(changeUserName.AddComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupChangeUserName");
+            GameObject container = Field<GameObject>(account, "m_container");
+            foreach (string tag in new[] { "PopupChangeEmail", "PopupChangePassword", "PopupDeleteAccount" })
+            {
+                Set(Child(container, "Btn" + tag.Substring(5), null, typeof(UnityEngine.UI.Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", tag);
+            }
+        }
+
+        /// <summary>A form's validator: the fields it checks, and its validate button (enabled once they are filled) sending the form.</summary>
+        static AllFieldsFilledValidator Validated(OverlayPopupBase popup, string validatorField, UnityEngine.Events.UnityAction send, params string[] fields)
+        {
+            AllFieldsFilledValidator validator = Field<AllFieldsFilledValidator>(popup, validatorField);
+            var inputs = new UnityEngine.UI.InputField[fields.Length];
+            for (int i = 0; i < fields.Length; i++) { inputs[i] = Field<UnityEngine.UI.InputField>(popup, fields[i]); }
+            Set(validator, "m_fields", inputs);
+            Set(validator, "m_fieldsToClearOnEnable", inputs);
+            Field<UnityEngine.Events.UnityEvent>(Field<ButtonScaleOnMouse>(validator, "m_btnValidation"), "m_onClickListener").AddListener(send);
+            OnClick(Child(Field<GameObject>(popup, "m_container"), "BtnClose", null, typeof(UnityEngine.UI.Button)), popup.Close);
+            return validator;
         }
     }
 }

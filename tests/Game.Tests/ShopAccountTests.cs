@@ -126,5 +126,22 @@ namespace GameTests
             Assert.Equal("FR", Game.Instance.Localizator.CurrentLanguage.ToUpper());
             Assert.Contains(log, m => m.Contains("FR") && m.Contains("sent to server"));
         }
+
+        [Fact]
+        public void ChangePasswordOnceTheConfirmationMatches()
+        {
+            const string Form = "Popups/PopupChangePassword";
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            Later();
+            play.Do("click " + Account + "/m_container/BtnChangePassword", "wait 2",
+                "type " + Form + "/m_inputCurrentPassword sailfast", "type " + Form + "/m_inputNewPassword seabreeze",
+                "type " + Form + "/m_inputPasswordConfirmation seabreez", "wait 1");
+            Assert.False(Commands.Resolve(Form + "/m_validator/m_btnValidation").GetComponent<ButtonScaleOnMouse>().IsEnabled);
+
+            play.Do("type " + Form + "/m_inputPasswordConfirmation seabreeze", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1");
+            Assert.Contains("changed successfully", Play.Shown(Form + "/m_log"));
+        }
     }
 }
