@@ -143,5 +143,48 @@ namespace GameTests
             play.Do("type " + Form + "/m_inputPasswordConfirmation seabreeze", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1");
             Assert.Contains("changed successfully", Play.Shown(Form + "/m_log"));
         }
+
+        [Fact]
+        public void ChangeEmailAsksToConfirmThenResendsOrCancels()
+        {
+            const string Form = "Popups/PopupChangeEmail";
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            Later();
+            play.Do("click " + Account + "/m_container/BtnChangeEmail", "wait 2",
+                "type " + Form + "/m_inputEmail Anne.Marin@example.com", "type " + Form + "/m_inputPassword wrongpass", "wait 1",
+                "click " + Form + "/m_validator/m_btnValidation", "wait 2");
+            Assert.Equal("Wrong e-mail or password", Play.Shown(Form + "/m_errorLog"));
+
+            play.Do("type " + Form + "/m_inputPassword sailfast", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 2");
+            var confirm = Commands.Resolve("Popups/PopupChangeEmailConfirm").GetComponent<OverlayPopupChangeEmailConfirm>();
+            Assert.True(confirm.IsShown);
+            Assert.Equal("anne.marin@example.com", GameSparks.StandIn.Server.Mails[GameSparks.StandIn.Server.Mails.Count - 1].Key);
+
+            play.Do("click Popups/PopupChangeEmailConfirm/m_resendChangeEmail", "wait 2");
+            Assert.StartsWith("An e-mail was sent", Play.Shown("Popups/PopupChangeEmailConfirm/m_errorLog"));
+            play.Do("click Popups/PopupChangeEmailConfirm/m_cancelChangeEmail", "wait 2");
+            Assert.False(confirm.IsShown);
+        }
+
+        [Fact]
+        public void ChangeUserNameOfThreeToTwentyCharactersAfterConfirming()
+        {
+            const string Form = "Popups/PopupChangeUserName";
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            Later();
+            play.Do("click " + Account + "/m_ButtonChangeUserName", "wait 2",
+                "type " + Form + "/m_inputNewUserName AVeryLongSkipperNameIndeed", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1");
+            Assert.Contains("at least 3 characters and 20 at the most", Play.Shown(Form + "/m_log"));
+
+            Later();
+            play.Do("type " + Form + "/m_inputNewUserName SeaSkipper", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1",
+                "click Popups/PopupInfoGeneric/m_buttonOk", "wait 2");
+            Assert.Equal("SeaSkipper", Game.Instance.PlayerDetails.Name);
+            Assert.Contains("changed successfully", Play.Shown(Form + "/m_log"));
+        }
     }
 }
