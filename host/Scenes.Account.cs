@@ -10,6 +10,7 @@ namespace Host
             Account(Popup<OverlayPopupAccount>(popups, "PopupAccount"));
             Settings(Popup<OverlayPopupSettings>(popups, "PopupSettings"));
             AccountChanges(popups);
+            Poll(Popup<OverlayPopupPoll>(popups, "PopupSondage"));
             Singleton<SoundsManager>(Child(popups, "SoundsManager", null));
 
             // the menu's account buttons (the lobby's top bar holds them; they live with the popups until it does)
@@ -108,6 +109,25 @@ namespace Host
             Field<UnityEngine.Events.UnityEvent>(Field<ButtonScaleOnMouse>(validator, "m_btnValidation"), "m_onClickListener").AddListener(send);
             OnClick(Child(Field<GameObject>(popup, "m_container"), "BtnClose", null, typeof(UnityEngine.UI.Button)), popup.Close);
             return validator;
+        }
+
+        /// <summary>The survey: its three parts hold their answers' toggles, each reporting its tap to the survey; the next button.</summary>
+        static void Poll(OverlayPopupPoll poll)
+        {
+            string[][] parts = { new[] { "firstPart", "fp_toggle1", "fp_toggle2", "fp_toggle3", "fp_toggle4" },
+                                 new[] { "secondPart", "sp_toggle1", "sp_toggle2", "sp_toggle3" },
+                                 new[] { "thirdPart", "tp_toggle1", "tp_toggle2", "tp_toggle3" } };
+            foreach (string[] part in parts)
+            {
+                GameObject root = Field<GameObject>(poll, part[0]);
+                for (int i = 1; i < part.Length; i++)
+                {
+                    ToggleScaleWithIcon toggle = Field<ToggleScaleWithIcon>(poll, part[i]);
+                    toggle.transform.SetParent(root.transform, false);
+                    Field<ToggleScaleWithLabelClickEventWithObj>(toggle, "m_toggleEventListenerObj").AddListener(poll.ToggleClick);
+                }
+            }
+            Field<UnityEngine.Events.UnityEvent>(Field<ButtonScaleOnMouse>(poll, "nextButton"), "m_onClickListener").AddListener(poll.ClickNextButton);
         }
     }
 }

@@ -186,5 +186,25 @@ namespace GameTests
             Assert.Equal("SeaSkipper", Game.Instance.PlayerDetails.Name);
             Assert.Contains("changed successfully", Play.Shown(Form + "/m_log"));
         }
+
+        [Fact]
+        public void SurveyAnswersAreSentAndTheSurveyIsAnswered()
+        {
+            const string Poll = "Popups/PopupSondage";
+            var play = new Play();
+            play.Login();
+            LobbyPopupManager.Instance.OpenPopupByTag("PopupSondage"); // as a race opens it
+            play.Do("wait 2", "click " + Poll + "/nextButton", "wait 1");
+            Assert.NotNull(Play.Shown(Poll + "/firstPart")); // no answer yet: the next button waits
+
+            play.Do("click " + Poll + "/firstPart/fp_toggle2", "click " + Poll + "/nextButton", "wait 1");
+            Assert.Null(Play.Shown(Poll + "/firstPart"));
+            play.Do("click " + Poll + "/secondPart/sp_toggle2", "click " + Poll + "/nextButton", "wait 2");
+            Assert.True(Game.Instance.PlayerDetails.isSurveyAnswered);
+            var sent = UnityEngine.MonoBehaviour.DevToDev.Analytics.Events.FindLast(e => e.Key == "Survey").Value;
+            Assert.Equal(1, System.Convert.ToInt32(sent["practice_sail"]));
+            Assert.Equal(1, System.Convert.ToInt32(sent["equipment_rent"]));
+            Assert.Equal(0, System.Convert.ToInt32(sent["equipment_own"]));
+        }
     }
 }
