@@ -1,5 +1,6 @@
 // The Unity project's content for the lobby (race list, race details, entering a race, schedule, history, preparation, skins, free packs) and the maintenance screen, as the host registers it.
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -7,10 +8,89 @@ namespace Host
     {
         static void RegisterLobby()
         {
+            // a race card of the list, as the prefab holds it (its sponsor sits in the card's horizontal layout)
+            Engine.RegisterPrefab("Prefabs/Lobby/RaceLauncherButton", () => Obj("RaceLauncherButton", null, typeof(HorizontalLayoutGroup), typeof(RaceLauncherButton)));
+            Engine.RegisterScene("Lobby", () =>
+            {
+                GameObject lobby = Obj("Lobby", null);
+                GameObject list = Child(lobby, "RaceList", null, typeof(RaceListView));
+                LobbyField(list.GetComponent<RaceListView>(), "raceLauncherPrefab", Resources.Load<GameObject>("Prefabs/Lobby/RaceLauncherButton"));
+                Child(lobby, "RaceGlobalCounter", null, typeof(RaceGlobalCounter));
+                Set(Child(lobby, "BtnSchedule", null, typeof(Button), typeof(BtnSchedule)).GetComponent<BtnSchedule>(), "popupTag", "PopupSchedule");
+                GameObject history = Child(lobby, "BtnLegHistory", null, typeof(CanvasGroup), typeof(ButtonScaleOnMouse), typeof(LegHistoryButton));
+                history.GetComponent<ButtonScaleOnMouse>().AddClickListener(history.GetComponent<LegHistoryButton>().OnClick);
+                EnterRace(lobby);
+            });
+            Engine.RegisterScene("Maintenance", () => { Obj("Maintenance", null); });
+        }
+
+        /// <summary>The screen entering a race: its details, the partner code form, then the gift and the boat preparation; hidden until a race is picked.</summary>
+        static void EnterRace(GameObject lobby)
+        {
+            EnterRaceScreen screen = Singleton<EnterRaceScreen>(Child(lobby, "EnterRaceScreen", null));
+            Field<GameObject>(screen, "m_overallContainer").SetActive(false);
+            UIValidator validator = Field<UIValidator>(screen, "m_partnerCodeUIValidator");
+            Set(validator, "m_fields", new[] { Field<InputField>(screen, "m_inputfieldPartnerCode") });
+            LobbyLabelBoxes(screen.gameObject);
+        }
+
+        /// <summary>A popup's close button.</summary>
+        static void LobbyCloseButton(OverlayPopupBase popup)
+        {
+            OnClick(Child(popup.gameObject, "BtnClose", null, typeof(Button)), popup.Close);
+        }
+
+        /// <summary>Each label of an object in its own box, which the game shows or hides with the label.</summary>
+        static void LobbyLabelBoxes(GameObject owner)
+        {
+            foreach (Text label in owner.GetComponentsInChildren<Text>(true))
+            {
+                if (label.transform.parent != owner.transform) { continue; }
+                GameObject box = Child(owner, label.name + "Box", null);
+                label.transform.SetParent(box.transform, false);
+            }
         }
 
         static void PopupsLobby(GameObject popups)
         {
+            Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos");
+            LobbyCloseButton(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
+            OverlayPopupGuestBrandingCode guestBranding = Popup<OverlayPopupGuestBrandingCode>(popups, "PopupGuestBranding");
+            OnClick(Child(guestBranding.gameObject, "BtnConnection", null, typeof(Button)), guestBranding.OnClickOnConnection);
+            LobbyCloseButton(guestBranding);
+
+            // the schedule: its list holds a title and a row, the first of each, copied for the others
+            OverlayPopupLegSchedule schedule = Popup<OverlayPopupLegSchedule>(popups, "PopupSchedule");
+            GameObject scheduleList = Field<RectTransform>(schedule, "listRoot").gameObject;
+            LobbyField(schedule, "raceScheduleTitlePrefab", Child(scheduleList, "RaceScheduleTitle", null, typeof(RaceHistoryTitle)));
+            GameObject scheduleRow = Child(scheduleList, "RaceSchedule", null, typeof(RaceScheduleDisplay));
+            LobbyField(scheduleRow.GetComponent<RaceScheduleDisplay>(), "VSRrank", Child(Child(scheduleRow, "VSR", null), "VSRrank", null, typeof(Text)).GetComponent<Text>());
+            LobbyField(schedule, "raceSchedulePrefab", scheduleRow);
+            Field<ButtonScaleOnMouse>(schedule, "prevPage").AddClickListener(schedule.OnPagePrevious);
+            Field<ButtonScaleOnMouse>(schedule, "nextPage").AddClickListener(schedule.OnPageNext);
+
+            // the history: the same list, each row with its multi-leg button and its full ranking button
+            OverlayPopupLegHistory history = Popup<OverlayPopupLegHistory>(popups, "PopupLegHistory");
+            GameObject historyList = Field<RectTransform>(history, "listRoot").gameObject;
+            LobbyField(history, "raceHistoryTitlePrefab", Child(historyList, "RaceHistoryTitle", null, typeof(RaceHistoryTitle)));
+            GameObject historyRow = Child(historyList, "RaceHistory", null, typeof(RaceHistoryDisplay));
+            RaceHistoryDisplay row = historyRow.GetComponent<RaceHistoryDisplay>();
+            LobbyField(row, "priceLevel", Child(Child(historyRow, "Price", null), "priceLevel", null, typeof(Text)).GetComponent<Text>());
+            LobbyField(row, "multiLegButton", Child(historyRow, "multiLegButton", null, typeof(ToggleScaleWithIcon)));
+            row.multiLegButton.GetComponent<ToggleScaleWithIcon>().AddClickListener(() => history.OnClickOnMultiLegButton(row));
+            OnClick(Child(historyRow, "BtnFullRanking", null, typeof(Button)), () => history.OnShowFullRanking(row));
+            LobbyField(history, "raceHistoryPrefab", historyRow);
+            Field<ButtonScaleOnMouse>(history, "prevPage").AddClickListener(history.OnPagePrevious);
+            Field<ButtonScaleOnMouse>(history, "nextPage").AddClickListener(history.OnPageNext);
+            Field<MultiLegBubble>(history, "multiLegBubble").gameObject.SetActive(false);
+        }
+
+        /// <summary>A field that the scene points at an object placed elsewhere (a list's first item, a label in its box), in place of the blank child the stand-in gave it.</summary>
+        static void LobbyField(Component target, string field, Object value)
+        {
+            Object blank = Field<Object>(target, field);
+            Object.DestroyImmediate(blank is Component c ? c.gameObject : blank);
+            Set(target, field, value);
         }
     }
 }
