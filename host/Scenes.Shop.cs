@@ -37,6 +37,22 @@ namespace Host
             OnToggled(Field<ToggleScaleWithLabel>(shop, "creditsToggle"), shop.OpenCreditsTab);
             OnToggled(Field<ToggleScaleWithLabel>(shop, "cardsToggle"), shop.OpenCardTab);
             OnToggled(Field<ToggleScaleWithLabel>(shop, "m_subscriptionToggle"), shop.OpenSubscriptionsTab);
+
+            // the popup's content shows with it; the purchases' confirmations are popups of their own
+            Inside(shop, "creditsToggle", "cardsToggle", "m_subscriptionToggle", "m_cardsPanel", "m_overlayPopupManager", "m_creditsAmountPermanent",
+                "m_creditsAmountRaceOnly", "m_creditsPlusImageContainer", "m_anim", "m_scrollRect", "displayersRoot", "shopRoot", "fullPackPanel",
+                "m_innerBlocker", "m_restorationContainer", "m_restorationButton", "m_subsLegalLabel");
+            Inside(Confirmation<OverlayPopupCreditsPurchaseConfirm>(filler, "m_creditsPurchaseConfirm", popups), "m_mainLabel");
+            Inside(Confirmation<OverlayPopupSubscriptionPurchaseConfirm>(filler, "m_subscriptionPurchaseConfirm", popups), "m_purchaseTextGameObject", "m_upgradeTextGameObject");
+            Inside(Confirmation<OverlayPopupBase>(filler, "m_fullpackPurchaseConfirm", popups));
+        }
+
+        /// <summary>A confirmation popup that a shop part holds, placed with the other popups.</summary>
+        static T Confirmation<T>(Component holder, string field, GameObject popups) where T : OverlayPopupBase
+        {
+            T popup = Field<T>(holder, field);
+            popup.transform.SetParent(popups.transform, false);
+            return popup;
         }
 
         /// <summary>A tab toggle's persistent listener.</summary>

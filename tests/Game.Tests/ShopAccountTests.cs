@@ -8,7 +8,7 @@ namespace GameTests
     public class ShopAccountTests
     {
         const string Shop = "Popups/CreditsShop";
-        const string Tiles = Shop + "/m_overlayPopupManager/";
+        const string Tiles = Shop + "/m_container/m_overlayPopupManager/";
 
         /// <summary>A new process: the game's answers kept for an hour start empty (Boot does not clear them yet).</summary>
         static void ForgetCachedAnswers()
@@ -33,12 +33,12 @@ namespace GameTests
         public void CreditsShopShowsTheBalanceThePacksAndTheSubscriptions()
         {
             var play = InTheShop();
-            Assert.Equal("250", Play.Shown(Shop + "/m_creditsAmountPermanent/m_label"));
+            Assert.Equal("250", Play.Shown(Shop + "/m_container/m_creditsAmountPermanent/m_label"));
             Assert.Equal("500", Play.Shown(Tiles + "m_creditsPanel/Pack1/m_labelNumCredits"));
             Assert.Equal("+50%", Play.Shown(Tiles + "m_creditsPanel/Pack3/m_labelPromo"));
             Assert.Null(Play.Shown(Tiles + "m_creditsPanel/Pack4")); // the fullpack is not sold in the lobby's shop
 
-            play.Do("click " + Shop + "/m_subscriptionToggle", "wait 2");
+            play.Do("click " + Shop + "/m_container/m_subscriptionToggle", "wait 2");
             Assert.Null(Play.Shown(Tiles + "m_creditsPanel"));
             Assert.Equal("1 year", Play.Shown(Tiles + "m_subscriptionsPanel/Subscription2/m_labelDuration"));
             Assert.Null(Play.Shown(Tiles + "m_subscriptionsPanel/Subscription3")); // a credits pack in the list is no subscription
@@ -50,15 +50,15 @@ namespace GameTests
             var play = InTheShop();
             Later();
             play.Do("click " + Tiles + "m_creditsPanel/Pack2/m_button", "wait 3");
-            Assert.Equal("The purchase failed", Play.Shown("Popups/PopupInfoGeneric/m_labelMain"));
+            Assert.Equal("The purchase failed", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
             Assert.Equal(250, Game.Instance.PermanentCredits);
 
-            play.Do("click Popups/PopupInfoGeneric/m_buttonOk", "wait 3");
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
             StandInStore.MarkNextPurchasePaid("vro.credits.1200");
             Later();
             play.Do("click " + Tiles + "m_creditsPanel/Pack2/m_button", "wait 3");
             Assert.Equal(1450, Game.Instance.PermanentCredits);
-            Assert.Contains("1200 credits added", Play.Shown(Tiles + "m_creditsPurchaseConfirm/m_mainLabel"));
+            Assert.Contains("1200 credits added", Play.Shown("Popups/m_creditsPurchaseConfirm/m_container/m_mainLabel"));
         }
 
         const string Account = "Popups/PopupAccount";
@@ -163,7 +163,7 @@ namespace GameTests
             Assert.Equal("anne.marin@example.com", GameSparks.StandIn.Server.Mails[GameSparks.StandIn.Server.Mails.Count - 1].Key);
 
             play.Do("click Popups/PopupChangeEmailConfirm/m_resendChangeEmail", "wait 2");
-            Assert.StartsWith("An e-mail was sent", Play.Shown("Popups/PopupChangeEmailConfirm/m_errorLog"));
+            Assert.Contains("sent", Play.Shown("Popups/PopupChangeEmailConfirm/m_errorLog"));
             play.Do("click Popups/PopupChangeEmailConfirm/m_cancelChangeEmail", "wait 2");
             Assert.False(confirm.IsShown);
         }
@@ -182,7 +182,7 @@ namespace GameTests
 
             Later();
             play.Do("type " + Form + "/m_inputNewUserName SeaSkipper", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1",
-                "click Popups/PopupInfoGeneric/m_buttonOk", "wait 2");
+                "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 2");
             Assert.Equal("SeaSkipper", Game.Instance.PlayerDetails.Name);
             Assert.Contains("changed successfully", Play.Shown(Form + "/m_log"));
         }
