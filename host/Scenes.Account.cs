@@ -29,6 +29,11 @@ namespace Host
             Set(local, "m_dropdownYachtClub", yachtClub);
             Set(yachtClub, "m_dropdownsLocal", local);
             OnClick(Child(Field<GameObject>(account, "m_container"), "BtnClose", null, typeof(UnityEngine.UI.Button)), account.Close);
+            // the user name's button stands in its row, which the popup shows or hides
+            Field<GameObject>(account, "m_ButtonChangeUserName").transform.SetParent(Child(Field<GameObject>(account, "m_container"), "UserNameRow", null).transform, false);
+            Inside(account, "m_btnDisconnect", "m_labelEmail", "m_labelFirstName", "m_labelLastName", "m_dropdownGender", "m_dropdownsBirthdate",
+                "m_dropdownsLocal", "m_dropdownYachtClub", "m_toggleRacesInfos", "m_togglePartners", "m_labelUserName", "m_ChangeUsernameSuccessSignal",
+                "m_avatarImage", "m_avatarLabel", "m_buttonRestorePurchases", "m_containerRestorePurchases", "m_scollbehavior");
         }
 
         /// <summary>The settings popup: a toggle per choice (quality, units, music, sound), the language toggle's template, a close button.</summary>
@@ -47,6 +52,7 @@ namespace Host
             template.transform.SetParent(templates.transform, false);
             templates.SetActive(false);
             OnClick(Child(container, "BtnClose", null, typeof(UnityEngine.UI.Button)), settings.Close);
+            Inside(settings, "langSettingsRoot", "langSettingsScrollRoot", "langSettingsScrollContent");
         }
 
         /// <summary>One toggle per value (its index, as the settings read them), under a group.</summary>
@@ -70,6 +76,8 @@ namespace Host
             OverlayPopupChangeEmailConfirm confirm = Popup<OverlayPopupChangeEmailConfirm>(popups, "PopupChangeEmailConfirm");
             Object.DestroyImmediate(Field<OverlayPopupChangeEmailConfirm>(email, "m_popupChangeEmailConfirm").gameObject);
             Set(email, "m_popupChangeEmailConfirm", confirm);
+            Inside(email, "m_inputEmail", "m_inputPassword", "m_errorLog", "m_validator");
+            Inside(confirm, "m_mainBodyText", "m_errorLog", "m_cancelChangeEmail", "m_resendChangeEmail");
 
             OverlayPopupChangePassword password = Popup<OverlayPopupChangePassword>(popups, "PopupChangePassword");
             Object.DestroyImmediate(Field<AllFieldsFilledValidator>(password, "m_validator").gameObject);
@@ -77,15 +85,18 @@ namespace Host
             ChangePasswordValidator passwordValidator = Validated(password, "m_validator", password.OnBtnValidate, "m_inputCurrentPassword", "m_inputNewPassword", "m_inputPasswordConfirmation") as ChangePasswordValidator;
             Set(passwordValidator, "m_newPassword", Field<UnityEngine.UI.InputField>(password, "m_inputNewPassword"));
             Set(passwordValidator, "m_passwordConfirmation", Field<UnityEngine.UI.InputField>(password, "m_inputPasswordConfirmation"));
+            Inside(password, "m_inputCurrentPassword", "m_inputNewPassword", "m_inputPasswordConfirmation", "m_log", "m_validator");
 
             OverlayPopupChangeUserName userName = Popup<OverlayPopupChangeUserName>(popups, "PopupChangeUserName");
             Validated(userName, "m_validator", userName.OnBtnValidate, "m_inputNewUserName");
+            Inside(userName, "m_inputNewUserName", "m_log", "m_validator");
 
             OverlayPopupDeleteAccount delete = Popup<OverlayPopupDeleteAccount>(popups, "PopupDeleteAccount");
             Validated(delete, "m_validator", delete.OnBtnValidate, "m_inputPassword");
             OverlayPopupAccount account = popups.transform.Find("PopupAccount").GetComponent<OverlayPopupAccount>();
             Object.DestroyImmediate(Field<OverlayPopupAccount>(delete, "m_popupAccount").gameObject);
             Set(delete, "m_popupAccount", account);
+            Inside(delete, "m_inputPassword", "m_errorLog", "m_validator");
 
             // the account popup's buttons that open them
             GameObject changeUserName = Field<GameObject>(account, "m_ButtonChangeUserName");
@@ -128,6 +139,7 @@ namespace Host
                 }
             }
             Field<UnityEngine.Events.UnityEvent>(Field<ButtonScaleOnMouse>(poll, "nextButton"), "m_onClickListener").AddListener(poll.ClickNextButton);
+            Inside(poll, "firstPart", "secondPart", "thirdPart", "nextButton");
         }
     }
 }

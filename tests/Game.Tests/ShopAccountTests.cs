@@ -61,7 +61,7 @@ namespace GameTests
             Assert.Contains("1200 credits added", Play.Shown("Popups/m_creditsPurchaseConfirm/m_container/m_mainLabel"));
         }
 
-        const string Account = "Popups/PopupAccount";
+        const string Account = "Popups/PopupAccount/m_container";
 
         static string Chosen(string path)
         {
@@ -81,7 +81,7 @@ namespace GameTests
             Assert.Equal("Nouvelle-Aquitaine", Chosen(Account + "/m_dropdownsLocal/m_dropdownRegions"));
             Assert.Equal("La Rochelle", Chosen(Account + "/m_dropdownsLocal/m_dropdownCities"));
 
-            play.Do("type " + Account + "/m_labelFirstName Annie", "click " + Account + "/m_container/BtnClose", "wait 3");
+            play.Do("type " + Account + "/m_labelFirstName Annie", "click " + Account + "/BtnClose", "wait 3");
             Later();
             play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
             Assert.Equal("Annie", Play.Shown(Account + "/m_labelFirstName"));
@@ -118,7 +118,7 @@ namespace GameTests
             Assert.True(Game.Instance.Preferences.IsUsingMetric);
             Assert.False(SoundsManager.Instance.MusicEnabled);
 
-            UnityEngine.Transform languages = Commands.Resolve("Popups/PopupSettings/langSettingsRoot").transform;
+            UnityEngine.Transform languages = Commands.Resolve("Popups/PopupSettings/m_container/langSettingsRoot").transform;
             Assert.Equal("FR", Commands.Shown(languages.GetChild(1).Find("m_label").gameObject));
             UnityEngine.Input.Click(languages.GetChild(1).gameObject);
             play.Do("wait 3", "click Popups/PopupSettings/m_container/BtnClose", "wait 3");
@@ -130,12 +130,12 @@ namespace GameTests
         [Fact]
         public void ChangePasswordOnceTheConfirmationMatches()
         {
-            const string Form = "Popups/PopupChangePassword";
+            const string Form = "Popups/PopupChangePassword/m_container";
             var play = new Play();
             play.Login();
             play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
             Later();
-            play.Do("click " + Account + "/m_container/BtnChangePassword", "wait 2",
+            play.Do("click " + Account + "/BtnChangePassword", "wait 2",
                 "type " + Form + "/m_inputCurrentPassword sailfast", "type " + Form + "/m_inputNewPassword seabreeze",
                 "type " + Form + "/m_inputPasswordConfirmation seabreez", "wait 1");
             Assert.False(Commands.Resolve(Form + "/m_validator/m_btnValidation").GetComponent<ButtonScaleOnMouse>().IsEnabled);
@@ -147,12 +147,12 @@ namespace GameTests
         [Fact]
         public void ChangeEmailAsksToConfirmThenResendsOrCancels()
         {
-            const string Form = "Popups/PopupChangeEmail";
+            const string Form = "Popups/PopupChangeEmail/m_container";
             var play = new Play();
             play.Login();
             play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
             Later();
-            play.Do("click " + Account + "/m_container/BtnChangeEmail", "wait 2",
+            play.Do("click " + Account + "/BtnChangeEmail", "wait 2",
                 "type " + Form + "/m_inputEmail Anne.Marin@example.com", "type " + Form + "/m_inputPassword wrongpass", "wait 1",
                 "click " + Form + "/m_validator/m_btnValidation", "wait 2");
             Assert.Equal("Wrong e-mail or password", Play.Shown(Form + "/m_errorLog"));
@@ -162,21 +162,21 @@ namespace GameTests
             Assert.True(confirm.IsShown);
             Assert.Equal("anne.marin@example.com", GameSparks.StandIn.Server.Mails[GameSparks.StandIn.Server.Mails.Count - 1].Key);
 
-            play.Do("click Popups/PopupChangeEmailConfirm/m_resendChangeEmail", "wait 2");
-            Assert.Contains("sent", Play.Shown("Popups/PopupChangeEmailConfirm/m_errorLog"));
-            play.Do("click Popups/PopupChangeEmailConfirm/m_cancelChangeEmail", "wait 2");
+            play.Do("click Popups/PopupChangeEmailConfirm/m_container/m_resendChangeEmail", "wait 2");
+            Assert.Contains("sent", Play.Shown("Popups/PopupChangeEmailConfirm/m_container/m_errorLog"));
+            play.Do("click Popups/PopupChangeEmailConfirm/m_container/m_cancelChangeEmail", "wait 2");
             Assert.False(confirm.IsShown);
         }
 
         [Fact]
         public void ChangeUserNameOfThreeToTwentyCharactersAfterConfirming()
         {
-            const string Form = "Popups/PopupChangeUserName";
+            const string Form = "Popups/PopupChangeUserName/m_container";
             var play = new Play();
             play.Login();
             play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
             Later();
-            play.Do("click " + Account + "/m_ButtonChangeUserName", "wait 2",
+            play.Do("click " + Account + "/UserNameRow/m_ButtonChangeUserName", "wait 2",
                 "type " + Form + "/m_inputNewUserName AVeryLongSkipperNameIndeed", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1");
             Assert.Contains("at least 3 characters and 20 at the most", Play.Shown(Form + "/m_log"));
 
@@ -190,7 +190,7 @@ namespace GameTests
         [Fact]
         public void SurveyAnswersAreSentAndTheSurveyIsAnswered()
         {
-            const string Poll = "Popups/PopupSondage";
+            const string Poll = "Popups/PopupSondage/m_container";
             var play = new Play();
             play.Login();
             LobbyPopupManager.Instance.OpenPopupByTag("PopupSondage"); // as a race opens it
