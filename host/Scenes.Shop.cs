@@ -44,7 +44,38 @@ namespace Host
                 "m_innerBlocker", "m_restorationContainer", "m_restorationButton", "m_subsLegalLabel");
             Inside(Confirmation<OverlayPopupCreditsPurchaseConfirm>(filler, "m_creditsPurchaseConfirm", popups), "m_mainLabel");
             Inside(Confirmation<OverlayPopupSubscriptionPurchaseConfirm>(filler, "m_subscriptionPurchaseConfirm", popups), "m_purchaseTextGameObject", "m_upgradeTextGameObject");
-            Inside(Confirmation<OverlayPopupBase>(filler, "m_fullpackPurchaseConfirm", popups));
+            Fullpack(popups, filler);
+        }
+
+        /// <summary>The fullpack offer (early-bird countdown, price, what it gives) and its confirmation, whose options each tell what they give.</summary>
+        static void Fullpack(GameObject popups, OverlayPopupCreditShopManager filler)
+        {
+            OverlayPopupBuyFullpack offer = Popup<OverlayPopupBuyFullpack>(popups, "PopupBuyFullpack");
+            Inside(offer, "buyButton", "earlyBirdCounterText", "earlyBirdGameObject", "earlyBirdTimer", "realPrice", "oldPrice", "percentPrice",
+                "boatPromoLabel", "skinPromoLabel", "cardsPromoLabel", "bottomHint");
+            Inside(Confirmation<OverlayPopupBase>(offer, "m_fullpackPurchaseError", popups));
+
+            OverlayPopupFullpackPurchaseConfirm confirm = Popup<OverlayPopupFullpackPurchaseConfirm>(popups, "PopupFullpackPurchaseConfirm");
+            foreach (Component holder in new Component[] { offer, filler })
+            {
+                Object.DestroyImmediate(Field<OverlayPopupBase>(holder, "m_fullpackPurchaseConfirm").gameObject);
+                Set(holder, "m_fullpackPurchaseConfirm", confirm);
+            }
+            GameObject options = Child(Field<GameObject>(confirm, "m_container"), "Options", null);
+            string[] names = { "foil", "winch", "radio", "skin", "hull", "reach", "light", "heavy" };
+            var buttons = new ButtonScaleOnMouse[names.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                buttons[i] = Child(options, names[i], null, typeof(RectTransform), typeof(ButtonScaleOnMouse)).GetComponent<ButtonScaleOnMouse>();
+                Child(buttons[i].gameObject, "Icon", null, typeof(RectTransform));
+                ButtonScaleOnMouse option = buttons[i];
+                option.AddClickListener(() => confirm.OnBtnOptionClick(option));
+            }
+            Set(confirm, "m_optionsButtons", buttons);
+            Object.DestroyImmediate(Field<ButtonScaleOnMouse>(confirm, "m_defaultOptionSelected").gameObject);
+            Set(confirm, "m_defaultOptionSelected", buttons[0]);
+            Inside(confirm, "unlimitedCardLabel", "m_bubbleTransform", "m_bubbleArrowTransform");
+            Field<UnityEngine.UI.Text>(confirm, "m_bubbleText").transform.SetParent(Field<RectTransform>(confirm, "m_bubbleTransform"), false);
         }
 
         /// <summary>A confirmation popup that a shop part holds, placed with the other popups.</summary>

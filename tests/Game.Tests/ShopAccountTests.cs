@@ -206,5 +206,28 @@ namespace GameTests
             Assert.Equal(1, System.Convert.ToInt32(sent["equipment_rent"]));
             Assert.Equal(0, System.Convert.ToInt32(sent["equipment_own"]));
         }
+
+        [Fact]
+        public void FullpackOfferInARaceWithItsEarlyBirdCountdownThenWhatItsOptionsGive()
+        {
+            const string Offer = "Popups/PopupBuyFullpack/m_container";
+            ForgetCachedAnswers();
+            var play = RaceTests.EnterRace();
+            LobbyPopupManager.Instance.OpenPopupByTag("PopupBuyFullpack"); // as a locked sail asks
+            play.Do("wait 3");
+            Assert.Equal("-30%", Play.Shown(Offer + "/percentPrice"));
+            Assert.NotNull(Play.Shown(Offer + "/earlyBirdGameObject"));
+            Assert.Matches("[0-9]", Play.Shown(Offer + "/earlyBirdCounterText"));
+            Assert.Equal("The full pack gives every option for this race", Play.Shown(Offer + "/bottomHint"));
+
+            play.Do("click " + Offer + "/buyButton", "wait 3"); // the store declines: the offer closes
+            Assert.Null(Play.Shown(Offer));
+
+            Later();
+            LobbyPopupManager.Instance.OpenPopupByTag("PopupBuyFullpack");
+            StandInStore.MarkNextPurchasePaid("vro.fullpack");
+            play.Do("wait 3", "click " + Offer + "/buyButton", "wait 4");
+            Assert.Equal("Foils: more speed at the reaches", Play.Shown("Popups/PopupFullpackPurchaseConfirm/m_container/m_bubbleTransform/m_bubbleText"));
+        }
     }
 }
