@@ -45,6 +45,17 @@ namespace Host
             Inside(Confirmation<OverlayPopupCreditsPurchaseConfirm>(filler, "m_creditsPurchaseConfirm", popups), "m_mainLabel");
             Inside(Confirmation<OverlayPopupSubscriptionPurchaseConfirm>(filler, "m_subscriptionPurchaseConfirm", popups), "m_purchaseTextGameObject", "m_upgradeTextGameObject");
             Fullpack(popups, filler);
+            PilotBoat(popups);
+        }
+
+        /// <summary>The pilot boat's offer (miles gained, cost, join) and its purchase's progress (loading, ready or error, then OK).</summary>
+        static void PilotBoat(GameObject popups)
+        {
+            Inside(Popup<OverlayPopupPilotBoatIncentive>(popups, "PopupPilotBoatIncentive"), "mainLabel", "costLabel", "okButton");
+            OverlayPopupPilotBoatPurchased purchased = Popup<OverlayPopupPilotBoatPurchased>(popups, "PopupPilotBoatPurchased");
+            Field<RectTransform>(purchased, "loadingImage").gameObject.AddComponent<BumpObject>();
+            Field<ButtonScaleOnMouse>(purchased, "okButton").AddClickListener(purchased.Close);
+            Inside(purchased, "mainLabel", "loadingImage", "okImage", "errorImage", "okButton");
         }
 
         /// <summary>The fullpack offer (early-bird countdown, price, what it gives) and its confirmation, whose options each tell what they give.</summary>

@@ -229,5 +229,23 @@ namespace GameTests
             play.Do("wait 3", "click " + Offer + "/buyButton", "wait 4");
             Assert.Equal("Foils: more speed at the reaches", Play.Shown("Popups/PopupFullpackPurchaseConfirm/m_container/m_bubbleTransform/m_bubbleText"));
         }
+
+        [Fact]
+        public void PilotBoatOfferPaidWithCreditsTakesTheBoatAhead()
+        {
+            const string Offer = "Popups/PopupPilotBoatIncentive/m_container";
+            ForgetCachedAnswers();
+            var play = RaceTests.EnterRace();
+            LobbyPopupManager.Instance.OpenPopupByTag("PopupPilotBoatIncentive", new UnityEngine.Vector2(120, 200)); // miles gained, cost
+            play.Do("wait 2");
+            Assert.Equal("Would you like to join the fregate and gain 120 miles ?", Play.Shown(Offer + "/mainLabel"));
+            Assert.Equal("Cost : 200 credits", Play.Shown(Offer + "/costLabel"));
+
+            play.Do("click " + Offer + "/okButton", "wait 2");
+            Assert.Equal("Join the pilot boat for 200 credits?", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelSecondary"));
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
+            Assert.NotNull(Play.Shown("Popups/PopupPilotBoatPurchased/m_container/mainLabel"));
+            Assert.Equal(1390.2, (double)Game.Instance.PlayersManager.Me.BoatState.distanceToEnd.Value, 1);
+        }
     }
 }
