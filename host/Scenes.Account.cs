@@ -11,12 +11,17 @@ namespace Host
             Settings(Popup<OverlayPopupSettings>(popups, "PopupSettings"));
             AccountChanges(popups);
             Poll(Popup<OverlayPopupPoll>(popups, "PopupSondage"));
+            OverlayPopupBrandingCode branding = Popup<OverlayPopupBrandingCode>(popups, "PopupBrandingCode");
+            Field<ButtonScaleOnMouse>(branding, "m_btnCheckCodePartner").AddClickListener(branding.OnValidatePartnerCode);
+            OnClick(Child(Field<GameObject>(branding, "m_container"), "BtnClose", null, typeof(UnityEngine.UI.Button)), branding.Close);
+            Inside(branding, "m_btnCheckCodePartner", "m_inputfieldPartner");
             Singleton<SoundsManager>(Child(popups, "SoundsManager", null));
 
             // the menu's account buttons (the lobby's top bar holds them; they live with the popups until it does)
             GameObject menu = Child(popups, "AccountMenu", null);
             Set(Child(menu, "BtnProfile", null, typeof(UnityEngine.UI.Button), typeof(BtnProfile)).GetComponent<BtnProfile>(), "popupTag", "PopupAccount");
             Set(Child(menu, "BtnSettings", null, typeof(UnityEngine.UI.Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupSettings");
+            Set(Child(menu, "BtnBrandingCode", null, typeof(UnityEngine.UI.Button), typeof(BtnBrandingCode)).GetComponent<BtnBrandingCode>(), "popupTag", "PopupBrandingCode");
         }
 
         /// <summary>The account popup: the locality dropdowns and the yacht club's dropdown know each other.</summary>

@@ -247,5 +247,21 @@ namespace GameTests
             Assert.NotNull(Play.Shown("Popups/PopupPilotBoatPurchased/m_container/mainLabel"));
             Assert.Equal(1390.2, (double)Game.Instance.PlayersManager.Me.BoatState.distanceToEnd.Value, 1);
         }
+
+        [Fact]
+        public void PartnerCodeEnteredInARaceIsCheckedThenAddedWithItsBranding()
+        {
+            const string Form = "Popups/PopupBrandingCode/m_container";
+            ForgetCachedAnswers();
+            var play = RaceTests.EnterRace();
+            play.Do("click Popups/AccountMenu/BtnBrandingCode", "wait 2",
+                "type " + Form + "/m_inputfieldPartner WRONG", "click " + Form + "/m_btnCheckCodePartner", "wait 2");
+            Assert.NotEqual("orc", ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.RaceInfos.branding.id); // refused by the server
+
+            play.Do("type " + Form + "/m_inputfieldPartner Channel27", "click " + Form + "/m_btnCheckCodePartner", "wait 3");
+            Assert.Equal("Offshore Racing Club", Play.Shown("Popups/PopupPartnerCode/brandingNameLabel"));
+            Assert.Equal("orc", ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.RaceInfos.branding.id);
+            Assert.Null(Play.Shown(Form));
+        }
     }
 }
