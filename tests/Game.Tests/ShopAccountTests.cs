@@ -63,6 +63,24 @@ namespace GameTests
 
         const string Account = "Popups/PopupAccount/m_container";
 
+        /// <summary>Signed in, with the account popup opened from the menu.</summary>
+        static Play InTheAccount()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            return play;
+        }
+
+        /// <summary>An account change's form, opened from the account popup (a moment later, as a player would).</summary>
+        static Play InTheForm(string button)
+        {
+            var play = InTheAccount();
+            Later();
+            play.Do("click " + Account + "/" + button, "wait 2");
+            return play;
+        }
+
         static string Chosen(string path)
         {
             var dropdown = Commands.Resolve(path).GetComponent<UnityEngine.UI.Dropdown>();
@@ -72,9 +90,7 @@ namespace GameTests
         [Fact]
         public void AccountPopupShowsTheProfileAndSavesItsChangesOnClose()
         {
-            var play = new Play();
-            play.Login();
-            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            var play = InTheAccount();
             Assert.Equal("Anne", Play.Shown(Account + "/m_labelFirstName"));
             Assert.Equal("skipper@example.com", Play.Shown(Account + "/m_labelEmail"));
             Assert.Equal("France", Chosen(Account + "/m_dropdownsLocal/m_dropdownCountries"));
@@ -91,9 +107,8 @@ namespace GameTests
         [Fact]
         public void LogOutAfterConfirmingGoesBackToTheSignIn()
         {
-            var play = new Play();
-            play.Login();
-            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5", "click " + Account + "/m_btnDisconnect/m_btnMain", "wait 1");
+            var play = InTheAccount();
+            play.Do("click " + Account + "/m_btnDisconnect/m_btnMain", "wait 1");
             Assert.NotNull(Game.Instance.PlayerDetails); // the first tap only asks to confirm
 
             play.Do("click " + Account + "/m_btnDisconnect/m_btnConfirm", "wait 8");
@@ -131,12 +146,8 @@ namespace GameTests
         public void ChangePasswordOnceTheConfirmationMatches()
         {
             const string Form = "Popups/PopupChangePassword/m_container";
-            var play = new Play();
-            play.Login();
-            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
-            Later();
-            play.Do("click " + Account + "/BtnChangePassword", "wait 2",
-                "type " + Form + "/m_inputCurrentPassword sailfast", "type " + Form + "/m_inputNewPassword seabreeze",
+            var play = InTheForm("BtnChangePassword");
+            play.Do("type " + Form + "/m_inputCurrentPassword sailfast", "type " + Form + "/m_inputNewPassword seabreeze",
                 "type " + Form + "/m_inputPasswordConfirmation seabreez", "wait 1");
             Assert.False(Commands.Resolve(Form + "/m_validator/m_btnValidation").GetComponent<ButtonScaleOnMouse>().IsEnabled);
 
@@ -148,12 +159,8 @@ namespace GameTests
         public void ChangeEmailAsksToConfirmThenResendsOrCancels()
         {
             const string Form = "Popups/PopupChangeEmail/m_container";
-            var play = new Play();
-            play.Login();
-            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
-            Later();
-            play.Do("click " + Account + "/BtnChangeEmail", "wait 2",
-                "type " + Form + "/m_inputEmail Anne.Marin@example.com", "type " + Form + "/m_inputPassword wrongpass", "wait 1",
+            var play = InTheForm("BtnChangeEmail");
+            play.Do("type " + Form + "/m_inputEmail Anne.Marin@example.com", "type " + Form + "/m_inputPassword wrongpass", "wait 1",
                 "click " + Form + "/m_validator/m_btnValidation", "wait 2");
             Assert.Equal("Wrong e-mail or password", Play.Shown(Form + "/m_errorLog"));
 
@@ -172,12 +179,8 @@ namespace GameTests
         public void ChangeUserNameOfThreeToTwentyCharactersAfterConfirming()
         {
             const string Form = "Popups/PopupChangeUserName/m_container";
-            var play = new Play();
-            play.Login();
-            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
-            Later();
-            play.Do("click " + Account + "/UserNameRow/m_ButtonChangeUserName", "wait 2",
-                "type " + Form + "/m_inputNewUserName AVeryLongSkipperNameIndeed", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1");
+            var play = InTheForm("UserNameRow/m_ButtonChangeUserName");
+            play.Do("type " + Form + "/m_inputNewUserName AVeryLongSkipperNameIndeed", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1");
             Assert.Contains("at least 3 characters and 20 at the most", Play.Shown(Form + "/m_log"));
 
             Later();
