@@ -105,6 +105,15 @@ namespace GameTests
         }
 
         [Fact]
+        public void AGuestTappingTheProfileIsAskedToRegister()
+        {
+            var play = new Play();
+            play.Do("click Popups/PopupWelcome/m_container/BtnGuest", "wait 10", "click Popups/AccountMenu/BtnProfile", "wait 3");
+            Assert.NotNull(Play.Shown("Popups/PopupInfoGuest/m_container/BtnSignIn"));
+            Assert.Null(Play.Shown(Account));
+        }
+
+        [Fact]
         public void LogOutAfterConfirmingGoesBackToTheSignIn()
         {
             var play = InTheAccount();
