@@ -275,5 +275,22 @@ namespace GameTests
             Assert.Equal("orc", ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.RaceInfos.branding.id);
             Assert.Null(Play.Shown(Form));
         }
+
+        [Fact]
+        public void RatingAsksOnlyFromTheFifthLoginThenRateOpensTheStoreAndIsNotAskedAgainForAYear()
+        {
+            var play = new Play();
+            play.Login();
+            RatingPopup rating = UnityEngine.Resources.FindObjectsOfTypeAll<RatingPopup>()[0];
+            RatingManager.OnShowRatingPopup(false); // back from a race, at the first login
+            Assert.False(rating.gameObject.activeSelf);
+
+            UnityEngine.PlayerPrefs.SetInt("deviceLogin", 5);
+            RatingManager.OnShowRatingPopup(false);
+            Assert.True(rating.gameObject.activeSelf);
+            rating.OnRateButtonClicked();
+            Assert.Contains("play.google.com", UnityEngine.Application.LastOpenedURL);
+            Assert.True(ZPlayerPrefs.GetInt("remindLaterRatingTime") > TimeUtils.UnixTimeStampNowServer + 300 * 24 * 3600);
+        }
     }
 }
