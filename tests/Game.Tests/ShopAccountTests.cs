@@ -61,6 +61,18 @@ namespace GameTests
             Assert.Contains("1200 credits added", Play.Shown("Popups/m_creditsPurchaseConfirm/m_container/m_mainLabel"));
         }
 
+        [Fact]
+        public void ASubscriptionPaidInTheStoreIsCheckedByTheServerAndConfirmed()
+        {
+            var play = InTheShop();
+            play.Do("click " + Shop + "/m_container/m_subscriptionToggle", "wait 2");
+            Later();
+            StandInStore.MarkNextPurchasePaid("vro.subscription.12m");
+            play.Do("click " + Tiles + "m_subscriptionsPanel/Subscription2/m_button", "wait 3");
+            Assert.NotNull(Play.Shown("Popups/m_subscriptionPurchaseConfirm/m_container/m_purchaseTextGameObject"));
+            Assert.Equal("vro.subscription.12m", Game.Instance.PlayerDetails.userSettings.ProductId);
+        }
+
         const string Account = "Popups/PopupAccount/m_container";
 
         /// <summary>Signed in, with the account popup opened from the menu.</summary>

@@ -148,6 +148,10 @@ namespace GameSparks.StandIn
             {
                 return run(attributes);
             }
+            if (eventKey == "Shop_ValidateIOSSubscription" && !UnityEngine.Purchasing.StandInStore.IsGenuine(Text(attributes, "signedData"), Text(attributes, "signature")))
+            {
+                return Script(new Dictionary<string, object> { { "rc", "ERR_RECEIPT" }, { "msg", "Invalid receipt" } }); // the store's receipt is checked first
+            }
             // an answer kept for one of the request's values comes first: <EventKey>.<attribute>=<value>.json,
             // and before it the one kept for after another event of the session: <EventKey>.<attribute>=<value>.after.<OtherEventKey>.json
             s_eventsReceived.Remove(eventKey);
