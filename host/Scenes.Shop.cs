@@ -46,6 +46,28 @@ namespace Host
             Inside(Confirmation<OverlayPopupSubscriptionPurchaseConfirm>(filler, "m_subscriptionPurchaseConfirm", popups), "m_purchaseTextGameObject", "m_upgradeTextGameObject");
             Fullpack(popups, filler);
             PilotBoat(popups);
+            Cards(popups);
+        }
+
+        /// <summary>The free cards received (a card per type, each with its info button) and one card's details.</summary>
+        static void Cards(GameObject popups)
+        {
+            // built before it wakes, as the prefab holds its cards
+            GameObject popup = Child(popups, "PopupFreeCards", "PopupFreeCards");
+            popup.SetActive(false);
+            OverlayPopupFreeCards free = popup.AddComponent<OverlayPopupFreeCards>();
+            RectTransform root = Field<RectTransform>(free, "displayersRoot");
+            foreach (BoatCardType type in new[] { BoatCardType.HL, BoatCardType.WF, BoatCardType.AS, BoatCardType.WP, BoatCardType.PR, BoatCardType.SM })
+            {
+                Child(root.gameObject, "Card" + type, null, typeof(CardDisplayer)).GetComponent<CardDisplayer>().cardType = type;
+            }
+            OnClick(Child(Field<GameObject>(free, "m_container"), "BtnClose", null, typeof(UnityEngine.UI.Button)), free.Close);
+            Inside(free, "displayersRoot");
+            popup.SetActive(true);
+
+            OverlayPopupCardDetails details = Popup<OverlayPopupCardDetails>(popups, "PopupCardDetails");
+            OnClick(Child(Field<GameObject>(details, "m_container"), "BtnClose", null, typeof(UnityEngine.UI.Button)), details.Close);
+            Inside(details, "cardDisplayer");
         }
 
         /// <summary>The pilot boat's offer (miles gained, cost, join) and its purchase's progress (loading, ready or error, then OK).</summary>
