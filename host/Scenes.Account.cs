@@ -19,7 +19,9 @@ namespace Host
 
             // the menu's account buttons (the lobby's top bar holds them; they live with the popups until it does)
             GameObject menu = Child(popups, "AccountMenu", null);
-            Set(Child(menu, "BtnProfile", null, typeof(UnityEngine.UI.Button), typeof(BtnProfile)).GetComponent<BtnProfile>(), "popupTag", "PopupAccount");
+            GameObject profile = Child(menu, "BtnProfile", null, typeof(UnityEngine.UI.Button), typeof(BtnProfile));
+            Set(profile.GetComponent<BtnProfile>(), "popupTag", "PopupAccount");
+            Child(profile, "ProfileView", null, typeof(ProfileView)); // the player's name, flag and avatar on the button
             Set(Child(menu, "BtnSettings", null, typeof(UnityEngine.UI.Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupSettings");
             Set(Child(menu, "BtnBrandingCode", null, typeof(UnityEngine.UI.Button), typeof(BtnBrandingCode)).GetComponent<BtnBrandingCode>(), "popupTag", "PopupBrandingCode");
         }

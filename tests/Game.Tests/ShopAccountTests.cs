@@ -103,6 +103,7 @@ namespace GameTests
         public void AccountPopupShowsTheProfileAndSavesItsChangesOnClose()
         {
             var play = InTheAccount();
+            Assert.Equal("Skipper", Play.Shown("Popups/AccountMenu/BtnProfile/ProfileView/nameText"));
             Assert.Equal("Anne", Play.Shown(Account + "/m_labelFirstName"));
             Assert.Equal("skipper@example.com", Play.Shown(Account + "/m_labelEmail"));
             Assert.Equal("France", Chosen(Account + "/m_dropdownsLocal/m_dropdownCountries"));
