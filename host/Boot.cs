@@ -32,9 +32,23 @@ namespace Host
             GameSparks.StandIn.Server.Reset();
             // A new process: the game's "already created" guard starts unset.
             typeof(Game).GetField("m_isCreated", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            ForgetCachedAnswers();
             Scenes.Register();
             SceneManager.StartFirstScene(FirstScene);
             Engine.Step();
+        }
+
+        /// <summary>A new process: the game's cache of server answers (one per response type) starts empty.</summary>
+        static void ForgetCachedAnswers()
+        {
+            foreach (Type t in typeof(Game).Assembly.GetTypes())
+            {
+                Type b = t.BaseType;
+                if (t.IsAbstract || b == null || !b.IsGenericType || b.GetGenericTypeDefinition() != typeof(Services.GameSparks.ResponseBase<>) || b.GetGenericArguments()[0] != t) { continue; }
+                Type request = typeof(Services.GameSparks.RequestBase<>).MakeGenericType(t);
+                var cache = request.GetField("CachedResponses", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) as System.Collections.IDictionary;
+                cache?.Clear();
+            }
         }
     }
 }

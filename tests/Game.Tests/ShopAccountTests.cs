@@ -10,19 +10,11 @@ namespace GameTests
         const string Shop = "Popups/CreditsShop";
         const string Tiles = Shop + "/m_container/m_overlayPopupManager/";
 
-        /// <summary>A new process: the game's answers kept for an hour start empty (Boot does not clear them yet).</summary>
-        static void ForgetCachedAnswers()
-        {
-            ((System.Collections.IDictionary)typeof(Services.GameSparks.RequestBase<Services.GameSparks.ResponseGetPacks>)
-                .GetField("CachedResponses", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-        }
-
         /// <summary>A player's pace: the popups stack by the wall clock's second, which the host's simulated waits do not move.</summary>
         static void Later() { System.Threading.Thread.Sleep(1100); }
 
         static Play InTheShop()
         {
-            ForgetCachedAnswers();
             var play = new Play();
             play.Login();
             play.Do("click Popups/ShopMenu/BtnCredits", "wait 3");
@@ -236,7 +228,6 @@ namespace GameTests
         public void FullpackOfferInARaceWithItsEarlyBirdCountdownThenWhatItsOptionsGive()
         {
             const string Offer = "Popups/PopupBuyFullpack/m_container";
-            ForgetCachedAnswers();
             var play = RaceTests.EnterRace();
             LobbyPopupManager.Instance.OpenPopupByTag("PopupBuyFullpack"); // as a locked sail asks
             play.Do("wait 3");
@@ -259,7 +250,6 @@ namespace GameTests
         public void PilotBoatOfferPaidWithCreditsTakesTheBoatAhead()
         {
             const string Offer = "Popups/PopupPilotBoatIncentive/m_container";
-            ForgetCachedAnswers();
             var play = RaceTests.EnterRace();
             LobbyPopupManager.Instance.OpenPopupByTag("PopupPilotBoatIncentive", new UnityEngine.Vector2(120, 200)); // miles gained, cost
             play.Do("wait 2");
@@ -277,7 +267,6 @@ namespace GameTests
         public void PartnerCodeEnteredInARaceIsCheckedThenAddedWithItsBranding()
         {
             const string Form = "Popups/PopupBrandingCode/m_container";
-            ForgetCachedAnswers();
             var play = RaceTests.EnterRace();
             play.Do("click Popups/AccountMenu/BtnBrandingCode", "wait 2",
                 "type " + Form + "/m_inputfieldPartner WRONG", "click " + Form + "/m_btnCheckCodePartner", "wait 2");
@@ -310,7 +299,6 @@ namespace GameTests
         public void FreeCardsReceivedInARaceShowTheirCountsAndEachCardsDetails()
         {
             const string Free = "Popups/PopupFreeCards/m_container/displayersRoot";
-            ForgetCachedAnswers();
             var play = RaceTests.EnterRace();
             var deck = new DataCardDeck();
             deck.FromJsonDict(new System.Collections.Generic.Dictionary<string, object> { { "WP", 2L }, { "AS", 1L } });
