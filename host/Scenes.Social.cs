@@ -21,6 +21,13 @@ namespace Host
             PlayerRow(Field<ChatButtonSelectUser>(social, "m_rowTemplate"));
             Asset(social, "m_playerInfosPopupPrefab", PlayerCardPrefab());
 
+            // the chat popup: conversations (sorted, paged), a private conversation, the team chat
+            Set(Child(bar, "BtnChat", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupChat");
+            Chat(Popup<OverlayPopupChat>(popups, "PopupChat"));
+            Singleton<CommunityMessagesManager>(Obj("CommunityMessagesManager", null));
+            // the server's pushed messages (chat, team notices) reach the popups through it; it lasts as they do
+            Singleton<Services.GameSparks.MessagesManager>(Child(popups, "MessagesManager", null));
+
             // the VSR ranking popup: its list holds one row, copied for each player
             Set(Child(bar, "BtnVSR", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupVSRRanking");
             OverlayPopupVSRRanking vsr = Popup<OverlayPopupVSRRanking>(popups, "PopupVSRRanking");
@@ -44,6 +51,60 @@ namespace Host
             Field<System.Collections.Generic.List<TeamDisplayer>>(search, "m_teamDisplayers").Add(team);
             TeamsScreenPanelTeam page = Field<TeamsScreenPanelTeam>(screen, "m_panelTeam");
             Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());
+        }
+
+        static void Chat(OverlayPopupChat chat)
+        {
+            Tabs(Field<TogglesGroup>(chat, "m_toggleGroup"), "Personal", "Team");
+            SearchField(Field<SocialButtonSearchField>(chat, "m_inputFieldChatPersonnal"));
+            SearchField(Field<SocialButtonSearchField>(chat, "m_inputFieldChatTeam"));
+            // each list stands in its view; the order buttons show their state by their image's colour
+            Field<GameObject>(chat, "rootConversationsList").transform.SetParent(Field<GameObject>(chat, "ViewFriendGeneral").transform, false);
+            Field<GameObject>(chat, "rootChatPersoList").transform.SetParent(Field<GameObject>(chat, "ViewFriendChat").transform, false);
+            Field<GameObject>(chat, "rootChatTeamList").transform.SetParent(Field<GameObject>(chat, "ViewTeamChat").transform, false);
+            Field<SocialButtonSearchField>(chat, "m_inputFieldChatPersonnal").transform.SetParent(Field<GameObject>(chat, "ViewFriendChat").transform, false);
+            Field<SocialButtonSearchField>(chat, "m_inputFieldChatTeam").transform.SetParent(Field<GameObject>(chat, "ViewTeamChat").transform, false);
+            Asset(chat, "m_personalMessageInputCanvasGroup", Field<SocialButtonSearchField>(chat, "m_inputFieldChatPersonnal").gameObject.AddComponent<CanvasGroup>());
+            foreach (string order in new[] { "Name", "Date", "Unread" })
+            {
+                Field<GameObject>(chat, "m_rootBtnOrder" + order).AddComponent<Image>();
+                Field<ButtonScaleOnMouse>(chat, "m_scaleMouseBtnOrder" + order).gameObject.name = "Order" + order;
+            }
+            Child(Field<ChatButtonSelectUser>(chat, "ViewFriendChatPlayerInfoModel").gameObject, "Avatar", null, typeof(AvatarMarker));
+            Asset(chat, "playerInfosModelPrefab", ChatPrefab("Conversation", () =>
+            {
+                ChatButtonSelectUser row = Obj("Conversation", null, typeof(ChatButtonSelectUser)).GetComponent<ChatButtonSelectUser>();
+                PlayerRow(row);
+                row.gameObject.name = "Conversation";
+                Child(row.gameObject, "Avatar", null, typeof(AvatarMarker));
+                return row.gameObject;
+            }).GetComponent<ChatButtonSelectUser>());
+            // the message boxes: mine, the other's, the team's, and the system's (mine, the other's, an invitation)
+            Asset(chat, "chatPlayerModelPrefab", MessageBox("MessageMine", false, false, false));
+            Asset(chat, "chatOtherModelPrefab", MessageBox("MessageOther", true, false, false));
+            Asset(chat, "chatTeamModelPrefab", MessageBox("MessageTeam", false, false, false));
+            Asset(chat, "chatSystemModelPrefab", MessageBox("MessageSystem", false, true, false));
+            Asset(chat, "m_chatSystemPlayerPrefab", MessageBox("MessageSystemMine", false, true, false));
+            Asset(chat, "m_chatSystemOtherPrefab", MessageBox("MessageSystemOther", true, true, false));
+            Asset(chat, "m_chatSystemModelInvitePrefab", MessageBox("MessageInvite", false, true, true));
+        }
+
+        static GameObject ChatPrefab(string name, System.Func<GameObject> build)
+        {
+            Engine.RegisterPrefab("Prefabs/Chat/" + name, build);
+            return Resources.Load<GameObject>("Prefabs/Chat/" + name);
+        }
+
+        static GameObject MessageBox(string name, bool isOther, bool isSystem, bool isInvite)
+        {
+            return ChatPrefab(name, () =>
+            {
+                SocialMessageBox box = Obj(name, null, typeof(SocialMessageBox)).GetComponent<SocialMessageBox>();
+                Set(box, "m_isOther", isOther);
+                Set(box, "m_isSystem", isSystem);
+                Set(box, "m_isInvite", isInvite);
+                return box.gameObject;
+            });
         }
 
         /// <summary>
@@ -96,10 +157,11 @@ namespace Host
         }
 
         /// <summary>A serialised field that holds a prefab (an asset): the blank child the stand-in gave it goes.</summary>
-        static void Asset<T>(object target, string field, T prefab) where T : Component
+        static void Asset<T>(object target, string field, T prefab) where T : Object
         {
-            T blank = Field<T>(target, field);
-            if (blank != null) { Object.DestroyImmediate(blank.gameObject); }
+            Object blank = Field<T>(target, field);
+            if (blank is Component c) { blank = c.gameObject; }
+            if (blank != null) { Object.DestroyImmediate(blank); }
             Set(target, field, prefab);
         }
 

@@ -1,9 +1,20 @@
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
 
 namespace GameTests
 {
+    static class StaticFiles
+    {
+        /// <summary>
+        /// The game reads its static files' base (GAME_CDN_URL) once, when it first touches Constants: any test
+        /// may be the first, so the host's setting is made when the tests load, before any of them runs.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void PointAtTheServerData() { Boot.Configure(); }
+    }
+
     /// <summary>SOCIAL, RANK and TEAMS: the social popup, rankings and teams, from the host's boot.</summary>
     public class SocialTests
     {
@@ -92,6 +103,59 @@ namespace GameTests
             Assert.Equal("Atlantic Crossing", Play.Shown("Lobby/PopupNews/m_container/News1/Title"));
             Assert.Null(Play.Shown("Lobby/PopupNews/m_container/News2"));
             Assert.Null(Play.Shown("Lobby/BtnNews/Badge"));
+        }
+    
+        const string Conversation = "Popups/PopupChat/ViewFriendChat";
+
+        /// <summary>The conversations listed (the list may stand behind an open conversation).</summary>
+        static ChatButtonSelectUser[] Rows()
+        {
+            return Commands.Resolve("Popups/PopupChat").GetComponentsInChildren<ChatButtonSelectUser>(true).Where(row => row.gameObject.activeSelf && row.transform.parent.name == "rootConversationsList").ToArray();
+        }
+
+        static string[] Names()
+        {
+            return Rows().Select(row => row.ModelNameLabel.text.Replace("\u00A0", " ")).ToArray();
+        }
+
+        static ChatButtonSelectUser Row(string name)
+        {
+            return Rows().First(row => row.ModelNameLabel.text == name.Replace(" ", "\u00A0"));
+        }
+
+        static string[] Messages()
+        {
+            return Commands.Resolve(Conversation).GetComponentsInChildren<SocialMessageBox>().Select(box => Commands.Shown(box.transform.Find("m_textLabel").gameObject)).ToArray();
+        }
+
+        [Fact]
+        public void ChatListsSortsReadsAndSendsPrivateMessagesAndGetsThemLive()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnChat", "wait 3");
+            Assert.Equal(new[] { "Community Team", "Maud Mistral", "Noah Gale", "Rival" }, Names());
+            Assert.True(Row("Rival").UnreadGameobject.activeSelf);
+            Assert.False(Row("Maud Mistral").UnreadGameobject.activeSelf);
+            play.Do("click Popups/PopupChat/OrderDate", "wait 1");
+            Assert.Equal(new[] { "Community Team", "Rival", "Noah Gale", "Maud Mistral" }, Names());
+
+            Input.Click(Row("Rival").gameObject);
+            play.Do("wait 3");
+            Assert.Equal("Rival", Play.Shown(Conversation.Replace("ViewFriendChat", "ViewFriendChatPlayerInfoModel") + "/ModelNameLabel"));
+            Assert.Contains("Fair winds for the Atlantic Crossing!", Messages());
+
+            // an empty message is not sent
+            int shown = Messages().Length;
+            play.Do("type " + Conversation + "/m_inputFieldChatPersonnal/input ", "click " + Conversation + "/m_inputFieldChatPersonnal/send", "wait 2");
+            Assert.Equal(shown, Messages().Length);
+            play.Do("type " + Conversation + "/m_inputFieldChatPersonnal/input Rounding the Azores now.", "click " + Conversation + "/m_inputFieldChatPersonnal/send", "wait 2");
+            Assert.Equal("Rounding the Azores now.", Messages().Last());
+
+            // a message pushed by the server marks its conversation unread
+            GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.MessagePush, "{\"id\":\"0000000000000000000000a1\",\"displayName\":\"Maud Mistral\",\"msg\":\"Hello\"}");
+            play.Do("wait 1");
+            Assert.True(Row("Maud Mistral").UnreadGameobject.activeSelf);
         }
     }
 }

@@ -18,7 +18,7 @@ public class OverlayPopupChat : OverlayPopupBase
 {
     private const string CHAT_COMMUNITY_ID = "_communityMessages";
     private const string CHAT_COMMUNITY_NAME = "Community Team";
-    private const string CHAT_COMMUNITY_AVATAR = "http://static.example/images/community-chat-avatar.png";
+    private static readonly string CHAT_COMMUNITY_AVATAR = Constants.CDN_BASE_URL + "/images/community-chat-avatar.png";
 
     [Serializable]
     public class ConversationListInfo
