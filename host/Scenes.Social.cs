@@ -50,6 +50,25 @@ namespace Host
             Set(team, "m_button", team.GetComponent<ButtonScaleOnMouse>());
             Field<System.Collections.Generic.List<TeamDisplayer>>(search, "m_teamDisplayers").Add(team);
             TeamsScreenPanelTeam page = Field<TeamsScreenPanelTeam>(screen, "m_panelTeam");
+            // the page's sections that the game shows or hides as a whole: each control in its container
+            foreach (string section in new[] { "m_buttonJoin", "m_buttonModify", "m_labelRank", "m_labelAccessKey", "m_buttonView" })
+            {
+                GameObject container = Child(page.gameObject, section.Substring(section.StartsWith("m_button") ? 8 : 7), null);
+                Field<Component>(page, section).transform.SetParent(container.transform, false);
+            }
+            Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupQuit").gameObject.name = "Quit";
+            Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupDrop").gameObject.name = "Disband";
+            // the access key form of a private team
+            GameObject access = Field<GameObject>(page, "m_contentAccess");
+            UIValidator validator = Field<UIValidator>(page, "m_accessValidator");
+            InputField key = Field<InputField>(page, "m_inputAccessKey");
+            key.gameObject.name = "key";
+            key.transform.SetParent(access.transform, false);
+            validator.transform.SetParent(access.transform, false);
+            Field<Text>(page, "m_labelAccessSubtitle").transform.SetParent(access.transform, false);
+            Field<ButtonScaleOnMouse>(page, "m_buttonAccessCancel").transform.SetParent(access.transform, false);
+            Set(validator, "m_fields", new[] { key });
+            Field<ButtonScaleOnMouse>(validator, "m_btnValidation").gameObject.name = "validate";
             Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());
         }
 

@@ -157,5 +157,48 @@ namespace GameTests
             play.Do("wait 1");
             Assert.True(Row("Maud Mistral").UnreadGameobject.activeSelf);
         }
+    
+        [Fact]
+        public void JoinAPrivateTeamWithItsKeyThenLeaveIt()
+        {
+            var play = new Play();
+            play.Login();
+            const string Page = "Popups/Teams/m_panelTeam";
+            const string Access = Page + "/m_contentAccess";
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click " + TeamSearch + "/Results/Team_1", "wait 2", "click " + Page + "/Join/m_buttonJoin", "wait 1");
+            Assert.Equal("Please provide the access key to join 'Night Watch'", Play.Shown(Access + "/m_labelAccessSubtitle"));
+
+            // a key of under three letters cannot be sent; a wrong one is refused
+            Assert.Contains("nothing to click", play.Do("type " + Access + "/key nw", "wait 0.2", "click " + Access + "/m_accessValidator/validate"));
+            play.Do("type " + Access + "/key wrongkey", "wait 0.2", "click " + Access + "/m_accessValidator/validate", "wait 2");
+            Assert.Null(Game.Instance.PlayerDetails.team);
+
+            play.Do("type " + Access + "/key nightwatch", "wait 0.2", "click " + Access + "/m_accessValidator/validate", "wait 3");
+            Assert.Equal("Night Watch", Game.Instance.PlayerDetails.team.Name);
+            Assert.Null(Play.Shown(Page + "/Join"));
+
+            // the server now counts the player in the crew and says so: he may leave it
+            string data = GameSparks.StandIn.Server.DataFolder, joined = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jsocial-joined-" + System.Guid.NewGuid());
+            System.IO.Directory.CreateDirectory(joined);
+            foreach (string file in System.IO.Directory.GetFiles(data, "*.json")) { System.IO.File.Copy(file, System.IO.Path.Combine(joined, System.IO.Path.GetFileName(file))); }
+            string team = System.IO.Path.Combine(joined, "Team_Get.team0000000000000000000b.json");
+            System.IO.File.WriteAllText(team, System.IO.File.ReadAllText(team).Replace("\"members\": [", "\"members\": [ { \"id\": \"000000000000000000000001\", \"displayName\": \"Skipper\", \"role\": \"member\" },"));
+            GameSparks.StandIn.Server.DataFolder = joined;
+            try
+            {
+                System.Threading.Thread.Sleep(2000);   // the game asks a team again after its call rate (1 s of the clock)
+                GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.TeamJoin, "{\"playerId\":\"000000000000000000000001\",\"template\":\"TeamJoin\",\"data\":{\"who\":\"Skipper\"}}");
+                play.Do("wait 3");
+                Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
+                play.Do("click " + Page + "/Quit/m_btnMain", "wait 0.5", "click " + Page + "/Quit/m_btnConfirm", "wait 3");
+                Assert.Null(Game.Instance.PlayerDetails.team);
+                Assert.Equal("Trade Winds", Play.Shown(TeamSearch + "/Results/Team_0/m_labelName"));
+            }
+            finally
+            {
+                GameSparks.StandIn.Server.DataFolder = null;
+                System.IO.Directory.Delete(joined, true);
+            }
+        }
     }
 }

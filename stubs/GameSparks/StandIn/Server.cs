@@ -119,14 +119,24 @@ namespace GameSparks.StandIn
             return ReadData(type) as Dictionary<string, object> ?? Error("error", "unknown request " + type);
         }
 
-        /// <summary>An event: an account event is run on the accounts; any other answers its file's scriptData.</summary>
+        /// <summary>An event: an account event is run on the accounts; any other answers its file's scriptData
+        /// (the file for one of its attribute values, <EventKey>.<value>.json, when there is one).</summary>
         static Dictionary<string, object> LogEvent(string eventKey, Dictionary<string, object> attributes)
         {
             if (s_accountEvents.TryGetValue(eventKey, out Func<Dictionary<string, object>, Dictionary<string, object>> run))
             {
                 return run(attributes);
             }
-            object scriptData = ReadData(eventKey);
+            // an answer kept for one value of the event's attributes (<EventKey>.<value>.json) comes first
+            object scriptData = null;
+            foreach (KeyValuePair<string, object> attribute in attributes)
+            {
+                if (scriptData == null && attribute.Key != "eventKey" && attribute.Value is string value && value.Length > 0 && value.IndexOfAny(Path.GetInvalidFileNameChars()) < 0)
+                {
+                    scriptData = ReadData(eventKey + "." + value);
+                }
+            }
+            scriptData = scriptData ?? ReadData(eventKey);
             return scriptData != null ? Script(scriptData) : Error("error", "unknown event " + eventKey);
         }
 
