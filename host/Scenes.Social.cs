@@ -69,6 +69,7 @@ namespace Host
             Field<ButtonScaleOnMouse>(page, "m_buttonAccessCancel").transform.SetParent(access.transform, false);
             Set(validator, "m_fields", new[] { key });
             Field<ButtonScaleOnMouse>(validator, "m_btnValidation").gameObject.name = "validate";
+            TeamCreation(Field<TeamsScreenPanelCreate>(screen, "m_panelCreate"));
             Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());
         }
 
@@ -106,6 +107,36 @@ namespace Host
             Asset(chat, "m_chatSystemPlayerPrefab", MessageBox("MessageSystemMine", false, true, false));
             Asset(chat, "m_chatSystemOtherPrefab", MessageBox("MessageSystemOther", true, true, false));
             Asset(chat, "m_chatSystemModelInvitePrefab", MessageBox("MessageInvite", false, true, true));
+        }
+
+        /// <summary>The create/modify panel: name, description and access key fields (each shown by its Text), the validation.</summary>
+        static void TeamCreation(TeamsScreenPanelCreate create)
+        {
+            // the blank objects the stand-in gave the form's fields make way for the scene's
+            var blank = Scenes.Field<TeamsScreenPanelCreate.InputsData>(create, "m_inputsData");
+            foreach (Component c in new Component[] { blank.LabelTeam, blank.LabelDescription, blank.LabelAccessKey, blank.InputFieldTeam, blank.InputFieldDescription, blank.InputFieldAccessKey, blank.Validator })
+            {
+                if (c != null) { Object.DestroyImmediate(c.gameObject); }
+            }
+            var inputs = new TeamsScreenPanelCreate.InputsData();
+            InputField Field(GameObject parent, string name)
+            {
+                InputField input = Child(parent, name, null, typeof(InputField)).GetComponent<InputField>();
+                input.textComponent = Child(input.gameObject, "Text", null, typeof(Text)).GetComponent<Text>();
+                return input;
+            }
+            inputs.InputFieldTeam = Field(create.gameObject, "name");
+            inputs.InputFieldDescription = Field(create.gameObject, "description");
+            inputs.InputFieldAccessKey = Field(Scenes.Field<GameObject>(create, "m_accessKeyContainer"), "key");
+            inputs.LabelTeam = inputs.InputFieldTeam.textComponent;
+            inputs.LabelDescription = inputs.InputFieldDescription.textComponent;
+            inputs.LabelAccessKey = inputs.InputFieldAccessKey.textComponent;
+            inputs.Validator = Child(create.gameObject, "Validator", null, typeof(UIValidator)).GetComponent<UIValidator>();
+            Set(inputs.Validator, "m_fields", new[] { inputs.InputFieldTeam });
+            Scenes.Field<ButtonScaleOnMouse>(inputs.Validator, "m_btnValidation").gameObject.name = "validate";
+            Set(create, "m_inputsData", inputs);
+            Set(create, "m_buttonsShowPopupEmblems", new[] { Scenes.Field<TeamEmblemLoader>(create, "m_emblemIcon").gameObject.AddComponent<ButtonScaleOnMouse>() });
+            Scenes.Field<ButtonScaleOnMouse>(create, "m_buttonCancel").transform.SetParent(Scenes.Field<GameObject>(create, "m_buttonCancelContainer").transform, false);
         }
 
         static GameObject ChatPrefab(string name, System.Func<GameObject> build)

@@ -200,5 +200,42 @@ namespace GameTests
                 System.IO.Directory.Delete(joined, true);
             }
         }
+    
+        [Fact]
+        public void CreateATeamThenModifyIt()
+        {
+            var play = new Play();
+            play.Login();
+            const string Create = "Popups/Teams/m_panelCreate";
+            // no team yet: the team tab offers to create one
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click Popups/Teams/TabTeam", "wait 3");
+            Assert.Equal("Create", Play.Shown(Create + "/m_validationButtonLabel"));
+
+            // a name of under three letters cannot be sent
+            play.Do("type " + Create + "/name SB", "wait 0.2", "click " + Create + "/Validator/validate", "wait 2");
+            Assert.Null(Game.Instance.PlayerDetails.team);
+            play.Do("type " + Create + "/name Sea Breeze", "type " + Create + "/description Sailing for fun.", "wait 0.2", "click " + Create + "/Validator/validate", "wait 3");
+            Assert.Equal("Sea Breeze", Game.Instance.PlayerDetails.team.Name);
+            Assert.Equal("Sea Breeze", Play.Shown("Popups/Teams/m_panelTeam/m_labelTeamName"));
+
+            // its owner modifies it in the same panel, filled with the team's details
+            play.Do("click Popups/Teams/m_panelTeam/Modify/m_buttonModify", "wait 3");
+            Assert.Equal("Modify", Play.Shown(Create + "/m_validationButtonLabel"));
+            Assert.Equal("Sailing for fun.", Play.Shown(Create + "/description/Text"));
+            play.Do("type " + Create + "/description Sailing for fun, all year round.", "wait 0.2", "click " + Create + "/Validator/validate", "wait 3");
+            Assert.False(TeamsScreen.Instance.EditMode);
+            Assert.Null(Play.Shown(Create));
+            Assert.Equal("Sea Breeze", Play.Shown("Popups/Teams/m_panelTeam/m_labelTeamName"));
+        }
+
+        [Fact]
+        public void HallOfFameTabShowsItsPanelInPlaceOfTheSearch()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click Popups/Teams/TabHallOfFame", "wait 1");
+            Assert.NotNull(Play.Shown("Popups/Teams/m_panelHallOfFame"));
+            Assert.Null(Play.Shown(TeamSearch));
+        }
     }
 }

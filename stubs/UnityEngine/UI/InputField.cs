@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI.InputField (Unity cannot run here): its text, whose changes fire
-// onValueChanged, its focus while edited, and the host's typing (Input.Type).
+// onValueChanged and show in its textComponent, its focus while edited, and the host's typing (Input.Type).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -16,6 +16,9 @@ namespace UnityEngine.UI
 
         public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
 
+        /// <summary>The Text that shows the field's text (kept equal to it).</summary>
+        public Text textComponent;
+
         public string text
         {
             get { return m_text; }
@@ -24,6 +27,7 @@ namespace UnityEngine.UI
                 value = value ?? "";
                 if (m_text == value) { return; }
                 m_text = value;
+                if (textComponent != null) { textComponent.text = value; }
                 onValueChanged.Invoke(value);
             }
         }

@@ -9,7 +9,7 @@ using UnityEngine;
 public class TeamPopupEscutcheon : MonoBehaviour
 {
 	/// <summary> JSON list of the big emblem images' urls, from which the tags are taken </summary>
-	public const string UrlEmblemsImagesBig = "http://static.sailing-game.example/offshore/images/emblems/big/index.json";
+	public static readonly string UrlEmblemsImagesBig = Constants.CDN_BASE_URL + "/images/emblems/big/index.json";
 
 	/// <summary> Emblem tags known (null until loaded, see TeamsScreenPanelCreate.FillEmblemsTagsCollection) </summary>
 	public static List<string> Tags = null;

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 
 public class TeamEmblemLoader : MonoBehaviour
 {
-	private const string URL_FORMAT_BIG = "http://static.sailing-game.example/offshore/images/emblems/big/{0}.png";
-	private const string URL_FORMAT_THUMBNAILS = "http://static.sailing-game.example/offshore/images/emblems/thumbnails/{0}_SD.png";
+	private static readonly string URL_FORMAT_BIG = Constants.CDN_BASE_URL + "/images/emblems/big/{0}.png";
+	private static readonly string URL_FORMAT_THUMBNAILS = Constants.CDN_BASE_URL + "/images/emblems/thumbnails/{0}_SD.png";
 
 	public enum SizeType
 	{
