@@ -56,6 +56,11 @@ namespace Host
                 GameObject container = Child(page.gameObject, section.Substring(section.StartsWith("m_button") ? 8 : 7), null);
                 Field<Component>(page, section).transform.SetParent(container.transform, false);
             }
+            // the bubble of a member: make him coach, ban him
+            GameObject bubble = Field<GameObject>(page, "m_bubbleGo");
+            bubble.name = "Bubble";
+            Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupMakeCoach").transform.SetParent(bubble.transform, false);
+            Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupKickOut").transform.SetParent(bubble.transform, false);
             Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupQuit").gameObject.name = "Quit";
             Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupDrop").gameObject.name = "Disband";
             // the access key form of a private team

@@ -158,6 +158,28 @@ namespace GameTests
             Assert.True(Row("Maud Mistral").UnreadGameobject.activeSelf);
         }
     
+        /// <summary>The server's answers after a change of its world: a copy of its data with one file changed.</summary>
+        sealed class ServerWorld : System.IDisposable
+        {
+            readonly string m_folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jsocial-" + System.Guid.NewGuid());
+
+            public ServerWorld(string file, string from, string to)
+            {
+                System.IO.Directory.CreateDirectory(m_folder);
+                foreach (string f in System.IO.Directory.GetFiles(GameSparks.StandIn.Server.DataFolder, "*.json")) { System.IO.File.Copy(f, System.IO.Path.Combine(m_folder, System.IO.Path.GetFileName(f))); }
+                string path = System.IO.Path.Combine(m_folder, file);
+                System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(from, to));
+                GameSparks.StandIn.Server.DataFolder = m_folder;
+                System.Threading.Thread.Sleep(2000);   // the game asks a team again after its call rate (1 s of the clock)
+            }
+
+            public void Dispose()
+            {
+                GameSparks.StandIn.Server.DataFolder = null;
+                System.IO.Directory.Delete(m_folder, true);
+            }
+        }
+
         [Fact]
         public void JoinAPrivateTeamWithItsKeyThenLeaveIt()
         {
@@ -178,26 +200,14 @@ namespace GameTests
             Assert.Null(Play.Shown(Page + "/Join"));
 
             // the server now counts the player in the crew and says so: he may leave it
-            string data = GameSparks.StandIn.Server.DataFolder, joined = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jsocial-joined-" + System.Guid.NewGuid());
-            System.IO.Directory.CreateDirectory(joined);
-            foreach (string file in System.IO.Directory.GetFiles(data, "*.json")) { System.IO.File.Copy(file, System.IO.Path.Combine(joined, System.IO.Path.GetFileName(file))); }
-            string team = System.IO.Path.Combine(joined, "Team_Get.team0000000000000000000b.json");
-            System.IO.File.WriteAllText(team, System.IO.File.ReadAllText(team).Replace("\"members\": [", "\"members\": [ { \"id\": \"000000000000000000000001\", \"displayName\": \"Skipper\", \"role\": \"member\" },"));
-            GameSparks.StandIn.Server.DataFolder = joined;
-            try
+            using (new ServerWorld("Team_Get.team0000000000000000000b.json", "\"members\": [", "\"members\": [ { \"id\": \"000000000000000000000001\", \"displayName\": \"Skipper\", \"role\": \"member\" },"))
             {
-                System.Threading.Thread.Sleep(2000);   // the game asks a team again after its call rate (1 s of the clock)
-                GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.TeamJoin, "{\"playerId\":\"000000000000000000000001\",\"template\":\"TeamJoin\",\"data\":{\"who\":\"Skipper\"}}");
+                Notice(Services.GameSparks.MessagesManager.TeamJoin, "000000000000000000000001");
                 play.Do("wait 3");
                 Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
                 play.Do("click " + Page + "/Quit/m_btnMain", "wait 0.5", "click " + Page + "/Quit/m_btnConfirm", "wait 3");
                 Assert.Null(Game.Instance.PlayerDetails.team);
                 Assert.Equal("Trade Winds", Play.Shown(TeamSearch + "/Results/Team_0/m_labelName"));
-            }
-            finally
-            {
-                GameSparks.StandIn.Server.DataFolder = null;
-                System.IO.Directory.Delete(joined, true);
             }
         }
     
@@ -236,6 +246,49 @@ namespace GameTests
             play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click Popups/Teams/TabHallOfFame", "wait 1");
             Assert.NotNull(Play.Shown("Popups/Teams/m_panelHallOfFame"));
             Assert.Null(Play.Shown(TeamSearch));
+        }
+    
+        [Fact]
+        public void CoachMakesAMemberCoachAndBansAnotherOnTheServersNotices()
+        {
+            var play = new Play();
+            play.Login();
+            const string Create = "Popups/Teams/m_panelCreate", Page = "Popups/Teams/m_panelTeam", Bubble = Page + "/Bubble";
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click Popups/Teams/TabTeam", "wait 3");
+            play.Do("type " + Create + "/name Sea Breeze", "wait 0.2", "click " + Create + "/Validator/validate", "wait 3");
+
+            // two sailors join the crew: the server says so, and the page shows them
+            const string Team = "Team_Get.team0000000000000000000c.json", Me = "\"level\": 2 } } }";
+            const string Maud = ", { \"id\": \"0000000000000000000000a1\", \"displayName\": \"Maud Mistral\", \"role\": \"member\" }";
+            const string Noah = ", { \"id\": \"0000000000000000000000a2\", \"displayName\": \"Noah Gale\", \"role\": \"member\" }";
+            using (new ServerWorld(Team, Me, Me + Maud + Noah))
+            {
+                Notice(Services.GameSparks.MessagesManager.TeamJoin, "0000000000000000000000a2");
+                play.Do("wait 3");
+                Assert.Equal("3 / 50", Play.Shown(Page + "/m_labelNumMembers"));
+                play.Do("click " + Page + "/m_contentTeam/Member_1", "wait 0.2");
+                Assert.Equal("Maud Mistral", Play.Shown(Page + "/m_contentTeam/Member_1/m_labelName"));
+                play.Do("click " + Bubble + "/m_buttonsGroupMakeCoach/m_btnMain", "wait 0.2", "click " + Bubble + "/m_buttonsGroupMakeCoach/m_btnConfirm", "wait 3");
+            }
+            using (new ServerWorld(Team, Me, Me + Maud.Replace("\"member\"", "\"cocoach\"") + Noah))
+            {
+                Notice(Services.GameSparks.MessagesManager.TeamPromote, "0000000000000000000000a1");
+                play.Do("wait 3");
+                Assert.Equal("Co-coach", Play.Shown(Page + "/m_contentTeam/Member_1/m_labelRole"));
+                play.Do("click " + Page + "/m_contentTeam/Member_2", "wait 0.2", "click " + Bubble + "/m_buttonsGroupKickOut/m_btnMain", "wait 0.2", "click " + Bubble + "/m_buttonsGroupKickOut/m_btnConfirm", "wait 3");
+            }
+            using (new ServerWorld(Team, Me, Me + Maud.Replace("\"member\"", "\"cocoach\"")))
+            {
+                Notice(Services.GameSparks.MessagesManager.TeamBan, "0000000000000000000000a2");
+                play.Do("wait 3");
+                Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
+            }
+        }
+
+        /// <summary>A team notice pushed by the server about a player.</summary>
+        static void Notice(string extCode, string playerId)
+        {
+            GameSparks.StandIn.Server.PushScriptMessage(extCode, "{\"playerId\":\"" + playerId + "\",\"template\":\"" + extCode + "\",\"data\":{\"who\":\"" + playerId + "\"}}");
         }
     }
 }
