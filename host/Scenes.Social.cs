@@ -28,6 +28,19 @@ namespace Host
             // the server's pushed messages (chat, team notices) reach the popups through it; it lasts as they do
             Singleton<Services.GameSparks.MessagesManager>(Child(popups, "MessagesManager", null));
 
+            // the notifications gift: turn the notifications on (the code comes by a notification), then the credits
+            Set(Child(bar, "BtnNotifGift", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupNotifGift");
+            OverlayPopupNotifGift gift = Popup<OverlayPopupNotifGift>(popups, "PopupNotifGift");
+            foreach (string content in new[] { "m_content1", "m_content2", "m_content3", "m_content4" })
+            {
+                Field<GameObject>(gift, content).transform.SetParent(Field<GameObject>(gift, "m_container").transform, false);
+            }
+            GameObject enable = Child(Field<GameObject>(gift, "m_content1"), "BtnEnable", null, typeof(Button));
+            OnClick(enable, gift.SendCode);
+            OnClick(enable, gift.OpenNotificationSettings);
+            OnClick(enable, gift.GoToContent2);
+            OnClick(Child(Field<GameObject>(gift, "m_container"), "BtnClose", null, typeof(Button)), gift.Close);
+
             // the VSR ranking popup: its list holds one row, copied for each player
             Set(Child(bar, "BtnVSR", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupVSRRanking");
             OverlayPopupVSRRanking vsr = Popup<OverlayPopupVSRRanking>(popups, "PopupVSRRanking");

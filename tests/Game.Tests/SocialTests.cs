@@ -290,5 +290,32 @@ namespace GameTests
         {
             GameSparks.StandIn.Server.PushScriptMessage(extCode, "{\"playerId\":\"" + playerId + "\",\"template\":\"" + extCode + "\",\"data\":{\"who\":\"" + playerId + "\"}}");
         }
+    
+        [Fact]
+        public void NotificationsGiftSendsTheCodeThenValidatesItForCredits()
+        {
+            var play = new Play();
+            play.Login();
+            const string Gift = "Popups/PopupNotifGift/m_container";
+            int permanent = Game.Instance.PermanentCredits;
+            play.Do("click Popups/SocialBar/BtnNotifGift", "wait 1", "click " + Gift + "/m_content1/BtnEnable", "wait 1");
+            Assert.NotNull(Play.Shown(Gift + "/m_content2"));
+            // the player goes to the phone's settings (the game asks the server to send the code), then comes back
+            Engine.SendApplicationMessage("OnApplicationFocus", false);
+            play.Do("wait 1", "click " + Gift + "/BtnClose", "wait 1");
+
+            // a wrong code (not the one sent) is refused: the popup closes with an error
+            StateInLobby.receiviedNotifGift = "AAAA";
+            play.Do("click Popups/SocialBar/BtnNotifGift", "wait 2");
+            Assert.Null(Play.Shown(Gift));
+            Assert.Equal(permanent, Game.Instance.PermanentCredits);
+
+            // the code the notification brought gives the credits
+            StateInLobby.receiviedNotifGift = "K7Q2";
+            play.Do("click Popups/PopupInfoGeneric/m_buttonOk", "wait 1", "click Popups/SocialBar/BtnNotifGift", "wait 2");
+            Assert.NotNull(Play.Shown(Gift + "/m_content4"));
+            Assert.Equal(100, Game.Instance.PermanentCredits);
+            Assert.True(Game.Instance.PlayerDetails.gotNotificationsCredits);
+        }
     }
 }
