@@ -317,5 +317,27 @@ namespace GameTests
             Assert.Equal(100, Game.Instance.PermanentCredits);
             Assert.True(Game.Instance.PlayerDetails.gotNotificationsCredits);
         }
+    
+        [Fact]
+        public void TeamChatIsReadAndWrittenByTheCrew()
+        {
+            var play = new Play();
+            const string Team = "Popups/PopupChat/ViewTeamChat";
+            // a crew member of Trade Winds
+            using (new ServerWorld("AccountDetailsRequest.json", "\"scriptData\": {", "\"scriptData\": { \"team\": { \"id\": \"team0000000000000000000a\", \"name\": \"Trade Winds\" },"))
+            {
+                play.Login();
+                play.Do("click Popups/SocialBar/BtnChat", "wait 3", "click Popups/PopupChat/m_toggleGroup/Team", "wait 2");
+                string[] read = Commands.Resolve(Team).GetComponentsInChildren<SocialMessageBox>().Select(box => Commands.Shown(box.transform.Find("m_textLabel").gameObject)).ToArray();
+                Assert.Equal(new[] { "Crew, we route south of the Azores high.", "Maud Mistral joined the team", "Aye, south it is." }, read);
+
+                // the message sent comes back to the crew, the sender too, pushed by the server
+                play.Do("type " + Team + "/m_inputFieldChatTeam/input Tacking at dawn.", "click " + Team + "/m_inputFieldChatTeam/send", "wait 1");
+                GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.TeamMessagePush, "{\"id\":\"000000000000000000000001\",\"displayName\":\"Skipper\",\"msg\":\"Tacking at dawn.\"}");
+                play.Do("wait 1");
+                string[] all = Commands.Resolve(Team).GetComponentsInChildren<SocialMessageBox>().Select(box => Commands.Shown(box.transform.Find("m_textLabel").gameObject)).ToArray();
+                Assert.Equal("Tacking at dawn.", all.Last());
+            }
+        }
     }
 }
