@@ -123,9 +123,10 @@ namespace GameTests
             return Rows().First(row => row.ModelNameLabel.text == name.Replace(" ", "\u00A0"));
         }
 
-        static string[] Messages()
+        /// <summary>The texts of the message boxes shown in a chat view (the private conversation by default).</summary>
+        static string[] Messages(string view = Conversation)
         {
-            return Commands.Resolve(Conversation).GetComponentsInChildren<SocialMessageBox>().Select(box => Commands.Shown(box.transform.Find("m_textLabel").gameObject)).ToArray();
+            return Commands.Resolve(view).GetComponentsInChildren<SocialMessageBox>().Select(box => Commands.Shown(box.transform.Find("m_textLabel").gameObject)).ToArray();
         }
 
         [Fact]
@@ -328,15 +329,13 @@ namespace GameTests
             {
                 play.Login();
                 play.Do("click Popups/SocialBar/BtnChat", "wait 3", "click Popups/PopupChat/m_toggleGroup/Team", "wait 2");
-                string[] read = Commands.Resolve(Team).GetComponentsInChildren<SocialMessageBox>().Select(box => Commands.Shown(box.transform.Find("m_textLabel").gameObject)).ToArray();
-                Assert.Equal(new[] { "Crew, we route south of the Azores high.", "Maud Mistral joined the team", "Aye, south it is." }, read);
+                Assert.Equal(new[] { "Crew, we route south of the Azores high.", "Maud Mistral joined the team", "Aye, south it is." }, Messages(Team));
 
                 // the message sent comes back to the crew, the sender too, pushed by the server
                 play.Do("type " + Team + "/m_inputFieldChatTeam/input Tacking at dawn.", "click " + Team + "/m_inputFieldChatTeam/send", "wait 1");
                 GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.TeamMessagePush, "{\"id\":\"000000000000000000000001\",\"displayName\":\"Skipper\",\"msg\":\"Tacking at dawn.\"}");
                 play.Do("wait 1");
-                string[] all = Commands.Resolve(Team).GetComponentsInChildren<SocialMessageBox>().Select(box => Commands.Shown(box.transform.Find("m_textLabel").gameObject)).ToArray();
-                Assert.Equal("Tacking at dawn.", all.Last());
+                Assert.Equal("Tacking at dawn.", Messages(Team).Last());
             }
         }
     }
