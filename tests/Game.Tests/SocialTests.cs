@@ -201,7 +201,7 @@ namespace GameTests
             Assert.Null(Play.Shown(Page + "/Join"));
 
             // the server now counts the player in the crew and says so: he may leave it
-            using (new ServerWorld("Team_Get.team0000000000000000000b.json", "\"members\": [", "\"members\": [ { \"id\": \"000000000000000000000001\", \"displayName\": \"Skipper\", \"role\": \"member\" },"))
+            using (new ServerWorld("Team_Get.team_id=team0000000000000000000b.json", "\"members\": [", "\"members\": [ { \"id\": \"000000000000000000000001\", \"displayName\": \"Skipper\", \"role\": \"member\" },"))
             {
                 Notice(Services.GameSparks.MessagesManager.TeamJoin, "000000000000000000000001");
                 play.Do("wait 3");
@@ -259,7 +259,7 @@ namespace GameTests
             play.Do("type " + Create + "/name Sea Breeze", "wait 0.2", "click " + Create + "/Validator/validate", "wait 3");
 
             // two sailors join the crew: the server says so, and the page shows them
-            const string Team = "Team_Get.team0000000000000000000c.json", Me = "\"level\": 2 } } }";
+            const string Team = "Team_Get.team_id=team0000000000000000000c.json", Me = "\"level\": 2 } } }";
             const string Maud = ", { \"id\": \"0000000000000000000000a1\", \"displayName\": \"Maud Mistral\", \"role\": \"member\" }";
             const string Noah = ", { \"id\": \"0000000000000000000000a2\", \"displayName\": \"Noah Gale\", \"role\": \"member\" }";
             using (new ServerWorld(Team, Me, Me + Maud + Noah))
@@ -309,11 +309,12 @@ namespace GameTests
             StateInLobby.receiviedNotifGift = "AAAA";
             play.Do("click Popups/SocialBar/BtnNotifGift", "wait 2");
             Assert.Null(Play.Shown(Gift));
+            Assert.Equal("An error occurred", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
             Assert.Equal(permanent, Game.Instance.PermanentCredits);
 
             // the code the notification brought gives the credits
             StateInLobby.receiviedNotifGift = "K7Q2";
-            play.Do("click Popups/PopupInfoGeneric/m_buttonOk", "wait 1", "click Popups/SocialBar/BtnNotifGift", "wait 2");
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 1", "click Popups/SocialBar/BtnNotifGift", "wait 2");
             Assert.NotNull(Play.Shown(Gift + "/m_content4"));
             Assert.Equal(100, Game.Instance.PermanentCredits);
             Assert.True(Game.Instance.PlayerDetails.gotNotificationsCredits);

@@ -16,10 +16,12 @@ namespace GameSparks.StandIn
             public string UserName;     // the e-mail address; null for a guest
             public string Password;
             public string DisplayName;
+            public bool NameChosen;     // the player has given the display name (a guest starts with one made up)
             public string DeviceId;     // the device a guest was made on
             public bool Confirmed;      // has signed in with its password
             public string PendingEmail; // asked for by User_ChangeEmail, set once confirmed
             public long RegisteredMs;   // when the account got its e-mail (unix ms)
+            public object Personal;     // the profile that User_SetInfos saved (names, gender, locality...)
         }
 
         static readonly List<Account> s_accounts = new List<Account>();
@@ -40,6 +42,7 @@ namespace GameSparks.StandIn
                 { "User_CancelChangeEmail", a => { s_session.PendingEmail = null; return Ok(); } },
                 { "User_DeleteAccount", a => DeleteAccount(Text(a, "password")) },
                 { "User_SetInfos", a => SetInfos(a.TryGetValue("infos", out object infos) ? infos as Dictionary<string, object> : null) },
+                { "User_GetInfos", a => GetInfos() },
             };
 
         /// <summary>Adds a registered account (as if signed up and confirmed); gives its user id.</summary>
@@ -49,6 +52,7 @@ namespace GameSparks.StandIn
             account.UserName = email;
             account.Password = password;
             account.DisplayName = displayName;
+            account.NameChosen = !string.IsNullOrEmpty(displayName);
             account.Confirmed = true;
             return account.Id;
         }
@@ -152,11 +156,11 @@ namespace GameSparks.StandIn
         static Dictionary<string, object> Authenticate(string email, string password)
         {
             Account account = ByEmail(email);
-            if (account == null || account.Password != password)
+            // an address signed up by mail is known to authentication once User_SignIn has confirmed it
+            if (account == null || account.Password != password || !account.Confirmed)
             {
                 return Unrecognised();
             }
-            account.Confirmed = true;
             return SignedIn(account, false);
         }
 
@@ -169,6 +173,7 @@ namespace GameSparks.StandIn
             {
                 guest = NewAccount();
                 guest.DeviceId = deviceId;
+                guest.DisplayName = "Sailor" + s_nextId;
             }
             return SignedIn(guest, newPlayer);
         }
@@ -203,6 +208,7 @@ namespace GameSparks.StandIn
             if (displayName != null)
             {
                 s_session.DisplayName = displayName;
+                s_session.NameChosen = true;
             }
             return new Dictionary<string, object>();
         }
@@ -247,7 +253,8 @@ namespace GameSparks.StandIn
             {
                 return Rc("ERR106", "Wrong password");
             }
-            if (string.IsNullOrEmpty(account.DisplayName))
+            account.Confirmed = true;
+            if (!account.NameChosen)
             {
                 s_session = account;
                 return Ok("result", "SetDisplayName");
@@ -321,8 +328,28 @@ namespace GameSparks.StandIn
             if (name != null)
             {
                 s_session.DisplayName = name;
+                s_session.NameChosen = true;
+            }
+            if (infos != null && infos.TryGetValue("personal", out object personal) && personal != null)
+            {
+                s_session.Personal = personal;
             }
             return Ok();
+        }
+
+        /// <summary>The file User_GetInfos.json, with the profile the player saved.</summary>
+        static Dictionary<string, object> GetInfos()
+        {
+            var scriptData = ReadData("User_GetInfos") as Dictionary<string, object>;
+            if (scriptData == null)
+            {
+                return Error("error", "unknown event User_GetInfos");
+            }
+            if (s_session.Personal != null && scriptData.TryGetValue("infos", out object infos) && infos is Dictionary<string, object> fields)
+            {
+                fields["personal"] = s_session.Personal;
+            }
+            return Script(scriptData);
         }
     }
 }

@@ -14,6 +14,7 @@ namespace GameSparks.StandIn
     {
         static string s_dataFolder;
         static int s_nextMessage;
+        static readonly List<string> s_eventsReceived = new List<string>();   // the session's event keys, the latest first
 
         /// <summary>Where the answers' JSON files are: this setting, else $GAMESPARKS_DATA, else GameSparks/server beside the program.</summary>
         public static string DataFolder
@@ -36,8 +37,11 @@ namespace GameSparks.StandIn
         {
             ResetAccounts();
             s_nextMessage = 0;
+            s_eventsReceived.Clear();
             RequestsReceived = 0;
+            NetworkDown = false;
             GS.ResetState();
+            UnityEngine.Networking.WebFetch.InProcess = Callback;
         }
 
         /// <summary>Pushes a ScriptMessage to the connected player: extCode and its data as JSON.</summary>
@@ -52,6 +56,17 @@ namespace GameSparks.StandIn
                 { "data", GSJson.Parse(dataJson) },
             };
             Push(message);
+        }
+
+        /// <summary>True while the network between the game and the server is down (SetNetwork).</summary>
+        public static bool NetworkDown { get; private set; }
+
+        /// <summary>Takes the network down (the connection drops, the session with it) or brings it back (the game's connection comes up again, without a session).</summary>
+        public static void SetNetwork(bool up)
+        {
+            NetworkDown = !up;
+            if (up) { GS.NetworkBack(); }
+            else { GS.NetworkLost(); s_session = null; }
         }
 
         /// <summary>Ends the player's session and tells the game so.</summary>
@@ -115,28 +130,41 @@ namespace GameSparks.StandIn
                     return ChangeUserDetails(request);
                 case "PushRegistrationRequest":
                     return RegisterPush(Text(request, "pushId"));
+                case "GooglePlayBuyGoodsRequest":
+                    // the store's receipt is checked before the goods are given
+                    if (!UnityEngine.Purchasing.StandInStore.IsGenuine(Text(request, "signedData"), Text(request, "signature")))
+                    {
+                        return Error("verificationError", "INVALID_RECEIPT");
+                    }
+                    break;
             }
             return ReadData(type) as Dictionary<string, object> ?? Error("error", "unknown request " + type);
         }
 
-        /// <summary>An event: an account event is run on the accounts; any other answers its file's scriptData
-        /// (the file for one of its attribute values, <EventKey>.<value>.json, when there is one).</summary>
+        /// <summary>An event: an account event is run on the accounts; any other answers its file's scriptData.</summary>
         static Dictionary<string, object> LogEvent(string eventKey, Dictionary<string, object> attributes)
         {
             if (s_accountEvents.TryGetValue(eventKey, out Func<Dictionary<string, object>, Dictionary<string, object>> run))
             {
                 return run(attributes);
             }
-            // an answer kept for one value of the event's attributes (<EventKey>.<value>.json) comes first
-            object scriptData = null;
+            // an answer kept for one of the request's values comes first: <EventKey>.<attribute>=<value>.json,
+            // and before it the one kept for after another event of the session: <EventKey>.<attribute>=<value>.after.<OtherEventKey>.json
+            s_eventsReceived.Remove(eventKey);
             foreach (KeyValuePair<string, object> attribute in attributes)
             {
-                if (scriptData == null && attribute.Key != "eventKey" && attribute.Value is string value && value.Length > 0 && value.IndexOfAny(Path.GetInvalidFileNameChars()) < 0)
+                if (attribute.Key == "eventKey" || attribute.Key.StartsWith("@") || attribute.Value == null) { continue; }
+                string name = eventKey + "." + attribute.Key + "=" + attribute.Value;
+                foreach (string earlier in s_eventsReceived)
                 {
-                    scriptData = ReadData(eventKey + "." + value);
+                    object after = ReadData(name + ".after." + earlier);
+                    if (after != null) { s_eventsReceived.Insert(0, eventKey); return Script(after); }
                 }
+                object variant = ReadData(name);
+                if (variant != null) { s_eventsReceived.Insert(0, eventKey); return Script(variant); }
             }
-            scriptData = scriptData ?? ReadData(eventKey);
+            s_eventsReceived.Insert(0, eventKey);
+            object scriptData = ReadData(eventKey);
             return scriptData != null ? Script(scriptData) : Error("error", "unknown event " + eventKey);
         }
 
