@@ -41,6 +41,13 @@ namespace Host
             OnClick(enable, gift.GoToContent2);
             OnClick(Child(Field<GameObject>(gift, "m_container"), "BtnClose", null, typeof(Button)), gift.Close);
 
+            // sharing a screenshot (the top bar hidden from it): the share canvas shows it, the device's share sheet takes it
+            Engine.RegisterPrefab("Prefabs/GUI/Misc/ShareCanvas", () => Obj("ShareCanvas", null, typeof(ShareManager)));
+            BtnFBShare share = Child(bar, "BtnShare", null, typeof(Button), typeof(BtnFBShare)).GetComponent<BtnFBShare>();
+            share.shareMode = BtnFBShare.ShareMode.SCREENSHOT;
+            Set(share, "toHideWhenPopup", new[] { bar });
+            OnClick(share.gameObject, share.OnFBShare);
+
             // the VSR ranking popup: its list holds one row, copied for each player
             Set(Child(bar, "BtnVSR", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupVSRRanking");
             OverlayPopupVSRRanking vsr = Popup<OverlayPopupVSRRanking>(popups, "PopupVSRRanking");

@@ -339,5 +339,23 @@ namespace GameTests
                 Assert.Equal("Tacking at dawn.", Messages(Team).Last());
             }
         }
+    
+        [Fact]
+        public void ShareTakesAScreenshotWithoutTheTopBarAndHandsItToTheDevice()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnShare", "wait 1");
+            ShareManager share = Object.FindObjectOfType<ShareManager>();
+            Texture preview = Scenes.Field<UnityEngine.UI.RawImage>(share, "m_preview").texture;
+            Assert.Equal(Screen.width, preview.width);
+            Assert.NotNull(Play.Shown("Popups/SocialBar"));   // shown again once the screenshot is taken
+
+            play.Do("click ShareCanvas(Clone)/m_buttonShare", "wait 1");
+            string file = System.IO.Path.Combine(Application.persistentDataPath, "share_screenshot.png");
+            Assert.Equal("file://" + file, Application.LastOpenedURL);
+            Assert.True(System.IO.File.Exists(file));
+            Assert.Null(Play.Shown("ShareCanvas(Clone)"));
+        }
     }
 }
