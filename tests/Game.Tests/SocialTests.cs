@@ -357,5 +357,19 @@ namespace GameTests
             Assert.True(System.IO.File.Exists(file));
             Assert.Null(Play.Shown("ShareCanvas(Clone)"));
         }
+    
+        [Fact]
+        public void AvatarsShowTheCommunityImageAndTheDefaultForAPlayerWithoutOne()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnChat", "wait 3");
+            AvatarMarker community = Row("Community Team").GetComponentInChildren<AvatarMarker>();
+            AvatarMarker rival = Row("Rival").GetComponentInChildren<AvatarMarker>();
+            Assert.True(community.IsLoaded);
+            Assert.Equal(48, community.GetComponent<UnityEngine.UI.Image>().overrideSprite.texture.width);
+            Assert.True(rival.IsLoaded);
+            Assert.Equal(AvatarHandler.DEFAULT_AVATAR, rival.GetComponent<UnityEngine.UI.Image>().overrideSprite);
+        }
     }
 }
