@@ -21,6 +21,33 @@ namespace Host
             PlayerRow(Field<ChatButtonSelectUser>(social, "m_rowTemplate"));
             Asset(social, "m_playerInfosPopupPrefab", PlayerCardPrefab());
 
+            // the chat popup: conversations (sorted, paged), a private conversation, the team chat
+            Set(Child(bar, "BtnChat", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupChat");
+            Chat(Popup<OverlayPopupChat>(popups, "PopupChat"));
+            Singleton<CommunityMessagesManager>(Obj("CommunityMessagesManager", null));
+            // the server's pushed messages (chat, team notices) reach the popups through it; it lasts as they do
+            Singleton<Services.GameSparks.MessagesManager>(Child(popups, "MessagesManager", null));
+
+            // the notifications gift: turn the notifications on (the code comes by a notification), then the credits
+            Set(Child(bar, "BtnNotifGift", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupNotifGift");
+            OverlayPopupNotifGift gift = Popup<OverlayPopupNotifGift>(popups, "PopupNotifGift");
+            foreach (string content in new[] { "m_content1", "m_content2", "m_content3", "m_content4" })
+            {
+                Field<GameObject>(gift, content).transform.SetParent(Field<GameObject>(gift, "m_container").transform, false);
+            }
+            GameObject enable = Child(Field<GameObject>(gift, "m_content1"), "BtnEnable", null, typeof(Button));
+            OnClick(enable, gift.SendCode);
+            OnClick(enable, gift.OpenNotificationSettings);
+            OnClick(enable, gift.GoToContent2);
+            OnClick(Child(Field<GameObject>(gift, "m_container"), "BtnClose", null, typeof(Button)), gift.Close);
+
+            // sharing a screenshot (the top bar hidden from it): the share canvas shows it, the device's share sheet takes it
+            Engine.RegisterPrefab("Prefabs/GUI/Misc/ShareCanvas", () => Obj("ShareCanvas", null, typeof(ShareManager)));
+            BtnFBShare share = Child(bar, "BtnShare", null, typeof(Button), typeof(BtnFBShare)).GetComponent<BtnFBShare>();
+            share.shareMode = BtnFBShare.ShareMode.SCREENSHOT;
+            Set(share, "toHideWhenPopup", new[] { bar });
+            OnClick(share.gameObject, share.OnFBShare);
+
             // the VSR ranking popup: its list holds one row, copied for each player
             Set(Child(bar, "BtnVSR", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupVSRRanking");
             OverlayPopupVSRRanking vsr = Popup<OverlayPopupVSRRanking>(popups, "PopupVSRRanking");
@@ -43,7 +70,116 @@ namespace Host
             Set(team, "m_button", team.GetComponent<ButtonScaleOnMouse>());
             Field<System.Collections.Generic.List<TeamDisplayer>>(search, "m_teamDisplayers").Add(team);
             TeamsScreenPanelTeam page = Field<TeamsScreenPanelTeam>(screen, "m_panelTeam");
+            // the page's sections that the game shows or hides as a whole: each control in its container
+            foreach (string section in new[] { "m_buttonJoin", "m_buttonModify", "m_labelRank", "m_labelAccessKey", "m_buttonView" })
+            {
+                GameObject container = Child(page.gameObject, section.Substring(section.StartsWith("m_button") ? 8 : 7), null);
+                Field<Component>(page, section).transform.SetParent(container.transform, false);
+            }
+            // the bubble of a member: make him coach, ban him
+            GameObject bubble = Field<GameObject>(page, "m_bubbleGo");
+            bubble.name = "Bubble";
+            Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupMakeCoach").transform.SetParent(bubble.transform, false);
+            Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupKickOut").transform.SetParent(bubble.transform, false);
+            Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupQuit").gameObject.name = "Quit";
+            Field<ButtonsGroupConfirmation>(page, "m_buttonsGroupDrop").gameObject.name = "Disband";
+            // the access key form of a private team
+            GameObject access = Field<GameObject>(page, "m_contentAccess");
+            UIValidator validator = Field<UIValidator>(page, "m_accessValidator");
+            InputField key = Field<InputField>(page, "m_inputAccessKey");
+            key.gameObject.name = "key";
+            key.transform.SetParent(access.transform, false);
+            validator.transform.SetParent(access.transform, false);
+            Field<Text>(page, "m_labelAccessSubtitle").transform.SetParent(access.transform, false);
+            Field<ButtonScaleOnMouse>(page, "m_buttonAccessCancel").transform.SetParent(access.transform, false);
+            Set(validator, "m_fields", new[] { key });
+            Field<ButtonScaleOnMouse>(validator, "m_btnValidation").gameObject.name = "validate";
+            TeamCreation(Field<TeamsScreenPanelCreate>(screen, "m_panelCreate"));
             Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());
+        }
+
+        static void Chat(OverlayPopupChat chat)
+        {
+            Tabs(Field<TogglesGroup>(chat, "m_toggleGroup"), "Personal", "Team");
+            SearchField(Field<SocialButtonSearchField>(chat, "m_inputFieldChatPersonnal"));
+            SearchField(Field<SocialButtonSearchField>(chat, "m_inputFieldChatTeam"));
+            // each list stands in its view; the order buttons show their state by their image's colour
+            Field<GameObject>(chat, "rootConversationsList").transform.SetParent(Field<GameObject>(chat, "ViewFriendGeneral").transform, false);
+            Field<GameObject>(chat, "rootChatPersoList").transform.SetParent(Field<GameObject>(chat, "ViewFriendChat").transform, false);
+            Field<GameObject>(chat, "rootChatTeamList").transform.SetParent(Field<GameObject>(chat, "ViewTeamChat").transform, false);
+            Field<SocialButtonSearchField>(chat, "m_inputFieldChatPersonnal").transform.SetParent(Field<GameObject>(chat, "ViewFriendChat").transform, false);
+            Field<SocialButtonSearchField>(chat, "m_inputFieldChatTeam").transform.SetParent(Field<GameObject>(chat, "ViewTeamChat").transform, false);
+            Asset(chat, "m_personalMessageInputCanvasGroup", Field<SocialButtonSearchField>(chat, "m_inputFieldChatPersonnal").gameObject.AddComponent<CanvasGroup>());
+            foreach (string order in new[] { "Name", "Date", "Unread" })
+            {
+                Field<GameObject>(chat, "m_rootBtnOrder" + order).AddComponent<Image>();
+                Field<ButtonScaleOnMouse>(chat, "m_scaleMouseBtnOrder" + order).gameObject.name = "Order" + order;
+            }
+            Child(Field<ChatButtonSelectUser>(chat, "ViewFriendChatPlayerInfoModel").gameObject, "Avatar", null, typeof(AvatarMarker));
+            Asset(chat, "playerInfosModelPrefab", ChatPrefab("Conversation", () =>
+            {
+                ChatButtonSelectUser row = Obj("Conversation", null, typeof(ChatButtonSelectUser)).GetComponent<ChatButtonSelectUser>();
+                PlayerRow(row);
+                row.gameObject.name = "Conversation";
+                Child(row.gameObject, "Avatar", null, typeof(AvatarMarker));
+                return row.gameObject;
+            }).GetComponent<ChatButtonSelectUser>());
+            // the message boxes: mine, the other's, the team's, and the system's (mine, the other's, an invitation)
+            Asset(chat, "chatPlayerModelPrefab", MessageBox("MessageMine", false, false, false));
+            Asset(chat, "chatOtherModelPrefab", MessageBox("MessageOther", true, false, false));
+            Asset(chat, "chatTeamModelPrefab", MessageBox("MessageTeam", false, false, false));
+            Asset(chat, "chatSystemModelPrefab", MessageBox("MessageSystem", false, true, false));
+            Asset(chat, "m_chatSystemPlayerPrefab", MessageBox("MessageSystemMine", false, true, false));
+            Asset(chat, "m_chatSystemOtherPrefab", MessageBox("MessageSystemOther", true, true, false));
+            Asset(chat, "m_chatSystemModelInvitePrefab", MessageBox("MessageInvite", false, true, true));
+        }
+
+        /// <summary>The create/modify panel: name, description and access key fields (each shown by its Text), the validation.</summary>
+        static void TeamCreation(TeamsScreenPanelCreate create)
+        {
+            // the blank objects the stand-in gave the form's fields make way for the scene's
+            var blank = Scenes.Field<TeamsScreenPanelCreate.InputsData>(create, "m_inputsData");
+            foreach (Component c in new Component[] { blank.LabelTeam, blank.LabelDescription, blank.LabelAccessKey, blank.InputFieldTeam, blank.InputFieldDescription, blank.InputFieldAccessKey, blank.Validator })
+            {
+                if (c != null) { Object.DestroyImmediate(c.gameObject); }
+            }
+            var inputs = new TeamsScreenPanelCreate.InputsData();
+            InputField Field(GameObject parent, string name)
+            {
+                InputField input = Child(parent, name, null, typeof(InputField)).GetComponent<InputField>();
+                input.textComponent = Child(input.gameObject, "Text", null, typeof(Text)).GetComponent<Text>();
+                return input;
+            }
+            inputs.InputFieldTeam = Field(create.gameObject, "name");
+            inputs.InputFieldDescription = Field(create.gameObject, "description");
+            inputs.InputFieldAccessKey = Field(Scenes.Field<GameObject>(create, "m_accessKeyContainer"), "key");
+            inputs.LabelTeam = inputs.InputFieldTeam.textComponent;
+            inputs.LabelDescription = inputs.InputFieldDescription.textComponent;
+            inputs.LabelAccessKey = inputs.InputFieldAccessKey.textComponent;
+            inputs.Validator = Child(create.gameObject, "Validator", null, typeof(UIValidator)).GetComponent<UIValidator>();
+            Set(inputs.Validator, "m_fields", new[] { inputs.InputFieldTeam });
+            Scenes.Field<ButtonScaleOnMouse>(inputs.Validator, "m_btnValidation").gameObject.name = "validate";
+            Set(create, "m_inputsData", inputs);
+            Set(create, "m_buttonsShowPopupEmblems", new[] { Scenes.Field<TeamEmblemLoader>(create, "m_emblemIcon").gameObject.AddComponent<ButtonScaleOnMouse>() });
+            Scenes.Field<ButtonScaleOnMouse>(create, "m_buttonCancel").transform.SetParent(Scenes.Field<GameObject>(create, "m_buttonCancelContainer").transform, false);
+        }
+
+        static GameObject ChatPrefab(string name, System.Func<GameObject> build)
+        {
+            Engine.RegisterPrefab("Prefabs/Chat/" + name, build);
+            return Resources.Load<GameObject>("Prefabs/Chat/" + name);
+        }
+
+        static GameObject MessageBox(string name, bool isOther, bool isSystem, bool isInvite)
+        {
+            return ChatPrefab(name, () =>
+            {
+                SocialMessageBox box = Obj(name, null, typeof(SocialMessageBox)).GetComponent<SocialMessageBox>();
+                Set(box, "m_isOther", isOther);
+                Set(box, "m_isSystem", isSystem);
+                Set(box, "m_isInvite", isInvite);
+                return box.gameObject;
+            });
         }
 
         /// <summary>
@@ -96,10 +232,11 @@ namespace Host
         }
 
         /// <summary>A serialised field that holds a prefab (an asset): the blank child the stand-in gave it goes.</summary>
-        static void Asset<T>(object target, string field, T prefab) where T : Component
+        static void Asset<T>(object target, string field, T prefab) where T : Object
         {
-            T blank = Field<T>(target, field);
-            if (blank != null) { Object.DestroyImmediate(blank.gameObject); }
+            Object blank = Field<T>(target, field);
+            if (blank is Component c) { blank = c.gameObject; }
+            if (blank != null) { Object.DestroyImmediate(blank); }
             Set(target, field, prefab);
         }
 

@@ -1,9 +1,20 @@
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
 
 namespace GameTests
 {
+    static class StaticFiles
+    {
+        /// <summary>
+        /// The game reads its static files' base (GAME_CDN_URL) once, when it first touches Constants: any test
+        /// may be the first, so the host's setting is made when the tests load, before any of them runs.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void PointAtTheServerData() { Boot.Configure(); }
+    }
+
     /// <summary>SOCIAL, RANK and TEAMS: the social popup, rankings and teams, from the host's boot.</summary>
     public class SocialTests
     {
@@ -92,6 +103,273 @@ namespace GameTests
             Assert.Equal("Atlantic Crossing", Play.Shown("Lobby/PopupNews/m_container/News1/Title"));
             Assert.Null(Play.Shown("Lobby/PopupNews/m_container/News2"));
             Assert.Null(Play.Shown("Lobby/BtnNews/Badge"));
+        }
+    
+        const string Conversation = "Popups/PopupChat/ViewFriendChat";
+
+        /// <summary>The conversations listed (the list may stand behind an open conversation).</summary>
+        static ChatButtonSelectUser[] Rows()
+        {
+            return Commands.Resolve("Popups/PopupChat").GetComponentsInChildren<ChatButtonSelectUser>(true).Where(row => row.gameObject.activeSelf && row.transform.parent.name == "rootConversationsList").ToArray();
+        }
+
+        static string[] Names()
+        {
+            return Rows().Select(row => row.ModelNameLabel.text.Replace("\u00A0", " ")).ToArray();
+        }
+
+        static ChatButtonSelectUser Row(string name)
+        {
+            return Rows().First(row => row.ModelNameLabel.text == name.Replace(" ", "\u00A0"));
+        }
+
+        /// <summary>The texts of the message boxes shown in a chat view (the private conversation by default).</summary>
+        static string[] Messages(string view = Conversation)
+        {
+            return Commands.Resolve(view).GetComponentsInChildren<SocialMessageBox>().Select(box => Commands.Shown(box.transform.Find("m_textLabel").gameObject)).ToArray();
+        }
+
+        [Fact]
+        public void ChatListsSortsReadsAndSendsPrivateMessagesAndGetsThemLive()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnChat", "wait 3");
+            Assert.Equal(new[] { "Community Team", "Maud Mistral", "Noah Gale", "Rival" }, Names());
+            Assert.True(Row("Rival").UnreadGameobject.activeSelf);
+            Assert.False(Row("Maud Mistral").UnreadGameobject.activeSelf);
+            play.Do("click Popups/PopupChat/OrderDate", "wait 1");
+            Assert.Equal(new[] { "Community Team", "Rival", "Noah Gale", "Maud Mistral" }, Names());
+
+            Input.Click(Row("Rival").gameObject);
+            play.Do("wait 3");
+            Assert.Equal("Rival", Play.Shown(Conversation.Replace("ViewFriendChat", "ViewFriendChatPlayerInfoModel") + "/ModelNameLabel"));
+            Assert.Contains("Fair winds for the Atlantic Crossing!", Messages());
+
+            // an empty message is not sent
+            int shown = Messages().Length;
+            play.Do("type " + Conversation + "/m_inputFieldChatPersonnal/input ", "click " + Conversation + "/m_inputFieldChatPersonnal/send", "wait 2");
+            Assert.Equal(shown, Messages().Length);
+            play.Do("type " + Conversation + "/m_inputFieldChatPersonnal/input Rounding the Azores now.", "click " + Conversation + "/m_inputFieldChatPersonnal/send", "wait 2");
+            Assert.Equal("Rounding the Azores now.", Messages().Last());
+
+            // a message pushed by the server marks its conversation unread
+            GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.MessagePush, "{\"id\":\"0000000000000000000000a1\",\"displayName\":\"Maud Mistral\",\"msg\":\"Hello\"}");
+            play.Do("wait 1");
+            Assert.True(Row("Maud Mistral").UnreadGameobject.activeSelf);
+        }
+    
+        /// <summary>The server's answers after a change of its world: a copy of its data with one file changed.</summary>
+        sealed class ServerWorld : System.IDisposable
+        {
+            readonly string m_folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jsocial-" + System.Guid.NewGuid());
+
+            public ServerWorld(string file, string from, string to)
+            {
+                System.IO.Directory.CreateDirectory(m_folder);
+                foreach (string f in System.IO.Directory.GetFiles(GameSparks.StandIn.Server.DataFolder, "*.json")) { System.IO.File.Copy(f, System.IO.Path.Combine(m_folder, System.IO.Path.GetFileName(f))); }
+                string path = System.IO.Path.Combine(m_folder, file);
+                System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(from, to));
+                GameSparks.StandIn.Server.DataFolder = m_folder;
+                System.Threading.Thread.Sleep(2000);   // the game asks a team again after its call rate (1 s of the clock)
+            }
+
+            public void Dispose()
+            {
+                GameSparks.StandIn.Server.DataFolder = null;
+                System.IO.Directory.Delete(m_folder, true);
+            }
+        }
+
+        [Fact]
+        public void JoinAPrivateTeamWithItsKeyThenLeaveIt()
+        {
+            var play = new Play();
+            play.Login();
+            const string Page = "Popups/Teams/m_panelTeam";
+            const string Access = Page + "/m_contentAccess";
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click " + TeamSearch + "/Results/Team_1", "wait 2", "click " + Page + "/Join/m_buttonJoin", "wait 1");
+            Assert.Equal("Please provide the access key to join 'Night Watch'", Play.Shown(Access + "/m_labelAccessSubtitle"));
+
+            // a key of under three letters cannot be sent; a wrong one is refused
+            Assert.Contains("nothing to click", play.Do("type " + Access + "/key nw", "wait 0.2", "click " + Access + "/m_accessValidator/validate"));
+            play.Do("type " + Access + "/key wrongkey", "wait 0.2", "click " + Access + "/m_accessValidator/validate", "wait 2");
+            Assert.Null(Game.Instance.PlayerDetails.team);
+
+            play.Do("type " + Access + "/key nightwatch", "wait 0.2", "click " + Access + "/m_accessValidator/validate", "wait 3");
+            Assert.Equal("Night Watch", Game.Instance.PlayerDetails.team.Name);
+            Assert.Null(Play.Shown(Page + "/Join"));
+
+            // the server now counts the player in the crew and says so: he may leave it
+            using (new ServerWorld("Team_Get.team_id=team0000000000000000000b.json", "\"members\": [", "\"members\": [ { \"id\": \"000000000000000000000001\", \"displayName\": \"Skipper\", \"role\": \"member\" },"))
+            {
+                Notice(Services.GameSparks.MessagesManager.TeamJoin, "000000000000000000000001");
+                play.Do("wait 3");
+                Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
+                play.Do("click " + Page + "/Quit/m_btnMain", "wait 0.5", "click " + Page + "/Quit/m_btnConfirm", "wait 3");
+                Assert.Null(Game.Instance.PlayerDetails.team);
+                Assert.Equal("Trade Winds", Play.Shown(TeamSearch + "/Results/Team_0/m_labelName"));
+            }
+        }
+    
+        [Fact]
+        public void CreateATeamThenModifyIt()
+        {
+            var play = new Play();
+            play.Login();
+            const string Create = "Popups/Teams/m_panelCreate";
+            // no team yet: the team tab offers to create one
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click Popups/Teams/TabTeam", "wait 3");
+            Assert.Equal("Create", Play.Shown(Create + "/m_validationButtonLabel"));
+
+            // a name of under three letters cannot be sent
+            play.Do("type " + Create + "/name SB", "wait 0.2", "click " + Create + "/Validator/validate", "wait 2");
+            Assert.Null(Game.Instance.PlayerDetails.team);
+            play.Do("type " + Create + "/name Sea Breeze", "type " + Create + "/description Sailing for fun.", "wait 0.2", "click " + Create + "/Validator/validate", "wait 3");
+            Assert.Equal("Sea Breeze", Game.Instance.PlayerDetails.team.Name);
+            Assert.Equal("Sea Breeze", Play.Shown("Popups/Teams/m_panelTeam/m_labelTeamName"));
+
+            // its owner modifies it in the same panel, filled with the team's details
+            play.Do("click Popups/Teams/m_panelTeam/Modify/m_buttonModify", "wait 3");
+            Assert.Equal("Modify", Play.Shown(Create + "/m_validationButtonLabel"));
+            Assert.Equal("Sailing for fun.", Play.Shown(Create + "/description/Text"));
+            play.Do("type " + Create + "/description Sailing for fun, all year round.", "wait 0.2", "click " + Create + "/Validator/validate", "wait 3");
+            Assert.False(TeamsScreen.Instance.EditMode);
+            Assert.Null(Play.Shown(Create));
+            Assert.Equal("Sea Breeze", Play.Shown("Popups/Teams/m_panelTeam/m_labelTeamName"));
+        }
+
+        [Fact]
+        public void HallOfFameTabShowsItsPanelInPlaceOfTheSearch()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click Popups/Teams/TabHallOfFame", "wait 1");
+            Assert.NotNull(Play.Shown("Popups/Teams/m_panelHallOfFame"));
+            Assert.Null(Play.Shown(TeamSearch));
+        }
+    
+        [Fact]
+        public void CoachMakesAMemberCoachAndBansAnotherOnTheServersNotices()
+        {
+            var play = new Play();
+            play.Login();
+            const string Create = "Popups/Teams/m_panelCreate", Page = "Popups/Teams/m_panelTeam", Bubble = Page + "/Bubble";
+            play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click Popups/Teams/TabTeam", "wait 3");
+            play.Do("type " + Create + "/name Sea Breeze", "wait 0.2", "click " + Create + "/Validator/validate", "wait 3");
+
+            // two sailors join the crew: the server says so, and the page shows them
+            const string Team = "Team_Get.team_id=team0000000000000000000c.json", Me = "\"level\": 2 } } }";
+            const string Maud = ", { \"id\": \"0000000000000000000000a1\", \"displayName\": \"Maud Mistral\", \"role\": \"member\" }";
+            const string Noah = ", { \"id\": \"0000000000000000000000a2\", \"displayName\": \"Noah Gale\", \"role\": \"member\" }";
+            using (new ServerWorld(Team, Me, Me + Maud + Noah))
+            {
+                Notice(Services.GameSparks.MessagesManager.TeamJoin, "0000000000000000000000a2");
+                play.Do("wait 3");
+                Assert.Equal("3 / 50", Play.Shown(Page + "/m_labelNumMembers"));
+                play.Do("click " + Page + "/m_contentTeam/Member_1", "wait 0.2");
+                Assert.Equal("Maud Mistral", Play.Shown(Page + "/m_contentTeam/Member_1/m_labelName"));
+                play.Do("click " + Bubble + "/m_buttonsGroupMakeCoach/m_btnMain", "wait 0.2", "click " + Bubble + "/m_buttonsGroupMakeCoach/m_btnConfirm", "wait 3");
+            }
+            using (new ServerWorld(Team, Me, Me + Maud.Replace("\"member\"", "\"cocoach\"") + Noah))
+            {
+                Notice(Services.GameSparks.MessagesManager.TeamPromote, "0000000000000000000000a1");
+                play.Do("wait 3");
+                Assert.Equal("Co-coach", Play.Shown(Page + "/m_contentTeam/Member_1/m_labelRole"));
+                play.Do("click " + Page + "/m_contentTeam/Member_2", "wait 0.2", "click " + Bubble + "/m_buttonsGroupKickOut/m_btnMain", "wait 0.2", "click " + Bubble + "/m_buttonsGroupKickOut/m_btnConfirm", "wait 3");
+            }
+            using (new ServerWorld(Team, Me, Me + Maud.Replace("\"member\"", "\"cocoach\"")))
+            {
+                Notice(Services.GameSparks.MessagesManager.TeamBan, "0000000000000000000000a2");
+                play.Do("wait 3");
+                Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
+            }
+        }
+
+        /// <summary>A team notice pushed by the server about a player.</summary>
+        static void Notice(string extCode, string playerId)
+        {
+            GameSparks.StandIn.Server.PushScriptMessage(extCode, "{\"playerId\":\"" + playerId + "\",\"template\":\"" + extCode + "\",\"data\":{\"who\":\"" + playerId + "\"}}");
+        }
+    
+        [Fact]
+        public void NotificationsGiftSendsTheCodeThenValidatesItForCredits()
+        {
+            var play = new Play();
+            play.Login();
+            const string Gift = "Popups/PopupNotifGift/m_container";
+            int permanent = Game.Instance.PermanentCredits;
+            play.Do("click Popups/SocialBar/BtnNotifGift", "wait 1", "click " + Gift + "/m_content1/BtnEnable", "wait 1");
+            Assert.NotNull(Play.Shown(Gift + "/m_content2"));
+            // the player goes to the phone's settings (the game asks the server to send the code), then comes back
+            Engine.SendApplicationMessage("OnApplicationFocus", false);
+            play.Do("wait 1", "click " + Gift + "/BtnClose", "wait 1");
+
+            // a wrong code (not the one sent) is refused: the popup closes with an error
+            StateInLobby.receiviedNotifGift = "AAAA";
+            play.Do("click Popups/SocialBar/BtnNotifGift", "wait 2");
+            Assert.Null(Play.Shown(Gift));
+            Assert.Equal("An error occurred", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+            Assert.Equal(permanent, Game.Instance.PermanentCredits);
+
+            // the code the notification brought gives the credits
+            StateInLobby.receiviedNotifGift = "K7Q2";
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 1", "click Popups/SocialBar/BtnNotifGift", "wait 2");
+            Assert.NotNull(Play.Shown(Gift + "/m_content4"));
+            Assert.Equal(100, Game.Instance.PermanentCredits);
+            Assert.True(Game.Instance.PlayerDetails.gotNotificationsCredits);
+        }
+    
+        [Fact]
+        public void TeamChatIsReadAndWrittenByTheCrew()
+        {
+            var play = new Play();
+            const string Team = "Popups/PopupChat/ViewTeamChat";
+            // a crew member of Trade Winds
+            using (new ServerWorld("AccountDetailsRequest.json", "\"scriptData\": {", "\"scriptData\": { \"team\": { \"id\": \"team0000000000000000000a\", \"name\": \"Trade Winds\" },"))
+            {
+                play.Login();
+                play.Do("click Popups/SocialBar/BtnChat", "wait 3", "click Popups/PopupChat/m_toggleGroup/Team", "wait 2");
+                Assert.Equal(new[] { "Crew, we route south of the Azores high.", "Maud Mistral joined the team", "Aye, south it is." }, Messages(Team));
+
+                // the message sent comes back to the crew, the sender too, pushed by the server
+                play.Do("type " + Team + "/m_inputFieldChatTeam/input Tacking at dawn.", "click " + Team + "/m_inputFieldChatTeam/send", "wait 1");
+                GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.TeamMessagePush, "{\"id\":\"000000000000000000000001\",\"displayName\":\"Skipper\",\"msg\":\"Tacking at dawn.\"}");
+                play.Do("wait 1");
+                Assert.Equal("Tacking at dawn.", Messages(Team).Last());
+            }
+        }
+    
+        [Fact]
+        public void ShareTakesAScreenshotWithoutTheTopBarAndHandsItToTheDevice()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnShare", "wait 1");
+            ShareManager share = Object.FindObjectOfType<ShareManager>();
+            Texture preview = Scenes.Field<UnityEngine.UI.RawImage>(share, "m_preview").texture;
+            Assert.Equal(Screen.width, preview.width);
+            Assert.NotNull(Play.Shown("Popups/SocialBar"));   // shown again once the screenshot is taken
+
+            play.Do("click ShareCanvas(Clone)/m_buttonShare", "wait 1");
+            string file = System.IO.Path.Combine(Application.persistentDataPath, "share_screenshot.png");
+            Assert.Equal("file://" + file, Application.LastOpenedURL);
+            Assert.True(System.IO.File.Exists(file));
+            Assert.Null(Play.Shown("ShareCanvas(Clone)"));
+        }
+    
+        [Fact]
+        public void AvatarsShowTheCommunityImageAndTheDefaultForAPlayerWithoutOne()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnChat", "wait 3");
+            AvatarMarker community = Row("Community Team").GetComponentInChildren<AvatarMarker>();
+            AvatarMarker rival = Row("Rival").GetComponentInChildren<AvatarMarker>();
+            Assert.True(community.IsLoaded);
+            Assert.Equal(48, community.GetComponent<UnityEngine.UI.Image>().overrideSprite.texture.width);
+            Assert.True(rival.IsLoaded);
+            Assert.Equal(AvatarHandler.DEFAULT_AVATAR, rival.GetComponent<UnityEngine.UI.Image>().overrideSprite);
         }
     }
 }
