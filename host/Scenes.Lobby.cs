@@ -20,6 +20,7 @@ namespace Host
                 GameObject history = Child(lobby, "BtnLegHistory", null, typeof(CanvasGroup), typeof(ButtonScaleOnMouse), typeof(LegHistoryButton));
                 history.GetComponent<ButtonScaleOnMouse>().AddClickListener(history.GetComponent<LegHistoryButton>().OnClick);
                 EnterRace(lobby);
+                LobbyNews(lobby);
             });
             Engine.RegisterScene("Maintenance", () => { Obj("Maintenance", null, typeof(MaintenanceLocalizedText)); });
         }

@@ -5,16 +5,6 @@ using Xunit;
 
 namespace GameTests
 {
-    static class StaticFiles
-    {
-        /// <summary>
-        /// The game reads its static files' base (GAME_CDN_URL) once, when it first touches Constants: any test
-        /// may be the first, so the host's setting is made when the tests load, before any of them runs.
-        /// </summary>
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void PointAtTheServerData() { Boot.Configure(); }
-    }
-
     /// <summary>SOCIAL, RANK and TEAMS: the social popup, rankings and teams, from the host's boot.</summary>
     public class SocialTests
     {
@@ -92,8 +82,6 @@ namespace GameTests
         public void NewsTickerShowsTheNewestNewsAndThePopupReadsThem()
         {
             var play = new Play();
-            // the lobby scene's news (button, popup, ticker), as the Lobby scene holds them
-            Engine.RegisterScene("Lobby", () => Scenes.LobbyNews(Scenes.Obj("Lobby", null)));
             play.Login();
             Assert.Equal("The fleet left La Rochelle: follow the leaders from the lobby.", Play.Shown("Lobby/NewsTicker/m_labelNews"));
             Assert.Equal("2", Play.Shown("Lobby/BtnNews/Badge/m_label"));

@@ -32,12 +32,15 @@ public class State
     get { return FSM != null && FSM.CurrState == this; }
   }
 
+  // Race infos of a state that is about no race (empty)
+  readonly RaceLegInfos m_noRaceInfos = new RaceLegInfos();
+
   /// <summary>
-  /// Race infos of the race the state is about (none by default)
+  /// Race infos of the race the state is about (empty infos by default)
   /// </summary>
   public virtual RaceLegInfos RaceInfos
   {
-    get { return null; }
+    get { return m_noRaceInfos; }
     set { }
   }
 
