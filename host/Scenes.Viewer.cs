@@ -9,7 +9,7 @@ namespace Host
         static void RegisterViewer()
         {
             // the boats that the viewer loads from the "zennoza" bundle (BoatInfos' default bundle), by boat name
-            Engine.RegisterPrefab("zennoza/imoca_InViewer", () => Obj("imoca_InViewer", null, typeof(TextureContainer)));
+            Engine.RegisterPrefab("zennoza/imoca_InViewer", () => Obj("imoca_InViewer", null, typeof(TextureContainer), typeof(ShipOptions)));
             Engine.RegisterScene("BoatSimulation", ViewerScene);
         }
 
@@ -29,6 +29,12 @@ namespace Host
             Object.DestroyImmediate(Field<Natural.Weather>(geo, "m_weather").gameObject);
             Set(geo, "m_weather", weather);
             Child(world, "Fleet", null, typeof(Fleet));
+            // the boat's polar beside it, drawn for a 15 knots wind
+            PolarDisplayer polar = Child(world, "Polar", null, typeof(PolarDisplayer)).GetComponent<PolarDisplayer>();
+            polar.windSpeedKnt = 15f;
+            polar.maxRadius = 1f;
+            polar.fakeGain = 1f;
+            polar.fakeSailGain = 1f;
 
             // the screen: the watched boat's figures and the way out
             GameObject canvas = Obj("Viewer", null, typeof(Canvas));
@@ -36,7 +42,39 @@ namespace Host
             Set(hud, "m_cameraSystem", cameras);
             GameObject close = Child(canvas, "BtnClose", null, typeof(Button), typeof(CloseViewer));
             OnClick(close, close.GetComponent<CloseViewer>().OnButtonPressed);
-            Singleton<ViewerPopupManager>(Child(canvas, "Popups", null));
+            GameObject popups = Child(canvas, "Popups", null);
+            Singleton<ViewerPopupManager>(popups);
+            PrepRace(popups);
+        }
+
+        /// <summary>The race preparation: the boat's options (seven places, the first holding the option that the others copy), one option's page, the skins, the credits and the validation.</summary>
+        static void PrepRace(GameObject popups)
+        {
+            OverlayPopupPrepRace prep = Popup<OverlayPopupPrepRace>(popups, "PopupPrepRace");
+            GameObject options = Field<GameObject>(prep, "optionsContainer");
+            var places = new System.Collections.Generic.List<Transform>();
+            for (int i = 1; i <= 7; i++) { places.Add(Child(options, "Option" + i, null).transform); }
+            Set(prep, "optionContainer", places);
+            LobbyField(prep, "optionTemplate", Child(places[0].gameObject, "Option", null, typeof(Image), typeof(RacePrepOption)));
+            RacePrepOption single = Field<RacePrepOption>(prep, "singleOptionDisplay");
+            single.transform.SetParent(Field<GameObject>(prep, "singleOptionContainer").transform, false);
+            Under(Field<GameObject>(single, "priceContainer"), Field<Component>(single, "priceLabel"));
+            Field<ButtonScaleOnMouse>(prep, "racePrepValidationButton").AddClickListener(prep.RacePrepValidate);
+            OnClick(Child(prep.gameObject, "BtnBack", null, typeof(Button)), prep.OnClickBackButton);
+            GameObject skinButtons = Field<GameObject>(prep, "skinButtonContainer");
+            Under(skinButtons, Field<Component>(prep, "skinButton"), Field<Component>(prep, "skinName"));
+            Field<ButtonScaleOnMouse>(prep, "skinButton").AddClickListener(prep.DisplaySkinContainer);
+            GameObject fullpack = Child(prep.gameObject, "Fullpack", null, typeof(Button));
+            OnClick(fullpack, prep.DisplayFullpackPopup);
+            Set(prep, "fullpackContainer", new System.Collections.Generic.List<GameObject> { fullpack });
+
+            // the skins: a tile (copied for each skin), the selected one's name, its price and the buy button
+            BoatSkinManager skins = Field<BoatSkinManager>(prep, "boatSkinManager");
+            skins.transform.SetParent(Field<GameObject>(prep, "skinContainer").transform, false);
+            LobbyField(skins, "skinTileTemplate", Child(Child(skins.gameObject, "Skins", null), "SkinTile", null, typeof(ButtonScaleOnMouse), typeof(SkinTileSelector)));
+            GameObject buy = Field<GameObject>(skins, "buyContainer");
+            Under(buy, Field<Component>(skins, "costLabel"));
+            OnClick(Child(buy, "BtnBuy", null, typeof(Button)), skins.BuyCurrentSkin);
         }
     }
 }

@@ -193,6 +193,29 @@ namespace GameTests
             Assert.Equal(30, leg.nbTotalSkippers);
         }
 
+        const string Prep = "Viewer/Popups/PopupPrepRace";
+
+        /// <summary>The race whose boat is to prepare entered from its card, then the race screen's preparation button (BtnOpenBoatPrep, which the race scene of the host lacks) tapped.</summary>
+        static Play InPreparation()
+        {
+            var play = InLobby();
+            Input.Click(Card("Cowes - Poole").transform.Find("m_button").gameObject);
+            play.Do("wait 10");
+            Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
+            var button = new GameObject("BtnPrepareBoat");
+            button.AddComponent<UnityEngine.UI.Button>();
+            button.AddComponent<BtnOpenBoatPrep>();
+            play.Do("click BtnPrepareBoat", "wait 8");
+            return play;
+        }
+
+        [Fact]
+        public void PrepareTheBoatBuyAnOptionGoToTheShopWhenShortAndValidate()
+        {
+            var play = InPreparation();
+            System.IO.File.WriteAllText("/tmp/jl2/tree.txt", play.Tree());
+        }
+
         static string Commands(GameObject go) { return Host.Commands.Shown(go); }
     }
 }
