@@ -9,7 +9,16 @@ namespace Host
         static void RegisterViewer()
         {
             // the boats that the viewer loads from the "zennoza" bundle (BoatInfos' default bundle), by boat name
-            Engine.RegisterPrefab("zennoza/imoca_InViewer", () => Obj("imoca_InViewer", null, typeof(TextureContainer), typeof(ShipOptions)));
+            Engine.RegisterPrefab("zennoza/imoca_InViewer", () =>
+            {
+                GameObject boat = Obj("imoca_InViewer", null, typeof(TextureContainer), typeof(ShipOptions));
+                // the options' parts on the boat, each a mesh shown when on board or tried
+                foreach (string part in new[] { "foil", "winch", "winchPro", "radio", "reach", "lightt", "heavy", "foc_moyen", "spi_fix", "hull_reflet" })
+                {
+                    Field<GameObject>(boat.GetComponent<ShipOptions>(), part).AddComponent<MeshRenderer>();
+                }
+                return boat;
+            });
             Engine.RegisterScene("BoatSimulation", ViewerScene);
         }
 

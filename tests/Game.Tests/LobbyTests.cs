@@ -210,11 +210,43 @@ namespace GameTests
         }
 
         [Fact]
-        public void PrepareTheBoatBuyAnOptionGoToTheShopWhenShortAndValidate()
+        public void PrepareTheBoatBuyAnOptionSeeItsPolarGainGoToTheShopWhenShortAndValidate()
         {
             var play = InPreparation();
-            System.IO.File.WriteAllText("/tmp/jl2/tree.txt", play.Tree());
+            const string options = Prep + "/optionsContainer/";
+            Assert.Equal("Radio", Play.Shown(options + "Option1/Option/nameLabel"));
+            Assert.Equal("50", Play.Shown(options + "Option1/Option/underNameLabel"));
+            Assert.Equal("Foils", Play.Shown(options + "Option3/Option(Clone)/nameLabel"));
+            Assert.Equal("300", Play.Shown(options + "Option3/Option(Clone)/underNameLabel"));
+            Assert.Equal("250", Play.Shown(Prep + "/globalCreditsDisplay/m_label"));
+
+            // the radio's page: its explanation and price; bought with the player's credits, it is on board
+            const string single = Prep + "/singleOptionContainer/singleOptionDisplay/";
+            play.Do("click " + options + "Option1/Option/openButton", "wait 1");
+            Assert.Equal("Weather forecasts updated four times a day", Play.Shown(single + "descLabel"));
+            Assert.Equal("50", Play.Shown(single + "priceContainer/priceLabel"));
+            play.Do("click " + single + "BuyOptionButton", "wait 2");
+            Assert.Equal("200", Play.Shown(Prep + "/globalCreditsDisplay/m_label"));
+            Assert.Equal("Your radio receives every forecast", Play.Shown(single + "descLabel"));
+            Assert.Null(Play.Shown(single + "priceContainer"));
+
+            // the foils' page: the polar with the foils reaches further than the boat's own; too dear, the credits shop opens
+            play.Do("click " + Prep + "/BtnBack", "wait 1", "click " + options + "Option3/Option(Clone)/openButton", "wait 2");
+            PolarDisplayer polar = Object.FindObjectOfType<PolarDisplayer>();
+            Assert.True(Reach(polar.optionShape) > Reach(polar.currentShape) * 1.01f);
+            play.Do("click " + single + "BuyOptionButton", "wait 2");
+            Assert.True(Object.FindObjectOfType<OverlayPopupCreditsShop>().IsShown);
+            Assert.Equal(BoatOptionType.radio, ((StateInViewer)Game.Instance.FSM.CurrState).EnterRaceData.CurrentBoatState.boatState.options);
+
+            // validated: the server ends the preparation and the race loads with the boat ready
+            EnterRaceData validated = null;
+            Game.Instance.FSM.SignalOnStateChanged += (from, to) => { if (to is StateInGameLoading && from is StateInViewer viewer) { validated = viewer.EnterRaceData; } };
+            Object.FindObjectOfType<OverlayPopupCreditsShop>().Close();
+            play.Do("wait 1", "click " + Prep + "/racePrepValidationButton", "wait 2");
+            Assert.Equal(3, validated.RaceId);
         }
+
+        static float Reach(MeshFilter shape) { return shape.mesh.vertices.Max(v => v.magnitude); }
 
         static string Commands(GameObject go) { return Host.Commands.Shown(go); }
     }
