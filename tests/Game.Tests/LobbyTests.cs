@@ -246,6 +246,34 @@ namespace GameTests
             Assert.Equal(3, validated.RaceId);
         }
 
+        [Fact]
+        public void BoatSkinsListedPreviewedAndOneBought()
+        {
+            var play = InPreparation();
+            play.Do("click " + Prep + "/skinButtonContainer/skinButton", "wait 2");
+            const string skins = Prep + "/skinContainer/boatSkinManager/";
+            SkinTileSelector[] tiles = Object.FindObjectsOfType<SkinTileSelector>();
+            Assert.Equal(new[] { "Classic White", "Ocean Blue", "Sunset" }, tiles.Select(t => t.skin.name).ToArray());
+            // the boat's own skin selected, owned
+            Assert.Equal("Classic White", Play.Shown(skins + "skinName"));
+            Assert.NotNull(Play.Shown(skins + "boughtContainer"));
+
+            // another previewed: its name and price; bought with the player's credits, it becomes the boat's
+            play.Do("click " + skins + "Skins/SkinTile(Clone)#2", "wait 1");
+            Assert.Equal("Ocean Blue", Play.Shown(skins + "skinName"));
+            Assert.Equal("150", Play.Shown(skins + "buyContainer/costLabel"));
+            Assert.True(tiles[1].selector.activeSelf);
+            Assert.False(tiles[0].selector.activeSelf);
+            play.Do("click " + skins + "buyContainer/BtnBuy", "wait 2");
+            Assert.Equal("100", Play.Shown(Prep + "/globalCreditsDisplay/m_label"));
+            Assert.Equal("skin_ocean", ((StateInViewer)Game.Instance.FSM.CurrState).EnterRaceData.CurrentBoatState.boatState.boat.skin_id);
+            Assert.NotNull(Play.Shown(skins + "boughtContainer"));
+
+            // one dearer than the credits left: the credits shop
+            play.Do("click " + skins + "Skins/SkinTile(Clone)#3", "wait 1", "click " + skins + "buyContainer/BtnBuy", "wait 2");
+            Assert.True(Object.FindObjectOfType<OverlayPopupCreditsShop>().IsShown);
+        }
+
         static float Reach(MeshFilter shape) { return shape.mesh.vertices.Max(v => v.magnitude); }
 
         static string Commands(GameObject go) { return Host.Commands.Shown(go); }
