@@ -195,12 +195,12 @@ namespace GameTests
 
         const string Prep = "Viewer/Popups/PopupPrepRace";
 
-        /// <summary>The race whose boat is to prepare entered from its card, then the race screen's preparation button (BtnOpenBoatPrep, which the race scene of the host lacks) tapped.</summary>
+        /// <summary>A race entered from its card (no partner code), its boat to prepare, then the race screen's preparation button (BtnOpenBoatPrep, which the race scene of the host lacks) tapped.</summary>
         static Play InPreparation()
         {
             var play = InLobby();
             Input.Click(Card("Cowes - Poole").transform.Find("m_button").gameObject);
-            play.Do("wait 10");
+            play.Do("wait 3", "click " + Enter + "/m_playButton", "wait 2", "click " + Enter + "/m_prepareBoatButton", "wait 10");
             Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
             var button = new GameObject("BtnPrepareBoat");
             button.AddComponent<UnityEngine.UI.Button>();
@@ -269,9 +269,26 @@ namespace GameTests
             Assert.Equal("skin_ocean", ((StateInViewer)Game.Instance.FSM.CurrState).EnterRaceData.CurrentBoatState.boatState.boat.skin_id);
             Assert.NotNull(Play.Shown(skins + "boughtContainer"));
 
-            // one dearer than the credits left: the credits shop
-            play.Do("click " + skins + "Skins/SkinTile(Clone)#3", "wait 1", "click " + skins + "buyContainer/BtnBuy", "wait 2");
+            // one dearer than the credits left, less the price of the skin bought: the credits shop
+            play.Do("click " + skins + "Skins/SkinTile(Clone)#3", "wait 1");
+            Assert.Equal("250", Play.Shown(skins + "buyContainer/costLabel"));
+            Assert.Equal("Skins 150 credits cheaper", Play.Shown(skins + "discountLabel"));
+            play.Do("click " + skins + "buyContainer/BtnBuy", "wait 2");
             Assert.True(Object.FindObjectOfType<OverlayPopupCreditsShop>().IsShown);
+        }
+
+        [Fact]
+        public void ABoatsOptionsAndALegsOptionPricesParseSkippingUnknownOnes()
+        {
+            var boat = new DataBoatState();
+            boat.FromJsonDict((System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize("{\"options\": [\"radio\", \"foil\", \"rocket\"]}"));
+            Assert.Equal(2, boat.NumOptionBought);
+            Assert.True(boat.HasOption(BoatOptionType.foil));
+            Assert.False(boat.HasOption(BoatOptionType.hull));
+            var prices = new DataOptions();
+            prices.FromJsonDict((System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize("{\"foil\": 300, \"rocket\": 10, \"hull\": \"free\"}"));
+            Assert.Equal(300, prices.GetOptionPrice(BoatOptionType.foil));
+            Assert.Equal(0, prices.GetOptionPrice(BoatOptionType.hull));
         }
 
         static float Reach(MeshFilter shape) { return shape.mesh.vertices.Max(v => v.magnitude); }

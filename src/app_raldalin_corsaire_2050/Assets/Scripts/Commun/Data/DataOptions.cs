@@ -34,6 +34,30 @@ public class DataOptions
         return m_prices.TryGetValue(optionType, out price) ? price : 0;
     }
 
+    /// <summary>One option's price, as the leg details' local cache keeps it</summary>
+    public struct OptionPrice
+    {
+        public BoatOptionType option;
+        public int price;
+    }
+
+    /// <summary>The prices as a list: the leg details' local cache (XmlSerializer) keeps public members only</summary>
+    public OptionPrice[] Prices
+    {
+        get
+        {
+            List<OptionPrice> prices = new List<OptionPrice>();
+            foreach (KeyValuePair<BoatOptionType, int> pair in m_prices) { prices.Add(new OptionPrice { option = pair.Key, price = pair.Value }); }
+            return prices.ToArray();
+        }
+        set
+        {
+            m_prices.Clear();
+            if (value == null) { return; }
+            foreach (OptionPrice p in value) { m_prices[p.option] = p.price; }
+        }
+    }
+
     public override string ToString()
     {
         StringBuilder builder = new StringBuilder("{ ");

@@ -74,10 +74,6 @@ public class StateEnterRace : StatePreRace
 		{
 			m_raceData.CurrentBoatState.leg = m_raceData.LegInfos;
 		}
-		else if (response != null && response.leg != null)
-		{
-			m_raceData.LegInfos = response.leg;
-		}
 
 		// Previous leg
 		StateEnterRace thisState = FSM.CurrState as StateEnterRace;
