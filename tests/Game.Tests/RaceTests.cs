@@ -1,8 +1,9 @@
+using UnityEngine;
 using Xunit;
 
 namespace GameTests
 {
-    /// <summary>RACE-STATE, RACE-CONTROLS, RACE-MAP: loading a race from the lobby's launch, then the race's jobs.</summary>
+    /// <summary>RACE-STATE, RACE-CONTROLS, RACE-MAP and the in-race rank: a race launched from the lobby's race list, then its jobs.</summary>
     public class RaceTests
     {
         /// <summary>Signs in and launches the sample race (race 1, leg 1) as the lobby's race list does.</summary>
@@ -17,14 +18,45 @@ namespace GameTests
             return play;
         }
 
+        static StateInGame Race { get { return Game.Instance.FSM.CurrState as StateInGame; } }
+
         [Fact]
-        public void LoadARaceReachesTheRaceWithMyBoatAndItsPolar()
+        public void LoadARaceReachesTheRaceWithMyBoatItsPolarAndTheWinds()
         {
             EnterRace();
-            Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
-            Assert.Equal(StateInGame.UpdateState.Play, ((StateInGame)Game.Instance.FSM.CurrState).CurrentUpdateState);
-            Assert.NotNull(Game.Instance.PlayersManager.Me);
-            Assert.NotNull(Game.Instance.VPPDataManager.BoatPolar);
+            Assert.NotNull(Race);
+            Assert.Equal(StateInGame.UpdateState.Play, Race.CurrentUpdateState);
+            Assert.Equal("Skipper", Game.Instance.PlayersManager.Me.Name);
+            Assert.Equal(1, Game.Instance.VPPDataManager.BoatPolar._id);
+            Assert.True(Game.Instance.WindsManager.IsStarted);
+            Assert.Equal(250f, HeadingControlManager.Instance.Heading);
+        }
+
+        [Fact]
+        public void TheBoatSailsOnFromItsLastServerPosition()
+        {
+            EnterRace();
+            Vector2 start = new Vector2(-45.0f, 16.2f);
+            Vector2 now = Game.Instance.PlayersManager.Me.Coords;
+            Assert.True(now.x < start.x, "the boat heads west, downwind in the trades: " + now);
+        }
+
+        [Fact]
+        public void AHeadingActionIsQueuedSentAndAnswered()
+        {
+            var play = EnterRace();
+            HeadingControlManager.Instance.SetHeading(265f, true);
+            Assert.True(BoatActionsManager.Instance.IsDirty);
+            play.Do("wait 6");
+            Assert.False(BoatActionsManager.Instance.IsDirty);
+            Assert.Equal(265f, HeadingControlManager.Instance.BoatAction.value);
+        }
+
+        [Fact]
+        public void TheInRaceRankShowsMyRank()
+        {
+            EnterRace();
+            Assert.Equal(212, RankingDisplay.Instance.localRank);
         }
     }
 }

@@ -68,6 +68,7 @@ public class StateEnterRace : StatePreRace
     private void _OnGetBoatState (ResponseGetBoatState response)
 	{
 		m_raceData.CurrentBoatState = response;
+		m_raceData.OnNewBoatState(response);
 
 		// Cached data if needed
 		if (m_raceData.CurrentBoatState != null && m_raceData.CurrentBoatState.leg == null && m_raceData.LegInfos != null)
