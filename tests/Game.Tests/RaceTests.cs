@@ -56,7 +56,40 @@ namespace GameTests
         public void TheInRaceRankShowsMyRank()
         {
             EnterRace();
-            Assert.Equal(212, RankingDisplay.Instance.localRank);
+            Assert.Equal("212", Play.Shown("HUD/Ranking/m_rankingLabelValue"));
+            Assert.Equal("th", Play.Shown("HUD/Ranking/m_rankingLabelSuffix"));
+        }
+
+        [Fact]
+        public void TheNavigationFiguresShowTheTwaSideWindAndBoatSpeedInKnots()
+        {
+            EnterRace();
+            Assert.EndsWith("°", Play.Shown("HUD/NavigationInfos/m_labelTWA"));
+            Assert.Equal("Strb.", Play.Shown("HUD/NavigationInfos/m_labelTwaSide"));
+            Assert.Equal("Nds", Play.Shown("HUD/NavigationInfos/m_labelWindSpeedMetric"));
+            Assert.True(float.Parse(Play.Shown("HUD/NavigationInfos/m_labelBoatpeedValue"), System.Globalization.CultureInfo.InvariantCulture) > 0);
+        }
+
+        [Fact]
+        public void TheWindAtMyBoatComesFromTheForecastFilesAsTheTradeWind()
+        {
+            EnterRace();
+            IWindManager winds = Game.Instance.WindsManager;
+            WindData? wind = winds.GetWindData(16.2f, -45f, winds.StartDeltaHours);
+            Assert.True(wind.HasValue);
+            // the sample forecast: north-east trades of 10 to 20 knots at 16°N
+            Assert.InRange(wind.Value.AngleDegree, 0f, 90f);
+            Assert.InRange(wind.Value.SpeedKmh, 15f, 40f);
+        }
+
+        [Fact]
+        public void ThePolarGivesEachSailItsBestAngle()
+        {
+            EnterRace();
+            VPPDataManager vpp = Game.Instance.VPPDataManager;
+            // downwind the spinnaker, upwind the jib
+            Assert.True(vpp.GetVPPSpeedKnots((int)Constants.SailsId.Spi, 30f, 150f) > vpp.GetVPPSpeedKnots((int)Constants.SailsId.Jib, 30f, 150f));
+            Assert.True(vpp.GetVPPSpeedKnots((int)Constants.SailsId.Jib, 30f, 50f) > vpp.GetVPPSpeedKnots((int)Constants.SailsId.Spi, 30f, 50f));
         }
     }
 }
