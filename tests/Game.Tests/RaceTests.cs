@@ -82,6 +82,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheBestSailIsChosenAmongMySailsAndSettingOneQueuesIt()
+        {
+            EnterRace();
+            PlayerMe me = Game.Instance.PlayersManager.Me;
+            SailControlManager sails = SailControlManager.Instance;
+            float windFrom = Game.Instance.WindsManager.GetWindData(me.Latitude, me.Longitude, Game.Instance.WindsManager.StartDeltaHours).Value.AngleDegree;
+            // dead downwind: a gennaker would be best, but without the sail options the spinnaker is mine
+            Assert.Equal(Constants.SailsId.LightGnk, sails.GetBestSail(false, 0f, me.Latitude, me.Longitude, windFrom + 180f));
+            Assert.Equal(Constants.SailsId.Spi, sails.GetBestSail(true, 0f, me.Latitude, me.Longitude, windFrom + 180f));
+            // close-hauled: the jib
+            Assert.Equal(Constants.SailsId.Jib, sails.GetBestSail(true, 0f, me.Latitude, me.Longitude, windFrom + 55f));
+            sails.SetSail("test", Constants.SailsId.Jib, true);
+            Assert.True(BoatActionsManager.Instance.IsSailActionDirty);
+        }
+
+        [Fact]
         public void TheInRaceRankShowsMyRank()
         {
             EnterRace();
