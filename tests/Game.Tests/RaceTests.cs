@@ -13,6 +13,8 @@ namespace GameTests
             play.Login();
             RaceLegInfos infos = Game.Instance.RaceListManager.GetLegInfos(1, 1);
             Assert.NotNull(infos);
+            // the sample race is under way (as the boat state says)
+            if (infos.status < LegStatus.started) { infos.status = LegStatus.started; }
             StateInLobby.OnRaceLaunched(infos);
             play.Do("wait 20");
             return play;
@@ -95,6 +97,19 @@ namespace GameTests
             Assert.Equal(Constants.SailsId.Jib, sails.GetBestSail(true, 0f, me.Latitude, me.Longitude, windFrom + 55f));
             sails.SetSail("test", Constants.SailsId.Jib, true);
             Assert.True(BoatActionsManager.Instance.IsSailActionDirty);
+        }
+
+        [Fact]
+        public void TheFleetBringsTheOpponentsAndTheBoatsIFollow()
+        {
+            EnterRace();
+            PlayersManager players = Game.Instance.PlayersManager;
+            Assert.Equal(4, players.NumUsers);
+            PlayerBase rival = players.GetById("000000000000000000000002");
+            Assert.NotNull(rival);
+            Assert.Equal("Rival", rival.Name);
+            Assert.True(rival.BoatState.flagFollowed);
+            Assert.Equal("top", players.GetById("0000000000000000000000a1").Status);
         }
 
         [Fact]
