@@ -113,6 +113,25 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheCourseShowsItsNumberedBuoyAndGate()
+        {
+            EnterRace();
+            Assert.Equal("1", Play.Shown("CheckPoint_1_0/m_labelNumber"));
+            Assert.Equal("2", Play.Shown("CheckPoint_2_1/m_labelNumber"));
+            Assert.NotNull(Play.Shown("Gate_2"));
+        }
+
+        [Fact]
+        public void TheBoatsAreOnTheMapFollowedOnesWithTheFriends()
+        {
+            EnterRace();
+            Assert.NotNull(Play.Shown("Boats/MyBoatContainer/Boat_000000000000000000000001"));
+            Assert.NotNull(Play.Shown("Boats/FriendsBoatsContainer/Boat_000000000000000000000002"));
+            Assert.NotNull(Play.Shown("Boats/OtherBoatsContainer/Boat_0000000000000000000000a1"));
+            Assert.NotNull(Play.Shown("Boats/OtherBoatsContainer/Boat_0000000000000000000000a3"));
+        }
+
+        [Fact]
         public void TheInRaceRankShowsMyRank()
         {
             EnterRace();
