@@ -132,6 +132,39 @@ namespace GameTests
         }
 
         [Fact]
+        public void WaypointsAreAddedUpToNineMovedAndRemoved()
+        {
+            var play = EnterRace();
+            WaypointsControlManager waypoints = WaypointsControlManager.Instance;
+            Vector2 boat = Game.Instance.PlayersManager.Me.Coords;
+            for (int i = 0; i < 10; i++) { waypoints.Add(new Vector2(boat.x - 2f - i, boat.y)); }
+            Assert.Equal(9, waypoints.Count);
+            // the heading points at the first waypoint, due west
+            Assert.InRange(HeadingControlManager.Instance.Heading, 260f, 290f);
+            Assert.True(waypoints.MoveTo(8, new Vector2(boat.x - 12f, boat.y + 1f)));
+            Assert.Equal(boat.x - 12f, waypoints.GetCoords(8).Value.x);
+            Assert.True(waypoints.Remove());
+            Assert.Equal(8, waypoints.Count);
+            play.Do("wait 5");
+            Assert.False(BoatActionsManager.Instance.IsDirty);
+        }
+
+        [Fact]
+        public void AProgramIsAddedSentAndRemoved()
+        {
+            var play = EnterRace();
+            ProgramControlManager programs = ProgramControlManager.Instance;
+            Assert.True(programs.Add(new ProgData(false, 275f, 2 * 3600)));
+            Assert.Equal(1, programs.Count);
+            Assert.Equal(275f, programs.ProgList[0].Heading);
+            play.Do("wait 2");
+            Assert.False(BoatActionsManager.Instance.IsDirty);
+            programs.SelectionIndex = 0;
+            Assert.True(programs.Remove());
+            Assert.Equal(0, programs.Count);
+        }
+
+        [Fact]
         public void TheInRaceRankShowsMyRank()
         {
             EnterRace();

@@ -229,13 +229,13 @@ public class WaypointsControlManager : SelectableControlManager<WaypointsControl
         }
 
         BoatAction.Value[] _values = ArrayTools.PushLast(m_boatAction.values, _newValue);
+        Set(_values.Length - 1, _values, SelectableEventInvokeType.Both);
+
         if (_values.Length == 1)
         {
             _UpdateHeading(false);
             _CancelProg();
         }
-
-        Set(_values.Length - 1, _values, SelectableEventInvokeType.Both);
 
         return true;
     }
