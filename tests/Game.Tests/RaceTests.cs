@@ -165,6 +165,33 @@ namespace GameTests
         }
 
         [Fact]
+        public void AutoSailIsActivatedThenExtendedByACard()
+        {
+            EnterRace();
+            SailControlManager sails = SailControlManager.Instance;
+            PlayerMe me = Game.Instance.PlayersManager.Me;
+            Assert.False(sails.IsAutoSailActivated);
+            sails.IncrementAutoSails();
+            Assert.True(sails.IsAutoSailActivated);
+            long end = me.AutoSailEndTimestampS.Value;
+            Assert.True(end > TimeUtils.UnixTimeStampNowServer);
+            sails.IncrementAutoSails();
+            Assert.Equal(end + TimeUtils.HoursToSeconds(Game.ServerSettings.autoSailDurationInHour), me.AutoSailEndTimestampS.Value);
+        }
+
+        [Fact]
+        public void StealthModeBoughtForADayThenAnotherDay()
+        {
+            EnterRace();
+            StealthControlManager stealth = StealthControlManager.Instance;
+            Assert.False(stealth.GetStealthLeft > 0);
+            stealth.StealthPurchase(true);
+            Assert.InRange(stealth.GetStealthLeft, 86000, 86400);
+            stealth.StealthPurchase(true);
+            Assert.InRange(stealth.GetStealthLeft, 2 * 86400 - 400, 2 * 86400);
+        }
+
+        [Fact]
         public void TheInRaceRankShowsMyRank()
         {
             EnterRace();
