@@ -22,6 +22,13 @@ namespace GameTests
 
         static StateInGame Race { get { return Game.Instance.FSM.CurrState as StateInGame; } }
 
+        /// <summary>The queued boat actions have gone to the server and its answer came back within that time.</summary>
+        static void AssertSentWithin(Play play, string seconds)
+        {
+            play.Do("wait " + seconds);
+            Assert.False(BoatActionsManager.Instance.IsDirty);
+        }
+
         [Fact]
         public void LoadARaceReachesTheRaceWithMyBoatItsPolarAndTheWinds()
         {
@@ -49,8 +56,7 @@ namespace GameTests
             var play = EnterRace();
             HeadingControlManager.Instance.SetHeading(265f, true);
             Assert.True(BoatActionsManager.Instance.IsDirty);
-            play.Do("wait 6");
-            Assert.False(BoatActionsManager.Instance.IsDirty);
+            AssertSentWithin(play, "6");
             Assert.Equal(265f, HeadingControlManager.Instance.BoatAction.value);
         }
 
@@ -60,8 +66,7 @@ namespace GameTests
             var play = EnterRace();
             HeadingControlManager.Instance.SetHeading(240f, true);
             Game.Instance.OnRaceQuit();
-            play.Do("wait 0.5");
-            Assert.False(BoatActionsManager.Instance.IsDirty);
+            AssertSentWithin(play, "0.5");
         }
 
         [Fact]
@@ -145,8 +150,7 @@ namespace GameTests
             Assert.Equal(boat.x - 12f, waypoints.GetCoords(8).Value.x);
             Assert.True(waypoints.Remove());
             Assert.Equal(8, waypoints.Count);
-            play.Do("wait 5");
-            Assert.False(BoatActionsManager.Instance.IsDirty);
+            AssertSentWithin(play, "5");
         }
 
         [Fact]
@@ -157,8 +161,7 @@ namespace GameTests
             Assert.True(programs.Add(new ProgData(false, 275f, 2 * 3600)));
             Assert.Equal(1, programs.Count);
             Assert.Equal(275f, programs.ProgList[0].Heading);
-            play.Do("wait 2");
-            Assert.False(BoatActionsManager.Instance.IsDirty);
+            AssertSentWithin(play, "2");
             programs.SelectionIndex = 0;
             Assert.True(programs.Remove());
             Assert.Equal(0, programs.Count);

@@ -1,0 +1,30 @@
+# The stand-in server's sample polar (Meta_GetPolar.json): an IMOCA-like boat, seven sails, speed[twa][tws] in knots.
+# Usage: python3 make_polar.py stubs/GameSparks/server  (then whole speeds get +0.01: the game reads them as doubles)
+import json, math, os, sys
+out = sys.argv[1]
+tws = [0, 4, 8, 12, 16, 20, 25, 30, 40]
+twa = [0, 30, 40, 50, 60, 75, 90, 110, 130, 150, 170, 180]
+# each sail: (name, best twa, width, efficiency)
+sails = [(1, "JIB", 60, 35, 1.0), (2, "SPI", 150, 35, 1.05), (3, "STAYSAIL", 75, 30, 0.9),
+         (4, "LIGHT_JIB", 50, 30, 0.95), (5, "CODE_0", 95, 30, 1.0), (6, "HEAVY_GNK", 135, 30, 0.95), (7, "LIGHT_GNK", 160, 30, 1.0)]
+def base(a, s):
+    if a < 30 or s == 0: return 0.0
+    wind = min(s, 25) * 0.62 + max(0, s - 25) * 0.1
+    return wind * (0.75 + 0.35 * math.sin(math.radians(min(a, 130) * 0.9)))
+polar = {"_id": 1, "label": "IMOCA 60", "globalSpeedRatio": 1.0, "iceSpeedRatio": 0.3, "autoSailChangeTolerance": 0.97,
+  "foil": {"speedRatio": 1.04, "twaMin": 70, "twaMax": 160, "twaMerge": 10, "twsMin": 11, "twsMax": 40, "twsMerge": 5},
+  "hull": {"speedRatio": 1.003},
+  "winch": {"tack": {"stdTimerSec": 300, "stdRatio": 0.5, "proTimerSec": 180, "proRatio": 0.8},
+            "gybe": {"stdTimerSec": 300, "stdRatio": 0.5, "proTimerSec": 180, "proRatio": 0.8},
+            "sailChange": {"stdTimerSec": 300, "stdRatio": 0.5, "proTimerSec": 180, "proRatio": 0.8}},
+  "tws": tws, "twa": twa, "sail": []}
+for sid, name, best, width, eff in sails:
+    rows = []
+    for a in twa:
+        row = []
+        for s in tws:
+            f = eff * math.exp(-((a - best) / (width * 1.6)) ** 2)
+            row.append(round(base(a, s) * (0.55 + 0.45 * f), 2) * 1.0)
+        rows.append(row)
+    polar["sail"].append({"id": sid, "name": name, "speed": rows})
+json.dump({"rc": "ok", "polar": polar}, open(os.path.join(out, "Meta_GetPolar.json"), "w"), indent=1)
