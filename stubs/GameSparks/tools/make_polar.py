@@ -1,5 +1,5 @@
 # The stand-in server's sample polar (Meta_GetPolar.json): an IMOCA-like boat, seven sails, speed[twa][tws] in knots.
-# Usage: python3 make_polar.py stubs/GameSparks/server  (then whole speeds get +0.01: the game reads them as doubles)
+# Usage: python3 make_polar.py stubs/GameSparks/server  (whole speeds get +0.01: the game reads each speed as a double)
 import json, math, os, sys
 out = sys.argv[1]
 tws = [0, 4, 8, 12, 16, 20, 25, 30, 40]
@@ -27,4 +27,9 @@ for sid, name, best, width, eff in sails:
             row.append(round(base(a, s) * (0.55 + 0.45 * f), 2) * 1.0)
         rows.append(row)
     polar["sail"].append({"id": sid, "name": name, "speed": rows})
-json.dump({"rc": "ok", "polar": polar}, open(os.path.join(out, "Meta_GetPolar.json"), "w"), indent=1)
+import re
+for s in polar["sail"]:
+    s["speed"] = [[(v if v != int(v) else v + 0.01) for v in row] for row in s["speed"]]
+text = json.dumps({"rc": "ok", "polar": polar}, indent=2)
+text = re.sub(r'\[\s*([-0-9.,\s]+?)\s*\]', lambda m: '[' + ', '.join(x.strip() for x in m.group(1).split(',')) + ']', text)
+open(os.path.join(out, "Meta_GetPolar.json"), "w").write(text + "\n")
