@@ -61,6 +61,23 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheHeadingStepsByOneDegreeAndTheTwaLockKeepsTheWindAngle()
+        {
+            EnterRace();
+            HeadingControlManager heading = HeadingControlManager.Instance;
+            heading.IncrementHeading();
+            heading.IncrementHeading();
+            heading.DecrementHeading();
+            Assert.Equal(251f, heading.Heading);
+            float twa = heading.Twa;
+            Assert.Equal(twa, SailUtils.GetTWA180(heading.WindAngleDegrees, 251f));
+            heading.ToggleAutoTwa();
+            Assert.True(heading.IsAutoTwaActivated);
+            Assert.Equal(twa, heading.BoatAction.value);
+            Assert.True(BoatActionsManager.Instance.IsDirty);
+        }
+
+        [Fact]
         public void QuittingTheRaceSendsThePendingActionAtOnce()
         {
             var play = EnterRace();
