@@ -212,6 +212,18 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheForecastTimeListSelectsTheWindsShown()
+        {
+            var play = EnterRace();
+            WindsListController list = WindsListController.Instance;
+            Assert.Equal(Constants.PrevisionTime.Now, list.PrevisionTimeSelection);
+            Assert.True(list.ForcePrevision(Constants.PrevisionTime._24h));
+            play.Do("wait 2");
+            Assert.Equal(Constants.PrevisionTime._24h, list.PrevisionTimeSelection);
+            Assert.NotNull(Play.Shown("HUD/WindsList/Wind+168h"));
+        }
+
+        [Fact]
         public void TheInRaceRankShowsMyRank()
         {
             EnterRace();
