@@ -224,6 +224,24 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheWindProbeReadsTheWindWhereItIsDropped()
+        {
+            var play = EnterRace();
+            play.Do("click HUD/BtnProbe", "wait 0.5");
+            MapDisplayGrid map = MapDisplayGrid.Instance;
+            ProbeController probe = Host.Scenes.Field<ProbeController>(WorldMapInputs.Instance, "probeController");
+            Assert.True(probe.gameObject.activeInHierarchy);
+            Vector3 at = map.GetWorldPos3DFromCoord(15f, -50f, probe.transform.position.y, true) + map.WorldOffset;
+            probe.transform.position = at;
+            play.Do("wait 1");
+            // the trade wind there, in knots, and how far it is from my boat
+            float knots = float.Parse(Host.Scenes.Field<TMPro.TextMeshPro>(probe, "m_speedText").text.Trim(), System.Globalization.CultureInfo.InvariantCulture);
+            Assert.InRange(knots, 8f, 25f);
+            Assert.EndsWith("°", Host.Scenes.Field<TMPro.TextMeshPro>(probe, "m_angleText").text);
+            Assert.NotEqual("", Host.Scenes.Field<TMPro.TextMeshPro>(probe, "m_distAndAngleText").text.Trim());
+        }
+
+        [Fact]
         public void TheInRaceRankShowsMyRank()
         {
             EnterRace();
