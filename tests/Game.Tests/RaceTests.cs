@@ -242,6 +242,15 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheNearFleetRadarIsKeptFromPlayersOutsideTheStaff()
+        {
+            EnterRace();
+            Transform radar = GameObject.Find("HUD/Radar").transform;
+            Assert.False(radar.Find("BtnNearFleet").gameObject.activeSelf);
+            Assert.Null(Play.Shown("HUD/Radar/BtnNearFleet"));
+        }
+
+        [Fact]
         public void TheInRaceRankShowsMyRank()
         {
             EnterRace();
