@@ -1,0 +1,317 @@
+using Host;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>SHOP and ACCOUNT: the credits shop and purchases, the account and settings popups, from the host's boot.</summary>
+    public class ShopAccountTests
+    {
+        const string Shop = "Popups/CreditsShop";
+        const string Tiles = Shop + "/m_container/m_overlayPopupManager/";
+
+        /// <summary>A player's pace: the popups stack by the wall clock's second, which the host's simulated waits do not move.</summary>
+        static void Later() { System.Threading.Thread.Sleep(1100); }
+
+        static Play InTheShop()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/ShopMenu/BtnCredits", "wait 3");
+            return play;
+        }
+
+        [Fact]
+        public void CreditsShopShowsTheBalanceThePacksAndTheSubscriptions()
+        {
+            var play = InTheShop();
+            Assert.Equal("250", Play.Shown(Shop + "/m_container/m_creditsAmountPermanent/m_label"));
+            Assert.Equal("500", Play.Shown(Tiles + "m_creditsPanel/Pack1/m_labelNumCredits"));
+            Assert.Equal("+50%", Play.Shown(Tiles + "m_creditsPanel/Pack3/m_labelPromo"));
+            Assert.Null(Play.Shown(Tiles + "m_creditsPanel/Pack4")); // the fullpack is not sold in the lobby's shop
+
+            play.Do("click " + Shop + "/m_container/m_subscriptionToggle", "wait 2");
+            Assert.Null(Play.Shown(Tiles + "m_creditsPanel"));
+            Assert.Equal("1 year", Play.Shown(Tiles + "m_subscriptionsPanel/Subscription2/m_labelDuration"));
+            Assert.Null(Play.Shown(Tiles + "m_subscriptionsPanel/Subscription3")); // a credits pack in the list is no subscription
+        }
+
+        [Fact]
+        public void BuyingCreditsIsDeclinedUnpaidAndCreditedOnceThePaidReceiptIsVerified()
+        {
+            var play = InTheShop();
+            Later();
+            play.Do("click " + Tiles + "m_creditsPanel/Pack2/m_button", "wait 3");
+            Assert.Equal("The purchase failed", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+            Assert.Equal(250, Game.Instance.PermanentCredits);
+
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
+            StandInStore.MarkNextPurchasePaid("vro.credits.1200");
+            Later();
+            play.Do("click " + Tiles + "m_creditsPanel/Pack2/m_button", "wait 3");
+            Assert.Equal(1450, Game.Instance.PermanentCredits);
+            Assert.Contains("1200 credits added", Play.Shown("Popups/m_creditsPurchaseConfirm/m_container/m_mainLabel"));
+        }
+
+        [Fact]
+        public void ASubscriptionPaidInTheStoreIsCheckedByTheServerAndConfirmed()
+        {
+            var play = InTheShop();
+            play.Do("click " + Shop + "/m_container/m_subscriptionToggle", "wait 2");
+            Later();
+            StandInStore.MarkNextPurchasePaid("vro.subscription.12m");
+            play.Do("click " + Tiles + "m_subscriptionsPanel/Subscription2/m_button", "wait 3");
+            Assert.NotNull(Play.Shown("Popups/m_subscriptionPurchaseConfirm/m_container/m_purchaseTextGameObject"));
+            Assert.Equal("vro.subscription.12m", Game.Instance.PlayerDetails.userSettings.ProductId);
+        }
+
+        const string Account = "Popups/PopupAccount/m_container";
+
+        /// <summary>Signed in, with the account popup opened from the menu.</summary>
+        static Play InTheAccount()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            return play;
+        }
+
+        /// <summary>An account change's form, opened from the account popup (a moment later, as a player would).</summary>
+        static Play InTheForm(string button)
+        {
+            var play = InTheAccount();
+            Later();
+            play.Do("click " + Account + "/" + button, "wait 2");
+            return play;
+        }
+
+        static string Chosen(string path)
+        {
+            var dropdown = Commands.Resolve(path).GetComponent<UnityEngine.UI.Dropdown>();
+            return dropdown.options[dropdown.value].text;
+        }
+
+        [Fact]
+        public void AccountPopupShowsTheProfileAndSavesItsChangesOnClose()
+        {
+            var play = InTheAccount();
+            Assert.Equal("Skipper", Play.Shown("Popups/AccountMenu/BtnProfile/ProfileView/nameText"));
+            Assert.Equal("Anne", Play.Shown(Account + "/m_labelFirstName"));
+            Assert.Equal("skipper@example.com", Play.Shown(Account + "/m_labelEmail"));
+            Assert.Equal("France", Chosen(Account + "/m_dropdownsLocal/m_dropdownCountries"));
+            Assert.Equal("Nouvelle-Aquitaine", Chosen(Account + "/m_dropdownsLocal/m_dropdownRegions"));
+            Assert.Equal("La Rochelle", Chosen(Account + "/m_dropdownsLocal/m_dropdownCities"));
+
+            play.Do("type " + Account + "/m_labelFirstName Annie", "click " + Account + "/BtnClose", "wait 3");
+            Later();
+            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            Assert.Equal("Annie", Play.Shown(Account + "/m_labelFirstName"));
+            Assert.Equal("Marin", Play.Shown(Account + "/m_labelLastName"));
+        }
+
+        [Fact]
+        public void AGuestTappingTheProfileIsAskedToRegister()
+        {
+            var play = new Play();
+            play.Do("click Popups/PopupWelcome/m_container/BtnGuest", "wait 10", "click Popups/AccountMenu/BtnProfile", "wait 3");
+            Assert.NotNull(Play.Shown("Popups/PopupInfoGuest/m_container/BtnSignIn"));
+            Assert.Null(Play.Shown(Account));
+        }
+
+        [Fact]
+        public void LogOutAfterConfirmingGoesBackToTheSignIn()
+        {
+            var play = InTheAccount();
+            play.Do("click " + Account + "/m_btnDisconnect/m_btnMain", "wait 1");
+            Assert.NotNull(Game.Instance.PlayerDetails); // the first tap only asks to confirm
+
+            play.Do("click " + Account + "/m_btnDisconnect/m_btnConfirm", "wait 8");
+            Assert.Null(Game.Instance.PlayerDetails);
+            Assert.IsType<StateLoginIn>(Game.Instance.FSM.CurrState);
+            Assert.Equal("", UnityEngine.PlayerPrefs.GetString(GSPlayerPrefKeys.GameSparksPasswordKey, ""));
+            Assert.NotNull(Play.Shown(Play.SignIn + "/email"));
+        }
+
+        [Fact]
+        public void SettingsChangeUnitsMusicAndLanguageAndSendTheLanguageOnClose()
+        {
+            var play = new Play();
+            play.Login();
+            var log = new System.Collections.Generic.List<string>();
+            UnityEngine.Application.LogCallback listen = (message, stack, type) => log.Add(message);
+            UnityEngine.Application.logMessageReceived += listen;
+            play.Do("click Popups/AccountMenu/BtnSettings", "wait 3");
+            Assert.False(Game.Instance.Preferences.IsUsingMetric);
+
+            play.Do("click Popups/PopupSettings/m_container/Units/Metric", "click Popups/PopupSettings/m_container/Music/Off", "wait 1");
+            Assert.True(Game.Instance.Preferences.IsUsingMetric);
+            Assert.False(SoundsManager.Instance.MusicEnabled);
+
+            UnityEngine.Transform languages = Commands.Resolve("Popups/PopupSettings/m_container/langSettingsRoot").transform;
+            Assert.Equal("FR", Commands.Shown(languages.GetChild(1).Find("m_label").gameObject));
+            UnityEngine.Input.Click(languages.GetChild(1).gameObject);
+            play.Do("wait 3", "click Popups/PopupSettings/m_container/BtnClose", "wait 3");
+            UnityEngine.Application.logMessageReceived -= listen;
+            Assert.Equal("FR", Game.Instance.Localizator.CurrentLanguage.ToUpper());
+            Assert.Contains(log, m => m.Contains("FR") && m.Contains("sent to server"));
+        }
+
+        [Fact]
+        public void ChangePasswordOnceTheConfirmationMatches()
+        {
+            const string Form = "Popups/PopupChangePassword/m_container";
+            var play = InTheForm("BtnChangePassword");
+            play.Do("type " + Form + "/m_inputCurrentPassword sailfast", "type " + Form + "/m_inputNewPassword seabreeze",
+                "type " + Form + "/m_inputPasswordConfirmation seabreez", "wait 1");
+            Assert.False(Commands.Resolve(Form + "/m_validator/m_btnValidation").GetComponent<ButtonScaleOnMouse>().IsEnabled);
+
+            play.Do("type " + Form + "/m_inputPasswordConfirmation seabreeze", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1");
+            Assert.Contains("changed successfully", Play.Shown(Form + "/m_log"));
+        }
+
+        [Fact]
+        public void ChangeEmailAsksToConfirmThenResendsOrCancels()
+        {
+            const string Form = "Popups/PopupChangeEmail/m_container";
+            var play = InTheForm("BtnChangeEmail");
+            play.Do("type " + Form + "/m_inputEmail Anne.Marin@example.com", "type " + Form + "/m_inputPassword wrongpass", "wait 1",
+                "click " + Form + "/m_validator/m_btnValidation", "wait 2");
+            Assert.Equal("Wrong e-mail or password", Play.Shown(Form + "/m_errorLog"));
+
+            play.Do("type " + Form + "/m_inputPassword sailfast", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 2");
+            var confirm = Commands.Resolve("Popups/PopupChangeEmailConfirm").GetComponent<OverlayPopupChangeEmailConfirm>();
+            Assert.True(confirm.IsShown);
+            Assert.Equal("anne.marin@example.com", GameSparks.StandIn.Server.Mails[GameSparks.StandIn.Server.Mails.Count - 1].Key);
+
+            play.Do("click Popups/PopupChangeEmailConfirm/m_container/m_resendChangeEmail", "wait 2");
+            Assert.Contains("sent", Play.Shown("Popups/PopupChangeEmailConfirm/m_container/m_errorLog"));
+            play.Do("click Popups/PopupChangeEmailConfirm/m_container/m_cancelChangeEmail", "wait 2");
+            Assert.False(confirm.IsShown);
+        }
+
+        [Fact]
+        public void ChangeUserNameOfThreeToTwentyCharactersAfterConfirming()
+        {
+            const string Form = "Popups/PopupChangeUserName/m_container";
+            var play = InTheForm("UserNameRow/m_ButtonChangeUserName");
+            play.Do("type " + Form + "/m_inputNewUserName AVeryLongSkipperNameIndeed", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1");
+            Assert.Contains("at least 3 characters and 20 at the most", Play.Shown(Form + "/m_log"));
+
+            Later();
+            play.Do("type " + Form + "/m_inputNewUserName SeaSkipper", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1",
+                "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 2");
+            Assert.Equal("SeaSkipper", Game.Instance.PlayerDetails.Name);
+            Assert.Contains("changed successfully", Play.Shown(Form + "/m_log"));
+        }
+
+        [Fact]
+        public void SurveyAnswersAreSentAndTheSurveyIsAnswered()
+        {
+            const string Poll = "Popups/PopupSondage/m_container";
+            var play = new Play();
+            play.Login();
+            LobbyPopupManager.Instance.OpenPopupByTag("PopupSondage"); // as a race opens it
+            play.Do("wait 2", "click " + Poll + "/nextButton", "wait 1");
+            Assert.NotNull(Play.Shown(Poll + "/firstPart")); // no answer yet: the next button waits
+
+            play.Do("click " + Poll + "/firstPart/fp_toggle2", "click " + Poll + "/nextButton", "wait 1");
+            Assert.Null(Play.Shown(Poll + "/firstPart"));
+            play.Do("click " + Poll + "/secondPart/sp_toggle2", "click " + Poll + "/nextButton", "wait 2");
+            Assert.True(Game.Instance.PlayerDetails.isSurveyAnswered);
+            var sent = UnityEngine.MonoBehaviour.DevToDev.Analytics.Events.FindLast(e => e.Key == "Survey").Value;
+            Assert.Equal(1, System.Convert.ToInt32(sent["practice_sail"]));
+            Assert.Equal(1, System.Convert.ToInt32(sent["equipment_rent"]));
+            Assert.Equal(0, System.Convert.ToInt32(sent["equipment_own"]));
+        }
+
+        [Fact]
+        public void FullpackOfferInARaceWithItsEarlyBirdCountdownThenWhatItsOptionsGive()
+        {
+            const string Offer = "Popups/PopupBuyFullpack/m_container";
+            var play = RaceTests.EnterRace();
+            LobbyPopupManager.Instance.OpenPopupByTag("PopupBuyFullpack"); // as a locked sail asks
+            play.Do("wait 3");
+            Assert.Equal("-30%", Play.Shown(Offer + "/percentPrice"));
+            Assert.NotNull(Play.Shown(Offer + "/earlyBirdGameObject"));
+            Assert.Matches("[0-9]", Play.Shown(Offer + "/earlyBirdCounterText"));
+            Assert.Equal("The full pack gives every option for this race", Play.Shown(Offer + "/bottomHint"));
+
+            play.Do("click " + Offer + "/buyButton", "wait 3"); // the store declines: the offer closes
+            Assert.Null(Play.Shown(Offer));
+
+            Later();
+            LobbyPopupManager.Instance.OpenPopupByTag("PopupBuyFullpack");
+            StandInStore.MarkNextPurchasePaid("vro.fullpack");
+            play.Do("wait 3", "click " + Offer + "/buyButton", "wait 4");
+            Assert.Equal("Foils: more speed at the reaches", Play.Shown("Popups/PopupFullpackPurchaseConfirm/m_container/m_bubbleTransform/m_bubbleText"));
+        }
+
+        [Fact]
+        public void PilotBoatOfferPaidWithCreditsTakesTheBoatAhead()
+        {
+            const string Offer = "Popups/PopupPilotBoatIncentive/m_container";
+            var play = RaceTests.EnterRace();
+            LobbyPopupManager.Instance.OpenPopupByTag("PopupPilotBoatIncentive", new UnityEngine.Vector2(120, 200)); // miles gained, cost
+            play.Do("wait 2");
+            Assert.Equal("Would you like to join the fregate and gain 120 miles ?", Play.Shown(Offer + "/mainLabel"));
+            Assert.Equal("Cost : 200 credits", Play.Shown(Offer + "/costLabel"));
+
+            play.Do("click " + Offer + "/okButton", "wait 2");
+            Assert.Equal("Join the pilot boat for 200 credits?", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelSecondary"));
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
+            Assert.NotNull(Play.Shown("Popups/PopupPilotBoatPurchased/m_container/mainLabel"));
+            Assert.Equal(1390.2, (double)Game.Instance.PlayersManager.Me.BoatState.distanceToEnd.Value, 1);
+        }
+
+        [Fact]
+        public void PartnerCodeEnteredInARaceIsCheckedThenAddedWithItsBranding()
+        {
+            const string Form = "Popups/PopupBrandingCode/m_container";
+            var play = RaceTests.EnterRace();
+            play.Do("click Popups/AccountMenu/BtnBrandingCode", "wait 2",
+                "type " + Form + "/m_inputfieldPartner WRONG", "click " + Form + "/m_btnCheckCodePartner", "wait 2");
+            Assert.NotEqual("orc", ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.RaceInfos.branding.id); // refused by the server
+
+            play.Do("type " + Form + "/m_inputfieldPartner Channel27", "click " + Form + "/m_btnCheckCodePartner", "wait 3");
+            Assert.Equal("Offshore Racing Club", Play.Shown("Popups/PopupPartnerCode/brandingNameLabel"));
+            Assert.Equal("orc", ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.RaceInfos.branding.id);
+            Assert.Null(Play.Shown(Form));
+        }
+
+        [Fact]
+        public void RatingAsksOnlyFromTheFifthLoginThenRateOpensTheStoreAndIsNotAskedAgainForAYear()
+        {
+            var play = new Play();
+            play.Login();
+            RatingPopup rating = UnityEngine.Resources.FindObjectsOfTypeAll<RatingPopup>()[0];
+            RatingManager.OnShowRatingPopup(false); // back from a race, at the first login
+            Assert.False(rating.gameObject.activeSelf);
+
+            UnityEngine.PlayerPrefs.SetInt("deviceLogin", 5);
+            RatingManager.OnShowRatingPopup(false);
+            Assert.True(rating.gameObject.activeSelf);
+            rating.OnRateButtonClicked();
+            Assert.Contains("play.google.com", UnityEngine.Application.LastOpenedURL);
+            Assert.True(ZPlayerPrefs.GetInt("remindLaterRatingTime") > TimeUtils.UnixTimeStampNowServer + 300 * 24 * 3600);
+        }
+
+        [Fact]
+        public void FreeCardsReceivedInARaceShowTheirCountsAndEachCardsDetails()
+        {
+            const string Free = "Popups/PopupFreeCards/m_container/displayersRoot";
+            var play = RaceTests.EnterRace();
+            var deck = new DataCardDeck();
+            deck.FromJsonDict(new System.Collections.Generic.Dictionary<string, object> { { "WP", 2L }, { "AS", 1L } });
+            LobbyPopupManager.Instance.OpenPopupByTag("PopupFreeCards", deck); // as a boat state bringing free cards opens it
+            play.Do("wait 2");
+            Assert.Equal("x2", Play.Shown(Free + "/CardWP/m_labelCount"));
+            Assert.Equal("x1", Play.Shown(Free + "/CardAS/m_labelCount"));
+            Assert.Null(Play.Shown(Free + "/CardHL"));
+
+            Later();
+            play.Do("click " + Free + "/CardWP/m_btnInfo", "wait 2");
+            Assert.Equal("x2", Play.Shown("Popups/PopupCardDetails/m_container/cardDisplayer/m_labelCount"));
+            Assert.Equal("WP", Play.Shown("Popups/PopupCardDetails/m_container/cardDisplayer/m_labelTitle"));
+        }
+    }
+}
