@@ -226,6 +226,22 @@ namespace Host
             {
                 PlayerInfosPopupManager card = Obj("PlayerInfosPopup", "PopupPlayerInfos", typeof(PlayerInfosPopupManager)).GetComponent<PlayerInfosPopupManager>();
                 Asset<MapDisplayGrid>(card, "grid", null);
+                // the sailing figures' slider: a point for each figure (TWA, wind, speed, distances, time, position)
+                RectSliderManager slider = Field<RectSliderManager>(card, "sliderManager");
+                Set(slider, "sliderPoints", Toggles(slider.gameObject, "TWA", "Wind", "Speed", "ToGo", "FromStart", "Time", "Position"));
+                // each figure's label stands in its own slide, which the card hides when the figure is unknown
+                foreach (string label in new[] { "twaLabel", "windLabel", "speedLabel", "distUntilArrived", "distFromStart", "timeLabel", "posLabel" })
+                {
+                    Field<Text>(card, label).transform.SetParent(Child(Field<RectTransform>(slider, "slider").gameObject, label.Replace("Label", "") + "Slide", null).transform, false);
+                }
+                // follow / unfollow: each icon is tapped once to arm it, once more to confirm
+                BtnFriendAddRemove friend = Field<GameObject>(card, "friendBtn").AddComponent<BtnFriendAddRemove>();
+                foreach (string icon in new[] { "ButtonFriendIcon", "ButtonUnfriendIcon" }) { Set(Field<ToggleScaleWithIcon>(friend, icon), "m_numPhases", 3); }
+                // chat with the player (in a race): the social popup opened on him
+                GameObject chat = Field<GameObject>(card, "chatBtn");
+                chat.AddComponent<Button>();
+                chat.AddComponent<CanvasGroup>();
+                Set(chat.AddComponent<BtnSocial>(), "popupTag", "PopupSocial");
                 return card.gameObject;
             });
             return Resources.Load<PlayerInfosPopupManager>("Prefabs/Social/PlayerInfosPopup");

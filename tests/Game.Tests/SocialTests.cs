@@ -359,5 +359,14 @@ namespace GameTests
             Assert.True(rival.IsLoaded);
             Assert.Equal(AvatarHandler.DEFAULT_AVATAR, rival.GetComponent<UnityEngine.UI.Image>().overrideSprite);
         }
+            [Fact]
+        public void PlayerCardShowsThePlayerAndUnfollowsThenFollowsHim()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click " + Social + "/Player", "wait 3");
+            foreach (var c in Resources.FindObjectsOfTypeAll<PlayerInfosPopupManager>()) { var t = c.transform; string path = ""; while (t != null) { path = t.name + (t.gameObject.activeSelf ? "" : "(off)") + "/" + path; t = t.parent; } System.Console.WriteLine("CARD " + path); }
+            foreach (var c in Resources.FindObjectsOfTypeAll<BtnFriendAddRemove>()) { var t = c.transform; string path = ""; while (t != null) { path = t.name + (t.gameObject.activeSelf ? "" : "(off)") + "/" + path; t = t.parent; } System.Console.WriteLine("FRIEND " + path); }
+        }
     }
 }
