@@ -364,9 +364,24 @@ namespace GameTests
         {
             var play = new Play();
             play.Login();
+            const string Card = Social + "/PlayerInfosPopup(Clone)", Friend = Card + "/friendBtn";
             play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click " + Social + "/Player", "wait 3");
-            foreach (var c in Resources.FindObjectsOfTypeAll<PlayerInfosPopupManager>()) { var t = c.transform; string path = ""; while (t != null) { path = t.name + (t.gameObject.activeSelf ? "" : "(off)") + "/" + path; t = t.parent; } System.Console.WriteLine("CARD " + path); }
-            foreach (var c in Resources.FindObjectsOfTypeAll<BtnFriendAddRemove>()) { var t = c.transform; string path = ""; while (t != null) { path = t.name + (t.gameObject.activeSelf ? "" : "(off)") + "/" + path; t = t.parent; } System.Console.WriteLine("FRIEND " + path); }
+            Assert.Equal("Rival", Play.Shown(Card + "/normalBoatName"));
+            Assert.Equal("12th", Play.Shown(Card + "/VSRSlider/currentRank"));
+            Assert.Equal("3", Play.Shown(Card + "/VSRSlider/currentLevel"));
+
+            // a first tap only arms the button: the player is still followed
+            int sent = GameSparks.StandIn.Server.RequestsReceived;
+            play.Do("click " + Friend + "/ButtonUnfriendIcon", "wait 1");
+            Assert.Equal(sent, GameSparks.StandIn.Server.RequestsReceived);
+            play.Do("click " + Friend + "/ButtonUnfriendIcon", "wait 2");
+            Assert.Equal("You no longer follow this player", Play.Shown(Friend + "/messageText"));
+            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Social + "/Player/ModelNameLabel"));
+
+            play.Do("click " + Friend + "/ButtonFriendIcon", "wait 1", "click " + Friend + "/ButtonFriendIcon", "wait 2");
+            Assert.Equal("You follow this player", Play.Shown(Friend + "/messageText"));
+            Assert.NotNull(Play.Shown(Friend + "/ButtonUnfriendIcon"));
+            Assert.Equal("Rival", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
         }
     }
 }
