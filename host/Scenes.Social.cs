@@ -3,6 +3,7 @@ using HubServices;
 using TalriRia;
 using UnityEngine;
 using UnityEngine.UI;
+using LeaderboardPartition = Services.GameSparks.LeaderboardPartition;
 
 namespace Host
 {
@@ -53,6 +54,8 @@ namespace Host
             OverlayPopupVSRRanking vsr = Popup<OverlayPopupVSRRanking>(popups, "PopupVSRRanking");
             Child(Field<Transform>(vsr, "rankingListRoot").gameObject, "Row", null, typeof(RankingRow));
 
+            RaceRanking(popups, bar, social);
+
             // the teams screen (search, hall of fame, the player's team), shown by its top-bar button
             GameObject teams = Child(popups, "Teams", null);
             teams.SetActive(false);
@@ -96,6 +99,36 @@ namespace Host
             Field<ButtonScaleOnMouse>(validator, "m_btnValidation").gameObject.name = "validate";
             TeamCreation(Field<TeamsScreenPanelCreate>(screen, "m_panelCreate"));
             Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());
+        }
+
+        /// <summary>
+        /// The race ranking: its button (it opens the ranking of the race sailed), the popup with a selector per partition,
+        /// the leg/race choice, pages, my row, the champion's row, the search and the card of a player.
+        /// </summary>
+        static void RaceRanking(GameObject popups, GameObject bar, OverlayPopupSocial social)
+        {
+            Child(bar, "BtnRanking", null, typeof(Button), typeof(BtnRaceRanking));
+            OverlayPopupRanking ranking = Popup<OverlayPopupRanking>(popups, "PopupRanking");
+            Field<GameObject>(ranking, "m_container").AddComponent<MoveUIElementTo>();
+            Asset(ranking, "m_popupSocial", social);
+            Asset(ranking, "playerInfosPopupPrefab", PlayerCardPrefab());
+            Child(Field<Transform>(ranking, "topRoot").gameObject, "Row", null, typeof(RankingRow));
+            Child(Field<Transform>(ranking, "aroundMeRoot").gameObject, "Row", null, typeof(RankingRow));
+            var partitions = new[] { LeaderboardPartition.world, LeaderboardPartition.country, LeaderboardPartition.region, LeaderboardPartition.town, LeaderboardPartition.club, LeaderboardPartition.friends, LeaderboardPartition.team, LeaderboardPartition.branding_id };
+            ToggleScaleWithIcon[] toggles = Toggles(Child(Field<GameObject>(ranking, "m_container"), "Partitions", null), System.Array.ConvertAll(partitions, p => p.ToString()));
+            Set(ranking, "partitionSelectors", System.Array.ConvertAll(partitions, p => new PartitionSelector { selectorButton = toggles[System.Array.IndexOf(partitions, p)], selectorPartition = p }));
+            Field<ButtonScaleOnMouse>(ranking, "previousPageBtn").transform.SetParent(Field<GameObject>(ranking, "paginator").transform, false);
+            Field<ButtonScaleOnMouse>(ranking, "nextPageBtn").transform.SetParent(Field<GameObject>(ranking, "paginator").transform, false);
+            Field<Text>(ranking, "pageNumberLabel").transform.SetParent(Field<GameObject>(ranking, "paginator").transform, false);
+            SearchField(Field<SocialButtonSearchField>(ranking, "searchInput"));
+            var found = new ChatButtonSelectUser[3];
+            for (int i = 0; i < found.Length; i++)
+            {
+                found[i] = Child(Field<GameObject>(ranking, "searchButton"), "Found", null, typeof(ChatButtonSelectUser)).GetComponent<ChatButtonSelectUser>();
+                PlayerRow(found[i]);
+                found[i].gameObject.SetActive(false);
+            }
+            Set(ranking, "searchResults", found);
         }
 
         static void Chat(OverlayPopupChat chat)
