@@ -109,7 +109,12 @@ namespace Host
         {
             Child(bar, "BtnRanking", null, typeof(Button), typeof(BtnRaceRanking));
             OverlayPopupRanking ranking = Popup<OverlayPopupRanking>(popups, "PopupRanking");
-            Field<GameObject>(ranking, "m_container").AddComponent<MoveUIElementTo>();
+            // the ranking slides in each time it opens (a row's card opens once it is in place)
+            MoveUIElementTo slideIn = Field<GameObject>(ranking, "m_container").AddComponent<MoveUIElementTo>();
+            Set(slideIn, "m_autoPlay", true);
+            Set(slideIn, "m_shouldRemoveComponentOnFinished", false);
+            Asset<MoveUIElementTo>(slideIn, "m_chainedAnim", null);
+            slideIn.gameObject.SetActive(false);
             Asset(ranking, "m_popupSocial", social);
             Asset(ranking, "playerInfosPopupPrefab", PlayerCardPrefab());
             Child(Field<Transform>(ranking, "topRoot").gameObject, "Row", null, typeof(RankingRow));
@@ -259,6 +264,8 @@ namespace Host
             {
                 PlayerInfosPopupManager card = Obj("PlayerInfosPopup", "PopupPlayerInfos", typeof(PlayerInfosPopupManager)).GetComponent<PlayerInfosPopupManager>();
                 Asset<MapDisplayGrid>(card, "grid", null);
+                // the button that shows the player's boat on the map belongs to this card
+                Asset(Field<BtnTargetPlayer>(card, "m_btnTargetPlayer"), "m_parentPlayerInfosPopup", card);
                 // the sailing figures' slider: a point for each figure (TWA, wind, speed, distances, time, position)
                 RectSliderManager slider = Field<RectSliderManager>(card, "sliderManager");
                 Set(slider, "sliderPoints", Toggles(slider.gameObject, "TWA", "Wind", "Speed", "ToGo", "FromStart", "Time", "Position"));

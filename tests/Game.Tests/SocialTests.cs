@@ -383,5 +383,33 @@ namespace GameTests
             Assert.NotNull(Play.Shown(Friend + "/ButtonUnfriendIcon"));
             Assert.Equal("Rival", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
         }
+    
+        [Fact]
+        public void RaceRankingShowsPartitionsMyRowAndOpensAPlayersCard()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Ranking = "Popups/PopupRanking";
+            play.Do("click Popups/SocialBar/BtnRanking", "wait 3");
+            Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/topRoot/Row/userName"));
+            Assert.Equal("+ 24.8 ", Play.Shown(Ranking + "/topRoot/Row(Clone)#2/time"));
+            Assert.Equal("212.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
+
+            // no team, and a team ranking only once the race's ranking is final: its selector does nothing
+            int sent = GameSparks.StandIn.Server.RequestsReceived;
+            play.Do("click " + Ranking + "/m_container/Partitions/team", "wait 2");
+            Assert.Equal(sent, GameSparks.StandIn.Server.RequestsReceived);
+
+            play.Do("click " + Ranking + "/m_container/Partitions/country", "wait 3");
+            Assert.Equal("France", Play.Shown(Ranking + "/rankingTitle"));
+            Assert.Equal("2.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
+            Assert.Equal("Skipper", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
+
+            play.Do("click " + Ranking + "/m_container/Partitions/world", "wait 3", "click " + Ranking + "/topRoot/Row(Clone)#2/seeUserButton", "wait 3");
+            // the card of the row's player: his rank in this leg, his boat's figures
+            const string Card = Ranking + "/PlayerInfosPopup(Clone)";
+            Assert.Equal("Rival", Play.Shown(Card + "/normalBoatName"));
+            Assert.Equal("3", Play.Shown(Card + "/legRanking"));
+            Assert.Equal("14.2 ", Play.Shown(Card + "/sliderManager/slider/speedSlide/speedLabel"));
+        }
     }
 }
