@@ -404,6 +404,9 @@ namespace GameTests
             Assert.Equal("2.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
             Assert.Equal("Skipper", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
 
+            play.Do("type " + Ranking + "/searchInput/input Riv", "click " + Ranking + "/searchInput/send", "wait 2");
+            Assert.Equal("Rivi\u00E8re\u00A0Noire", Play.Shown(Ranking + "/searchButton/Player#2/ModelNameLabel"));
+
             play.Do("click " + Ranking + "/m_container/Partitions/world", "wait 3", "click " + Ranking + "/topRoot/Row(Clone)#2/seeUserButton", "wait 3");
             // the card of the row's player: his rank in this leg, his boat's figures
             const string Card = Ranking + "/PlayerInfosPopup(Clone)";
