@@ -55,6 +55,7 @@ namespace Host
             Child(Field<Transform>(vsr, "rankingListRoot").gameObject, "Row", null, typeof(RankingRow));
 
             RaceRanking(popups, bar, social);
+            RecordRanking(popups, social);
 
             // the teams screen (search, hall of fame, the player's team), shown by its top-bar button
             GameObject teams = Child(popups, "Teams", null);
@@ -134,6 +135,24 @@ namespace Host
                 found[i].gameObject.SetActive(false);
             }
             Set(ranking, "searchResults", found);
+        }
+
+        /// <summary>
+        /// The record race's ranking (the race button opens it in a record race): current attempt or final, a selector per
+        /// partition, my row, the rows copied per player, the card of a player.
+        /// </summary>
+        static void RecordRanking(GameObject popups, OverlayPopupSocial social)
+        {
+            OverlayPopupRankingRecords records = Popup<OverlayPopupRankingRecords>(popups, "PopupRankingRecords");
+            Asset(records, "m_popupSocial", social);
+            // current attempt / final: a tap on the slider switches them
+            Field<ToggleSlider>(records, "m_slider").gameObject.AddComponent<ButtonScaleOnMouse>();
+            Asset(records, "m_playerInfosPopupPrefab", PlayerCardPrefab());
+            Child(Field<Transform>(records, "m_contentRoot").gameObject, "Row", null, typeof(RankingRow));
+            Field<Text>(records, "m_attemptCurrentOrLastTimeLabel").transform.SetParent(Child(records.gameObject, "Attempt", null).transform, false);
+            var partitions = new[] { LeaderboardPartition.world, LeaderboardPartition.country, LeaderboardPartition.region, LeaderboardPartition.town, LeaderboardPartition.club, LeaderboardPartition.friends, LeaderboardPartition.gs };
+            ToggleScaleWithIcon[] toggles = Toggles(Child(records.gameObject, "Partitions", null), System.Array.ConvertAll(partitions, p => p.ToString()));
+            Set(Field<RecordToggles>(records, "m_toggles"), "m_selectors", System.Array.ConvertAll(partitions, p => new PartitionSelector { selectorButton = toggles[System.Array.IndexOf(partitions, p)], selectorPartition = p }));
         }
 
         static void Chat(OverlayPopupChat chat)

@@ -152,12 +152,17 @@ namespace GameTests
         {
             readonly string m_folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jsocial-" + System.Guid.NewGuid());
 
-            public ServerWorld(string file, string from, string to)
+            /// <param name="more">further changes, three strings each: file, from, to</param>
+            public ServerWorld(string file, string from, string to, params string[] more)
             {
                 System.IO.Directory.CreateDirectory(m_folder);
                 foreach (string f in System.IO.Directory.GetFiles(GameSparks.StandIn.Server.DataFolder, "*.json")) { System.IO.File.Copy(f, System.IO.Path.Combine(m_folder, System.IO.Path.GetFileName(f))); }
-                string path = System.IO.Path.Combine(m_folder, file);
-                System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(from, to));
+                string[] changes = new[] { file, from, to }.Concat(more).ToArray();
+                for (int i = 0; i + 2 < changes.Length; i += 3)
+                {
+                    string path = System.IO.Path.Combine(m_folder, changes[i]);
+                    System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(changes[i + 1], changes[i + 2]));
+                }
                 GameSparks.StandIn.Server.DataFolder = m_folder;
                 System.Threading.Thread.Sleep(2000);   // the game asks a team again after its call rate (1 s of the clock)
             }
@@ -413,6 +418,42 @@ namespace GameTests
             Assert.Equal("Rival", Play.Shown(Card + "/normalBoatName"));
             Assert.Equal("3", Play.Shown(Card + "/legRanking"));
             Assert.Equal("14.2 ", Play.Shown(Card + "/sliderManager/slider/speedSlide/speedLabel"));
+        }
+    
+        /// <summary>Race 1 sailed as a record: its final ranking gives each skipper's best attempt (its duration, in ms).</summary>
+        static ServerWorld RecordRace()
+        {
+            const string Ranking = "LDB_GetLegRank.json";
+            return new ServerWorld("Leg_GetList.json", "\"state\": \"racing\",\n      \"raceType\": \"classic\"", "\"state\": \"racing\",\n      \"raceType\": \"record\"",
+                Ranking, "\"rank\": 1, \"distance\": 2950.4, \"date\": 0", "\"rank\": 1, \"distance\": 0, \"date\": 795600000",
+                Ranking, "\"rank\": 2, \"distance\": 2961.8, \"date\": 0", "\"rank\": 2, \"distance\": 0, \"date\": 799200000",
+                Ranking, "\"rank\": 3, \"distance\": 2975.2, \"date\": 0", "\"rank\": 3, \"distance\": 0, \"date\": 802805000",
+                Ranking, "\"rank\": 212, \"distance\": 3120.5, \"date\": 0", "\"rank\": 212, \"distance\": 0, \"date\": 864000000");
+        }
+
+        [Fact]
+        public void RecordRankingShowsTheFinalRankingByPartition()
+        {
+            using (RecordRace())
+            {
+                Play play = RaceTests.EnterRace();
+                const string Records = "Popups/PopupRankingRecords";
+                // the current attempt has not reached a gate yet: no ranking
+                play.Do("click Popups/SocialBar/BtnRanking", "wait 3");
+                Assert.Equal("Your ranking in the current attempt is not available yet.\\nIt will be once you'll reach the first gate.", Play.Shown(Records + "/m_waitingLabel"));
+                Assert.Null(Play.Shown(Records + "/m_contentRoot/Row"));
+
+                play.Do("click " + Records + "/m_slider", "wait 3");
+                Assert.Equal("Total time", Play.Shown(Records + "/m_unitsLabel"));
+                Assert.Equal("Maud Mistral", Play.Shown(Records + "/m_contentRoot/Row/userName"));
+                // behind the best attempt by an hour; my own attempt in full
+                Assert.Equal("01h 00m 00s", Play.Shown(Records + "/m_contentRoot/Row(Clone)/time"));
+                Assert.Equal("10d 00h 00m 00s", Play.Shown(Records + "/m_myRow/time"));
+
+                play.Do("click " + Records + "/Partitions/country", "wait 3");
+                Assert.Equal("Country", Play.Shown(Records + "/m_rankingTitle"));
+                Assert.Equal("Skipper", Play.Shown(Records + "/m_contentRoot/Row(Clone)/userName"));
+            }
         }
     }
 }

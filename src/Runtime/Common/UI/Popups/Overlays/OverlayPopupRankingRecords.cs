@@ -251,7 +251,7 @@ public class OverlayPopupRankingRecords : OverlayPopupBase
         if (response == null || !response.IsValid)
             return;
 
-        m_rankingHelper.ProcessRanking(response, m_raceInfos, m_filter.CurrentStatus == RecordFilter.Status.Current);
+        m_rankingHelper.ProcessRanking(response, m_raceInfos, m_filter.CurrentStatus == RecordFilter.Status.Current, true);
 
         if (m_contentRoot != null)
         {
