@@ -3,6 +3,7 @@ using HubServices;
 using TalriRia;
 using UnityEngine;
 using UnityEngine.UI;
+using LeaderboardPartition = Services.GameSparks.LeaderboardPartition;
 
 namespace Host
 {
@@ -53,6 +54,9 @@ namespace Host
             OverlayPopupVSRRanking vsr = Popup<OverlayPopupVSRRanking>(popups, "PopupVSRRanking");
             Child(Field<Transform>(vsr, "rankingListRoot").gameObject, "Row", null, typeof(RankingRow));
 
+            RaceRanking(popups, bar, social);
+            RecordRanking(popups, social);
+
             // the teams screen (search, hall of fame, the player's team), shown by its top-bar button
             GameObject teams = Child(popups, "Teams", null);
             teams.SetActive(false);
@@ -96,6 +100,59 @@ namespace Host
             Field<ButtonScaleOnMouse>(validator, "m_btnValidation").gameObject.name = "validate";
             TeamCreation(Field<TeamsScreenPanelCreate>(screen, "m_panelCreate"));
             Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());
+        }
+
+        /// <summary>
+        /// The race ranking: its button (it opens the ranking of the race sailed), the popup with a selector per partition,
+        /// the leg/race choice, pages, my row, the champion's row, the search and the card of a player.
+        /// </summary>
+        static void RaceRanking(GameObject popups, GameObject bar, OverlayPopupSocial social)
+        {
+            Child(bar, "BtnRanking", null, typeof(Button), typeof(BtnRaceRanking));
+            OverlayPopupRanking ranking = Popup<OverlayPopupRanking>(popups, "PopupRanking");
+            // the ranking slides in each time it opens (a row's card opens once it is in place)
+            MoveUIElementTo slideIn = Field<GameObject>(ranking, "m_container").AddComponent<MoveUIElementTo>();
+            Set(slideIn, "m_autoPlay", true);
+            Set(slideIn, "m_shouldRemoveComponentOnFinished", false);
+            Asset<MoveUIElementTo>(slideIn, "m_chainedAnim", null);
+            slideIn.gameObject.SetActive(false);
+            Asset(ranking, "m_popupSocial", social);
+            Asset(ranking, "playerInfosPopupPrefab", PlayerCardPrefab());
+            Child(Field<Transform>(ranking, "topRoot").gameObject, "Row", null, typeof(RankingRow));
+            Child(Field<Transform>(ranking, "aroundMeRoot").gameObject, "Row", null, typeof(RankingRow));
+            var partitions = new[] { LeaderboardPartition.world, LeaderboardPartition.country, LeaderboardPartition.region, LeaderboardPartition.town, LeaderboardPartition.club, LeaderboardPartition.friends, LeaderboardPartition.team, LeaderboardPartition.branding_id };
+            ToggleScaleWithIcon[] toggles = Toggles(Child(Field<GameObject>(ranking, "m_container"), "Partitions", null), System.Array.ConvertAll(partitions, p => p.ToString()));
+            Set(ranking, "partitionSelectors", System.Array.ConvertAll(partitions, p => new PartitionSelector { selectorButton = toggles[System.Array.IndexOf(partitions, p)], selectorPartition = p }));
+            Field<ButtonScaleOnMouse>(ranking, "previousPageBtn").transform.SetParent(Field<GameObject>(ranking, "paginator").transform, false);
+            Field<ButtonScaleOnMouse>(ranking, "nextPageBtn").transform.SetParent(Field<GameObject>(ranking, "paginator").transform, false);
+            Field<Text>(ranking, "pageNumberLabel").transform.SetParent(Field<GameObject>(ranking, "paginator").transform, false);
+            SearchField(Field<SocialButtonSearchField>(ranking, "searchInput"));
+            var found = new ChatButtonSelectUser[3];
+            for (int i = 0; i < found.Length; i++)
+            {
+                found[i] = Child(Field<GameObject>(ranking, "searchButton"), "Found", null, typeof(ChatButtonSelectUser)).GetComponent<ChatButtonSelectUser>();
+                PlayerRow(found[i]);
+                found[i].gameObject.SetActive(false);
+            }
+            Set(ranking, "searchResults", found);
+        }
+
+        /// <summary>
+        /// The record race's ranking (the race button opens it in a record race): current attempt or final, a selector per
+        /// partition, my row, the rows copied per player, the card of a player.
+        /// </summary>
+        static void RecordRanking(GameObject popups, OverlayPopupSocial social)
+        {
+            OverlayPopupRankingRecords records = Popup<OverlayPopupRankingRecords>(popups, "PopupRankingRecords");
+            Asset(records, "m_popupSocial", social);
+            // current attempt / final: a tap on the slider switches them
+            Field<ToggleSlider>(records, "m_slider").gameObject.AddComponent<ButtonScaleOnMouse>();
+            Asset(records, "m_playerInfosPopupPrefab", PlayerCardPrefab());
+            Child(Field<Transform>(records, "m_contentRoot").gameObject, "Row", null, typeof(RankingRow));
+            Field<Text>(records, "m_attemptCurrentOrLastTimeLabel").transform.SetParent(Child(records.gameObject, "Attempt", null).transform, false);
+            var partitions = new[] { LeaderboardPartition.world, LeaderboardPartition.country, LeaderboardPartition.region, LeaderboardPartition.town, LeaderboardPartition.club, LeaderboardPartition.friends, LeaderboardPartition.gs };
+            ToggleScaleWithIcon[] toggles = Toggles(Child(records.gameObject, "Partitions", null), System.Array.ConvertAll(partitions, p => p.ToString()));
+            Set(Field<RecordToggles>(records, "m_toggles"), "m_selectors", System.Array.ConvertAll(partitions, p => new PartitionSelector { selectorButton = toggles[System.Array.IndexOf(partitions, p)], selectorPartition = p }));
         }
 
         static void Chat(OverlayPopupChat chat)
@@ -226,6 +283,24 @@ namespace Host
             {
                 PlayerInfosPopupManager card = Obj("PlayerInfosPopup", "PopupPlayerInfos", typeof(PlayerInfosPopupManager)).GetComponent<PlayerInfosPopupManager>();
                 Asset<MapDisplayGrid>(card, "grid", null);
+                // the button that shows the player's boat on the map belongs to this card
+                Asset(Field<BtnTargetPlayer>(card, "m_btnTargetPlayer"), "m_parentPlayerInfosPopup", card);
+                // the sailing figures' slider: a point for each figure (TWA, wind, speed, distances, time, position)
+                RectSliderManager slider = Field<RectSliderManager>(card, "sliderManager");
+                Set(slider, "sliderPoints", Toggles(slider.gameObject, "TWA", "Wind", "Speed", "ToGo", "FromStart", "Time", "Position"));
+                // each figure's label stands in its own slide, which the card hides when the figure is unknown
+                foreach (string label in new[] { "twaLabel", "windLabel", "speedLabel", "distUntilArrived", "distFromStart", "timeLabel", "posLabel" })
+                {
+                    Field<Text>(card, label).transform.SetParent(Child(Field<RectTransform>(slider, "slider").gameObject, label.Replace("Label", "") + "Slide", null).transform, false);
+                }
+                // follow / unfollow: each icon is tapped once to arm it, once more to confirm
+                BtnFriendAddRemove friend = Field<GameObject>(card, "friendBtn").AddComponent<BtnFriendAddRemove>();
+                foreach (string icon in new[] { "ButtonFriendIcon", "ButtonUnfriendIcon" }) { Set(Field<ToggleScaleWithIcon>(friend, icon), "m_numPhases", 3); }
+                // chat with the player (in a race): the social popup opened on him
+                GameObject chat = Field<GameObject>(card, "chatBtn");
+                chat.AddComponent<Button>();
+                chat.AddComponent<CanvasGroup>();
+                Set(chat.AddComponent<BtnSocial>(), "popupTag", "PopupSocial");
                 return card.gameObject;
             });
             return Resources.Load<PlayerInfosPopupManager>("Prefabs/Social/PlayerInfosPopup");

@@ -152,12 +152,17 @@ namespace GameTests
         {
             readonly string m_folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jsocial-" + System.Guid.NewGuid());
 
-            public ServerWorld(string file, string from, string to)
+            /// <param name="more">further changes, three strings each: file, from, to</param>
+            public ServerWorld(string file, string from, string to, params string[] more)
             {
                 System.IO.Directory.CreateDirectory(m_folder);
                 foreach (string f in System.IO.Directory.GetFiles(GameSparks.StandIn.Server.DataFolder, "*.json")) { System.IO.File.Copy(f, System.IO.Path.Combine(m_folder, System.IO.Path.GetFileName(f))); }
-                string path = System.IO.Path.Combine(m_folder, file);
-                System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(from, to));
+                string[] changes = new[] { file, from, to }.Concat(more).ToArray();
+                for (int i = 0; i + 2 < changes.Length; i += 3)
+                {
+                    string path = System.IO.Path.Combine(m_folder, changes[i]);
+                    System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(changes[i + 1], changes[i + 2]));
+                }
                 GameSparks.StandIn.Server.DataFolder = m_folder;
                 System.Threading.Thread.Sleep(2000);   // the game asks a team again after its call rate (1 s of the clock)
             }
@@ -358,6 +363,97 @@ namespace GameTests
             Assert.Equal(48, community.GetComponent<UnityEngine.UI.Image>().overrideSprite.texture.width);
             Assert.True(rival.IsLoaded);
             Assert.Equal(AvatarHandler.DEFAULT_AVATAR, rival.GetComponent<UnityEngine.UI.Image>().overrideSprite);
+        }
+            [Fact]
+        public void PlayerCardShowsThePlayerAndUnfollowsThenFollowsHim()
+        {
+            var play = new Play();
+            play.Login();
+            const string Card = Social + "/PlayerInfosPopup(Clone)", Friend = Card + "/friendBtn";
+            play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click " + Social + "/Player", "wait 3");
+            Assert.Equal("Rival", Play.Shown(Card + "/normalBoatName"));
+            Assert.Equal("12th", Play.Shown(Card + "/VSRSlider/currentRank"));
+            Assert.Equal("3", Play.Shown(Card + "/VSRSlider/currentLevel"));
+
+            // a first tap only arms the button: the player is still followed
+            int sent = GameSparks.StandIn.Server.RequestsReceived;
+            play.Do("click " + Friend + "/ButtonUnfriendIcon", "wait 1");
+            Assert.Equal(sent, GameSparks.StandIn.Server.RequestsReceived);
+            play.Do("click " + Friend + "/ButtonUnfriendIcon", "wait 2");
+            Assert.Equal("You no longer follow this player", Play.Shown(Friend + "/messageText"));
+            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Social + "/Player/ModelNameLabel"));
+
+            play.Do("click " + Friend + "/ButtonFriendIcon", "wait 1", "click " + Friend + "/ButtonFriendIcon", "wait 2");
+            Assert.Equal("You follow this player", Play.Shown(Friend + "/messageText"));
+            Assert.NotNull(Play.Shown(Friend + "/ButtonUnfriendIcon"));
+            Assert.Equal("Rival", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
+        }
+    
+        [Fact]
+        public void RaceRankingShowsPartitionsMyRowAndOpensAPlayersCard()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Ranking = "Popups/PopupRanking";
+            play.Do("click Popups/SocialBar/BtnRanking", "wait 3");
+            Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/topRoot/Row/userName"));
+            Assert.Equal("+ 24.8 ", Play.Shown(Ranking + "/topRoot/Row(Clone)#2/time"));
+            Assert.Equal("212.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
+
+            // no team, and a team ranking only once the race's ranking is final: its selector does nothing
+            int sent = GameSparks.StandIn.Server.RequestsReceived;
+            play.Do("click " + Ranking + "/m_container/Partitions/team", "wait 2");
+            Assert.Equal(sent, GameSparks.StandIn.Server.RequestsReceived);
+
+            play.Do("click " + Ranking + "/m_container/Partitions/country", "wait 3");
+            Assert.Equal("France", Play.Shown(Ranking + "/rankingTitle"));
+            Assert.Equal("2.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
+            Assert.Equal("Skipper", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
+
+            play.Do("type " + Ranking + "/searchInput/input Riv", "click " + Ranking + "/searchInput/send", "wait 2");
+            Assert.Equal("Rivi\u00E8re\u00A0Noire", Play.Shown(Ranking + "/searchButton/Player#2/ModelNameLabel"));
+
+            play.Do("click " + Ranking + "/m_container/Partitions/world", "wait 3", "click " + Ranking + "/topRoot/Row(Clone)#2/seeUserButton", "wait 3");
+            // the card of the row's player: his rank in this leg, his boat's figures
+            const string Card = Ranking + "/PlayerInfosPopup(Clone)";
+            Assert.Equal("Rival", Play.Shown(Card + "/normalBoatName"));
+            Assert.Equal("3", Play.Shown(Card + "/legRanking"));
+            Assert.Equal("14.2 ", Play.Shown(Card + "/sliderManager/slider/speedSlide/speedLabel"));
+        }
+    
+        /// <summary>Race 1 sailed as a record: its final ranking gives each skipper's best attempt (its duration, in ms).</summary>
+        static ServerWorld RecordRace()
+        {
+            const string Ranking = "LDB_GetLegRank.json";
+            return new ServerWorld("Leg_GetList.json", "\"state\": \"racing\",\n      \"raceType\": \"classic\"", "\"state\": \"racing\",\n      \"raceType\": \"record\"",
+                Ranking, "\"rank\": 1, \"distance\": 2950.4, \"date\": 0", "\"rank\": 1, \"distance\": 0, \"date\": 795600000",
+                Ranking, "\"rank\": 2, \"distance\": 2961.8, \"date\": 0", "\"rank\": 2, \"distance\": 0, \"date\": 799200000",
+                Ranking, "\"rank\": 3, \"distance\": 2975.2, \"date\": 0", "\"rank\": 3, \"distance\": 0, \"date\": 802805000",
+                Ranking, "\"rank\": 212, \"distance\": 3120.5, \"date\": 0", "\"rank\": 212, \"distance\": 0, \"date\": 864000000");
+        }
+
+        [Fact]
+        public void RecordRankingShowsTheFinalRankingByPartition()
+        {
+            using (RecordRace())
+            {
+                Play play = RaceTests.EnterRace();
+                const string Records = "Popups/PopupRankingRecords";
+                // the current attempt has not reached a gate yet: no ranking
+                play.Do("click Popups/SocialBar/BtnRanking", "wait 3");
+                Assert.Equal("Your ranking in the current attempt is not available yet.\\nIt will be once you'll reach the first gate.", Play.Shown(Records + "/m_waitingLabel"));
+                Assert.Null(Play.Shown(Records + "/m_contentRoot/Row"));
+
+                play.Do("click " + Records + "/m_slider", "wait 3");
+                Assert.Equal("Total time", Play.Shown(Records + "/m_unitsLabel"));
+                Assert.Equal("Maud Mistral", Play.Shown(Records + "/m_contentRoot/Row/userName"));
+                // behind the best attempt by an hour; my own attempt in full
+                Assert.Equal("01h 00m 00s", Play.Shown(Records + "/m_contentRoot/Row(Clone)/time"));
+                Assert.Equal("10d 00h 00m 00s", Play.Shown(Records + "/m_myRow/time"));
+
+                play.Do("click " + Records + "/Partitions/country", "wait 3");
+                Assert.Equal("Country", Play.Shown(Records + "/m_rankingTitle"));
+                Assert.Equal("Skipper", Play.Shown(Records + "/m_contentRoot/Row(Clone)/userName"));
+            }
         }
     }
 }
