@@ -226,8 +226,6 @@ namespace UnityEngine
         internal static IEnumerable<Component> ComponentsInChildren(GameObject go, Type type, bool includeInactive)
         {
             var list = new List<Component>();
-            // the object's own components count even when it is inactive (the game reads them on hidden objects); its children follow the rule
-            if (!includeInactive && !go.m_activeSelf) { list.AddRange(go.m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c))); return list; }
             CollectChildren(go.transform, type, includeInactive, list);
             return list;
         }
