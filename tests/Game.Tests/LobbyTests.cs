@@ -195,17 +195,14 @@ namespace GameTests
 
         const string Prep = "Viewer/Popups/PopupPrepRace";
 
-        /// <summary>A race entered from its card (no partner code), its boat to prepare, then the race screen's preparation button (BtnOpenBoatPrep, which the race scene of the host lacks) tapped.</summary>
+        /// <summary>A race entered from its card (no partner code), its boat to prepare, then the race screen's preparation button tapped.</summary>
         static Play InPreparation()
         {
             var play = InLobby();
             Input.Click(Card("Cowes - Poole").transform.Find("m_button").gameObject);
             play.Do("wait 3", "click " + Enter + "/m_playButton", "wait 2", "click " + Enter + "/m_prepareBoatButton", "wait 10");
             Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
-            var button = new GameObject("BtnPrepareBoat");
-            button.AddComponent<UnityEngine.UI.Button>();
-            button.AddComponent<BtnOpenBoatPrep>();
-            play.Do("click BtnPrepareBoat", "wait 8");
+            play.Do("click HUD/BtnPrepareBoat", "wait 8");
             return play;
         }
 
