@@ -364,7 +364,16 @@ namespace GameTests
             Assert.True(rival.IsLoaded);
             Assert.Equal(AvatarHandler.DEFAULT_AVATAR, rival.GetComponent<UnityEngine.UI.Image>().overrideSprite);
         }
-            [Fact]
+
+        /// <summary>Runs command lines and checks that the game sent the server nothing for them.</summary>
+        static void SendsNothing(Play play, params string[] lines)
+        {
+            int sent = GameSparks.StandIn.Server.RequestsReceived;
+            play.Do(lines);
+            Assert.Equal(sent, GameSparks.StandIn.Server.RequestsReceived);
+        }
+
+        [Fact]
         public void PlayerCardShowsThePlayerAndUnfollowsThenFollowsHim()
         {
             var play = new Play();
@@ -376,9 +385,7 @@ namespace GameTests
             Assert.Equal("3", Play.Shown(Card + "/VSRSlider/currentLevel"));
 
             // a first tap only arms the button: the player is still followed
-            int sent = GameSparks.StandIn.Server.RequestsReceived;
-            play.Do("click " + Friend + "/ButtonUnfriendIcon", "wait 1");
-            Assert.Equal(sent, GameSparks.StandIn.Server.RequestsReceived);
+            SendsNothing(play, "click " + Friend + "/ButtonUnfriendIcon", "wait 1");
             play.Do("click " + Friend + "/ButtonUnfriendIcon", "wait 2");
             Assert.Equal("You no longer follow this player", Play.Shown(Friend + "/messageText"));
             Assert.Equal("Maud\u00A0Mistral", Play.Shown(Social + "/Player/ModelNameLabel"));
@@ -400,9 +407,7 @@ namespace GameTests
             Assert.Equal("212.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
 
             // no team, and a team ranking only once the race's ranking is final: its selector does nothing
-            int sent = GameSparks.StandIn.Server.RequestsReceived;
-            play.Do("click " + Ranking + "/m_container/Partitions/team", "wait 2");
-            Assert.Equal(sent, GameSparks.StandIn.Server.RequestsReceived);
+            SendsNothing(play, "click " + Ranking + "/m_container/Partitions/team", "wait 2");
 
             play.Do("click " + Ranking + "/m_container/Partitions/country", "wait 3");
             Assert.Equal("France", Play.Shown(Ranking + "/rankingTitle"));
