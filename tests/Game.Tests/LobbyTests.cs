@@ -23,7 +23,7 @@ namespace GameTests
             var play = InLobby();
             // the entry without a race id is left out
             RaceLauncherButton[] cards = Object.FindObjectsOfType<RaceLauncherButton>();
-            Assert.Equal(4, cards.Length);
+            Assert.Equal(5, cards.Length);
             Assert.Equal("Cherbourg - Brighton", Play.Shown(FirstCard + "/m_RaceTitle"));
             Assert.StartsWith("Start in ", Play.Shown(FirstCard + "/m_mainLabel"));
             Assert.Equal("Subscribe!", Play.Shown(FirstCard + "/m_secondaryLabel"));
@@ -37,7 +37,7 @@ namespace GameTests
             int requests = GameSparks.StandIn.Server.RequestsReceived;
             play.Do("wait 125");
             Assert.True(GameSparks.StandIn.Server.RequestsReceived > requests);
-            Assert.Equal(4, Object.FindObjectsOfType<RaceLauncherButton>().Length);
+            Assert.Equal(5, Object.FindObjectsOfType<RaceLauncherButton>().Length);
         }
 
         [Fact]
@@ -148,7 +148,7 @@ namespace GameTests
             play.Do("click Popups/BtnIngameSettingsEvents", "wait 2");
             const string firstEvent = "Popups/IngameSettingsEvents/m_eventsContentContainer/Event";
             Assert.Equal("Channel Sprint", Play.Shown(firstEvent + "/m_labelTitle"));
-            Assert.Equal(4, Object.FindObjectsOfType<IngameSettingsEventDisplayer>().Length);
+            Assert.Equal(5, Object.FindObjectsOfType<IngameSettingsEventDisplayer>().Length);
 
             play.Do("click " + firstEvent + "/BtnAccess", "wait 10");
             Assert.IsType<StateEnterRace>(Game.Instance.FSM.CurrState);
@@ -192,6 +192,106 @@ namespace GameTests
             Assert.Equal(LegStatus.opened, leg.status);
             Assert.Equal(30, leg.nbTotalSkippers);
         }
+
+        const string Prep = "Viewer/Popups/PopupPrepRace";
+
+        /// <summary>A race entered from its card (no partner code), its boat to prepare, then the race screen's preparation button (BtnOpenBoatPrep, which the race scene of the host lacks) tapped.</summary>
+        static Play InPreparation()
+        {
+            var play = InLobby();
+            Input.Click(Card("Cowes - Poole").transform.Find("m_button").gameObject);
+            play.Do("wait 3", "click " + Enter + "/m_playButton", "wait 2", "click " + Enter + "/m_prepareBoatButton", "wait 10");
+            Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
+            var button = new GameObject("BtnPrepareBoat");
+            button.AddComponent<UnityEngine.UI.Button>();
+            button.AddComponent<BtnOpenBoatPrep>();
+            play.Do("click BtnPrepareBoat", "wait 8");
+            return play;
+        }
+
+        [Fact]
+        public void PrepareTheBoatBuyAnOptionSeeItsPolarGainGoToTheShopWhenShortAndValidate()
+        {
+            var play = InPreparation();
+            const string options = Prep + "/optionsContainer/";
+            Assert.Equal("Radio", Play.Shown(options + "Option1/Option/nameLabel"));
+            Assert.Equal("50", Play.Shown(options + "Option1/Option/underNameLabel"));
+            Assert.Equal("Foils", Play.Shown(options + "Option3/Option(Clone)/nameLabel"));
+            Assert.Equal("300", Play.Shown(options + "Option3/Option(Clone)/underNameLabel"));
+            Assert.Equal("250", Play.Shown(Prep + "/globalCreditsDisplay/m_label"));
+
+            // the radio's page: its explanation and price; bought with the player's credits, it is on board
+            const string single = Prep + "/singleOptionContainer/singleOptionDisplay/";
+            play.Do("click " + options + "Option1/Option/openButton", "wait 1");
+            Assert.Equal("Weather forecasts updated four times a day", Play.Shown(single + "descLabel"));
+            Assert.Equal("50", Play.Shown(single + "priceContainer/priceLabel"));
+            play.Do("click " + single + "BuyOptionButton", "wait 2");
+            Assert.Equal("200", Play.Shown(Prep + "/globalCreditsDisplay/m_label"));
+            Assert.Equal("Your radio receives every forecast", Play.Shown(single + "descLabel"));
+            Assert.Null(Play.Shown(single + "priceContainer"));
+
+            // the foils' page: the polar with the foils reaches further than the boat's own; too dear, the credits shop opens
+            play.Do("click " + Prep + "/BtnBack", "wait 1", "click " + options + "Option3/Option(Clone)/openButton", "wait 2");
+            PolarDisplayer polar = Object.FindObjectOfType<PolarDisplayer>();
+            Assert.True(Reach(polar.optionShape) > Reach(polar.currentShape) * 1.01f);
+            play.Do("click " + single + "BuyOptionButton", "wait 2");
+            Assert.True(Object.FindObjectOfType<OverlayPopupCreditsShop>().IsShown);
+            Assert.Equal(BoatOptionType.radio, ((StateInViewer)Game.Instance.FSM.CurrState).EnterRaceData.CurrentBoatState.boatState.options);
+
+            // validated: the server ends the preparation and the race loads with the boat ready
+            EnterRaceData validated = null;
+            Game.Instance.FSM.SignalOnStateChanged += (from, to) => { if (to is StateInGameLoading && from is StateInViewer viewer) { validated = viewer.EnterRaceData; } };
+            Object.FindObjectOfType<OverlayPopupCreditsShop>().Close();
+            play.Do("wait 1", "click " + Prep + "/racePrepValidationButton", "wait 2");
+            Assert.Equal(3, validated.RaceId);
+        }
+
+        [Fact]
+        public void BoatSkinsListedPreviewedAndOneBought()
+        {
+            var play = InPreparation();
+            play.Do("click " + Prep + "/skinButtonContainer/skinButton", "wait 2");
+            const string skins = Prep + "/skinContainer/boatSkinManager/";
+            SkinTileSelector[] tiles = Object.FindObjectsOfType<SkinTileSelector>();
+            Assert.Equal(new[] { "Classic White", "Ocean Blue", "Sunset" }, tiles.Select(t => t.skin.name).ToArray());
+            // the boat's own skin selected, owned
+            Assert.Equal("Classic White", Play.Shown(skins + "skinName"));
+            Assert.NotNull(Play.Shown(skins + "boughtContainer"));
+
+            // another previewed: its name and price; bought with the player's credits, it becomes the boat's
+            play.Do("click " + skins + "Skins/SkinTile(Clone)#2", "wait 1");
+            Assert.Equal("Ocean Blue", Play.Shown(skins + "skinName"));
+            Assert.Equal("150", Play.Shown(skins + "buyContainer/costLabel"));
+            Assert.True(tiles[1].selector.activeSelf);
+            Assert.False(tiles[0].selector.activeSelf);
+            play.Do("click " + skins + "buyContainer/BtnBuy", "wait 2");
+            Assert.Equal("100", Play.Shown(Prep + "/globalCreditsDisplay/m_label"));
+            Assert.Equal("skin_ocean", ((StateInViewer)Game.Instance.FSM.CurrState).EnterRaceData.CurrentBoatState.boatState.boat.skin_id);
+            Assert.NotNull(Play.Shown(skins + "boughtContainer"));
+
+            // one dearer than the credits left, less the price of the skin bought: the credits shop
+            play.Do("click " + skins + "Skins/SkinTile(Clone)#3", "wait 1");
+            Assert.Equal("250", Play.Shown(skins + "buyContainer/costLabel"));
+            Assert.Equal("Skins 150 credits cheaper", Play.Shown(skins + "discountLabel"));
+            play.Do("click " + skins + "buyContainer/BtnBuy", "wait 2");
+            Assert.True(Object.FindObjectOfType<OverlayPopupCreditsShop>().IsShown);
+        }
+
+        [Fact]
+        public void ABoatsOptionsAndALegsOptionPricesParseSkippingUnknownOnes()
+        {
+            var boat = new DataBoatState();
+            boat.FromJsonDict((System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize("{\"options\": [\"radio\", \"foil\", \"rocket\"]}"));
+            Assert.Equal(2, boat.NumOptionBought);
+            Assert.True(boat.HasOption(BoatOptionType.foil));
+            Assert.False(boat.HasOption(BoatOptionType.hull));
+            var prices = new DataOptions();
+            prices.FromJsonDict((System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize("{\"foil\": 300, \"rocket\": 10, \"hull\": \"free\"}"));
+            Assert.Equal(300, prices.GetOptionPrice(BoatOptionType.foil));
+            Assert.Equal(0, prices.GetOptionPrice(BoatOptionType.hull));
+        }
+
+        static float Reach(MeshFilter shape) { return shape.mesh.vertices.Max(v => v.magnitude); }
 
         static string Commands(GameObject go) { return Host.Commands.Shown(go); }
     }
