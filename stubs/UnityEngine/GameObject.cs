@@ -71,7 +71,11 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-        public Component GetComponentInChildren(Type type, bool includeInactive) { return Engine.ComponentsInChildren(this, type, includeInactive).FirstOrDefault(); }
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            // as Unity does, the object it is called on is searched whatever its state; its children only when active
+            return GetComponent(type) ?? Engine.ComponentsInChildren(this, type, includeInactive).FirstOrDefault();
+        }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Engine.ComponentsInChildren(this, typeof(T), includeInactive).Cast<T>().ToArray(); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }

@@ -22,10 +22,6 @@ namespace GameTests
 
         static StateInGame Race { get { return Game.Instance.FSM.CurrState as StateInGame; } }
 
-        /// <summary>Why the control actions' tests wait: a pushed action refreshes the prediction, whose hour dots, hidden
-        /// by its previous refresh, have no renderer found (PredictionManager._PlacePredictionDot throws); meanwhile the
-        /// boat's local simulation drifts (RefreshManager re-sails from a rewound time). To be mended before these run.</summary>
-        const string Blocked = "PredictionManager throws on its hidden hour dots when an action refreshes it";
 
         /// <summary>The queued boat actions have gone to the server and its answer came back within that time.</summary>
         static void AssertSentWithin(Play play, string seconds)
@@ -55,7 +51,7 @@ namespace GameTests
             Assert.True(now.x < start.x, "the boat heads west, downwind in the trades: " + now);
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void AHeadingActionIsQueuedSentAndAnswered()
         {
             var play = EnterRace();
@@ -65,7 +61,7 @@ namespace GameTests
             Assert.Equal(265f, HeadingControlManager.Instance.BoatAction.value);
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void TheHeadingStepsByOneDegreeAndTheTwaLockKeepsTheWindAngle()
         {
             EnterRace();
@@ -82,7 +78,7 @@ namespace GameTests
             Assert.True(BoatActionsManager.Instance.IsDirty);
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void QuittingTheRaceSendsThePendingActionAtOnce()
         {
             var play = EnterRace();
@@ -110,7 +106,7 @@ namespace GameTests
             Assert.True((zoomedOut - start) * (map.Resolution - zoomedOut) < 0, "zooming in goes back the other way");
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void TheBestSailIsChosenAmongMySailsAndSettingOneQueuesIt()
         {
             EnterRace();
@@ -175,7 +171,7 @@ namespace GameTests
             AssertSentWithin(play, "5");
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void AProgramIsAddedSentAndRemoved()
         {
             var play = EnterRace();
@@ -189,7 +185,7 @@ namespace GameTests
             Assert.Equal(0, programs.Count);
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void AutoSailIsActivatedThenExtendedByACard()
         {
             EnterRace();
