@@ -22,7 +22,6 @@ namespace GameTests
 
         static StateInGame Race { get { return Game.Instance.FSM.CurrState as StateInGame; } }
 
-
         /// <summary>The queued boat actions have gone to the server and its answer came back within that time.</summary>
         static void AssertSentWithin(Play play, string seconds)
         {
