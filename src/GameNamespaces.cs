@@ -39,3 +39,18 @@ namespace Loading
 namespace Services.VSR
 {
 }
+
+// The data models that RankingDisplay imports (LeaderboardFilter, DataBoatState... live in Services.GameSparks or the global namespace)
+namespace DataModels
+{
+}
+
+// The shared helpers that BoatTrajectoryLine imports
+namespace MyCommons
+{
+}
+
+// The toast-message service that OverlayPopupChat imports (the chat shows no toast)
+namespace Services.Toast
+{
+}

@@ -157,31 +157,6 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheServersMaintenanceFlagShowsTheMaintenanceScreenInsteadOfTheLobby()
-        {
-            string data = GameSparks.StandIn.Server.DataFolder;
-            string copy = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lobby-maintenance-" + System.Guid.NewGuid().ToString("N"));
-            foreach (string dir in System.IO.Directory.GetDirectories(data, "*", System.IO.SearchOption.AllDirectories)) { System.IO.Directory.CreateDirectory(dir.Replace(data, copy)); }
-            System.IO.Directory.CreateDirectory(copy);
-            foreach (string file in System.IO.Directory.GetFiles(data, "*", System.IO.SearchOption.AllDirectories)) { System.IO.File.Copy(file, file.Replace(data, copy)); }
-            string list = System.IO.Path.Combine(copy, "Leg_GetList.json");
-            System.IO.File.WriteAllText(list, System.IO.File.ReadAllText(list).Replace("\"maintenanceMode\": false", "\"maintenanceMode\": true"));
-            GameSparks.StandIn.Server.DataFolder = copy;
-            try
-            {
-                InLobby();
-                Assert.Equal("Maintenance", Game.Instance.SceneController.CurrSceneName);
-                Assert.NotNull(Play.Shown("Maintenance/MaintenanceText1"));
-                Assert.Null(Play.Shown("Lobby"));
-            }
-            finally
-            {
-                GameSparks.StandIn.Server.DataFolder = data;
-                System.IO.Directory.Delete(copy, true);
-            }
-        }
-
-        [Fact]
         public void ALegsParsingSkipsOneWithoutRaceIdAndCountsAtLeastItsRegisteredSkippers()
         {
             var legs = (System.Collections.Generic.List<object>)MiniJSON.Json.Deserialize("[{\"legNum\": 1, \"legName\": \"no race\"}, {\"raceId\": 5, \"status\": \"somethingNew\", \"nbRegistered\": 30, \"nbTotalSkippers\": 12}]");

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 
@@ -41,6 +42,33 @@ namespace GameTests
         {
             GameObject go = Commands.Resolve(path);
             return go == null ? null : Commands.Shown(go);
+        }
+    }
+
+    /// <summary>The server's answers after a change of its world: a copy of its data with some files changed.</summary>
+    public sealed class ServerWorld : System.IDisposable
+    {
+        readonly string m_folder = Path.Combine(Path.GetTempPath(), "server-world-" + System.Guid.NewGuid().ToString("N"));
+
+        /// <param name="more">further changes, three strings each: file, from, to</param>
+        public ServerWorld(string file, string from, string to, params string[] more)
+        {
+            Directory.CreateDirectory(m_folder);
+            foreach (string f in Directory.GetFiles(GameSparks.StandIn.Server.DataFolder, "*.json")) { File.Copy(f, Path.Combine(m_folder, Path.GetFileName(f))); }
+            string[] changes = new[] { file, from, to }.Concat(more).ToArray();
+            for (int i = 0; i + 2 < changes.Length; i += 3)
+            {
+                string path = Path.Combine(m_folder, changes[i]);
+                File.WriteAllText(path, File.ReadAllText(path).Replace(changes[i + 1], changes[i + 2]));
+            }
+            GameSparks.StandIn.Server.DataFolder = m_folder;
+            System.Threading.Thread.Sleep(2000);   // the game asks a team again after its call rate (1 s of the clock)
+        }
+
+        public void Dispose()
+        {
+            GameSparks.StandIn.Server.DataFolder = null;
+            Directory.Delete(m_folder, true);
         }
     }
 }

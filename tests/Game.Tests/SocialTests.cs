@@ -146,33 +146,6 @@ namespace GameTests
             play.Do("wait 1");
             Assert.True(Row("Maud Mistral").UnreadGameobject.activeSelf);
         }
-    
-        /// <summary>The server's answers after a change of its world: a copy of its data with one file changed.</summary>
-        sealed class ServerWorld : System.IDisposable
-        {
-            readonly string m_folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jsocial-" + System.Guid.NewGuid());
-
-            /// <param name="more">further changes, three strings each: file, from, to</param>
-            public ServerWorld(string file, string from, string to, params string[] more)
-            {
-                System.IO.Directory.CreateDirectory(m_folder);
-                foreach (string f in System.IO.Directory.GetFiles(GameSparks.StandIn.Server.DataFolder, "*.json")) { System.IO.File.Copy(f, System.IO.Path.Combine(m_folder, System.IO.Path.GetFileName(f))); }
-                string[] changes = new[] { file, from, to }.Concat(more).ToArray();
-                for (int i = 0; i + 2 < changes.Length; i += 3)
-                {
-                    string path = System.IO.Path.Combine(m_folder, changes[i]);
-                    System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(changes[i + 1], changes[i + 2]));
-                }
-                GameSparks.StandIn.Server.DataFolder = m_folder;
-                System.Threading.Thread.Sleep(2000);   // the game asks a team again after its call rate (1 s of the clock)
-            }
-
-            public void Dispose()
-            {
-                GameSparks.StandIn.Server.DataFolder = null;
-                System.IO.Directory.Delete(m_folder, true);
-            }
-        }
 
         [Fact]
         public void JoinAPrivateTeamWithItsKeyThenLeaveIt()

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using GameSparks.Core;
 using GameSparks.StandIn;
@@ -189,20 +188,14 @@ namespace GameTests
         [InlineData(true, false)]
         public void RaceListFlagsTurnOnMaintenanceOrReducedMode(bool maintenance, bool panic)
         {
-            Host.Boot.Configure(); // the static files stay in the sample data's folder
-            string folder = Path.Combine(Path.GetTempPath(), "start-tests-" + System.Guid.NewGuid().ToString("N"));
-            string original = Server.DataFolder;
-            Directory.CreateDirectory(folder);
-            foreach (string file in Directory.GetFiles(original, "*.json")) { File.Copy(file, Path.Combine(folder, Path.GetFileName(file))); }
-            string list = Path.Combine(folder, "Leg_GetList.json");
-            File.WriteAllText(list, File.ReadAllText(list).Replace("\"panicMode\": false", "\"panicMode\": " + (panic ? "true" : "false"))
-                .Replace("\"maintenanceMode\": false", "\"maintenanceMode\": " + (maintenance ? "true" : "false")));
-            try
+            using (new ServerWorld("Leg_GetList.json", "\"panicMode\": false", "\"panicMode\": " + (panic ? "true" : "false"),
+                "Leg_GetList.json", "\"maintenanceMode\": false", "\"maintenanceMode\": " + (maintenance ? "true" : "false")))
             {
-                Server.DataFolder = folder;
                 var play = new Play();
                 play.Login();
                 Assert.Equal(maintenance ? "Maintenance" : "Lobby", Game.Instance.SceneController.CurrSceneName);
+                Assert.Equal(maintenance, Play.Shown("Maintenance/MaintenanceText1") != null);
+                Assert.Equal(!maintenance, Play.Shown("Lobby") != null);
                 Assert.Equal(panic, Game.Instance.ReducedModeManager.IsInReducedMode);
                 if (panic)
                 {
@@ -210,11 +203,6 @@ namespace GameTests
                     play.Do("wait 1");
                     Assert.Equal("This feature is temporarily deactivated", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
                 }
-            }
-            finally
-            {
-                Server.DataFolder = original;
-                Directory.Delete(folder, true);
             }
         }
 
