@@ -58,6 +58,9 @@ namespace GameSparks.StandIn
             Push(message);
         }
 
+        /// <summary>The frames an answer takes over the network (a round trip of about 0.1 s).</summary>
+        const int NetworkFrames = 3;
+
         /// <summary>True while the network between the game and the server is down (SetNetwork).</summary>
         public static bool NetworkDown { get; private set; }
 
@@ -104,7 +107,7 @@ namespace GameSparks.StandIn
                 response[field.Key] = field.Value;
             }
             string text = GSJson.Write(response);
-            Engine.RunLater(() => reply(text));
+            Engine.RunLater(() => reply(text), NetworkFrames);
         }
 
         static Dictionary<string, object> Answer(string type, Dictionary<string, object> request)
