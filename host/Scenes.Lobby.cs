@@ -17,6 +17,7 @@ namespace Host
                 LobbyField(list.GetComponent<RaceListView>(), "raceLauncherPrefab", Resources.Load<GameObject>("Prefabs/Lobby/RaceLauncherButton"));
                 Child(lobby, "RaceGlobalCounter", null, typeof(RaceGlobalCounter));
                 Set(Child(lobby, "BtnSchedule", null, typeof(Button), typeof(BtnSchedule)).GetComponent<BtnSchedule>(), "popupTag", "PopupSchedule");
+                LobbyReducedModeButtons(lobby);
                 GameObject history = Child(lobby, "BtnLegHistory", null, typeof(CanvasGroup), typeof(ButtonScaleOnMouse), typeof(LegHistoryButton));
                 history.GetComponent<ButtonScaleOnMouse>().AddClickListener(history.GetComponent<LegHistoryButton>().OnClick);
                 EnterRace(lobby);

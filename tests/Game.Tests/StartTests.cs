@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using GameSparks.Core;
 using GameSparks.StandIn;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -206,9 +207,15 @@ namespace GameTests
                 Assert.Equal(panic, Game.Instance.ReducedModeManager.IsInReducedMode);
                 if (panic)
                 {
-                    Game.Instance.ReducedModeManager.ShowInfoPopup(); // what a disabled button's tap does
-                    play.Do("wait 1");
+                    // the lobby's history button is dimmed, and a tap shows the notice
+                    Assert.Equal(0.5f, Commands.Resolve("Lobby/BtnLegHistory").GetComponent<CanvasGroup>().alpha);
+                    play.Do("click Lobby/BtnLegHistory", "wait 1");
                     Assert.Equal("This feature is temporarily deactivated", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+                    // the lobby's next refresh of the list, the flag down: the button is itself again
+                    File.WriteAllText(list, File.ReadAllText(list).Replace("\"panicMode\": true", "\"panicMode\": false"));
+                    play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 121");
+                    Assert.False(Game.Instance.ReducedModeManager.IsInReducedMode);
+                    Assert.Equal(1f, Commands.Resolve("Lobby/BtnLegHistory").GetComponent<CanvasGroup>().alpha);
                 }
             }
             finally
