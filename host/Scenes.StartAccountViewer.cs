@@ -11,5 +11,30 @@ namespace Host
         {
             Singleton<ReducedModeButtonsCollection>(Child(lobby, "ReducedModeButtons", null));
         }
+
+        /// <summary>The race's settings menu, opened by its button: a button for each of its panels (the preferences, the assistance with its contact link), the title of the one shown.</summary>
+        static void RaceSettingsMenu(GameObject hud)
+        {
+            GameObject menu = Child(hud, "Settings", null);
+            menu.SetActive(false);
+            SettingsListController list = menu.AddComponent<SettingsListController>();
+            OnClick(Child(hud, "BtnSettings", null, typeof(Button)), () => menu.SetActive(true));
+            OnClick(Child(menu, "BtnClose", null, typeof(Button)), () => menu.SetActive(false));
+            SettingsPanel preferences = Child(menu, "Preferences", null, typeof(SettingsPanel)).GetComponent<SettingsPanel>();
+            preferences.Type = Constants.InGameSettingsType.Preferences;
+            AssistancePanel assistance = Child(menu, "Assistance", null, typeof(AssistancePanel)).GetComponent<AssistancePanel>();
+            assistance.Type = Constants.InGameSettingsType.Assistance;
+            Under(Field<BtnOpenLink>(assistance, "m_btnContact").gameObject, Field<Text>(assistance, "m_btnContactLabel"));
+            Set(list, "m_panels", new[] { preferences, assistance });
+            var buttons = new System.Collections.Generic.List<SettingsListButton>();
+            foreach (SettingsPanel panel in new[] { preferences, assistance })
+            {
+                SettingsListButton button = Child(menu, "Btn" + panel.name, null, typeof(Button), typeof(SettingsListButton)).GetComponent<SettingsListButton>();
+                button.Type = panel.Type;
+                OnClick(button.gameObject, () => list.OnButtonClick(button));
+                buttons.Add(button);
+            }
+            Set(list, "m_buttons", buttons.ToArray());
+        }
     }
 }

@@ -16,5 +16,21 @@ namespace GameTests
                 "click Tutorial/Slides/Finish/Help/m_btnHelp", "wait 1", "click Popups/PopupInfoGeneric/m_container/m_buttonOk");
             Assert.Equal("https://www.sailgame.example/help", Application.LastOpenedURL);
         }
+
+        [Fact]
+        public void RaceSettingsMenuShowsTheAssistancePanelAndItsContactLink()
+        {
+            const string Menu = "HUD/Settings/";
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnSettings", "wait 1");
+            Assert.NotNull(Play.Shown(Menu + "Preferences"));
+            play.Do("click " + Menu + "BtnAssistance", "wait 1");
+            Assert.Equal("Assistance", Play.Shown(Menu + "m_labelTitle"));
+            Assert.Null(Play.Shown(Menu + "Preferences"));
+            Assert.Equal("Our team answers every question", Play.Shown(Menu + "Assistance/m_IntroContent"));
+            Assert.Equal("\\n- Describe your problem\\n\\n- Give your boat's name\\n\\n", Play.Shown(Menu + "Assistance/m_ExplanationContent"));
+            play.Do("click " + Menu + "Assistance/m_btnContact");
+            Assert.Equal("http://www.support.example/faq.php?section=contact#contact", Application.LastOpenedURL);
+        }
     }
 }
