@@ -13,6 +13,7 @@ namespace Host
             Engine.RegisterScene("Lobby", () =>
             {
                 GameObject lobby = Obj("Lobby", null);
+                LobbyBranding(lobby);
                 GameObject list = Child(lobby, "RaceList", null, typeof(RaceListView));
                 LobbyField(list.GetComponent<RaceListView>(), "raceLauncherPrefab", Resources.Load<GameObject>("Prefabs/Lobby/RaceLauncherButton"));
                 Child(lobby, "RaceGlobalCounter", null, typeof(RaceGlobalCounter));

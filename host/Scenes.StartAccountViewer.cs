@@ -12,6 +12,13 @@ namespace Host
             Singleton<ReducedModeButtonsCollection>(Child(lobby, "ReducedModeButtons", null));
         }
 
+        /// <summary>The lobby's background that a partner brands: its image in the container that shows once the image is loaded.</summary>
+        static void LobbyBranding(GameObject lobby)
+        {
+            LobbyBrandingBackground branding = Singleton<LobbyBrandingBackground>(Child(lobby, "BrandingBackground", null));
+            Under(Field<GameObject>(branding, "m_container"), Field<Image>(branding, "m_backgroundImage"));
+        }
+
         /// <summary>The race's settings menu, opened by its button: a button for each of its panels (the preferences, the assistance with its contact link), the title of the one shown.</summary>
         static void RaceSettingsMenu(GameObject hud)
         {

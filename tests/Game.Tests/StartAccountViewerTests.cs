@@ -1,4 +1,8 @@
+using System.IO;
+using GameSparks.StandIn;
+using Host;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace GameTests
@@ -6,6 +10,27 @@ namespace GameTests
     /// <summary>START, ACCOUNT and VIEWER: the help link, the in-race settings, the partner-branded lobby, the viewer's fleet.</summary>
     public class StartAccountViewerTests
     {
+        /// <summary>Runs a play on a copy of the sample answers whose race list has a text replaced.</summary>
+        static void WithRaceList(string text, string by, System.Action run)
+        {
+            Boot.Configure(); // the static files stay in the sample data's folder
+            string original = Server.DataFolder;
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sav-tests-" + System.Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string file in Directory.GetFiles(original, "*.json")) { File.Copy(file, Path.Combine(folder, Path.GetFileName(file))); }
+            string list = Path.Combine(folder, "Leg_GetList.json");
+            File.WriteAllText(list, File.ReadAllText(list).Replace(text, by));
+            try
+            {
+                Server.DataFolder = folder;
+                run();
+            }
+            finally
+            {
+                Server.DataFolder = original;
+                Directory.Delete(folder, true);
+            }
+        }
+
         [Fact]
         public void HelpButtonOfTheRulesOpensTheHelpPageOfTheServerSettings()
         {
@@ -31,6 +56,20 @@ namespace GameTests
             Assert.Equal("\\n- Describe your problem\\n\\n- Give your boat's name\\n\\n", Play.Shown(Menu + "Assistance/m_ExplanationContent"));
             play.Do("click " + Menu + "Assistance/m_btnContact");
             Assert.Equal("http://www.support.example/faq.php?section=contact#contact", Application.LastOpenedURL);
+        }
+
+        [Fact]
+        public void LobbyShowsThePartnersBackgroundThatTheRaceListNames()
+        {
+            // the race list of a player who entered a partner's code names the partner's background
+            WithRaceList("\"panicMode\"", "\"brandingLobbyBackground\": \"orc.png\", \"panicMode\"", () =>
+            {
+                var play = new Play();
+                play.Login();
+                play.Do("wait 1");
+                Image background = Commands.Resolve("Lobby/BrandingBackground/m_container/m_backgroundImage").GetComponent<Image>();
+                Assert.Equal(16, background.sprite.texture.width);
+            });
         }
     }
 }
