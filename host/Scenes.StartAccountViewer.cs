@@ -43,5 +43,21 @@ namespace Host
             }
             Set(list, "m_buttons", buttons.ToArray());
         }
+
+        /// <summary>The viewer's fleet: the friends' boat model that it copies for each boat near the watched one, the button that shows or hides it, and a tapped boat's name (hidden until a tap) with the button opening its card.</summary>
+        static void ViewerFleet(Fleet fleet, ViewerUserController hud)
+        {
+            GameObject model = Child(fleet.gameObject, "imoca_Friend", null, typeof(FleetBoat));
+            Child(model, "Hull", null, typeof(TextureContainer));
+            Set(fleet, "boatModels", new[] { model });
+            OnClick(Child(hud.transform.parent.gameObject, "BtnFleet", null, typeof(Button)), hud.ToggleFleet);
+            ViewerOtherBoatInfos infos = Field<ViewerOtherBoatInfos>(hud, "otherBoatInfos");
+            Under(Field<RectTransform>(hud, "otherBoatContainer").gameObject, infos);
+            Asset(infos, "playerInfosPopupPrefab", PlayerCardPrefab());
+            object boat = Field<object>(infos, "opponentInfos");
+            GameObject container = Field<GameObject>(boat, "container");
+            Under(container, Field<Component>(boat, "name"), Field<Component>(boat, "flag"), Field<Component>(infos, "showPopupButton"));
+            container.SetActive(false);
+        }
     }
 }

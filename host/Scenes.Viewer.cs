@@ -49,6 +49,7 @@ namespace Host
             GameObject canvas = Obj("Viewer", null, typeof(Canvas));
             ViewerUserController hud = Child(canvas, "ViewerUserController", null, typeof(ViewerUserController)).GetComponent<ViewerUserController>();
             Set(hud, "m_cameraSystem", cameras);
+            ViewerFleet(world.GetComponentInChildren<Fleet>(), hud);
             GameObject close = Child(canvas, "BtnClose", null, typeof(Button), typeof(CloseViewer));
             OnClick(close, close.GetComponent<CloseViewer>().OnButtonPressed);
             GameObject popups = Child(canvas, "Popups", null);

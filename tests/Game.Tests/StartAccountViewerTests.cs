@@ -71,5 +71,28 @@ namespace GameTests
                 Assert.Equal(16, background.sprite.texture.width);
             });
         }
+
+        [Fact]
+        public void ViewerFleetShowsOrHidesAndATappedBoatShowsItsNameAndCard()
+        {
+            const string Boat = "BoatSimulation/Fleet/boat_0000000000000000000000a3";
+            const string Infos = "Viewer/ViewerUserController/otherBoatContainer/otherBoatInfos/container/";
+            var play = RaceTests.EnterRace(); // the card's viewer button, in the race
+            Game.Instance.BundleManager.Reinit(Game.ServerSettings.currentAssetBundleUrl);
+            TutoViewerTests.ViewerButtonForCard(play, "000000000000000000000002");
+            play.Do("click ViewerButton/buttonViewer", "wait 6");
+            Assert.NotNull(Play.Shown(Boat));
+            play.Do("click Viewer/BtnFleet");
+            Assert.Null(Play.Shown(Boat));
+            play.Do("click Viewer/BtnFleet");
+            // the view turned towards the boat: its name and its card follow it on the screen
+            Commands.Resolve("BoatSimulation/CameraSystem/Camera").transform.rotation = Quaternion.LookRotation(Commands.Resolve(Boat).transform.position);
+            play.Do("click " + Boat, "wait 1");
+            Assert.Equal("Sea Breeze", Play.Shown(Infos + "name"));
+            play.Do("click " + Infos + "showPopupButton", "wait 2");
+            const string Card = "Viewer/ViewerUserController/otherBoatContainer/otherBoatInfos/playerInfosPopupParent/PlayerInfosPopup(Clone)/";
+            Assert.NotNull(Play.Shown(Card + "container"));
+            Assert.Equal("Sea Breeze", Play.Shown(Card + "normalBoatName"));
+        }
     }
 }

@@ -67,7 +67,7 @@ namespace GameTests
         }
 
         /// <summary>The viewer button of a racing boat's card (the player card holds it), fed with the card that the server gives.</summary>
-        static ChangeStateToViewer ViewerButtonForCard(Play play, string userId)
+        internal static ChangeStateToViewer ViewerButtonForCard(Play play, string userId)
         {
             Services.GameSparks.ResponseGetUserCard card = null;
             Game.Instance.GameSparksManager.GetUserCard(c => card = c, userId, 1, 1);
