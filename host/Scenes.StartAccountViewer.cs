@@ -27,6 +27,8 @@ namespace Host
             SettingsListController list = menu.AddComponent<SettingsListController>();
             OnClick(Child(hud, "BtnSettings", null, typeof(Button)), () => menu.SetActive(true));
             OnClick(Child(menu, "BtnClose", null, typeof(Button)), () => menu.SetActive(false));
+            BackButton back = Field<BackButton>(list, "m_backButton");
+            OnClick(back.gameObject, back.OnButtonPressed);
             SettingsPanel preferences = Child(menu, "Preferences", null, typeof(SettingsPanel)).GetComponent<SettingsPanel>();
             preferences.Type = Constants.InGameSettingsType.Preferences;
             AssistancePanel assistance = Child(menu, "Assistance", null, typeof(AssistancePanel)).GetComponent<AssistancePanel>();

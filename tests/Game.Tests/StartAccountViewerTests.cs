@@ -10,15 +10,14 @@ namespace GameTests
     /// <summary>START, ACCOUNT and VIEWER: the help link, the in-race settings, the partner-branded lobby, the viewer's fleet.</summary>
     public class StartAccountViewerTests
     {
-        /// <summary>Runs a play on a copy of the sample answers whose race list has a text replaced.</summary>
-        static void WithRaceList(string text, string by, System.Action run)
+        /// <summary>Runs a play on a copy of the sample answers with another answer kept: the race list with a text replaced.</summary>
+        static void WithRaceList(string name, string text, string by, System.Action run)
         {
             Boot.Configure(); // the static files stay in the sample data's folder
             string original = Server.DataFolder;
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sav-tests-" + System.Guid.NewGuid().ToString("N"))).FullName;
             foreach (string file in Directory.GetFiles(original, "*.json")) { File.Copy(file, Path.Combine(folder, Path.GetFileName(file))); }
-            string list = Path.Combine(folder, "Leg_GetList.json");
-            File.WriteAllText(list, File.ReadAllText(list).Replace(text, by));
+            File.WriteAllText(Path.Combine(folder, name + ".json"), File.ReadAllText(Path.Combine(folder, "Leg_GetList.json")).Replace(text, by));
             try
             {
                 Server.DataFolder = folder;
@@ -59,14 +58,16 @@ namespace GameTests
         }
 
         [Fact]
-        public void LobbyShowsThePartnersBackgroundThatTheRaceListNames()
+        public void PartnerCodeEnteredInARaceBrandsTheLobbysBackground()
         {
-            // the race list of a player who entered a partner's code names the partner's background
-            WithRaceList("\"panicMode\"", "\"brandingLobbyBackground\": \"orc.png\", \"panicMode\"", () =>
+            // once a partner's code is added, the server's race list names the partner's background
+            WithRaceList("Leg_GetList.after.Game_AddPartnerCode", "\"panicMode\"", "\"brandingLobbyBackground\": \"orc.png\", \"panicMode\"", () =>
             {
-                var play = new Play();
-                play.Login();
-                play.Do("wait 1");
+                var play = RaceTests.EnterRace();
+                play.Do("click Popups/AccountMenu/BtnBrandingCode", "wait 2", "type Popups/PopupBrandingCode/m_container/m_inputfieldPartner Channel27",
+                    "click Popups/PopupBrandingCode/m_container/m_btnCheckCodePartner", "wait 3", "click Popups/PopupPartnerCode/BtnClose",
+                    "click HUD/BtnSettings", "click HUD/Settings/m_backButton", "wait 10");
+                Assert.Equal("Lobby", Game.Instance.SceneController.CurrSceneName);
                 Image background = Commands.Resolve("Lobby/BrandingBackground/m_container/m_backgroundImage").GetComponent<Image>();
                 Assert.Equal(16, background.sprite.texture.width);
             });

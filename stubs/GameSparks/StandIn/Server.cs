@@ -154,6 +154,7 @@ namespace GameSparks.StandIn
             }
             // an answer kept for one of the request's values comes first: <EventKey>.<attribute>=<value>.json,
             // and before it the one kept for after another event of the session: <EventKey>.<attribute>=<value>.after.<OtherEventKey>.json
+            // (<EventKey>.after.<OtherEventKey>.json whatever the values)
             s_eventsReceived.Remove(eventKey);
             foreach (KeyValuePair<string, object> attribute in attributes)
             {
@@ -166,6 +167,11 @@ namespace GameSparks.StandIn
                 }
                 object variant = ReadData(name);
                 if (variant != null) { s_eventsReceived.Insert(0, eventKey); return Script(variant); }
+            }
+            foreach (string earlier in s_eventsReceived)
+            {
+                object after = ReadData(eventKey + ".after." + earlier);
+                if (after != null) { s_eventsReceived.Insert(0, eventKey); return Script(after); }
             }
             s_eventsReceived.Insert(0, eventKey);
             object scriptData = ReadData(eventKey);
