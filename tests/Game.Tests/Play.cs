@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using Host;
 using UnityEngine;
 
@@ -50,19 +49,20 @@ namespace GameTests
     {
         readonly string m_folder = Path.Combine(Path.GetTempPath(), "server-world-" + System.Guid.NewGuid().ToString("N"));
 
-        /// <param name="more">further changes, three strings each: file, from, to</param>
-        public ServerWorld(string file, string from, string to, params string[] more)
+        /// <param name="changes">three strings each: file, from, to</param>
+        public ServerWorld(params string[] changes)
         {
             Directory.CreateDirectory(m_folder);
             foreach (string f in Directory.GetFiles(GameSparks.StandIn.Server.DataFolder, "*.json")) { File.Copy(f, Path.Combine(m_folder, Path.GetFileName(f))); }
-            string[] changes = new[] { file, from, to }.Concat(more).ToArray();
-            for (int i = 0; i + 2 < changes.Length; i += 3)
-            {
-                string path = Path.Combine(m_folder, changes[i]);
-                File.WriteAllText(path, File.ReadAllText(path).Replace(changes[i + 1], changes[i + 2]));
-            }
+            for (int i = 0; i + 2 < changes.Length; i += 3) { Change(changes[i], changes[i + 1], changes[i + 2]); }
             GameSparks.StandIn.Server.DataFolder = m_folder;
             System.Threading.Thread.Sleep(2000);   // the game asks a team again after its call rate (1 s of the clock)
+        }
+
+        /// <summary>A further change of the world (while the game plays), or a changed file kept as another answer.</summary>
+        public void Change(string file, string from, string to, string into = null)
+        {
+            File.WriteAllText(Path.Combine(m_folder, into ?? file), File.ReadAllText(Path.Combine(m_folder, file)).Replace(from, to));
         }
 
         public void Dispose()

@@ -1,5 +1,3 @@
-using System.IO;
-using GameSparks.StandIn;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,26 +8,6 @@ namespace GameTests
     /// <summary>START, ACCOUNT and VIEWER: the help link, the in-race settings, the partner-branded lobby, the viewer's fleet.</summary>
     public class StartAccountViewerTests
     {
-        /// <summary>Runs a play on a copy of the sample answers with another answer kept: the race list with a text replaced.</summary>
-        static void WithRaceList(string name, string text, string by, System.Action run)
-        {
-            Boot.Configure(); // the static files stay in the sample data's folder
-            string original = Server.DataFolder;
-            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sav-tests-" + System.Guid.NewGuid().ToString("N"))).FullName;
-            foreach (string file in Directory.GetFiles(original, "*.json")) { File.Copy(file, Path.Combine(folder, Path.GetFileName(file))); }
-            File.WriteAllText(Path.Combine(folder, name + ".json"), File.ReadAllText(Path.Combine(folder, "Leg_GetList.json")).Replace(text, by));
-            try
-            {
-                Server.DataFolder = folder;
-                run();
-            }
-            finally
-            {
-                Server.DataFolder = original;
-                Directory.Delete(folder, true);
-            }
-        }
-
         [Fact]
         public void HelpButtonOfTheRulesOpensTheHelpPageOfTheServerSettings()
         {
@@ -61,8 +39,9 @@ namespace GameTests
         public void PartnerCodeEnteredInARaceBrandsTheLobbysBackground()
         {
             // once a partner's code is added, the server's race list names the partner's background
-            WithRaceList("Leg_GetList.after.Game_AddPartnerCode", "\"panicMode\"", "\"brandingLobbyBackground\": \"orc.png\", \"panicMode\"", () =>
+            using (var world = new ServerWorld())
             {
+                world.Change("Leg_GetList.json", "\"panicMode\"", "\"brandingLobbyBackground\": \"orc.png\", \"panicMode\"", "Leg_GetList.after.Game_AddPartnerCode.json");
                 var play = RaceTests.EnterRace();
                 play.Do("click Popups/AccountMenu/BtnBrandingCode", "wait 2", "type Popups/PopupBrandingCode/m_container/m_inputfieldPartner Channel27",
                     "click Popups/PopupBrandingCode/m_container/m_btnCheckCodePartner", "wait 3", "click Popups/PopupPartnerCode/BtnClose",
@@ -70,7 +49,7 @@ namespace GameTests
                 Assert.Equal("Lobby", Game.Instance.SceneController.CurrSceneName);
                 Image background = Commands.Resolve("Lobby/BrandingBackground/m_container/m_backgroundImage").GetComponent<Image>();
                 Assert.Equal(16, background.sprite.texture.width);
-            });
+            }
         }
 
         [Fact]

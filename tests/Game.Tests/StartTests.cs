@@ -189,7 +189,7 @@ namespace GameTests
         [InlineData(true, false)]
         public void RaceListFlagsTurnOnMaintenanceOrReducedMode(bool maintenance, bool panic)
         {
-            using (new ServerWorld("Leg_GetList.json", "\"panicMode\": false", "\"panicMode\": " + (panic ? "true" : "false"),
+            using (var world = new ServerWorld("Leg_GetList.json", "\"panicMode\": false", "\"panicMode\": " + (panic ? "true" : "false"),
                 "Leg_GetList.json", "\"maintenanceMode\": false", "\"maintenanceMode\": " + (maintenance ? "true" : "false")))
             {
                 var play = new Play();
@@ -205,7 +205,7 @@ namespace GameTests
                     play.Do("click Lobby/BtnLegHistory", "wait 1");
                     Assert.Equal("This feature is temporarily deactivated", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
                     // the lobby's next refresh of the list, the flag down: the button is itself again
-                    File.WriteAllText(list, File.ReadAllText(list).Replace("\"panicMode\": true", "\"panicMode\": false"));
+                    world.Change("Leg_GetList.json", "\"panicMode\": true", "\"panicMode\": false");
                     play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 121");
                     Assert.False(Game.Instance.ReducedModeManager.IsInReducedMode);
                     Assert.Equal(1f, Commands.Resolve("Lobby/BtnLegHistory").GetComponent<CanvasGroup>().alpha);
