@@ -403,7 +403,7 @@ namespace GameTests
             const string Ranking = "Popups/PopupRanking";
             play.Do("click Popups/SocialBar/BtnRanking", "wait 3");
             Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/topRoot/Row/userName"));
-            Assert.Equal("+ 24.8 ", Play.Shown(Ranking + "/topRoot/Row(Clone)#2/time"));
+            Assert.Equal("+ 24.8 nm", Play.Shown(Ranking + "/topRoot/Row(Clone)#2/time"));
             Assert.Equal("212.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
 
             // no team, and a team ranking only once the race's ranking is final: its selector does nothing
