@@ -23,7 +23,7 @@ namespace GameTests
             var play = InLobby();
             // the entry without a race id is left out
             RaceLauncherButton[] cards = Object.FindObjectsOfType<RaceLauncherButton>();
-            Assert.Equal(5, cards.Length);
+            Assert.Equal(6, cards.Length);
             Assert.Equal("Cherbourg - Brighton", Play.Shown(FirstCard + "/m_RaceTitle"));
             Assert.StartsWith("Start in ", Play.Shown(FirstCard + "/m_mainLabel"));
             Assert.Equal("Subscribe!", Play.Shown(FirstCard + "/m_secondaryLabel"));
@@ -32,12 +32,12 @@ namespace GameTests
             string racing = Host.Commands.Shown(cards[1].transform.Find("m_mainLabel").gameObject);
             Assert.Equal("In race", racing);
             // only the running races' skippers count
-            Assert.Equal("1 415", Play.Shown("Lobby/RaceGlobalCounter/nbBoatsTotal").Trim());
+            Assert.Equal("1 495", Play.Shown("Lobby/RaceGlobalCounter/nbBoatsTotal").Trim());
 
             int requests = GameSparks.StandIn.Server.RequestsReceived;
             play.Do("wait 125");
             Assert.True(GameSparks.StandIn.Server.RequestsReceived > requests);
-            Assert.Equal(5, Object.FindObjectsOfType<RaceLauncherButton>().Length);
+            Assert.Equal(6, Object.FindObjectsOfType<RaceLauncherButton>().Length);
         }
 
         [Fact]
@@ -148,7 +148,7 @@ namespace GameTests
             play.Do("click Popups/BtnIngameSettingsEvents", "wait 2");
             const string firstEvent = "Popups/IngameSettingsEvents/m_eventsContentContainer/Event";
             Assert.Equal("Channel Sprint", Play.Shown(firstEvent + "/m_labelTitle"));
-            Assert.Equal(5, Object.FindObjectsOfType<IngameSettingsEventDisplayer>().Length);
+            Assert.Equal(6, Object.FindObjectsOfType<IngameSettingsEventDisplayer>().Length);
 
             play.Do("click " + firstEvent + "/BtnAccess", "wait 10");
             Assert.IsType<StateEnterRace>(Game.Instance.FSM.CurrState);

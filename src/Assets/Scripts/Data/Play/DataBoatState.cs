@@ -885,7 +885,7 @@ public class DataBoatState
                         inGameState.RaceInfos = tmpRaceInfos;
                         // États secondaires
                         StateInViewer inViewer = fsm.GetState<StateInViewer>();
-                        if (inViewer != null)
+                        if (inViewer != null && inViewer.EnterRaceData != null)
                             inViewer.RaceInfos = tmpRaceInfos;
                         StateInGameLoading inGameLoading = fsm.GetState<StateInGameLoading>();
                         if (inGameLoading != null)

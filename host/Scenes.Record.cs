@@ -1,0 +1,47 @@
+// The Unity project's content for the record races in the race's HUD (the attempt's start/stop buttons, the end-of-attempt popup), as the host registers it.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// The record race's buttons (start an attempt, stop it or go back to port, each in its container, hidden until the race
+        /// shows them) and the end-of-attempt popup (time, personal best, rank; back to port or close); both centre the race's map.
+        /// </summary>
+        static void RecordRace(GameObject ui, MapDisplayGrid grid)
+        {
+            GameObject go = Child(ui, "RecordButtons", null);
+            go.SetActive(false);
+            RecordButtons buttons = Singleton<RecordButtons>(go);
+            Own(buttons, "m_grid", grid);
+            Set(buttons, "m_canShowStopButtonInGame", true);
+            foreach (string button in new[] { "Start", "Stop", "StopMenu" })
+            {
+                GameObject container = Field<GameObject>(buttons, button == "StopMenu" ? "m_buttonStopMenuContainer" : "m_" + button.ToLower() + "Container");
+                Under(container, Field<Component>(buttons, "m_button" + button));
+                container.SetActive(false);
+            }
+            Under(Field<GameObject>(buttons, "m_buttonStopMenuContainer"), Field<Component>(buttons, "m_buttonStopMenuLabel"));
+            Field<GameObject>(buttons, "m_preStartContainer").SetActive(false);
+            Field<GameObject>(buttons, "m_preStartRaceNotStartedContainer").SetActive(false);
+            go.SetActive(true);
+
+            PopupEndRaceRecord popup = Singleton<PopupEndRaceRecord>(Child(ui, "PopupEndRaceRecord", null));
+            GameObject content = Field<GameObject>(popup, "m_container");
+            Under(content, Field<Component>(popup, "m_labelRaceTitle"), Field<Component>(popup, "m_labelPlayerName"), Field<Component>(popup, "m_labelCurrentAttemptTitle"),
+                Field<Component>(popup, "m_labelCurrentAttemptValue"), Field<Component>(popup, "m_labelCurrentRankingValue"), Field<Component>(popup, "m_buttonBackToPort"), Field<Component>(popup, "m_buttonClose"));
+            // the personal best shows in the regular content, or in the new record's
+            var best = new Text[2];
+            int i = 0;
+            foreach (string part in new[] { "m_contentRegular", "m_contentNewRecord" })
+            {
+                GameObject part0 = Field<GameObject>(popup, part);
+                part0.transform.SetParent(content.transform, false);
+                best[i++] = Child(part0, "PersonalBest", null, typeof(Text)).GetComponent<Text>();
+            }
+            Set(popup, "m_labelsPersonalRecordValue", best);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>RANK: the record race's attempts (the end-of-attempt popup, back to port, start, stop), the in-race fleet refresh; SOCIAL: a player's card's buttons.</summary>
+    public class RecordTests
+    {
+        const string Buttons = "HUD/RecordButtons", Confirm = "click Popups/PopupInfoGeneric/m_container/m_buttonOk";
+
+        /// <summary>Signs in and taps the record race's card in the lobby's race list: the race loads.</summary>
+        static Play EnterRecordRace()
+        {
+            var play = new Play();
+            play.Login();
+            RaceLauncherButton card = System.Array.Find(Object.FindObjectsOfType<RaceLauncherButton>(), c => Host.Commands.Shown(c.transform.Find("m_RaceTitle").gameObject) == "Cowes - Poole record");
+            Input.Click(card.transform.Find("m_button").gameObject);
+            play.Do("wait 20");
+            return play;
+        }
+
+        [Fact]
+        public void AnAttemptEndsWithItsTimeBestAndRankThenBackToPortAnotherStartsAndStops()
+        {
+            Play play = EnterRecordRace();
+            // arrived: the last attempt's time, slower than my best, and my rank
+            const string Popup = "HUD/PopupEndRaceRecord/m_container";
+            Assert.Equal("Attempt #3 completed in", Play.Shown(Popup + "/m_labelCurrentAttemptTitle"));
+            Assert.Equal("06h 30m 00s", Play.Shown(Popup + "/m_labelCurrentAttemptValue"));
+            Assert.Equal("06h 15m 00s", Play.Shown(Popup + "/m_contentRegular/PersonalBest"));
+            Assert.Equal("7th", Play.Shown(Popup + "/m_labelCurrentRankingValue"));
+            Assert.Equal("BACK TO PORT", Play.Shown(Buttons + "/m_stopContainer/m_buttonStop/m_label"));
+
+            play.Do("click " + Popup + "/m_buttonBackToPort", "wait 2");
+            Assert.Null(Play.Shown(Popup));
+            Assert.Equal(StateInRace.waiting, Game.Instance.PlayersManager.Me.State);
+
+            play.Do("click " + Buttons + "/m_startContainer/m_buttonStart", "wait 1", Confirm, "wait 3");
+            Assert.Equal(StateInRace.racing, Game.Instance.PlayersManager.Me.State);
+            Assert.Equal("STOP THE ATTEMPT", Play.Shown(Buttons + "/m_stopContainer/m_buttonStop/m_label"));
+            Assert.Null(Play.Shown(Buttons + "/m_startContainer"));
+
+            play.Do("click " + Buttons + "/m_stopContainer/m_buttonStop", "wait 1", Confirm, "wait 3");
+            Assert.Equal(StateInRace.waiting, Game.Instance.PlayersManager.Me.State);
+            Assert.NotNull(Play.Shown(Buttons + "/m_startContainer/m_buttonStart"));
+        }
+    }
+}
