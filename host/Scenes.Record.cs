@@ -1,4 +1,4 @@
-// The Unity project's content for the record races in the race's HUD (the attempt's start/stop buttons, the end-of-attempt popup), as the host registers it.
+// The Unity project's content for the rank in the race's HUD (the fleet refresh, a record race's start/stop buttons and end-of-attempt popup), as the host registers it.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +12,12 @@ namespace Host
         /// </summary>
         static void RecordRace(GameObject ui, MapDisplayGrid grid)
         {
+            // the in-race rank's own fleet refresh button (shown to the fullpack's owners), not the scene's first such button
+            RankingDisplay ranking = ui.transform.Find("Ranking").GetComponent<RankingDisplay>();
+            ButtonScaleOnMouse refresh = Child(ranking.gameObject, "m_refreshButton", null, typeof(ButtonScaleOnMouse)).GetComponent<ButtonScaleOnMouse>();
+            Set(ranking, "m_refreshButton", refresh);
+            refresh.AddClickListener(ranking.OnClickOnRefreshButton);
+
             GameObject go = Child(ui, "RecordButtons", null);
             go.SetActive(false);
             RecordButtons buttons = Singleton<RecordButtons>(go);

@@ -44,5 +44,23 @@ namespace GameTests
             Assert.Equal(StateInRace.waiting, Game.Instance.PlayersManager.Me.State);
             Assert.NotNull(Play.Shown(Buttons + "/m_startContainer/m_buttonStart"));
         }
+
+        [Fact]
+        public void TheFleetRefreshIsKeptForTheFullpackAndBringsTheFleetsNewPositions()
+        {
+            // without the fullpack (the store answers unpaid): no refresh button
+            RaceTests.EnterRace();
+            Assert.Null(Play.Shown("HUD/Ranking/m_refreshButton"));
+
+            using (new SocialTests.ServerWorld("Game_GetBoatState.json", "\"fullOptions\": false", "\"fullOptions\": true"))
+            {
+                Play play = RaceTests.EnterRace();
+                // the rival has sailed on since the race loaded: the refresh brings his new position
+                string fleet = System.IO.Path.Combine(GameSparks.StandIn.Server.DataFolder, "Game_GetFleet.json");
+                System.IO.File.WriteAllText(fleet, System.IO.File.ReadAllText(fleet).Replace("\"lat\": 16.8, \"lon\": -49.9", "\"lat\": 16.5, \"lon\": -50.6"));
+                play.Do("click HUD/Ranking/m_refreshButton", "wait 2");
+                Assert.Equal(-50.6f, Game.Instance.PlayersManager.GetById("000000000000000000000002").BoatState.pos.lon);
+            }
+        }
     }
 }

@@ -148,7 +148,7 @@ namespace GameTests
         }
     
         /// <summary>The server's answers after a change of its world: a copy of its data with one file changed.</summary>
-        sealed class ServerWorld : System.IDisposable
+        internal sealed class ServerWorld : System.IDisposable
         {
             readonly string m_folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jsocial-" + System.Guid.NewGuid());
 
