@@ -1,4 +1,5 @@
-// The Unity project's content for the rank in the race's HUD (the fleet refresh, a record race's start/stop buttons and end-of-attempt popup), as the host registers it.
+// The Unity project's content for the rank in the race's HUD (the fleet refresh, a record race's start/stop buttons and end-of-attempt popup)
+// and for a player card's buttons (links, viewer, invitation), as the host registers it.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -48,6 +49,18 @@ namespace Host
                 best[i++] = Child(part0, "PersonalBest", null, typeof(Text)).GetComponent<Text>();
             }
             Set(popup, "m_labelsPersonalRecordValue", best);
+        }
+
+        /// <summary>
+        /// A player card's buttons: his links (each asks before opening), watch him in the viewer (its button in the container
+        /// that shows while he sails), invite him to my leg (in the out-of-leg warning, with its check).
+        /// </summary>
+        static void PlayerCardButtons(PlayerInfosPopupManager card)
+        {
+            foreach (string link in new[] { "urlBtn", "facebookBtn", "twitterBtn" }) { Field<GameObject>(card, link).AddComponent<ButtonScaleOnMouse>(); }
+            ChangeStateToViewer viewer = Field<ChangeStateToViewer>(card, "buttonViewer");
+            Under(Field<GameObject>(viewer, "buttonContainer"), Field<Component>(viewer, "buttonViewer"));
+            Under(Field<GameObject>(card, "WarningOutOfLeg"), Field<Component>(card, "m_btnInvite"), Field<GameObject>(card, "m_inviteCheck").transform);
         }
     }
 }

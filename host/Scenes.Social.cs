@@ -301,6 +301,7 @@ namespace Host
                 chat.AddComponent<Button>();
                 chat.AddComponent<CanvasGroup>();
                 Set(chat.AddComponent<BtnSocial>(), "popupTag", "PopupSocial");
+                PlayerCardButtons(card);
                 return card.gameObject;
             });
             return Resources.Load<PlayerInfosPopupManager>("Prefabs/Social/PlayerInfosPopup");

@@ -62,5 +62,37 @@ namespace GameTests
                 Assert.Equal(-50.6f, Game.Instance.PlayersManager.GetById("000000000000000000000002").BoatState.pos.lon);
             }
         }
+
+        [Fact]
+        public void ACardsLinksAskBeforeOpeningAndARacingPlayerIsWatchedInTheViewer()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Ranking = "Popups/PopupRanking", Card = Ranking + "/PlayerInfosPopup(Clone)";
+            // a certified skipper: his website and facebook page, no twitter, no follow
+            play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click " + Ranking + "/topRoot/Row/seeUserButton", "wait 3");
+            Assert.NotNull(Play.Shown(Card + "/facebookBtn"));
+            Assert.Null(Play.Shown(Card + "/twitterBtn"));
+            Assert.Null(Play.Shown(Card + "/friendBtn"));
+            play.Do("click " + Card + "/urlBtn", "wait 1");
+            Assert.Equal("You are about to open an external page", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 1");
+            Assert.Equal("https://maud-mistral.example.com", Application.LastOpenedURL);
+
+            // the rival sails this leg: watch him in the viewer
+            play.Do("click " + Ranking + "/topRoot/Row(Clone)#2/seeUserButton", "wait 3", "click " + Card + "/buttonViewer/buttonContainer/buttonViewer", "wait 10");
+            StateInViewer viewer = Assert.IsType<StateInViewer>(Game.Instance.FSM.CurrState);
+            Assert.Equal("Rival", viewer.currentPlayer.displayName);
+        }
+
+        [Fact]
+        public void APlayerOutOfMyLegIsInvitedToIt()
+        {
+            Play play = EnterRecordRace();
+            const string Card = "Popups/PopupSocial/PlayerInfosPopup(Clone)";
+            play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click Popups/PopupSocial/Player", "wait 3");
+            Assert.Null(Play.Shown(Card + "/WarningOutOfLeg/m_inviteCheck"));
+            play.Do("click " + Card + "/WarningOutOfLeg/m_btnInvite", "wait 2");
+            Assert.NotNull(Play.Shown(Card + "/WarningOutOfLeg/m_inviteCheck"));
+        }
     }
 }
