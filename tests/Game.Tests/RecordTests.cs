@@ -46,6 +46,19 @@ namespace GameTests
         }
 
         [Fact]
+        public void AnAttemptFasterThanMyBestShowsItAsTheNewRecord()
+        {
+            // my best so far: 7 hours; this attempt: 6 h 30
+            using (new SocialTests.ServerWorld("LDB_GetLegRank.race_id=4.json", "22500000", "25200000"))
+            {
+                EnterRecordRace();
+                const string Popup = "HUD/PopupEndRaceRecord/m_container";
+                Assert.Null(Play.Shown(Popup + "/m_contentRegular"));
+                Assert.Equal("06h 30m 00s", Play.Shown(Popup + "/m_contentNewRecord/PersonalBest"));
+            }
+        }
+
+        [Fact]
         public void TheFleetRefreshIsKeptForTheFullpackAndBringsTheFleetsNewPositions()
         {
             // without the fullpack (the store answers unpaid): no refresh button
