@@ -8,10 +8,10 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>
-        /// The record race's buttons (start an attempt, stop it or go back to port, each in its container, hidden until the race
-        /// shows them) and the end-of-attempt popup (time, personal best, rank; back to port or close); both centre the race's map.
+        /// The rank's fleet refresh button; a record race's buttons (start an attempt, stop it or go back to port, each in its
+        /// container, hidden until the race shows them) and the end-of-attempt popup (time, personal best, rank; back to port or close).
         /// </summary>
-        static void RecordRace(GameObject ui, MapDisplayGrid grid)
+        static void RankInRace(GameObject ui, MapDisplayGrid grid)
         {
             // the in-race rank's own fleet refresh button (shown to the fullpack's owners), not the scene's first such button
             RankingDisplay ranking = ui.transform.Find("Ranking").GetComponent<RankingDisplay>();
@@ -44,9 +44,9 @@ namespace Host
             int i = 0;
             foreach (string part in new[] { "m_contentRegular", "m_contentNewRecord" })
             {
-                GameObject part0 = Field<GameObject>(popup, part);
-                part0.transform.SetParent(content.transform, false);
-                best[i++] = Child(part0, "PersonalBest", null, typeof(Text)).GetComponent<Text>();
+                GameObject shown = Field<GameObject>(popup, part);
+                shown.transform.SetParent(content.transform, false);
+                best[i++] = Child(shown, "PersonalBest", null, typeof(Text)).GetComponent<Text>();
             }
             Set(popup, "m_labelsPersonalRecordValue", best);
         }
