@@ -93,8 +93,9 @@ namespace Host
             RaceHistoryDisplay row = historyRow.GetComponent<RaceHistoryDisplay>();
             LobbyField(row, "priceLevel", Child(Child(historyRow, "Price", null), "priceLevel", null, typeof(Text)).GetComponent<Text>());
             LobbyField(row, "multiLegButton", Child(historyRow, "multiLegButton", null, typeof(ToggleScaleWithIcon)));
-            row.multiLegButton.GetComponent<ToggleScaleWithIcon>().AddClickListener(() => history.OnClickOnMultiLegButton(row));
-            OnClick(Child(historyRow, "BtnFullRanking", null, typeof(Button)), () => history.OnShowFullRanking(row));
+            // the row's taps as the prefab holds them: a copied row's call the popup with the copy
+            Persistent(row.multiLegButton.GetComponent<ToggleScaleWithIcon>(), history, "OnClickOnMultiLegButton", row);
+            Persistent(Child(historyRow, "BtnFullRanking", null, typeof(ButtonScaleOnMouse)).GetComponent<ButtonScaleOnMouse>(), history, "OnShowFullRanking", row);
             LobbyField(history, "raceHistoryPrefab", historyRow);
             Field<ButtonScaleOnMouse>(history, "prevPage").AddClickListener(history.OnPagePrevious);
             Field<ButtonScaleOnMouse>(history, "nextPage").AddClickListener(history.OnPageNext);
