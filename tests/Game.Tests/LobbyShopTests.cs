@@ -18,5 +18,32 @@ namespace GameTests
             Assert.Equal(1, leg.legNum);
             Assert.Equal(LegStatus.ended, leg.status);
         }
+
+        [Fact]
+        public void FreeCardPacksInARaceTheWelcomePackThenThePeriodicPackChosenRandom()
+        {
+            const string Packs = "HUD/RegPack/buttonWrapper/";
+            const string Earned = "Popups/PopupEarnedCards/m_container/";
+            var play = RaceTests.EnterRace();
+            play.Do("click " + Packs + "WelcomeContainer/getWelcomeButton", "wait 4");
+            Assert.Equal("HL", Play.Shown(Earned + "Cards/Card1/m_labelTitle"));
+            Assert.Equal("AS", Play.Shown(Earned + "Cards/Card2/m_labelTitle"));
+            Assert.Null(Play.Shown(Earned + "Cards/Card3"));
+            Assert.Equal(2, Deck().Count(BoatCardType.AS));
+
+            // the periodic pack, offered once the boat state is refreshed: classic (two WP, a PR) or three random cards
+            play.Do("click " + Earned + "validationButton", "wait 60");
+            RefreshManager.Instance.CallBoatStateRefresh("test"); // as the race refreshes the boat state
+            System.Threading.Thread.Sleep(1100); // popups stack by the wall clock's second
+            play.Do("wait 3", "click " + Packs + "AvailableContainer/getButton", "wait 3");
+            Assert.Equal("x2", Play.Shown("HUD/regPackPopup/m_container/Classic/Card1/m_labelCount"));
+            Assert.Equal("x3", Play.Shown("HUD/regPackPopup/m_container/randomPackDisplayer/m_labelCount"));
+            play.Do("click HUD/regPackPopup/m_container/randomPackButton", "wait 4");
+            Assert.Equal("WF", Play.Shown(Earned + "Cards/Card2/m_labelTitle"));
+            Assert.Equal(1, Deck().Count(BoatCardType.WF));
+            Assert.NotEmpty(Play.Shown(Packs + "UnavailableContainer/nextPackTimer"));
+        }
+
+        static DataCardDeck Deck() { return ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.CurrentBoatState.boatState.cardDeck; }
     }
 }
