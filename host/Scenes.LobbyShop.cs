@@ -45,6 +45,25 @@ namespace Host
             Inside(choice, "classicPackButton", "randomPackDisplayer", "randomPackButton");
         }
 
+        /// <summary>
+        /// The credits shop, built before it wakes as the prefab holds its cards tab: the player's cards (one per type, each with its
+        /// info button) and the card packs sold (the tabs and the rest are set up with the shop's popups).
+        /// </summary>
+        static void CreditsShopWithCards(GameObject popups)
+        {
+            GameObject go = Child(popups, "CreditsShop", "CreditsShop");
+            go.SetActive(false);
+            OverlayPopupCreditsShop shop = go.AddComponent<OverlayPopupCreditsShop>();
+            GameObject mine = Field<RectTransform>(shop, "displayersRoot").gameObject;
+            foreach (BoatCardType type in new[] { BoatCardType.HL, BoatCardType.WF, BoatCardType.AS, BoatCardType.WP, BoatCardType.PR, BoatCardType.SM })
+            {
+                Child(mine, "Card" + type, null, typeof(CardDisplayer)).GetComponent<CardDisplayer>().cardType = type;
+            }
+            GameObject sold = Field<RectTransform>(shop, "shopRoot").gameObject;
+            for (int i = 1; i <= 3; i++) { Child(sold, "Pack" + i, null, typeof(CardPackDisplayer)); }
+            go.SetActive(true);
+        }
+
         /// <summary>A tap's listener as the scene or prefab holds it: a method of target called with an object (Instantiate points a copy's at the copies).</summary>
         static void Persistent(ButtonScaleOnMouse button, Object target, string method, Object argument)
         {

@@ -45,5 +45,37 @@ namespace GameTests
         }
 
         static DataCardDeck Deck() { return ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.CurrentBoatState.boatState.cardDeck; }
+
+        [Fact]
+        public void AfterThePreparationTheFreeCardsThenACardPackBoughtWithCreditsAndACardsDetails()
+        {
+            const string Shop = "Popups/CreditsShop/m_container/";
+            var play = new Play();
+            play.Login();
+            // a race that has not started: prepared and validated, the free cards come with the boat
+            UnityEngine.Input.Click(System.Array.Find(UnityEngine.Object.FindObjectsOfType<RaceLauncherButton>(), c => Host.Commands.Shown(c.transform.Find("m_RaceTitle").gameObject) == "Cowes - Poole").transform.Find("m_button").gameObject);
+            play.Do("wait 3", "click Lobby/EnterRaceScreen/m_playButton", "wait 2", "click Lobby/EnterRaceScreen/m_prepareBoatButton", "wait 10",
+                "click HUD/BtnPrepareBoat", "wait 8", "click Viewer/Popups/PopupPrepRace/racePrepValidationButton", "wait 2",
+                "click Viewer/Popups/PopupPrepRace/racePrepValidationButton", "wait 15"); // the fullpack offered at the first tap, without option bought
+            Assert.Equal("x2", Play.Shown("Popups/PopupFreeCards/m_container/displayersRoot/CardWP/m_labelCount"));
+            play.Do("click Popups/PopupFreeCards/m_container/BtnClose", "wait 1", "click Popups/PopupInfoGeneric/m_container/m_buttonText", "wait 1"); // then the game's warning
+
+            // the shop's cards tab: the boat's cards and the packs sold; a pack of three WP bought with the credits
+            System.Threading.Thread.Sleep(1100); // popups stack by the wall clock's second
+            play.Do("click Popups/ShopMenu/BtnCredits", "wait 3", "click " + Shop + "cardsToggle", "wait 3");
+            Assert.Equal("x2", Play.Shown(Shop + "displayersRoot/CardWP/m_labelCount"));
+            Assert.Equal("100", Play.Shown(Shop + "shopRoot/Pack1/m_labelPrice"));
+            System.Threading.Thread.Sleep(1100);
+            play.Do("click " + Shop + "shopRoot/Pack1/m_btnBuy", "wait 2", "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 4");
+            Assert.Equal("WP", Play.Shown("Popups/PopupEarnedCards/m_container/Cards/Card3/m_labelTitle"));
+            Assert.Equal("x5", Play.Shown(Shop + "displayersRoot/CardWP/m_labelCount"));
+            Assert.Equal(150, Game.Instance.PermanentCredits);
+
+            // a card's details
+            play.Do("click Popups/PopupEarnedCards/m_container/validationButton", "wait 1");
+            System.Threading.Thread.Sleep(1100);
+            play.Do("click " + Shop + "displayersRoot/CardWP/m_btnInfo", "wait 2");
+            Assert.Equal("x5", Play.Shown("Popups/PopupCardDetails/m_container/cardDisplayer/m_labelCount"));
+        }
     }
 }
