@@ -13,7 +13,7 @@ public class PredictionManager : MonoBehaviour {
 	public const float DEFAULT_DOT_HOUR_Y = 0.6f;
 	public const float DEFAULT_DOT_PROG_Y = 0.65f;
 
-	static Constants.PrevisionTime _MaxPrevTime;
+	static Constants.PrevisionTime _MaxPrevTime = Constants.PrevisionTime._24h;
 	public static Constants.PrevisionTime MaxPrevTime {
 		get { return _MaxPrevTime; }
 		set {
