@@ -71,6 +71,27 @@ namespace GameTests
         }
 
         [Fact]
+        public void ThePredictionFollowsAProgramAndTheWaypointsGetTheirHours()
+        {
+            var play = RaceTests.EnterRace();
+            ProgramControlManager programs = ProgramControlManager.Instance;
+            programs.Add(new ProgData(false, 200f, 2 * 3600));
+            play.Do("wait 2");
+            Game.Instance.PredictionManager.Show(true, false, true);
+            play.Do("wait 2");
+            // the program's circle at its time on the track, its start position and TWA worked out
+            Vector3 circle = GameObject.Find("PredictionContainer/Prog_circle_1").transform.position;
+            Assert.True(Vector3.Distance(circle, GameObject.Find("PredictionContainer/Dot_prediction_2").transform.position) < 1f);
+            Assert.False(float.IsNaN(programs.ProgList[0].Lat) || float.IsNaN(programs.ProgList[0].Twa));
+            programs.SelectionIndex = 0;
+            programs.Remove();
+            Vector2 boat = Game.Instance.PlayersManager.Me.Coords;
+            WaypointsControlManager.Instance.Add(new Vector2(boat.x - 3f, boat.y));
+            play.Do("wait 3");
+            Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
+        }
+
+        [Fact]
         public void TheMainControlsShowTheLiveTwaUnderTheOtherControlsAndTheMenuItsButtons()
         {
             var play = RaceTests.EnterRace();
