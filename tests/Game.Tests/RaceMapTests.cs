@@ -15,5 +15,43 @@ namespace GameTests
             // the sample tiles: 4 800 m deep, scaled by the grid's resolution
             Assert.Contains(grid.Vertices, v => Mathf.Abs(v.y + 4.8f * grid.ResolutionRatioMultiplier) < 0.01f);
         }
+
+        const string MapCard = "MapDisplay/m_playerInfosContainerTransform/PlayerInfosPopup(Clone)";
+
+        [Fact]
+        public void MyTrackComesFromTheServerWithADailyBeacon()
+        {
+            RaceTests.EnterRace();
+            // the sample track: nine days from La Rochelle; a beacon at each day's hour of the start
+            Assert.NotNull(Play.Shown("Boats/MyBoatContainer/Line_000000000000000000000001_1"));
+            Assert.Equal("Day 1", Play.Shown("Boats/MyBoatContainer/TrajectoryBeacon_0/m_labelDay"));
+            Assert.Equal("Day 8", Play.Shown("Boats/MyBoatContainer/TrajectoryBeacon_7/m_labelDay"));
+        }
+
+        [Fact]
+        public void TappingABoatOnTheMapOpensItsPlayersCard()
+        {
+            Play play = RaceTests.EnterRace();
+            PlayerBase rival = Game.Instance.PlayersManager.GetById("000000000000000000000002");
+            Assert.True(WorldMapInputs.Instance.OnPlayerTouched(rival));
+            play.Do("wait 3");
+            Assert.Equal("Rival", Play.Shown(MapCard + "/normalBoatName"));
+            // his boat is pointed and his track asked for and drawn
+            Assert.True(rival.BoatGameObject.GetComponent<BoatDisplay>().IsPointed);
+            Assert.Equal("Day 1", Play.Shown("Boats/FriendsBoatsContainer/TrajectoryBeacon_0/m_labelDay"));
+        }
+
+        [Fact]
+        public void APlayersCardTargetsHisBoatOnTheMap()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Ranking = "Popups/PopupRanking";
+            play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click " + Ranking + "/topRoot/Row(Clone)#2/seeUserButton", "wait 3");
+            Assert.NotEqual("Rival", Play.Shown(MapCard + "/normalBoatName"));
+            play.Do("click " + Ranking + "/PlayerInfosPopup(Clone)/m_btnTargetPlayer", "wait 3");
+            // the map's card takes the player over, on his boat
+            Assert.Equal("Rival", Play.Shown(MapCard + "/normalBoatName"));
+            Assert.True(Game.Instance.PlayersManager.GetById("000000000000000000000002").BoatGameObject.GetComponent<BoatDisplay>().IsPointed);
+        }
     }
 }

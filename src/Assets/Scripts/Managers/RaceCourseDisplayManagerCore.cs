@@ -301,6 +301,9 @@ public class RaceCourseDisplayManager
 			line.Clear();
 			return;
 		}
+		// the track is asked for once; it is drawn when it comes
+		if (player.trajectoryPoints == null)
+			player.RefreshTrack(b => { if (player.trajectoryPoints != null) UpdateBoatTrajectory(player, true); }, boat);
 		if (shouldForce || !line.IsReady)
 		{
 			GameObject container = _GetContainer(player);
