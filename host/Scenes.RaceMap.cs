@@ -1,16 +1,40 @@
-// The race map's content (RACE-MAP) in the InGame scene, as the host registers it: the map's player card.
+// The race map's content (RACE-MAP) in the InGame scene, as the host registers it: the map's player card, the
+// fleet density layer, the race sponsor's logo and the debug panel.
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
     public static partial class Scenes
     {
-        static void RaceMap(GameObject map)
+        /// <summary>Made once the scene is wired (their objects are no other object's reference), their references set here.</summary>
+        static void RaceMap(GameObject map, GameObject hud)
         {
+            MapDisplayGrid grid = map.GetComponent<MapDisplayGrid>();
             // a boat tapped on the map opens the player card that the lobby's popups use
             Asset(map.GetComponent<WorldMapInputs>(), "playerInfosPopupPrefab", PlayerCardPrefab());
             // the card's boat is shown by the scene's boat view (found by its tag)
             Child(map, "BoatPrep3D", "BoatPrep3D", typeof(Boat3DDisplay));
+
+            // the fleet density layer: the map sizes it as it wakes, so it wakes first
+            GameObject density = Obj("DensityDisplay", null, typeof(MeshRenderer));
+            DensityDisplay layer = Singleton<DensityDisplay>(density);
+            Asset<Renderer>(layer, "m_renderer", density.GetComponent<MeshRenderer>());
+            Asset(layer, "m_grid", grid);
+            density.transform.SetAsFirstSibling();
+
+            // the race sponsor's logo, a link to the sponsor's page
+            Child(hud, "RaceSponsorLogo", null, typeof(Image), typeof(ButtonScaleOnMouse), typeof(RaceSponsorDisplayer));
+
+            // the debug panel (map data, zoom, frame rate), shown and hidden by its button
+            DebugPanel debug = Child(hud, "DebugPanel", null, typeof(DebugPanel)).GetComponent<DebugPanel>();
+            GameObject panel = Field<GameObject>(debug, "m_debugPanelGo");
+            Under(panel, Field<Text>(debug, "m_debugPanelText"), Field<Dropdown>(debug, "m_qualityLevelDropdown"));
+            panel.SetActive(false);
+            Asset(debug, "m_grid", grid);
+            Asset(debug, "m_data", Object.FindObjectOfType<MapDataManager>());
+            Asset(debug, "m_qualityManager", Object.FindObjectOfType<InGameQualityManager>());
+            OnClick(Child(hud, "BtnDebug", null, typeof(Button)), debug.TogglePanelVisibility);
         }
     }
 }

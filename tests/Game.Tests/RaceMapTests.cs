@@ -53,5 +53,36 @@ namespace GameTests
             Assert.Equal("Rival", Play.Shown(MapCard + "/normalBoatName"));
             Assert.True(Game.Instance.PlayersManager.GetById("000000000000000000000002").BoatGameObject.GetComponent<BoatDisplay>().IsPointed);
         }
+
+        [Fact]
+        public void TheSponsorsLogoShowsAndOpensItsPageOnceConfirmed()
+        {
+            Play play = RaceTests.EnterRace();
+            Assert.NotNull(GameObject.Find("HUD/RaceSponsorLogo").GetComponent<UnityEngine.UI.Image>().overrideSprite);
+            play.Do("click HUD/RaceSponsorLogo", "wait 1");
+            Assert.Equal("You are about to open an external page", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 1");
+            Assert.Equal("https://www.sailgame.example/partners/atlantic-crossing", Application.LastOpenedURL);
+        }
+
+        [Fact]
+        public void TheFleetDensityImageIsPaintedOnItsLayer()
+        {
+            RaceTests.EnterRace();
+            Texture2D layer = (Texture2D)GameObject.Find("DensityDisplay").GetComponent<MeshRenderer>().material.mainTexture;
+            Assert.Contains(layer.GetPixels(), c => c.a > 0);
+        }
+
+        [Fact]
+        public void TheDebugPanelShowsTheMapsDataUntilItsButtonHidesIt()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Text = "HUD/DebugPanel/m_debugPanelGo/m_debugPanelText";
+            Assert.Null(Play.Shown(Text));
+            play.Do("click HUD/BtnDebug", "wait 0.5");
+            Assert.Contains("Deg. step : 1\\nMap resolution : ", Play.Shown(Text));
+            play.Do("click HUD/BtnDebug", "wait 0.5");
+            Assert.Null(Play.Shown(Text));
+        }
     }
 }
