@@ -1,5 +1,5 @@
 // The race map's content (RACE-MAP) in the InGame scene, as the host registers it: the map's player card, the
-// fleet density layer, the race sponsor's logo and the debug panel.
+// fleet density layer, place names, latitude and longitude lines, the scale bar, the race sponsor's logo and the debug panel.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -22,6 +22,20 @@ namespace Host
             Asset<Renderer>(layer, "m_renderer", density.GetComponent<MeshRenderer>());
             Asset(layer, "m_grid", grid);
             density.transform.SetAsFirstSibling();
+
+            // place names by zoom, the latitude and longitude lines with their labels, the scale bar
+            GeoInfos names = Obj("GeoInfos", null, typeof(GeoInfos)).GetComponent<GeoInfos>();
+            Asset(names, "m_grid", grid);
+            Asset(names, "m_mapData", Object.FindObjectOfType<MapDataManager>());
+            Asset(Obj("GeoLines", null, typeof(GeoLines)).GetComponent<GeoLines>(), "m_grid", grid);
+            // (the map's GUI camera looks straight down on the map, orthographic, as the scale bar reads it)
+            grid.MapGUIBotCamera.orthographic = true;
+            grid.MapGUIBotCamera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            UIMapScale scale = Singleton<UIMapScale>(Child(hud, "MapScale", null));
+            Asset(scale, "m_grid", grid);
+            Field<RectTransform>(scale, "m_anchorRight").anchoredPosition = new Vector2(200f, 0f);
+            Field<RectTransform>(scale, "m_anchorLeft").position = new Vector3(60f, 60f, 0f);
+            Field<RectTransform>(scale, "m_anchorRight").position = new Vector3(260f, 60f, 0f);
 
             // the race sponsor's logo, a link to the sponsor's page
             Child(hud, "RaceSponsorLogo", null, typeof(Image), typeof(ButtonScaleOnMouse), typeof(RaceSponsorDisplayer));

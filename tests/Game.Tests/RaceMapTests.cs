@@ -84,5 +84,21 @@ namespace GameTests
             play.Do("click HUD/BtnDebug", "wait 0.5");
             Assert.Null(Play.Shown(Text));
         }
+
+        [Fact]
+        public void ZoomingInShowsTheNearPlaceNamesTheLinesAndAShorterScale()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Name = "GeoInfos/InfoCartoDisplay(Clone)/nameLabel", Scale = "HUD/MapScale/m_labelDistance";
+            Assert.Equal("North Atlantic Ocean", Play.Shown(Name));
+            Assert.Equal("10 miles", Play.Shown(Scale));
+            MapDisplayGrid.Instance.ZoomTo(1f);
+            play.Do("wait 2");
+            // the ocean's name gives way to the ridge's; the nearest 10° lines are labelled
+            Assert.Equal("Researcher Ridge", Play.Shown(Name));
+            Assert.Equal("-50°", Play.Shown("GeoLines/GeoLineInfoLon_0/m_label"));
+            Assert.Equal("10°", Play.Shown("GeoLines/GeoLineInfoLat_0/m_label"));
+            Assert.Equal("2 miles", Play.Shown(Scale));
+        }
     }
 }
