@@ -1,5 +1,6 @@
 // The race map's content (RACE-MAP) in the InGame scene, as the host registers it: the map's player card, the
-// fleet density layer, place names, latitude and longitude lines, the scale bar, the race sponsor's logo and the debug panel.
+// record race's ghosts, the fleet density layer, place names, latitude and longitude lines, the scale bar, the
+// race sponsor's logo and the debug panel.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,6 +17,9 @@ namespace Host
             // the card's boat is shown by the scene's boat view (found by its tag)
             Child(map, "BoatPrep3D", "BoatPrep3D", typeof(Boat3DDisplay));
 
+            // in a record race, the leader's and my best attempts sail again as ghosts
+            Singleton<RecordGhostManager>(Obj("RecordGhostManager", null));
+
             // the fleet density layer: the map sizes it as it wakes, so it wakes first
             GameObject density = Obj("DensityDisplay", null, typeof(MeshRenderer));
             DensityDisplay layer = Singleton<DensityDisplay>(density);
@@ -27,7 +31,10 @@ namespace Host
             GeoInfos names = Obj("GeoInfos", null, typeof(GeoInfos)).GetComponent<GeoInfos>();
             Asset(names, "m_grid", grid);
             Asset(names, "m_mapData", Object.FindObjectOfType<MapDataManager>());
-            Asset(Obj("GeoLines", null, typeof(GeoLines)).GetComponent<GeoLines>(), "m_grid", grid);
+            // (the lines wake before the map: they draw from their Start on, once the map has its projection)
+            GeoLines lines = Obj("GeoLines", null, typeof(GeoLines)).GetComponent<GeoLines>();
+            Asset(lines, "m_grid", grid);
+            lines.transform.SetAsFirstSibling();
             // (the map's GUI camera looks straight down on the map, orthographic, as the scale bar reads it)
             grid.MapGUIBotCamera.orthographic = true;
             grid.MapGUIBotCamera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);

@@ -100,5 +100,22 @@ namespace GameTests
             Assert.Equal("10°", Play.Shown("GeoLines/GeoLineInfoLat_0/m_label"));
             Assert.Equal("2 miles", Play.Shown(Scale));
         }
+
+        [Fact]
+        public void ARecordRaceShowsTheLeadersAndMyBestAttemptsAsGhosts()
+        {
+            var play = new Play();
+            play.Login();
+            RaceLegInfos infos = Game.Instance.RaceListManager.GetLegInfos(1, 1);
+            infos.raceType = RaceType.record;
+            StateInLobby.OnRaceLaunched(infos);
+            play.Do("wait 20");
+            const string Ghosts = "Boats/GhostBoatsContainer/";
+            Assert.Equal("Trade Wind", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/nameLabel"));
+            Assert.Equal("Skipper", Play.Shown(Ghosts + "Boat_000000000000000000000001_ghost/GhostBeacon/nameLabel"));
+            // a ghost tapped tells how far it is from my boat
+            Assert.False(WorldMapInputs.Instance.OnPlayerTouched(RecordGhostManager.Instance.GhostPlayerBest));
+            Assert.EndsWith(" miles", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel"));
+        }
     }
 }

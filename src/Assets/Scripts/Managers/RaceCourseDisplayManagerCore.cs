@@ -406,6 +406,10 @@ public class RaceCourseDisplayManager
 			boat = boatGO.AddComponent<BoatDisplay>();
 		boat.Player = player;
 		player.BoatGameObject = boatGO;
+		// a ghost's beacon gives its name (and, once tapped, its distance)
+		GhostBeacon ghostBeacon = player.PlayerType == PlayerType.Ghost ? boatGO.GetComponentInChildren<GhostBeacon>(true) : null;
+		if (ghostBeacon != null)
+			ghostBeacon.Init(boat, player.Name);
 		m_boats[player.Id] = boat;
 		m_sortedBoats.Add(boat);
 		return boat;
