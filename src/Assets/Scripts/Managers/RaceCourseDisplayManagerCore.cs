@@ -301,7 +301,7 @@ public class RaceCourseDisplayManager
 			line.Clear();
 			return;
 		}
-		// the track is asked for once; it is drawn when it comes
+		// a shown track not had yet is asked for; it is drawn when it comes
 		if (player.trajectoryPoints == null)
 			player.RefreshTrack(b => { if (player.trajectoryPoints != null) UpdateBoatTrajectory(player, true); }, boat);
 		if (shouldForce || !line.IsReady)
