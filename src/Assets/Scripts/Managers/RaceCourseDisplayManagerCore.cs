@@ -301,6 +301,9 @@ public class RaceCourseDisplayManager
 			line.Clear();
 			return;
 		}
+		// a shown track not had yet is asked for; it is drawn when it comes
+		if (player.trajectoryPoints == null)
+			player.RefreshTrack(b => { if (player.trajectoryPoints != null) UpdateBoatTrajectory(player, true); }, boat);
 		if (shouldForce || !line.IsReady)
 		{
 			GameObject container = _GetContainer(player);
@@ -403,6 +406,10 @@ public class RaceCourseDisplayManager
 			boat = boatGO.AddComponent<BoatDisplay>();
 		boat.Player = player;
 		player.BoatGameObject = boatGO;
+		// a ghost's beacon gives its name (and, once tapped, its distance)
+		GhostBeacon ghostBeacon = player.PlayerType == PlayerType.Ghost ? boatGO.GetComponentInChildren<GhostBeacon>(true) : null;
+		if (ghostBeacon != null)
+			ghostBeacon.Init(boat, player.Name);
 		m_boats[player.Id] = boat;
 		m_sortedBoats.Add(boat);
 		return boat;

@@ -1,0 +1,121 @@
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>RACE-MAP: the race map's tracks, relief, layers, panels and the boats' player cards, in the sample race.</summary>
+    public class RaceMapTests
+    {
+        [Fact]
+        public void TheReliefTilesAroundTheBoatGiveTheMapItsSeaDepth()
+        {
+            RaceTests.EnterRace();
+            MapDisplayGrid grid = MapDisplayGrid.Instance;
+            Assert.True(Object.FindObjectOfType<MapDataManager>().IsLoaded);
+            // the sample tiles: 4 800 m deep, scaled by the grid's resolution
+            Assert.Contains(grid.Vertices, v => Mathf.Abs(v.y + 4.8f * grid.ResolutionRatioMultiplier) < 0.01f);
+        }
+
+        const string MapCard = "MapDisplay/m_playerInfosContainerTransform/PlayerInfosPopup(Clone)";
+
+        [Fact]
+        public void MyTrackComesFromTheServerWithADailyBeacon()
+        {
+            RaceTests.EnterRace();
+            // the sample track: nine days from La Rochelle; a beacon at each day's hour of the start
+            Assert.NotNull(Play.Shown("Boats/MyBoatContainer/Line_000000000000000000000001_1"));
+            Assert.Equal("Day 1", Play.Shown("Boats/MyBoatContainer/TrajectoryBeacon_0/m_labelDay"));
+            Assert.Equal("Day 8", Play.Shown("Boats/MyBoatContainer/TrajectoryBeacon_7/m_labelDay"));
+        }
+
+        [Fact]
+        public void TappingABoatOnTheMapOpensItsPlayersCard()
+        {
+            Play play = RaceTests.EnterRace();
+            PlayerBase rival = Game.Instance.PlayersManager.GetById("000000000000000000000002");
+            Assert.True(WorldMapInputs.Instance.OnPlayerTouched(rival));
+            play.Do("wait 3");
+            Assert.Equal("Rival", Play.Shown(MapCard + "/normalBoatName"));
+            // his boat is pointed and his track asked for and drawn
+            Assert.True(rival.BoatGameObject.GetComponent<BoatDisplay>().IsPointed);
+            Assert.Equal("Day 1", Play.Shown("Boats/FriendsBoatsContainer/TrajectoryBeacon_0/m_labelDay"));
+        }
+
+        [Fact]
+        public void APlayersCardTargetsHisBoatOnTheMap()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Ranking = "Popups/PopupRanking";
+            play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click " + Ranking + "/topRoot/Row(Clone)#2/seeUserButton", "wait 3");
+            Assert.NotEqual("Rival", Play.Shown(MapCard + "/normalBoatName"));
+            play.Do("click " + Ranking + "/PlayerInfosPopup(Clone)/m_btnTargetPlayer", "wait 3");
+            // the map's card takes the player over, on his boat
+            Assert.Equal("Rival", Play.Shown(MapCard + "/normalBoatName"));
+            Assert.True(Game.Instance.PlayersManager.GetById("000000000000000000000002").BoatGameObject.GetComponent<BoatDisplay>().IsPointed);
+        }
+
+        [Fact]
+        public void TheSponsorsLogoShowsAndOpensItsPageOnceConfirmed()
+        {
+            Play play = RaceTests.EnterRace();
+            Assert.NotNull(GameObject.Find("HUD/RaceSponsorLogo").GetComponent<UnityEngine.UI.Image>().overrideSprite);
+            play.Do("click HUD/RaceSponsorLogo", "wait 1");
+            Assert.Equal("You are about to open an external page", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 1");
+            Assert.Equal("https://www.sailgame.example/partners/atlantic-crossing", Application.LastOpenedURL);
+        }
+
+        [Fact]
+        public void TheFleetDensityImageIsPaintedOnItsLayer()
+        {
+            RaceTests.EnterRace();
+            Texture2D layer = (Texture2D)GameObject.Find("DensityDisplay").GetComponent<MeshRenderer>().material.mainTexture;
+            Assert.Contains(layer.GetPixels(), c => c.a > 0);
+        }
+
+        [Fact]
+        public void TheDebugPanelShowsTheMapsDataUntilItsButtonHidesIt()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Text = "HUD/DebugPanel/m_debugPanelGo/m_debugPanelText";
+            Assert.Null(Play.Shown(Text));
+            play.Do("click HUD/BtnDebug", "wait 0.5");
+            Assert.Contains("Deg. step : 1\\nMap resolution : ", Play.Shown(Text));
+            play.Do("click HUD/BtnDebug", "wait 0.5");
+            Assert.Null(Play.Shown(Text));
+        }
+
+        [Fact]
+        public void ZoomingInShowsTheNearPlaceNamesTheLinesAndAShorterScale()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Name = "GeoInfos/InfoCartoDisplay(Clone)/nameLabel", Scale = "HUD/MapScale/m_labelDistance";
+            Assert.Equal("North Atlantic Ocean", Play.Shown(Name));
+            Assert.Equal("10 miles", Play.Shown(Scale));
+            MapDisplayGrid.Instance.ZoomTo(1f);
+            play.Do("wait 2");
+            // the ocean's name gives way to the ridge's; the nearest 10° lines are labelled
+            Assert.Equal("Researcher Ridge", Play.Shown(Name));
+            Assert.Equal("-50°", Play.Shown("GeoLines/GeoLineInfoLon_0/m_label"));
+            Assert.Equal("10°", Play.Shown("GeoLines/GeoLineInfoLat_0/m_label"));
+            Assert.Equal("2 miles", Play.Shown(Scale));
+        }
+
+        [Fact]
+        public void ARecordRaceShowsTheLeadersAndMyBestAttemptsAsGhosts()
+        {
+            var play = new Play();
+            play.Login();
+            RaceLegInfos infos = Game.Instance.RaceListManager.GetLegInfos(1, 1);
+            infos.raceType = RaceType.record;
+            StateInLobby.OnRaceLaunched(infos);
+            play.Do("wait 20");
+            const string Ghosts = "Boats/GhostBoatsContainer/";
+            Assert.Equal("Trade Wind", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/nameLabel"));
+            Assert.Equal("Skipper", Play.Shown(Ghosts + "Boat_000000000000000000000001_ghost/GhostBeacon/nameLabel"));
+            // a ghost tapped tells how far it is from my boat
+            Assert.False(WorldMapInputs.Instance.OnPlayerTouched(RecordGhostManager.Instance.GhostPlayerBest));
+            Assert.EndsWith(" miles", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel"));
+        }
+    }
+}
