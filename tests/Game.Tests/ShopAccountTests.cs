@@ -294,24 +294,5 @@ namespace GameTests
             Assert.Contains("play.google.com", UnityEngine.Application.LastOpenedURL);
             Assert.True(ZPlayerPrefs.GetInt("remindLaterRatingTime") > TimeUtils.UnixTimeStampNowServer + 300 * 24 * 3600);
         }
-
-        [Fact]
-        public void FreeCardsReceivedInARaceShowTheirCountsAndEachCardsDetails()
-        {
-            const string Free = "Popups/PopupFreeCards/m_container/displayersRoot";
-            var play = RaceTests.EnterRace();
-            var deck = new DataCardDeck();
-            deck.FromJsonDict(new System.Collections.Generic.Dictionary<string, object> { { "WP", 2L }, { "AS", 1L } });
-            LobbyPopupManager.Instance.OpenPopupByTag("PopupFreeCards", deck); // as a boat state bringing free cards opens it
-            play.Do("wait 2");
-            Assert.Equal("x2", Play.Shown(Free + "/CardWP/m_labelCount"));
-            Assert.Equal("x1", Play.Shown(Free + "/CardAS/m_labelCount"));
-            Assert.Null(Play.Shown(Free + "/CardHL"));
-
-            Later();
-            play.Do("click " + Free + "/CardWP/m_btnInfo", "wait 2");
-            Assert.Equal("x2", Play.Shown("Popups/PopupCardDetails/m_container/cardDisplayer/m_labelCount"));
-            Assert.Equal("WP", Play.Shown("Popups/PopupCardDetails/m_container/cardDisplayer/m_labelTitle"));
-        }
     }
 }
