@@ -53,7 +53,7 @@ namespace Host
 
         /// <summary>
         /// A player card's buttons: his links (each asks before opening), watch him in the viewer (its button in the container
-        /// that shows while he sails), invite him to my leg (in the out-of-leg warning, with its check).
+        /// that shows while he sails), invite him to my leg (in the out-of-leg warning, with its check), join the pilot boat.
         /// </summary>
         static void PlayerCardButtons(PlayerInfosPopupManager card)
         {
@@ -61,6 +61,9 @@ namespace Host
             ChangeStateToViewer viewer = Field<ChangeStateToViewer>(card, "buttonViewer");
             Under(Field<GameObject>(viewer, "buttonContainer"), Field<Component>(viewer, "buttonViewer"));
             Under(Field<GameObject>(card, "WarningOutOfLeg"), Field<Component>(card, "m_btnInvite"), Field<GameObject>(card, "m_inviteCheck").transform);
+            // the pilot boat's panel: its price and the join button (its listener set in the editor)
+            Under(Field<GameObject>(card, "pilotBoatPanel"), Field<Text>(card, "pilotBoatPrice"));
+            Persistent(Child(Field<GameObject>(card, "pilotBoatPanel"), "BtnJoin", null, typeof(ButtonScaleOnMouse)).GetComponent<ButtonScaleOnMouse>(), card, "OnPilotBoatPurchase", null);
         }
     }
 }
