@@ -126,7 +126,7 @@ namespace GameTests
         {
             EnterRace();
             PlayersManager players = Game.Instance.PlayersManager;
-            Assert.Equal(4, players.NumUsers);
+            Assert.Equal(5, players.NumUsers); // me, three opponents and the pilot boat
             PlayerBase rival = players.GetById("000000000000000000000002");
             Assert.NotNull(rival);
             Assert.Equal("Rival", rival.Name);
