@@ -8,17 +8,22 @@ namespace Host
     {
         static void RegisterViewer()
         {
-            // the boats that the viewer loads from the "zennoza" bundle (BoatInfos' default bundle), by boat name
-            Engine.RegisterPrefab("zennoza/imoca_InViewer", () =>
+            // the boats of the "zennoza" bundle (BoatInfos' default bundle), by boat name: the viewer's model and the
+            // in-game one that the lobby's screens and the race's loading show
+            foreach (string name in new[] { "imoca", "figaro" })
             {
-                GameObject boat = Obj("imoca_InViewer", null, typeof(TextureContainer), typeof(ShipOptions));
-                // the options' parts on the boat, each a mesh shown when on board or tried
-                foreach (string part in new[] { "foil", "winch", "winchPro", "radio", "reach", "lightt", "heavy", "foc_moyen", "spi_fix", "hull_reflet" })
+                Engine.RegisterPrefab("zennoza/" + name + "_InViewer", () =>
                 {
-                    Field<GameObject>(boat.GetComponent<ShipOptions>(), part).AddComponent<MeshRenderer>();
-                }
-                return boat;
-            });
+                    GameObject boat = Obj(name + "_InViewer", null, typeof(TextureContainer), typeof(ShipOptions));
+                    // the options' parts on the boat, each a mesh shown when on board or tried
+                    foreach (string part in new[] { "foil", "winch", "winchPro", "radio", "reach", "lightt", "heavy", "foc_moyen", "spi_fix", "hull_reflet" })
+                    {
+                        Field<GameObject>(boat.GetComponent<ShipOptions>(), part).AddComponent<MeshRenderer>();
+                    }
+                    return boat;
+                });
+                Engine.RegisterPrefab("zennoza/" + name + "_InGame", () => Obj(name + "_InGame", null, typeof(TextureContainer), typeof(MeshRenderer)));
+            }
             Engine.RegisterScene("BoatSimulation", ViewerScene);
         }
 
