@@ -59,6 +59,7 @@ namespace GameTests
             play.Do("click " + FirstCard + "/m_button", "wait 3");
             Assert.IsType<StateEnterRace>(Game.Instance.FSM.CurrState);
             Assert.Equal("Channel Sprint", Play.Shown(Enter + "/m_labelRaceNameBox/m_labelRaceName"));
+            Assert.NotNull(Play.Shown("Lobby/BoatPrep3D/imoca_InGame(Clone)")); // the race's boat, from the bundle
             Assert.Equal("110 nm", Play.Shown(Enter + "/m_labelDistBox/m_labelDist"));
 
             // a code the server does not know: refused, the field emptied
