@@ -24,6 +24,7 @@ namespace Host
                 });
                 Engine.RegisterPrefab("zennoza/" + name + "_InGame", () => Obj(name + "_InGame", null, typeof(TextureContainer), typeof(MeshRenderer)));
             }
+            Engine.RegisterPrefab("ocean_hd/ocean_hd", () => new Texture2D(2, 2));
             Engine.RegisterScene("BoatSimulation", ViewerScene);
         }
 
@@ -43,6 +44,11 @@ namespace Host
             Object.DestroyImmediate(Field<Natural.Weather>(geo, "m_weather").gameObject);
             Set(geo, "m_weather", weather);
             Child(world, "Fleet", null, typeof(Fleet));
+            // the ocean, its texture downloaded from the game's static files as a bundle, its progress on the loading screen
+            Controllers.TextureLoader ocean = Child(world, "Ocean", null, typeof(MeshRenderer), typeof(Controllers.TextureLoader)).GetComponent<Controllers.TextureLoader>();
+            Set(ocean, "rootURL", Constants.CDN_BASE_URL);
+            Set(ocean, "textureURL_Android", "ocean");
+            Set(ocean, "textureName", "ocean_hd");
             // the boat's polar beside it, drawn for a 15 knots wind
             PolarDisplayer polar = Child(world, "Polar", null, typeof(PolarDisplayer)).GetComponent<PolarDisplayer>();
             polar.windSpeedKnt = 15f;
@@ -52,6 +58,7 @@ namespace Host
 
             // the screen: the watched boat's figures and the way out
             GameObject canvas = Obj("Viewer", null, typeof(Canvas));
+            Child(canvas, "Loading", null, typeof(GUIHelper.Loading));
             ViewerUserController hud = Child(canvas, "ViewerUserController", null, typeof(ViewerUserController)).GetComponent<ViewerUserController>();
             Set(hud, "m_cameraSystem", cameras);
             ViewerFleet(world.GetComponentInChildren<Fleet>(), hud);

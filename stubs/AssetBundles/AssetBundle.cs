@@ -9,10 +9,16 @@ namespace UnityEngine
     {
         internal AssetBundle(string name) { this.name = name; }
 
-        /// <summary>No bundle data format is known here: the bytes are refused (null), as Unity refuses bad data.</summary>
+        /// <summary>A stand-in bundle file holds the bundle's name (UTF-8 text): the bundle serves what the host registered
+        /// under that name. Other bytes are refused (null), as Unity refuses bad data.</summary>
         public static AssetBundle LoadFromMemory(byte[] binary)
         {
-            Debug.LogError("AssetBundle.LoadFromMemory: the stand-in cannot read bundle data (" + (binary == null ? 0 : binary.Length) + " bytes)");
+            string bundleName = binary == null ? string.Empty : System.Text.Encoding.UTF8.GetString(binary).Trim();
+            if (bundleName.Length > 0 && Engine.HasPrefabsUnder(bundleName))
+            {
+                return new AssetBundle(bundleName);
+            }
+            Debug.LogError("AssetBundle.LoadFromMemory: no bundle in these " + (binary == null ? 0 : binary.Length) + " bytes");
             return null;
         }
 

@@ -94,6 +94,11 @@ namespace GameTests
             // the server's weather (65% cloud cover) under the cloudy sky
             Assert.Equal(Natural.Weather.WEATHER.CLOUDY, Object.FindObjectOfType<Natural.Weather>().currentWeather);
             Assert.Equal(225f, Helper.SceneIndex.boat.eulerAngles.y, 1);
+            // the ocean's texture, downloaded as a bundle from the static files, its progress to the end on the loading screen
+            Controllers.TextureLoader ocean = Object.FindObjectOfType<Controllers.TextureLoader>();
+            Assert.True(ocean.loaded);
+            Assert.NotNull(ocean.GetComponent<MeshRenderer>().material.mainTexture);
+            Assert.Equal("100%", Play.Shown("Viewer/Loading/percent"));
 
             play.Do("click Viewer/BtnClose", "wait 2");
             Assert.Equal("StateInLobby", Game.Instance.FSM.CurrState.GetType().Name);
