@@ -41,12 +41,7 @@ namespace GameTests
         [Fact]
         public void ALegEndedWithoutMyBoatShowsTheRaceOverMessageMarkedDsqAndNoResults()
         {
-            var play = new Play();
-            play.Login();
-            RaceLegInfos infos = Game.Instance.RaceListManager.GetLegInfos(1, 1);
-            infos.status = LegStatus.ended;
-            StateInLobby.OnRaceLaunched(infos);
-            play.Do("wait 20");
+            RaceTests.EnterRace(infos => infos.status = LegStatus.ended);
             Assert.Equal("The race is over", Play.Shown(Message + "m_labelMain"));
             Assert.NotNull(Play.Shown(Message + "m_labelDSQ"));
             Assert.Null(Play.Shown(EndRace));

@@ -104,12 +104,7 @@ namespace GameTests
         [Fact]
         public void ARecordRaceShowsTheLeadersAndMyBestAttemptsAsGhosts()
         {
-            var play = new Play();
-            play.Login();
-            RaceLegInfos infos = Game.Instance.RaceListManager.GetLegInfos(1, 1);
-            infos.raceType = RaceType.record;
-            StateInLobby.OnRaceLaunched(infos);
-            play.Do("wait 20");
+            var play = RaceTests.EnterRace(infos => infos.raceType = RaceType.record);
             const string Ghosts = "Boats/GhostBoatsContainer/";
             Assert.Equal("Trade Wind", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/nameLabel"));
             Assert.Equal("Skipper", Play.Shown(Ghosts + "Boat_000000000000000000000001_ghost/GhostBeacon/nameLabel"));

@@ -6,8 +6,8 @@ namespace GameTests
     /// <summary>RACE-STATE, RACE-CONTROLS, RACE-MAP and the in-race rank: a race launched from the lobby's race list, then its jobs.</summary>
     public class RaceTests
     {
-        /// <summary>Signs in and launches the sample race (race 1, leg 1) as the lobby's race list does.</summary>
-        public static Play EnterRace()
+        /// <summary>Signs in and launches the sample race (race 1, leg 1) as the lobby's race list does, its leg's infos changed first if asked.</summary>
+        public static Play EnterRace(System.Action<RaceLegInfos> change = null)
         {
             var play = new Play();
             play.Login();
@@ -15,6 +15,7 @@ namespace GameTests
             Assert.NotNull(infos);
             // the sample race is under way (as the boat state says)
             if (infos.status < LegStatus.started) { infos.status = LegStatus.started; }
+            if (change != null) { change(infos); }
             StateInLobby.OnRaceLaunched(infos);
             play.Do("wait 20");
             return play;
