@@ -67,7 +67,7 @@ namespace Host
             events.SetActive(false);
             OnClick(Child(popups, "BtnIngameSettingsEvents", null, typeof(Button)), () => events.SetActive(true));
 
-            Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos");
+            LobbyCloseButton(Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos"));
             LobbyCloseButton(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
             OverlayPopupEnterChallenge challenge = Popup<OverlayPopupEnterChallenge>(popups, "PopupEnterChallenge");
             LobbyLabelBoxes(challenge.gameObject);
@@ -86,6 +86,7 @@ namespace Host
             LobbyField(schedule, "raceSchedulePrefab", scheduleRow);
             Field<ButtonScaleOnMouse>(schedule, "prevPage").AddClickListener(schedule.OnPagePrevious);
             Field<ButtonScaleOnMouse>(schedule, "nextPage").AddClickListener(schedule.OnPageNext);
+            LobbyList(schedule);
 
             // the history: the same list, each row with its multi-leg button and its full ranking button
             OverlayPopupLegHistory history = Popup<OverlayPopupLegHistory>(popups, "PopupLegHistory");
@@ -102,6 +103,16 @@ namespace Host
             Field<ButtonScaleOnMouse>(history, "prevPage").AddClickListener(history.OnPagePrevious);
             Field<ButtonScaleOnMouse>(history, "nextPage").AddClickListener(history.OnPageNext);
             Field<MultiLegBubble>(history, "multiLegBubble").gameObject.SetActive(false);
+            LobbyList(history);
+        }
+
+        /// <summary>A paged list popup: its rows in the list's content (hidden while a page loads), the page buttons at its bottom, all in its container; and its close button.</summary>
+        static void LobbyList(OverlayPopupBase popup)
+        {
+            Under(Field<GameObject>(popup, "listContent"), Field<RectTransform>(popup, "listRoot"));
+            Under(Field<GameObject>(popup, "bottomContainer"), Field<Component>(popup, "prevPage"), Field<Component>(popup, "nextPage"));
+            Inside(popup, "listContent", "pageNumberLabel", "scrollBar", "bottomContainer", "loadingIcon");
+            LobbyCloseButton(popup);
         }
 
         /// <summary>A field that the scene points at an object placed elsewhere (a list's first item, a label in its box), in place of the blank child the stand-in gave it.</summary>

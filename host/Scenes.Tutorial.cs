@@ -14,6 +14,8 @@ namespace Host
             Engine.RegisterPrefab("Prefabs/Map/Prediction/PredictionDotTutorial", () => TutorialDot("PredictionDotTutorial"));
             Engine.RegisterPrefab("Prefabs/Map/Prediction/PredictionDotCircleTutorial", () => TutorialDot("PredictionDotCircleTutorial"));
             Engine.RegisterPrefab("Prefabs/Misc/DotTutorial", () => Obj("DotTutorial", null, typeof(SpriteRenderer)));
+            // a wind arrow of the rules' wind slide
+            Engine.RegisterPrefab("Prefabs/Tutorial/TutoWind", () => Obj("TutoWind", null, typeof(RectTransform), typeof(Image)));
             Engine.RegisterScene("Tutorial", TutorialScene);
         }
 
@@ -46,7 +48,8 @@ namespace Host
             Set(wind, "m_fakeVppsSpi", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(45f, 1.5f), new Keyframe(90f, 3.5f), new Keyframe(135f, 5f), new Keyframe(180f, 4f)));
 
             // the race screen: clock, compass, sail and help buttons, popups, menu
-            GameObject canvas = Obj("Tutorial", null, typeof(Canvas));
+            GameObject canvas = Obj("Tutorial", null, typeof(Canvas), typeof(CanvasScaler));
+            canvas.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, 1080f);
             Singleton<TutorialTime>(Child(canvas, "TutorialTime", null));
             TutorialCompassController compass = Singleton<TutorialCompassController>(Child(Child(canvas, "CompassContainer", null, typeof(CanvasGroup)), "Compass", null, typeof(Image)));
             var compassArt = new Texture2D(200, 200);
@@ -166,12 +169,15 @@ namespace Host
             OnTap(Child(Field<GameObject>(menu, "m_container"), "BtnQuit", null, typeof(ButtonScaleOnMouse)), controller.Quit);
 
             // the rules, as slides, opened from the menu with the "show next time" choice
-            TutorialSlidesManager slides = TutorialSlides(canvas);
+            TutorialSlidesManager slides = TutorialSlides(canvas, btnSails, btnMenu);
             OnTap(Child(Field<GameObject>(menu, "m_container"), "BtnRules", null, typeof(ButtonScaleOnMouse)), () => slides.Play(false));
         }
 
-        /// <summary>Three slides (wind, sails, finish), each with its animated elements and its previous/next buttons; the last one stops.</summary>
-        static TutorialSlidesManager TutorialSlides(GameObject canvas)
+        /// <summary>
+        /// Three slides (wind, sails, finish), each with its localised title, its animated elements and its previous/next buttons; the
+        /// last one stops, and hides the race's buttons under it while it shows.
+        /// </summary>
+        static TutorialSlidesManager TutorialSlides(GameObject canvas, params GameObject[] blocked)
         {
             TutorialSlidesManager manager = Singleton<TutorialSlidesManager>(Child(canvas, "Slides", null));
             // what the manager refers to stands on the last slide, not among the slides
@@ -181,10 +187,13 @@ namespace Host
                 GameObject slide = Child(manager.gameObject, names[i], null, typeof(TutorialSlide));
                 // the slide's move stays for the next time it is shown
                 Set(slide.GetComponent<MoveUIElementTo>(), "m_shouldRemoveComponentOnFinished", false);
-                Child(slide, "Title", null, typeof(Text)).GetComponent<Text>().text = names[i];
+                TutorialText(slide, "Title", "Slide" + names[i] + "Title");
                 GameObject element = Child(slide, "Element", null, typeof(TutoBumpsAndMove));
                 Child(element, "Bump", null, typeof(Bump));
-                Set(slide.GetComponent<TutorialSlide>(), "m_loadables", new TutoSlideLoadable[] { element.GetComponent<TutoBumpsAndMove>() });
+                var loadables = new List<TutoSlideLoadable> { element.GetComponent<TutoBumpsAndMove>() };
+                if (i == 0) { loadables.Add(TutoWinds(slide)); }
+                if (i == 1) { loadables.AddRange(TutoBoat(slide)); }
+                Set(slide.GetComponent<TutorialSlide>(), "m_loadables", loadables.ToArray());
                 GameObject nav = Child(slide, "Navigation", null, typeof(TutorialSlideNavigationButtons));
                 TutorialSlideNavigationButtons buttons = nav.GetComponent<TutorialSlideNavigationButtons>();
                 UnityEngine.Object.DestroyImmediate(Field<MoveUIElementTo>(buttons, "m_slideRootAnim").gameObject);
@@ -195,6 +204,7 @@ namespace Host
                 OnTap(Field<ButtonScaleOnMouse>(buttons, "m_btnNext").gameObject, manager.Next);
                 if (i == names.Length - 1)
                 {
+                    Set(slide.AddComponent<TutorialBlockingSlide>(), "blockedObjects", blocked);
                     OnTap(Field<ButtonScaleOnMouse>(buttons, "m_btnStop").gameObject, manager.Stop);
                     Field<BtnHelp>(manager, "m_btnHelp").transform.SetParent(Child(slide, "Help", null).transform, false);
                     Field<LocalizedTextEndTutorial>(manager, "m_endTutorialLocalizedTitle").transform.SetParent(slide.transform, false);
@@ -211,6 +221,66 @@ namespace Host
                 }
             }
             return manager;
+        }
+
+        /// <summary>The wind slide's field of wind arrows, turning.</summary>
+        static TutoSlideLoadable TutoWinds(GameObject slide)
+        {
+            TutoWindsContainer winds = Child(slide, "Winds", null, typeof(RectTransform), typeof(TutoWindsContainer)).GetComponent<TutoWindsContainer>();
+            LobbyField(winds, "m_windPrefab", Resources.Load<GameObject>("Prefabs/Tutorial/TutoWind"));
+            Set(winds, "m_numArrowsOnRadius", 6);
+            Set(winds, "m_distBetweenArrows", 1200f);
+            return winds;
+        }
+
+        /// <summary>
+        /// The sails slide's boat sailing its course (its dots behind it, its mood at the end, then again), the cursor turning with it
+        /// (its heading and sail labels while the boat waits) and the clock whose hands turn while the boat sails.
+        /// </summary>
+        static TutoSlideLoadable[] TutoBoat(GameObject slide)
+        {
+            GameObject course = Child(slide, "Course", null, typeof(RectTransform), typeof(TutoBoatAnim));
+            TutoBoatAnim boat = course.GetComponent<TutoBoatAnim>();
+            GameObject hull = Field<RectTransform>(boat, "m_boatTransform").gameObject;
+            hull.name = "Boat";
+            Under(hull, Field<Component>(boat, "m_defaultImage"), Field<Component>(boat, "m_brokenImage"));
+            TutoBoatMood mood = Child(hull, "Mood", null, typeof(RectTransform), typeof(FadeUI), typeof(Bump), typeof(TutoBoatMood)).GetComponent<TutoBoatMood>();
+            Own(mood, "m_bump", mood.GetComponent<Bump>());
+            Own(mood, "m_fade", mood.GetComponent<FadeUI>());
+            Own(boat, "m_mood", mood);
+            LobbyField(boat, "m_dotPrefab", Child(Child(course, "Dots", null), "Dot", null, typeof(RectTransform), typeof(Image)));
+            Vector2[] at = { new Vector2(-400f, -200f), new Vector2(0f, 100f), new Vector2(400f, 0f) };
+            var waypoints = new RectTransform[at.Length];
+            for (int w = 0; w < at.Length; w++)
+            {
+                waypoints[w] = Child(course, "Waypoint" + (w + 1), null, typeof(RectTransform)).GetComponent<RectTransform>();
+                waypoints[w].anchoredPosition = at[w];
+            }
+            Set(boat, "m_waypointsTransforms", waypoints);
+            Set(boat, "m_waitTimeS", 1f);
+
+            TutoCursor cursor = Child(slide, "Cursor", null, typeof(RectTransform), typeof(TutoCursor)).GetComponent<TutoCursor>();
+            Own(cursor, "m_boatAnim", boat);
+            foreach (string label in new[] { "Heading", "Sail" })
+            {
+                GameObject go = TutorialText(cursor.gameObject, label, "Cursor" + label);
+                LobbyField(cursor, "m_" + label.ToLower() + "LabelGo", go);
+                LobbyField(cursor, "m_" + label.ToLower() + "Bump", go.AddComponent<Bump>());
+            }
+
+            TutoClock clock = Child(slide, "Clock", null, typeof(RectTransform), typeof(TutoClock)).GetComponent<TutoClock>();
+            Own(clock, "m_boatAnim", boat);
+            Field<RectTransform>(clock, "m_transformMinutes").name = "Minutes";
+            Field<RectTransform>(clock, "m_transformHours").name = "Hours";
+            return new TutoSlideLoadable[] { boat, cursor, clock };
+        }
+
+        /// <summary>A text of the tutorial showing its key's text in the interface's language (vro.app.tutorial.KEY).</summary>
+        static GameObject TutorialText(GameObject parent, string name, string key)
+        {
+            GameObject go = Child(parent, name, null, typeof(RectTransform), typeof(Text), typeof(TutorialTextKey));
+            Set(go.GetComponent<TutorialTextKey>(), "m_textKey", key);
+            return go;
         }
 
         /// <summary>A ButtonScaleOnMouse's click, wired as the scene's persistent listener would be.</summary>
