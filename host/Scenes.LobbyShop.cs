@@ -46,6 +46,22 @@ namespace Host
         }
 
         /// <summary>
+        /// The race-prep button, shown before a leg's start: the preparation's button (the HUD's) with its label and help, and the
+        /// early-bird discount's button, which opens the fullpack offer while the boat state's early-bird timer runs.
+        /// </summary>
+        static void RacePrep(GameObject ui)
+        {
+            RacePrepButton prep = Singleton<RacePrepButton>(Child(ui, "RacePrep", null));
+            GameObject button = ui.transform.Find("BtnPrepareBoat").gameObject;
+            Under(Field<GameObject>(prep, "prepGameObject"), button.transform, Field<GameObject>(prep, "helpLabel").transform);
+            Under(button, Field<Component>(prep, "prepButton"), Field<Component>(prep, "prepBump"), Field<Component>(prep, "prepLabel"),
+                Field<Component>(prep, "prepBg"), Field<Component>(prep, "prepIcon"));
+            GameObject discount = Field<GameObject>(prep, "discountContainer");
+            Under(discount, Field<Component>(prep, "earlyBirdButton"));
+            discount.SetActive(false);
+        }
+
+        /// <summary>
         /// The credits shop, built before it wakes as the prefab holds its cards tab: the player's cards (one per type, each with its
         /// info button) and the card packs sold (the tabs and the rest are set up with the shop's popups).
         /// </summary>

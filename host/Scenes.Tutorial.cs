@@ -257,7 +257,7 @@ namespace Host
                 waypoints[w].anchoredPosition = at[w];
             }
             Set(boat, "m_waypointsTransforms", waypoints);
-            Set(boat, "m_waitTimeS", 1f);
+            Set(boat, "m_waitTimeS", 2f);
 
             TutoCursor cursor = Child(slide, "Cursor", null, typeof(RectTransform), typeof(TutoCursor)).GetComponent<TutoCursor>();
             Own(cursor, "m_boatAnim", boat);

@@ -8,10 +8,15 @@ namespace GameTests
         [Fact]
         public void APastLegsFullRankingFromItsHistoryRowOpensThatLegsRanking()
         {
+            const string Rows = "Popups/PopupLegHistory/m_container/listContent/listRoot/";
             var play = new Play();
             play.Login();
+            play.Do("click Lobby/BtnLegHistory", "wait 2", "click " + Rows + "RaceHistory/BtnFullRanking", "wait 4");
+            Assert.Equal(2, Host.Scenes.Field<RaceLegInfos>(UnityEngine.Object.FindObjectOfType<OverlayPopupRanking>(), "currentRaceInfos").legNum);
+
             // the second row is a copy of the first: its tap calls the popup with the copied row
-            play.Do("click Lobby/BtnLegHistory", "wait 2", "click Popups/PopupLegHistory/listRoot/RaceHistory(Clone)/BtnFullRanking", "wait 4");
+            System.Threading.Thread.Sleep(1100); // popups stack by the wall clock's second
+            play.Do("click Lobby/BtnLegHistory", "wait 2", "click " + Rows + "RaceHistory(Clone)/BtnFullRanking", "wait 4");
             Assert.Equal("Maud Mistral", Play.Shown("Popups/PopupRanking/topRoot/Row/userName"));
             RaceLegInfos leg = Host.Scenes.Field<RaceLegInfos>(UnityEngine.Object.FindObjectOfType<OverlayPopupRanking>(), "currentRaceInfos");
             Assert.Equal(4, leg.raceId);
@@ -55,7 +60,7 @@ namespace GameTests
             // a race that has not started: prepared and validated, the free cards come with the boat
             UnityEngine.Input.Click(System.Array.Find(UnityEngine.Object.FindObjectsOfType<RaceLauncherButton>(), c => Host.Commands.Shown(c.transform.Find("m_RaceTitle").gameObject) == "Cowes - Poole").transform.Find("m_button").gameObject);
             play.Do("wait 3", "click Lobby/EnterRaceScreen/m_playButton", "wait 2", "click Lobby/EnterRaceScreen/m_prepareBoatButton", "wait 10",
-                "click HUD/BtnPrepareBoat", "wait 8", "click Viewer/Popups/PopupPrepRace/racePrepValidationButton", "wait 2",
+                "click HUD/RacePrep/prepGameObject/BtnPrepareBoat", "wait 8", "click Viewer/Popups/PopupPrepRace/racePrepValidationButton", "wait 2",
                 "click Viewer/Popups/PopupPrepRace/racePrepValidationButton", "wait 15"); // the fullpack offered at the first tap, without option bought
             Assert.Equal("x2", Play.Shown("Popups/PopupFreeCards/m_container/displayersRoot/CardWP/m_labelCount"));
             play.Do("click Popups/PopupFreeCards/m_container/BtnClose", "wait 1", "click Popups/PopupInfoGeneric/m_container/m_buttonText", "wait 1"); // then the game's warning

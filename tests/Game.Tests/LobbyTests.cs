@@ -50,6 +50,10 @@ namespace GameTests
             Assert.Contains("= 340 skippers", tree);
             Assert.Contains("\"Brighton\"", tree);
             Assert.Contains("110 nm", tree);
+
+            // closed, another card's details replace them
+            play.Do("click Popups/PopupRaceInfos/BtnClose", "wait 1", "click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_buttonInfos", "wait 3");
+            Assert.Equal("La Rochelle - Gustavia", Play.Shown("Popups/PopupRaceInfos/m_labelTitle"));
         }
 
         [Fact]
@@ -119,17 +123,20 @@ namespace GameTests
             // the leg without a race id is left out; the others sorted by their start
             Assert.Equal(new[] { "La Rochelle - Gustavia", "Cherbourg - Brighton", "Plymouth - Plymouth" },
                 rows.Select(r => Commands(r.transform.Find("legName").gameObject)).ToArray());
-            Assert.Equal("December 2026", Play.Shown("Popups/PopupSchedule/listRoot/RaceScheduleTitle/date"));
+            Assert.Equal("December 2026", Play.Shown("Popups/PopupSchedule/m_container/listContent/listRoot/RaceScheduleTitle/date"));
             Assert.Equal("provisional", Commands(rows[2].transform.Find("statusSchedule").gameObject));
-            Assert.Equal("1", Play.Shown("Popups/PopupSchedule/pageNumberLabel"));
+            Assert.Equal("1", Play.Shown("Popups/PopupSchedule/m_container/pageNumberLabel"));
         }
 
         [Fact]
         public void HistoryShowsTheRanksAndAMultiLegRaceOverallRank()
         {
             var play = InLobby();
-            play.Do("click Lobby/BtnLegHistory", "wait 2");
-            const string row = "Popups/PopupLegHistory/listRoot/RaceHistory";
+            const string row = "Popups/PopupLegHistory/m_container/listContent/listRoot/RaceHistory";
+            // the rows show once the page is loaded
+            play.Do("click Lobby/BtnLegHistory");
+            Assert.Null(Play.Shown(row));
+            play.Do("wait 2");
             Assert.Equal("Lorient - Saint-Malo", Play.Shown(row + "/legName"));
             Assert.Equal("14 / 420", Play.Shown(row + "/ranking"));
             Assert.Equal("+ 35", Play.Shown(row + "/vsrPoints"));
@@ -158,6 +165,17 @@ namespace GameTests
         }
 
         [Fact]
+        public void SpanishChosenInTheSettingsShowsTheSpanishTexts()
+        {
+            var play = InLobby();
+            play.Do("click Popups/AccountMenu/BtnSettings", "wait 3", "click Popups/PopupSettings/m_container/langSettingsRoot/langSettingsTemplate(Clone)#3", "wait 3",
+                "click Popups/PopupSettings/m_container/BtnClose", "wait 3", "click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 20",
+                "click HUD/BtnSettings", "click HUD/Settings/BtnAssistance", "wait 1");
+            Assert.Equal("Asistencia", Play.Shown("HUD/Settings/m_labelTitle"));
+            Assert.Equal("Nuestro equipo responde a todas las preguntas", Play.Shown("HUD/Settings/Assistance/m_IntroContent"));
+        }
+
+        [Fact]
         public void ALegsParsingSkipsOneWithoutRaceIdAndCountsAtLeastItsRegisteredSkippers()
         {
             var legs = (System.Collections.Generic.List<object>)MiniJSON.Json.Deserialize("[{\"legNum\": 1, \"legName\": \"no race\"}, {\"raceId\": 5, \"status\": \"somethingNew\", \"nbRegistered\": 30, \"nbTotalSkippers\": 12}]");
@@ -178,7 +196,7 @@ namespace GameTests
             Input.Click(Card("Cowes - Poole").transform.Find("m_button").gameObject);
             play.Do("wait 3", "click " + Enter + "/m_playButton", "wait 2", "click " + Enter + "/m_prepareBoatButton", "wait 10");
             Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
-            play.Do("click HUD/BtnPrepareBoat", "wait 8");
+            play.Do("click HUD/RacePrep/prepGameObject/BtnPrepareBoat", "wait 8");
             return play;
         }
 

@@ -225,24 +225,29 @@ namespace GameTests
         }
 
         [Fact]
-        public void FullpackOfferInARaceWithItsEarlyBirdCountdownThenWhatItsOptionsGive()
+        public void FullpackOfferFromALegsEarlyBirdDiscountWithItsCountdownThenWhatItsOptionsGive()
         {
             const string Offer = "Popups/PopupBuyFullpack/m_container";
-            var play = RaceTests.EnterRace();
-            LobbyPopupManager.Instance.OpenPopupByTag("PopupBuyFullpack"); // as a locked sail asks
-            play.Do("wait 3");
+            const string EarlyBird = "click HUD/RacePrep/discountContainer/earlyBirdButton";
+            // a leg entered before its start: its boat state's early-bird timer shows the discount beside the race-prep button
+            var play = new Play();
+            play.Login();
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#5/m_button", "wait 3", "click Lobby/EnterRaceScreen/m_playButton", "wait 2",
+                "click Lobby/EnterRaceScreen/m_prepareBoatButton", "wait 10", EarlyBird, "wait 3");
             Assert.Equal("-30%", Play.Shown(Offer + "/percentPrice"));
-            Assert.NotNull(Play.Shown(Offer + "/earlyBirdGameObject"));
-            Assert.Matches("[0-9]", Play.Shown(Offer + "/earlyBirdCounterText"));
+            string countdown = Play.Shown(Offer + "/earlyBirdCounterText");
+            Assert.Matches("^[0-9]+d [0-9]{2}h [0-9]{2}m [0-9]{2}s$", countdown);
+            Later();
+            play.Do("wait 1");
+            Assert.True(string.CompareOrdinal(Play.Shown(Offer + "/earlyBirdCounterText"), countdown) < 0);
             Assert.Equal("The full pack gives every option for this race", Play.Shown(Offer + "/bottomHint"));
 
             play.Do("click " + Offer + "/buyButton", "wait 3"); // the store declines: the offer closes
             Assert.Null(Play.Shown(Offer));
 
             Later();
-            LobbyPopupManager.Instance.OpenPopupByTag("PopupBuyFullpack");
             StandInStore.MarkNextPurchasePaid("vro.fullpack");
-            play.Do("wait 3", "click " + Offer + "/buyButton", "wait 4");
+            play.Do(EarlyBird, "wait 3", "click " + Offer + "/buyButton", "wait 4");
             Assert.Equal("Foils: more speed at the reaches", Play.Shown("Popups/PopupFullpackPurchaseConfirm/m_container/m_bubbleTransform/m_bubbleText"));
         }
 

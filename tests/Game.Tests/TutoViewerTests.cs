@@ -15,20 +15,34 @@ namespace GameTests
             var play = new Play(tutorialSeen: false);
             play.Login();
             play.Do("click Tutorial/BtnMenu", "click " + Menu + "BtnRules", "wait 2");
-            Assert.Equal("Wind", Play.Shown("Tutorial/Slides/Wind/Title"));
+            Assert.Equal("The wind", Play.Shown("Tutorial/Slides/Wind/Title"));
+            Assert.NotNull(Play.Shown("Tutorial/Slides/Wind/Winds/TutoWind(Clone)"));
             // the first slide has no previous button
             Assert.Null(Play.Shown("Tutorial/Slides/Wind/Navigation/m_btnPrevious"));
 
-            play.Do("click Tutorial/Slides/Wind/Navigation/m_btnNext", "wait 2", "click Tutorial/Slides/Sails/Navigation/m_btnNext", "wait 2");
+            // the boat sails its course, its dots behind it, the clock's hands turning; at its end the cursor shows its labels
+            const string Sails = "Tutorial/Slides/Sails/";
+            play.Do("click Tutorial/Slides/Wind/Navigation/m_btnNext", "wait 2");
+            Assert.Equal("Heading and sails", Play.Shown(Sails + "Title"));
+            Assert.NotNull(Play.Shown(Sails + "Course/Dots/Dot(Clone)"));
+            Assert.NotEqual(Vector3.zero, Host.Commands.Resolve(Sails + "Clock/Minutes").transform.localEulerAngles);
+            Assert.Null(Play.Shown(Sails + "Cursor/Heading"));
+            play.Do("wait 3.5");
+            Assert.Equal("Heading", Play.Shown(Sails + "Cursor/Heading"));
+
+            // the last slide hides the race's buttons under it
+            play.Do("click Tutorial/Slides/Sails/Navigation/m_btnNext", "wait 2");
             Assert.Equal(2, TutorialSlidesManager.Instance.CurrentIndex);
             Assert.Null(Play.Shown("Tutorial/Slides/Sails"));
+            Assert.Null(Play.Shown("Tutorial/BtnMenu"));
             play.Do("click Tutorial/Slides/Finish/ShowNextTime/Toggle");
             Assert.Equal(0, PlayerPrefs.GetInt(TutorialSlidesManager.PlayerPrefsKeyShouldShowTutorial, 1));
 
             // previous on the last slide starts again from the first
             play.Do("click Tutorial/Slides/Finish/Navigation/m_btnPrevious", "wait 2");
             Assert.Equal(0, TutorialSlidesManager.Instance.CurrentIndex);
-            Assert.Equal("Wind", Play.Shown("Tutorial/Slides/Wind/Title"));
+            Assert.Equal("The wind", Play.Shown("Tutorial/Slides/Wind/Title"));
+            Assert.NotNull(Play.Shown("Tutorial/BtnMenu"));
         }
 
         [Fact]
@@ -50,6 +64,7 @@ namespace GameTests
             Assert.Equal(0, TutorialCheckpoints.Instance.CurrentIndex);
             play.Do("wait 3", "click Tutorial/BtnSails", "wait 2", "click Tutorial/SailPopup/m_container/BtnBestSail", "wait 2");
             Assert.True(TutorialWind.Instance.IsInFoc);
+            Assert.Equal("Jib", Play.Shown("Tutorial/SailName"));
 
             play.Do("click Tutorial/Help/BtnHelp", "wait 2", "click Tutorial/HelperPopup/m_container/Purchase/BtnPurchase", "wait 3");
             Assert.Equal("26°", Play.Shown("Tutorial/HelperPopup/m_container/Suggestion/Heading"));
