@@ -36,10 +36,12 @@ namespace GameTests
             Assert.Null(Play.Shown(Earned + "Cards/Card3"));
             Assert.Equal(2, Deck().Count(BoatCardType.AS));
 
-            // the periodic pack, offered once the boat state is refreshed: classic (two WP, a PR) or three random cards
-            play.Do("click " + Earned + "validationButton", "wait 60");
-            RefreshManager.Instance.CallBoatStateRefresh("test"); // as the race refreshes the boat state
-            System.Threading.Thread.Sleep(1100); // popups stack by the wall clock's second
+            // the periodic pack, offered once the game refreshes the boat state: classic (two WP, a PR) or three random cards; the race's
+            // boat state older than five minutes, the game asks for it again at the clock's next minute once its refresh's cooldown is over
+            play.Do("click " + Earned + "validationButton", "wait 1");
+            Assert.Null(Play.Shown(Packs + "AvailableContainer"));
+            play.Do("wait 60");
+            System.Threading.Thread.Sleep((61 - System.DateTime.UtcNow.Second) * 1000);
             play.Do("wait 3", "click " + Packs + "AvailableContainer/getButton", "wait 3");
             Assert.Equal("x2", Play.Shown("HUD/regPackPopup/m_container/Classic/Card1/m_labelCount"));
             Assert.Equal("x3", Play.Shown("HUD/regPackPopup/m_container/randomPackDisplayer/m_labelCount"));
