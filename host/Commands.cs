@@ -1,4 +1,6 @@
-// The host's typed commands: tree, click PATH, type PATH TEXT, wait SECONDS, quit.
+// The host's typed commands: tree, click PATH, type PATH TEXT, wait SECONDS, quit, and what else a
+// player's device does: hold PATH SECONDS, drag PATH DX DY, key NAME, network down|up, focus off|on,
+// push session-end, push EXTCODE JSON (the server's pushes).
 using System;
 using System.Collections;
 using System.Globalization;
@@ -36,6 +38,26 @@ namespace Host
                     string[] pt = arg.Split(new[] { ' ' }, 2);
                     Type(pt[0], pt.Length > 1 ? pt[1] : "");
                     break;
+                case "hold": Gesture(arg, 1, "hold PATH SECONDS", (go, n) => Input.Hold(go, n[0])); break;
+                case "drag": Gesture(arg, 2, "drag PATH DX DY", (go, n) => Input.Drag(go, new Vector2(n[0], n[1]))); break;
+                case "key":
+                    KeyCode key;
+                    if (!Enum.TryParse(arg, true, out key)) { m_out.WriteLine("! no key " + arg); break; }
+                    Input.PressKey(key);
+                    break;
+                case "network":
+                    if (arg != "up" && arg != "down") { m_out.WriteLine("! network down|up"); break; }
+                    GameSparks.StandIn.Server.SetNetwork(arg == "up");
+                    Engine.Step();
+                    break;
+                case "focus":
+                    if (arg != "on" && arg != "off") { m_out.WriteLine("! focus off|on"); break; }
+                    // as Unity tells the scripts when the app goes to the background and comes back
+                    if (arg == "off") { Engine.SendApplicationMessage("OnApplicationFocus", false); Engine.SendApplicationMessage("OnApplicationPause", true); }
+                    else { Engine.SendApplicationMessage("OnApplicationPause", false); Engine.SendApplicationMessage("OnApplicationFocus", true); }
+                    Engine.Step();
+                    break;
+                case "push": Push(arg); break;
                 default: m_out.WriteLine("! unknown command: " + parts[0]); break;
             }
             return true;
@@ -97,6 +119,30 @@ namespace Host
             GameObject go = Resolve(path);
             if (go == null) { m_out.WriteLine("! no active object at " + path); return; }
             if (!Input.Click(go)) { m_out.WriteLine("! nothing to click at " + path); }
+        }
+
+        /// <summary>A gesture on an object: the path, then that many numbers at the end of the line.</summary>
+        void Gesture(string arg, int count, string usage, Func<GameObject, float[], bool> gesture)
+        {
+            string[] words = arg.Split(' ');
+            var numbers = new float[count];
+            bool ok = words.Length > count;
+            for (int i = 0; ok && i < count; i++) { ok = float.TryParse(words[words.Length - count + i], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i]); }
+            if (!ok) { m_out.WriteLine("! " + usage); return; }
+            string path = string.Join(" ", words, 0, words.Length - count);
+            GameObject go = Resolve(path);
+            if (go == null) { m_out.WriteLine("! no active object at " + path); return; }
+            if (!gesture(go, numbers)) { m_out.WriteLine("! nothing takes the pointer at " + path); }
+        }
+
+        /// <summary>The server's pushes: "session-end", or a script message's ext code and its data (JSON).</summary>
+        void Push(string arg)
+        {
+            string[] pp = arg.Split(new[] { ' ' }, 2);
+            if (pp[0] == "session-end") { GameSparks.StandIn.Server.PushSessionTerminated(); }
+            else if (pp[0].Length > 0) { GameSparks.StandIn.Server.PushScriptMessage(pp[0], pp.Length > 1 ? pp[1] : "{}"); }
+            else { m_out.WriteLine("! push session-end | push EXTCODE JSON"); return; }
+            Engine.Step();
         }
 
         void Type(string path, string text)

@@ -12,7 +12,7 @@ namespace Host
             Boot.Start();
             var commands = new Commands(Console.Out);
             string line;
-            Console.Out.WriteLine("> ready (tree, click PATH, type PATH TEXT, wait SECONDS, quit)");
+            Console.Out.WriteLine("> ready (tree, click PATH, type PATH TEXT, hold PATH SECONDS, drag PATH DX DY, key NAME, network down|up, focus off|on, push ..., wait SECONDS, quit)");
             while ((line = Console.In.ReadLine()) != null)
             {
                 if (!commands.Execute(line)) { break; }

@@ -13,6 +13,8 @@ namespace UnityEngine
         public Vector3 center { get { return m_center; } }
         public Vector3 size { get { return m_extents * 2f; } }
         public Vector3 extents { get { return m_extents; } }
+        public Vector3 min { get { return m_center - m_extents; } }
+        public Vector3 max { get { return m_center + m_extents; } }
 
         public bool Intersects(Bounds other)
         {

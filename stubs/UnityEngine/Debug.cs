@@ -38,7 +38,8 @@ namespace UnityEngine
         public static void LogException(Exception exception)
         {
             string stack = exception.StackTrace ?? "";
-            string where = Array.Find(stack.Split('\n'), l => !l.Contains("UnityEngine.")) ?? "";
+            // its place: the first frame of the game's own code (not the engine's nor the framework's)
+            string where = Array.Find(stack.Split('\n'), l => !l.Contains("UnityEngine.") && !l.TrimStart().StartsWith("at System.")) ?? "";
             where = where.Trim();
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (where.Length > 0 ? " (" + where + ")" : ""), stack);
         }

@@ -1,6 +1,6 @@
 // The engine stand-in's loop (Unity cannot run here). Not a Unity API: the host and the tests drive
 // it. It keeps the scene's objects, runs the life cycle in Unity's order (Awake and OnEnable on
-// activation, Start before the first Update, Update, coroutines, Invoke, LateUpdate, end of frame,
+// activation, Start before the first Update, FixedUpdate, Update, coroutines, Invoke, LateUpdate, end of frame,
 // deferred Destroy), applies Unity's serialisation defaults, copies objects for Instantiate and
 // serves the scenes and prefabs that the host registers.
 using System;
@@ -23,6 +23,7 @@ namespace UnityEngine
         internal static bool CreatingAssets;
         internal static int CurrentSceneHandle = 1;
         static int s_suspend;
+        static float s_fixedTime;
         static readonly List<Transform> s_roots = new List<Transform>();
         static readonly List<Transform> s_assetRoots = new List<Transform>();
         static readonly List<(Object obj, float at)> s_toDestroy = new List<(Object, float)>();
@@ -88,6 +89,12 @@ namespace UnityEngine
                     if (r is IEnumerator e) { StartCoroutine(b, e, "Start"); }
                 }
             }
+            // the fixed steps that the frame's time covers (Time.fixedDeltaTime each), before the frame's Update
+            while (s_fixedTime + Time.fixedDeltaTime <= Time.s_time + 1e-5f)
+            {
+                s_fixedTime += Time.fixedDeltaTime;
+                foreach (MonoBehaviour b in live) { if (b.m_started && b.isActiveAndEnabled) { CallMethod(b, "FixedUpdate", null); } }
+            }
             foreach (MonoBehaviour b in live) { if (b.m_started && b.isActiveAndEnabled) { CallMethod(b, "Update", null); } }
             foreach ((Action action, int at) in s_later.Where(l => l.frame <= frame).ToList())
             {
@@ -150,6 +157,7 @@ namespace UnityEngine
             s_prefabs.Clear();
             FrameUpdate = null;
             Time.timeScale = 1f;
+            s_fixedTime = Time.s_time;
             UnityEngine.SceneManagement.SceneManager.ResetState();
         }
 

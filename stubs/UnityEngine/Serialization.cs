@@ -167,7 +167,7 @@ namespace UnityEngine
         static readonly HashSet<Type> s_core = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform), typeof(GameObject), typeof(object) };
         static readonly Dictionary<Type, FieldInfo[]> s_stubState = new Dictionary<Type, FieldInfo[]>();
 
-        /// <summary>The state of a stand-in component (a Text's text, an Image's sprite...), copied by Instantiate as Unity copies it.</summary>
+        /// <summary>The state of a stand-in component (a Text's text, an Image's sprite, a Button's editor-set listeners...), copied by Instantiate as Unity copies it.</summary>
         static FieldInfo[] StubStateFields(Type type)
         {
             if (s_stubState.TryGetValue(type, out FieldInfo[] fields)) { return fields; }
@@ -180,7 +180,7 @@ namespace UnityEngine
                 {
                     Type ft = f.FieldType;
                     bool isList = ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>);
-                    if (f.IsInitOnly || !(ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || ft.IsArray || isList)) { continue; }
+                    if (f.IsInitOnly || !(ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || ft.IsArray || isList || typeof(Events.UnityEventBase).IsAssignableFrom(ft))) { continue; }
                     list.Add(f);
                 }
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -66,6 +67,49 @@ namespace GameTests
             confirm.GetComponent<Button>().interactable = false;
             Input.Click(confirm);
             Assert.False(confirmed);
+        }
+
+        [Fact]
+        public void AnExceptionInATapIsLoggedAndTheLoopGoesOn()
+        {
+            var logged = new List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) { logged.Add(text); } };
+            Application.logMessageReceived += log;
+            try
+            {
+                var go = new GameObject("Doomed");
+                go.SetActive(false);
+                go.AddComponent<Killer>().killDelay = 1f;
+                go.SetActive(true);
+                var button = new GameObject("Emblem").AddComponent<Button>();
+                button.onClick.AddListener(() => throw new System.ArgumentOutOfRangeException("index"));
+                Assert.True(Input.Click(button.gameObject));
+                Assert.Contains(logged, l => l.StartsWith("ArgumentOutOfRangeException") && l.Contains("EngineTests"));
+                Engine.Run(1.5f);
+                Assert.True(go == null);
+            }
+            finally { Application.logMessageReceived -= log; }
+        }
+
+        [Fact]
+        public void ARayHitsTheNearerOfTwoCollidersOnTheLayersItsMaskAllows()
+        {
+            var camera = new GameObject("Camera").AddComponent<Camera>();
+            camera.orthographic = true;
+            camera.transform.SetPositionAndRotation(new Vector3(0f, 50f, 0f), Quaternion.Euler(90f, 0f, 0f));
+            var low = new GameObject("Boat").AddComponent<BoxCollider>();
+            var high = new GameObject("Probe").AddComponent<BoxCollider>();
+            high.transform.position = new Vector3(0.2f, 20f, 0f);
+            high.gameObject.layer = LayerMask.NameToLayer("MapGUITop");
+            Ray ray = camera.ScreenPointToRay(camera.WorldToScreenPoint(Vector3.zero));
+            RaycastHit hit;
+            Assert.True(Physics.Raycast(ray, out hit, float.PositiveInfinity, -1));
+            Assert.Same(high, hit.collider);
+            Assert.True(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << LayerMask.NameToLayer("Default")));
+            Assert.Same(low, hit.collider);
+            high.transform.position = new Vector3(5f, 20f, 0f);
+            Assert.True(Physics.Raycast(ray, out hit, float.PositiveInfinity, -1));
+            Assert.Same(low, hit.collider);
         }
 
         [Fact]

@@ -83,8 +83,10 @@ namespace GameTests
         {
             var play = EnterRace();
             HeadingControlManager.Instance.SetHeading(240f, true);
-            Game.Instance.OnRaceQuit();
-            AssertSentWithin(play, "0.5");
+            play.Do("key Escape", "wait 0.5"); // Android's back button
+            Assert.False(BoatActionsManager.Instance.IsDirty);
+            play.Do("wait 3");
+            Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
         }
 
         [Fact]

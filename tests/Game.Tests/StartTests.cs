@@ -112,27 +112,23 @@ namespace GameTests
         {
             var play = new Play();
             play.Login();
-            Server.SetNetwork(false);
-            Game.Instance.GameSparksManager.LoadUserDetails(r => { }); // the lobby's next request times out
-            play.Do("wait 2");
+            // the network goes down, then a race is chosen: its request times out
+            play.Do("network down", "click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 2");
             Assert.NotNull(Play.Shown("Popups/DisconnectedScreen/m_container/m_btnRetry"));
             Assert.Equal("Retry", Play.Shown("MNPopup/Retry/Text"));
 
-            Server.SetNetwork(true);
-            play.Do("wait 1", "click MNPopup/Retry", "wait 8");
+            play.Do("network up", "wait 1", "click MNPopup/Retry", "wait 8");
             Assert.Null(Play.Shown("Popups/DisconnectedScreen/m_container"));
             Assert.True(GS.Authenticated);
             Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
 
-            Server.PushSessionTerminated();
-            play.Do("wait 4");
+            play.Do("push session-end", "wait 4");
             Assert.Equal("You have been disconnected, please sign in again", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
             play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 2");
             Assert.IsType<StateLoginIn>(Game.Instance.FSM.CurrState);
             Assert.Equal("skipper@example.com", Play.Shown(Play.SignIn + "/email"));
 
-            Input.PressKey(KeyCode.Escape); // signed out: Escape starts the login again
-            play.Do("wait 2");
+            play.Do("key Escape", "wait 2"); // signed out: Escape starts the login again
             Assert.IsType<StateLoginIn>(Game.Instance.FSM.CurrState);
             Assert.NotNull(Play.Shown(Play.SignIn + "/email"));
         }

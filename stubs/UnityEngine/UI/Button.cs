@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI.Button (Unity cannot run here): a click invokes onClick when the button
-// is active and interactable.
+// is active and interactable. onClick keeps the listeners set as the editor sets them, which
+// Instantiate copies onto the copies, as Unity does.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -11,7 +12,9 @@ namespace UnityEngine.UI
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
-        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+        ButtonClickedEvent m_onClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get { return m_onClick; } set { m_onClick = value; } }
 
         public void OnPointerClick(PointerEventData eventData)
         {

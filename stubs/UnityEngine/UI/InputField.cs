@@ -57,8 +57,8 @@ namespace UnityEngine.UI
             InputField field = go == null ? null : go.GetComponent<InputField>();
             if (field == null || !field.isActiveAndEnabled || !field.IsInteractable()) { return false; }
             field.ActivateInputField();
-            if (typed.Length == 0) { field.text = ""; }
-            for (int i = 1; i <= typed.Length; i++) { field.text = typed.Substring(0, i); }
+            if (typed.Length == 0) { EventSystem.Execute(() => field.text = ""); }
+            for (int i = 1; i <= typed.Length; i++) { string shown = typed.Substring(0, i); EventSystem.Execute(() => field.text = shown); }
             field.m_editing = false;
             return true;
         }
