@@ -1,4 +1,4 @@
-// The Unity project's content for the rank in the race's HUD (the fleet refresh, a record race's start/stop buttons and end-of-attempt popup)
+// The Unity project's content for the rank in the race's HUD (the fleet refresh, the race's messages, a record race's start/stop buttons and end-of-attempt popup)
 // and for a player card's buttons (links, viewer, invitation), as the host registers it.
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,7 +8,7 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>
-        /// The rank's fleet refresh button; a record race's buttons (start an attempt, stop it or go back to port, each in its
+        /// The rank's fleet refresh button, the race's messages; a record race's buttons (start an attempt, stop it or go back to port, each in its
         /// container, hidden until the race shows them) and the end-of-attempt popup (time, personal best, rank; back to port or close).
         /// </summary>
         static void RankInRace(GameObject ui, MapDisplayGrid grid)
@@ -18,6 +18,10 @@ namespace Host
             ButtonScaleOnMouse refresh = Child(ranking.gameObject, "m_refreshButton", null, typeof(ButtonScaleOnMouse)).GetComponent<ButtonScaleOnMouse>();
             Set(ranking, "m_refreshButton", refresh);
             refresh.AddClickListener(ranking.OnClickOnRefreshButton);
+            // the race's messages (the rank's progress among them): each a copy of the hidden message, in the list's container
+            ActionMessages messages = Singleton<ActionMessages>(Child(ui, "ActionMessages", null));
+            Field<ActionMessage>(messages, "m_messagePrefab").gameObject.name = "Message";
+            Field<ActionMessage>(messages, "m_messagePrefab").gameObject.SetActive(false);
 
             GameObject go = Child(ui, "RecordButtons", null);
             go.SetActive(false);

@@ -120,6 +120,12 @@ namespace Host
             Asset(ranking, "playerInfosPopupPrefab", PlayerCardPrefab());
             Child(Field<Transform>(ranking, "topRoot").gameObject, "Row", null, typeof(RankingRow));
             Child(Field<Transform>(ranking, "aroundMeRoot").gameObject, "Row", null, typeof(RankingRow));
+            // leg / whole race (a race of several legs): the slider in its container, a button per choice, or a tap on the slider
+            ToggleSlider legRace = Field<ToggleSlider>(ranking, "legRaceSlider");
+            Under(Field<GameObject>(ranking, "racelegGameObject"), legRace);
+            Persistent(Field<ButtonScaleOnMouse>(legRace, "m_buttonFirstChoice"), legRace, "ForceFirstdChoice", null);
+            Persistent(Field<ButtonScaleOnMouse>(legRace, "m_buttonSecondChoice"), legRace, "ForceSecondChoice", null);
+            legRace.gameObject.AddComponent<ButtonScaleOnMouse>();
             var partitions = new[] { LeaderboardPartition.world, LeaderboardPartition.country, LeaderboardPartition.region, LeaderboardPartition.town, LeaderboardPartition.club, LeaderboardPartition.friends, LeaderboardPartition.team, LeaderboardPartition.branding_id };
             ToggleScaleWithIcon[] toggles = Toggles(Child(Field<GameObject>(ranking, "m_container"), "Partitions", null), System.Array.ConvertAll(partitions, p => p.ToString()));
             Set(ranking, "partitionSelectors", System.Array.ConvertAll(partitions, p => new PartitionSelector { selectorButton = toggles[System.Array.IndexOf(partitions, p)], selectorPartition = p }));

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace GameTests
 {
-    /// <summary>RANK: the record race's attempts (the end-of-attempt popup, back to port, start, stop), the in-race fleet refresh; SOCIAL: a player's card's buttons.</summary>
+    /// <summary>RANK: the record race's attempts (the end-of-attempt popup, back to port, start, stop), the in-race rank's progress and fleet refresh; SOCIAL: a player's card's buttons.</summary>
     public class RecordTests
     {
         const string Buttons = "HUD/RecordButtons", Confirm = "click Popups/PopupInfoGeneric/m_container/m_buttonOk";
@@ -59,6 +59,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheRankProgressSinceMyLastVisitShowsWhenItPassesTheThreshold()
+        {
+            // last seen 240th two days ago, 212th now
+            RaceTests.EnterRace();
+            const string Message = "HUD/ActionMessages/m_container/Message(Clone)/m_label";
+            Assert.Equal("Well done Skipper! You gained 28 places since your last visit", Play.Shown(Message));
+
+            // 8 places gained: under the server's threshold (10)
+            using (new ServerWorld("Game_GetBoatState.json", "\"rank\": 240", "\"rank\": 220"))
+            {
+                RaceTests.EnterRace();
+                Assert.Null(Play.Shown(Message));
+            }
+        }
+
+        [Fact]
         public void TheFleetRefreshIsKeptForTheFullpackAndBringsTheFleetsNewPositions()
         {
             // without the fullpack (the store answers unpaid): no refresh button
@@ -83,6 +99,7 @@ namespace GameTests
             const string Ranking = "Popups/PopupRanking", Card = Ranking + "/PlayerInfosPopup(Clone)";
             // a certified skipper: his website and facebook page, no twitter, no follow
             play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click " + Ranking + "/topRoot/Row/seeUserButton", "wait 3");
+            Assert.Equal("Certified skipper", Play.Shown(Card + "/specialLabel"));
             Assert.NotNull(Play.Shown(Card + "/facebookBtn"));
             Assert.Null(Play.Shown(Card + "/twitterBtn"));
             Assert.Null(Play.Shown(Card + "/friendBtn"));

@@ -387,15 +387,43 @@ namespace GameTests
             Assert.Equal("2.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
             Assert.Equal("Skipper", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
 
+            // the players found by the text searched
+            play.Do("type " + Ranking + "/searchInput/input Maud", "click " + Ranking + "/searchInput/send", "wait 2");
+            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Ranking + "/searchButton/Player/ModelNameLabel"));
+            Assert.Null(Play.Shown(Ranking + "/searchButton/Player#2"));
             play.Do("type " + Ranking + "/searchInput/input Riv", "click " + Ranking + "/searchInput/send", "wait 2");
             Assert.Equal("Rivi\u00E8re\u00A0Noire", Play.Shown(Ranking + "/searchButton/Player#2/ModelNameLabel"));
 
-            play.Do("click " + Ranking + "/m_container/Partitions/world", "wait 3", "click " + Ranking + "/topRoot/Row(Clone)#2/seeUserButton", "wait 3");
-            // the card of the row's player: his rank in this leg, his boat's figures
+            play.Do("click " + Ranking + "/m_container/Partitions/world", "wait 3", "click " + Ranking + "/topRoot/Row(Clone)/seeUserButton", "wait 3");
+            // the card of the row's player: his rank in this leg, his VSR rank, his boat's figures
             const string Card = Ranking + "/PlayerInfosPopup(Clone)";
-            Assert.Equal("Rival", Play.Shown(Card + "/normalBoatName"));
-            Assert.Equal("3", Play.Shown(Card + "/legRanking"));
-            Assert.Equal("14.2 ", Play.Shown(Card + "/sliderManager/slider/speedSlide/speedLabel"));
+            Assert.Equal("Noah Gale", Play.Shown(Card + "/normalBoatName"));
+            Assert.Equal("2", Play.Shown(Card + "/legRanking"));
+            Assert.Equal("8th", Play.Shown(Card + "/VSRSlider/currentRank"));
+            Assert.Equal("13.9 ", Play.Shown(Card + "/sliderManager/slider/speedSlide/speedLabel"));
+            play.Do("click " + Ranking + "/aroundMeRoot/Row/seeUserButton", "wait 3");
+            Assert.Equal("Skipper", Play.Shown(Card + "/normalBoatName"));
+        }
+
+        [Fact]
+        public void APastLegsRankingShowsItsSkippersTimesAndSwitchesToTheWholeRace()
+        {
+            var play = new Play();
+            play.Login();
+            const string Ranking = "Popups/PopupRanking", Slider = Ranking + "/racelegGameObject/legRaceSlider";
+            // the first leg of a race of two legs, from the history
+            play.Do("click Lobby/BtnLegHistory", "wait 2", "click Popups/PopupLegHistory/listRoot/RaceHistory(Clone)/BtnFullRanking", "wait 4");
+            Assert.Equal("Noah Gale", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
+            Assert.Equal("01d 02h 00m 00s", Play.Shown(Ranking + "/topRoot/Row/time"));
+            Assert.Equal("15m 00s", Play.Shown(Ranking + "/topRoot/Row(Clone)/time"));
+
+            play.Do("click " + Slider + "/m_buttonSecondChoice", "wait 3");
+            Assert.Equal("Noah Gale", Play.Shown(Ranking + "/topRoot/Row/userName"));
+            Assert.Equal("03d 03h 15m 00s", Play.Shown(Ranking + "/topRoot/Row/time"));
+            Assert.Equal("01h 15m 00s", Play.Shown(Ranking + "/topRoot/Row(Clone)#2/time"));
+
+            play.Do("click " + Slider + "/m_buttonFirstChoice", "wait 3");
+            Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/topRoot/Row/userName"));
         }
     
         /// <summary>Race 1 sailed as a record: its final ranking gives each skipper's best attempt (its duration, in ms).</summary>

@@ -141,7 +141,7 @@ namespace GameSparks.StandIn
                     }
                     break;
             }
-            return ReadData(type) as Dictionary<string, object> ?? Error("error", "unknown request " + type);
+            return (Kept(type, request, true) ?? ReadData(type)) as Dictionary<string, object> ?? Error("error", "unknown request " + type);
         }
 
         /// <summary>An event: an account event is run on the accounts; any other answers its file's scriptData.</summary>
@@ -159,6 +159,8 @@ namespace GameSparks.StandIn
             // and before it the one kept for after another event of the session: <EventKey>.<attribute>=<value>.after.<OtherEventKey>.json
             // (<EventKey>.after.<OtherEventKey>.json whatever the values)
             s_eventsReceived.Remove(eventKey);
+            object kept = Kept(eventKey, attributes, false);
+            if (kept != null) { s_eventsReceived.Insert(0, eventKey); return Script(kept); }
             foreach (KeyValuePair<string, object> attribute in attributes)
             {
                 if (attribute.Key == "eventKey" || attribute.Key.StartsWith("@") || attribute.Value == null) { continue; }
@@ -179,6 +181,33 @@ namespace GameSparks.StandIn
             s_eventsReceived.Insert(0, eventKey);
             object scriptData = ReadData(eventKey);
             return scriptData != null ? Script(scriptData) : Error("error", "unknown event " + eventKey);
+        }
+
+        /// <summary>
+        /// The answer kept for two of the request's values, <Key>.<attribute>=<value>.<attribute>=<value>.json (e.g. a player's card
+        /// in a race), else (orOne) for one of them, <Key>.<attribute>=<value>.json; null when there is none.
+        /// </summary>
+        static object Kept(string key, Dictionary<string, object> attributes, bool orOne)
+        {
+            var values = new List<string>();
+            foreach (KeyValuePair<string, object> attribute in attributes)
+            {
+                if (attribute.Key != "eventKey" && !attribute.Key.StartsWith("@") && attribute.Value != null) { values.Add("." + attribute.Key + "=" + attribute.Value); }
+            }
+            for (int i = 0; i < values.Count; i++)
+            {
+                for (int j = i + 1; j < values.Count; j++)
+                {
+                    object both = ReadData(key + values[i] + values[j]);
+                    if (both != null) { return both; }
+                }
+            }
+            foreach (string value in orOne ? values : new List<string>())
+            {
+                object one = ReadData(key + value);
+                if (one != null) { return one; }
+            }
+            return null;
         }
 
         /// <summary>The JSON kept in the data folder under that name; null when there is none.</summary>
