@@ -58,11 +58,11 @@ namespace Host
 
         static void PopupsLobby(GameObject popups)
         {
-            // the events of the in-game settings: a page opened by its button, its first event the one its list copies
+            // the events of the in-game settings: a page opened by its button, its first event the one its list copies (with its access button's listener)
             GameObject events = Child(popups, "IngameSettingsEvents", null, typeof(IngameSettingsEventsManager));
             GameObject eventList = Field<Transform>(events.GetComponent<IngameSettingsEventsManager>(), "m_eventsContentContainer").gameObject;
             IngameSettingsEventDisplayer firstEvent = Child(eventList, "Event", null, typeof(IngameSettingsEventDisplayer)).GetComponent<IngameSettingsEventDisplayer>();
-            OnClick(Child(firstEvent.gameObject, "BtnAccess", null, typeof(Button)), firstEvent.Access);
+            Child(firstEvent.gameObject, "BtnAccess", null, typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(firstEvent, "Access");
             OnClick(Child(events, "BtnClose", null, typeof(Button)), () => events.SetActive(false));
             events.SetActive(false);
             OnClick(Child(popups, "BtnIngameSettingsEvents", null, typeof(Button)), () => events.SetActive(true));

@@ -111,6 +111,22 @@ namespace Host
             Field<UnityEngine.UI.Text>(confirm, "m_bubbleText").transform.SetParent(Field<RectTransform>(confirm, "m_bubbleTransform"), false);
         }
 
+        /// <summary>
+        /// The rating popup, on its own canvas: rate (the store's page), later (the remind-me-later button, hidden when the player asked for
+        /// the popup) and never, over its background; the update popup beside it. Their listeners as the prefab holds them.
+        /// </summary>
+        static GameObject RatingCanvas()
+        {
+            GameObject canvas = Obj("RatingCanvas", null, typeof(Canvas), typeof(RatingPopup));
+            RatingPopup popup = canvas.GetComponent<RatingPopup>();
+            GameObject rating = Field<GameObject>(popup, "ratingPopup");
+            rating.transform.SetAsLastSibling();
+            Child(rating, "BtnRate", null, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(popup, "OnRateButtonClicked");
+            Field<GameObject>(popup, "remindMeLaterButton").AddComponent<UnityEngine.UI.Button>().transform.SetParent(rating.transform, false);
+            Child(rating, "BtnNever", null, typeof(UnityEngine.UI.Button));
+            return canvas;
+        }
+
         /// <summary>A confirmation popup that a shop part holds, placed with the other popups.</summary>
         static T Confirmation<T>(Component holder, string field, GameObject popups) where T : OverlayPopupBase
         {

@@ -150,18 +150,21 @@ namespace GameTests
         }
 
         [Fact]
-        public void AnEventOfTheInGameSettingsLeadsToItsRace()
+        public void EachEventOfTheInGameSettingsLeadsToItsRace()
         {
             var play = InLobby();
             play.Do("click Popups/BtnIngameSettingsEvents", "wait 2");
-            const string firstEvent = "Popups/IngameSettingsEvents/m_eventsContentContainer/Event";
-            Assert.Equal("Channel Sprint", Play.Shown(firstEvent + "/m_labelTitle"));
+            const string Events = "Popups/IngameSettingsEvents/m_eventsContentContainer/";
+            Assert.Equal("Channel Sprint", Play.Shown(Events + "Event/m_labelTitle"));
             Assert.Equal(6, Object.FindObjectsOfType<IngameSettingsEventDisplayer>().Length);
 
-            play.Do("click " + firstEvent + "/BtnAccess", "wait 10");
-            Assert.IsType<StateEnterRace>(Game.Instance.FSM.CurrState);
-            Assert.Equal(2, Game.Instance.FSM.CurrState.RaceInfos.raceId);
-            Assert.Equal("Channel Sprint", Play.Shown(Enter + "/m_labelRaceNameBox/m_labelRaceName"));
+            // the list's copies of the first event: the third, a challenge, opens the challenge's page; the second, a race the skipper is in, the race
+            play.Do("click " + Events + "Event(Clone)#2/BtnAccess", "wait 10");
+            Assert.Equal(10, Game.Instance.FSM.CurrState.RaceInfos.raceId);
+            Assert.Equal("Round the Solent", Play.Shown("Popups/PopupEnterChallenge/m_labelRaceTitleBox/m_labelRaceTitle"));
+            play.Do("click Popups/PopupEnterChallenge/BtnClose", "wait 3", "click " + Events + "Event(Clone)/BtnAccess", "wait 20");
+            Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
+            Assert.Equal(1, Game.Instance.FSM.CurrState.RaceInfos.raceId);
         }
 
         [Fact]

@@ -284,20 +284,27 @@ namespace GameTests
         }
 
         [Fact]
-        public void RatingAsksOnlyFromTheFifthLoginThenRateOpensTheStoreAndIsNotAskedAgainForAYear()
+        public void RatingAskedOnLeavingARaceFromTheFifthLoginThenRateOpensTheStoreAndIsNotAskedAgainForAYear()
+        {
+            const string Rating = "RatingCanvas(Clone)/ratingPopup/";
+            var play = new Play();
+            UnityEngine.PlayerPrefs.SetInt("deviceLogin", 4); // the device's fifth login
+            play.Login();
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 20", "key Escape", "wait 5");
+            Assert.NotNull(Play.Shown(Rating + "remindMeLaterButton"));
+
+            play.Do("click " + Rating + "BtnRate");
+            Assert.Contains("play.google.com", UnityEngine.Application.LastOpenedURL);
+            Assert.True(ZPlayerPrefs.GetInt("remindLaterRatingTime") > TimeUtils.UnixTimeStampNowServer + 300 * 24 * 3600);
+        }
+
+        [Fact]
+        public void RatingIsNotAskedBeforeTheFifthLogin()
         {
             var play = new Play();
             play.Login();
-            RatingPopup rating = UnityEngine.Resources.FindObjectsOfTypeAll<RatingPopup>()[0];
-            RatingManager.OnShowRatingPopup(false); // back from a race, at the first login
-            Assert.False(rating.gameObject.activeSelf);
-
-            UnityEngine.PlayerPrefs.SetInt("deviceLogin", 5);
-            RatingManager.OnShowRatingPopup(false);
-            Assert.True(rating.gameObject.activeSelf);
-            rating.OnRateButtonClicked();
-            Assert.Contains("play.google.com", UnityEngine.Application.LastOpenedURL);
-            Assert.True(ZPlayerPrefs.GetInt("remindLaterRatingTime") > TimeUtils.UnixTimeStampNowServer + 300 * 24 * 3600);
+            RatingManager.OnShowRatingPopup(false); // as the lobby does back from a race
+            Assert.False(UnityEngine.Resources.FindObjectsOfTypeAll<RatingPopup>()[0].gameObject.activeSelf);
         }
     }
 }
