@@ -12,7 +12,7 @@ namespace GameTests
             var play = new Play();
             play.Login();
             play.Do("click Lobby/BtnLegHistory", "wait 2", "click " + Rows + "RaceHistory/BtnFullRanking", "wait 4");
-            Assert.Equal(2, Host.Scenes.Field<RaceLegInfos>(UnityEngine.Object.FindObjectOfType<OverlayPopupRanking>(), "currentRaceInfos").legNum);
+            Assert.Equal("Noah Gale", Play.Shown("Popups/PopupRanking/topRoot/Row/userName")); // the second leg's winner
 
             // the second row is a copy of the first: its tap calls the popup with the copied row
             System.Threading.Thread.Sleep(1100); // popups stack by the wall clock's second

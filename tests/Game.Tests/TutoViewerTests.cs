@@ -25,7 +25,7 @@ namespace GameTests
             play.Do("click Tutorial/Slides/Wind/Navigation/m_btnNext", "wait 2");
             Assert.Equal("Heading and sails", Play.Shown(Sails + "Title"));
             Assert.NotNull(Play.Shown(Sails + "Course/Dots/Dot(Clone)"));
-            Assert.NotEqual(Vector3.zero, Host.Commands.Resolve(Sails + "Clock/Minutes").transform.localEulerAngles);
+            Assert.NotEqual(Vector3.zero, Host.Commands.Resolve(Sails + "Clock/Hours").transform.localEulerAngles);
             Assert.Null(Play.Shown(Sails + "Cursor/Heading"));
             play.Do("wait 3.5");
             Assert.Equal("Heading", Play.Shown(Sails + "Cursor/Heading"));
