@@ -1,5 +1,5 @@
 // The Unity project's content for the rank in the race's HUD (the fleet refresh, the race's messages, a record race's start/stop buttons and end-of-attempt popup)
-// and for a player card's buttons (links, viewer, invitation), as the host registers it.
+// for a player card's buttons (links, viewer, invitation) and my boat's options on my card, and for the popup buying an option, as the host registers it.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -68,6 +68,34 @@ namespace Host
             // the pilot boat's panel: its price and the join button (its listener set in the editor)
             Under(Field<GameObject>(card, "pilotBoatPanel"), Field<Text>(card, "pilotBoatPrice"));
             Persistent(Child(Field<GameObject>(card, "pilotBoatPanel"), "BtnJoin", null, typeof(ButtonScaleOnMouse)).GetComponent<ButtonScaleOnMouse>(), card, "OnPilotBoatPurchase", null);
+        }
+
+        /// <summary>
+        /// My boat's options on my card, in the container that the card shows with them: a button each, a missing one tapped too (to buy it);
+        /// the bubble explaining an option knows each one. The buying popup is the popup manager's, opened by its tag.
+        /// </summary>
+        static void PlayerCardOptions(PlayerInfosPopupManager card)
+        {
+            ProfileBoatOptionsDisplayer options = Field<ProfileBoatOptionsDisplayer>(card, "m_profileOptionsDisplayer");
+            Under(Field<GameObject>(card, "m_optionsDisplayContainer"), options);
+            foreach (string option in new[] { "LightWeatherSails", "HeavyWeatherSails", "ReachingSails", "Hull", "Radio", "Winch", "Foils", "Skins" })
+            {
+                Set(Field<ToggleScaleWithIcon>(options, "m_btnOption" + option), "m_isClickableIfDisable", true);
+            }
+            Own(options, "m_optionBuyerPopup", null);
+            var data = new System.Collections.Generic.List<ProfileOptionBubble.OptionData>();
+            foreach (BoatOptionType option in new[] { BoatOptionType.light, BoatOptionType.heavy, BoatOptionType.reach, BoatOptionType.hull, BoatOptionType.radio, BoatOptionType.winch, BoatOptionType.foil, BoatOptionType.skin })
+            {
+                data.Add(new ProfileOptionBubble.OptionData { BoatOptionType = option });
+            }
+            Set(Field<ProfileOptionBubble>(options, "m_profilOptionBubble"), "m_optionsData", data);
+        }
+
+        /// <summary>The popup buying a boat option (from my card's options, the race's sails): its texts, image, price and buy button in its container, a close button.</summary>
+        static void PopupBuyOption(GameObject popups)
+        {
+            OptionBuyer popup = Popup<OptionBuyer>(popups, "PopupBuyOption");
+            OnClick(Child(Inside(popup, "optionTitle", "optionDesc", "optionImage", "optionSubDesc", "optionPrice", "confirmButton"), "BtnClose", null, typeof(Button)), popup.Close);
         }
     }
 }

@@ -21,6 +21,10 @@ namespace Host
             SearchField(Field<SocialButtonSearchField>(social, "m_searchField"));
             PlayerRow(Field<ChatButtonSelectUser>(social, "m_rowTemplate"));
             Asset(social, "m_playerInfosPopupPrefab", PlayerCardPrefab());
+            // the bar's player search: the social popup opens on the players found
+            SearchUserView searchUser = Child(bar, "SearchUser", null, typeof(SearchUserView)).GetComponent<SearchUserView>();
+            Field<InputField>(searchUser, "searchInput").gameObject.name = "input";
+            Field<ButtonScaleOnMouse>(searchUser, "searchValidationButton").gameObject.name = "search";
 
             // the chat popup: conversations (sorted, paged), a private conversation, the team chat
             Set(Child(bar, "BtnChat", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupChat");
@@ -308,6 +312,7 @@ namespace Host
                 chat.AddComponent<CanvasGroup>();
                 Set(chat.AddComponent<BtnSocial>(), "popupTag", "PopupSocial");
                 PlayerCardButtons(card);
+                PlayerCardOptions(card);
                 return card.gameObject;
             });
             return Resources.Load<PlayerInfosPopupManager>("Prefabs/Social/PlayerInfosPopup");

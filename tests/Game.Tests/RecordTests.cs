@@ -115,6 +115,23 @@ namespace GameTests
         }
 
         [Fact]
+        public void MyCardBuysAMissingOptionThenExplainsItAndSendsMeToTheCreditsShopForOneBeyondMyCredits()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Options = "Popups/PopupRanking/PlayerInfosPopup(Clone)/m_optionsDisplayContainer/m_profileOptionsDisplayer", Buy = "Popups/PopupBuyOption/m_container";
+            play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click Popups/PopupRanking/aroundMeRoot/Row/seeUserButton", "wait 3");
+            play.Do("click " + Options + "/m_btnOptionRadio", "wait 1");
+            Assert.Equal("Radio", Play.Shown(Buy + "/optionTitle"));
+            Assert.Equal("50", Play.Shown(Buy + "/optionPrice"));
+            Assert.Equal("Buy", Play.Shown(Buy + "/confirmButton/m_label"));
+            play.Do("click " + Buy + "/confirmButton", "wait 3", "click " + Options + "/m_btnOptionRadio", "wait 1");
+            Assert.Equal("Your radio receives every forecast", Play.Shown(Options + "/m_profilOptionBubble/m_descLabel"));
+            // the foils cost 300 credits, 200 are left
+            play.Do("click " + Options + "/m_btnOptionFoils", "wait 1", "click " + Buy + "/confirmButton", "wait 3");
+            Assert.NotNull(Play.Shown("Popups/CreditsShop/m_container"));
+        }
+
+        [Fact]
         public void APlayerOutOfMyLegIsInvitedToIt()
         {
             Play play = EnterRecordRace();

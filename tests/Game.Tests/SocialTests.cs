@@ -28,6 +28,20 @@ namespace GameTests
         }
     
         [Fact]
+        public void TheBarsSearchOpensTheSocialPopupOnThePlayersFound()
+        {
+            var play = new Play();
+            play.Login();
+            const string Search = "Popups/SocialBar/SearchUser";
+            // Enter searches only just after typing
+            play.Do("type " + Search + "/input Riv", "wait 6", "key Return", "wait 2");
+            Assert.Equal("Riv", Play.Shown(Search + "/input"));
+            play.Do("click " + Search + "/search", "wait 2");
+            Assert.Equal("Rivi\u00E8re\u00A0Noire", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
+            Assert.Equal("", Play.Shown(Search + "/input"));
+        }
+
+        [Fact]
         public void VsrRankingShowsMyLevelPointsRankAndTheTopList()
         {
             var play = new Play();
