@@ -16,11 +16,10 @@ namespace GameTests
         static string SignUp(Play play, string email)
         {
             play.Do("click " + Welcome + "/BtnSignUp", "wait 1", "type " + Welcome + "/SignUp/email " + email,
-                "click " + Welcome + "/SignUp/toggleVirtual/m_toggleOn", "click " + Welcome + "/SignUp/togglePartner/m_toggleOff",
-                "click " + Welcome + "/SignUp/toggleCGU", "click " + Welcome + "/SignUp/confirmButton", "wait 1");
-            // the partners' choice is a yes/no question: "no" is an answer, not a choice left open
+                "click " + Welcome + "/SignUp/toggleVirtual/m_toggleOn", "click " + Welcome + "/SignUp/toggleCGU", "click " + Welcome + "/SignUp/confirmButton", "wait 1");
+            // the partners' question left unanswered is refused; "no" is an answer
             Assert.Equal("Please choose whether to receive the partners' news", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
-            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "click " + Welcome + "/SignUp/togglePartner/m_toggleOn",
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "click " + Welcome + "/SignUp/togglePartner/m_toggleOff",
                 "click " + Welcome + "/SignUp/confirmButton", "wait 6");
             string mail = Server.Mails.Last(m => m.Key == email).Value;
             return mail.Substring(mail.LastIndexOf(' ') + 1);
@@ -57,6 +56,8 @@ namespace GameTests
                 "click " + Play.SignIn + "/confirmButton", "wait 6", "type " + Welcome + "/SetUserDetails/nameInputField Newbie",
                 "click " + Welcome + "/SetUserDetails/confirmButton", "wait 8");
             Assert.Equal("Newbie", Game.Instance.PlayerDetails.DisplayName);
+            Assert.True(Game.Instance.PlayerManager.UserInfos.personal.raceInfos);
+            Assert.False(Game.Instance.PlayerManager.UserInfos.personal.partners);
             Assert.Null(Play.Shown(Welcome));
             Assert.True(Game.Instance.PlayerDetails.IsRegistered);
             Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);

@@ -5,14 +5,15 @@ using UnityEngine;
 /// </summary>
 public class TwoButtonsToggleAndUnselected : MonoBehaviour
 {
+  /// <summary>As the callers read it: Off while neither button is chosen, On for yes, No for no</summary>
   public enum ToggleValue
   {
-    Unselected,
+    Off,
     On,
-    Off
+    No
   }
 
-  [SerializeField] ToggleValue m_value = ToggleValue.Unselected;
+  [SerializeField] ToggleValue m_value = ToggleValue.Off;
   [SerializeField] ToggleScaleWithLabel m_toggleOn;
   [SerializeField] ToggleScaleWithLabel m_toggleOff;
 
@@ -41,18 +42,18 @@ public class TwoButtonsToggleAndUnselected : MonoBehaviour
 
   void _OnToggleOnChange(TogglePhase phase)
   {
-    Value = phase > TogglePhase.Idle ? ToggleValue.On : ToggleValue.Unselected;
+    Value = phase > TogglePhase.Idle ? ToggleValue.On : ToggleValue.Off;
   }
 
   void _OnToggleOffChange(TogglePhase phase)
   {
-    Value = phase > TogglePhase.Idle ? ToggleValue.Off : ToggleValue.Unselected;
+    Value = phase > TogglePhase.Idle ? ToggleValue.No : ToggleValue.Off;
   }
 
   void _UpdatePhases()
   {
     _SetPhase(m_toggleOn, m_value == ToggleValue.On);
-    _SetPhase(m_toggleOff, m_value == ToggleValue.Off);
+    _SetPhase(m_toggleOff, m_value == ToggleValue.No);
   }
 
   static void _SetPhase(ToggleScaleWithLabel toggle, bool isSelected)
