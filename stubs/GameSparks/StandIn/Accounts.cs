@@ -26,6 +26,7 @@ namespace GameSparks.StandIn
 
         static readonly List<Account> s_accounts = new List<Account>();
         static Account s_session;
+        static readonly List<string> s_deletedEmails = new List<string>();   // the addresses of removed accounts, which stay refused
         static int s_nextId;
         static System.Random s_random = new System.Random(1);
 
@@ -76,6 +77,7 @@ namespace GameSparks.StandIn
         static void ResetAccounts()
         {
             s_accounts.Clear();
+            s_deletedEmails.Clear();
             s_session = null;
             s_nextId = 0;
             s_random = new System.Random(1);
@@ -243,6 +245,10 @@ namespace GameSparks.StandIn
                 return Rc("KO", "E-mail and password required");
             }
             Account account = ByEmail(email);
+            if (account == null && s_deletedEmails.Any(e => Same(e, email)))
+            {
+                return Rc("ERR106", "Wrong password");
+            }
             if (account == null)
             {
                 Register(email, password);
@@ -317,7 +323,10 @@ namespace GameSparks.StandIn
                 return Rc("ERR111", "Wrong password");
             }
             s_accounts.Remove(s_session);
+            s_deletedEmails.Add(s_session.UserName);
             s_session = null;
+            // the service ends the removed player's session: the game is told so once it has the answer
+            Engine.RunLater(PushSessionTerminated, NetworkFrames);
             return Ok();
         }
 
