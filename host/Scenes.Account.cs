@@ -17,13 +17,18 @@ namespace Host
             Inside(branding, "m_btnCheckCodePartner", "m_inputfieldPartner");
             Singleton<SoundsManager>(Child(popups, "SoundsManager", null));
 
-            // the menu's account buttons (the lobby's top bar holds them; they live with the popups until it does)
+            // the menu's other account buttons (the profile's is on the lobby's top bar)
             GameObject menu = Child(popups, "AccountMenu", null);
-            GameObject profile = Child(menu, "BtnProfile", null, typeof(UnityEngine.UI.Button), typeof(BtnProfile));
-            Set(profile.GetComponent<BtnProfile>(), "popupTag", "PopupAccount");
-            Child(profile, "ProfileView", null, typeof(ProfileView)); // the player's name, flag and avatar on the button
             Set(Child(menu, "BtnSettings", null, typeof(UnityEngine.UI.Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupSettings");
             Set(Child(menu, "BtnBrandingCode", null, typeof(UnityEngine.UI.Button), typeof(BtnBrandingCode)).GetComponent<BtnBrandingCode>(), "popupTag", "PopupBrandingCode");
+        }
+
+        /// <summary>The lobby's top bar: the profile button, showing the player's name, flag and avatar, which the lobby's (re)load refreshes.</summary>
+        static void LobbyTopBar(GameObject lobby)
+        {
+            GameObject profile = Child(Child(lobby, "TopBar", null), "BtnProfile", null, typeof(UnityEngine.UI.Button), typeof(BtnProfile));
+            Set(profile.GetComponent<BtnProfile>(), "popupTag", "PopupAccount");
+            Child(profile, "ProfileView", null, typeof(ProfileView));
         }
 
         /// <summary>The account popup: the locality dropdowns and the yacht club's dropdown know each other.</summary>

@@ -14,6 +14,7 @@ namespace Host
             {
                 GameObject lobby = Obj("Lobby", null);
                 LobbyBranding(lobby);
+                LobbyTopBar(lobby);
                 GameObject list = Child(lobby, "RaceList", null, typeof(RaceListView));
                 LobbyField(list.GetComponent<RaceListView>(), "raceLauncherPrefab", Resources.Load<GameObject>("Prefabs/Lobby/RaceLauncherButton"));
                 Child(lobby, "RaceGlobalCounter", null, typeof(RaceGlobalCounter));

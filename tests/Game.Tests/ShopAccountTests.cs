@@ -72,7 +72,7 @@ namespace GameTests
         {
             var play = new Play();
             play.Login();
-            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            play.Do("click Lobby/TopBar/BtnProfile", "wait 5");
             return play;
         }
 
@@ -95,7 +95,7 @@ namespace GameTests
         public void AccountPopupShowsTheProfileAndSavesItsChangesOnClose()
         {
             var play = InTheAccount();
-            Assert.Equal("Skipper", Play.Shown("Popups/AccountMenu/BtnProfile/ProfileView/nameText"));
+            Assert.Equal("Skipper", Play.Shown("Lobby/TopBar/BtnProfile/ProfileView/nameText"));
             Assert.Equal("Anne", Play.Shown(Account + "/m_labelFirstName"));
             Assert.Equal("skipper@example.com", Play.Shown(Account + "/m_labelEmail"));
             Assert.Equal("France", Chosen(Account + "/m_dropdownsLocal/m_dropdownCountries"));
@@ -104,7 +104,7 @@ namespace GameTests
 
             play.Do("type " + Account + "/m_labelFirstName Annie", "click " + Account + "/BtnClose", "wait 3");
             Later();
-            play.Do("click Popups/AccountMenu/BtnProfile", "wait 5");
+            play.Do("click Lobby/TopBar/BtnProfile", "wait 5");
             Assert.Equal("Annie", Play.Shown(Account + "/m_labelFirstName"));
             Assert.Equal("Marin", Play.Shown(Account + "/m_labelLastName"));
         }
@@ -113,7 +113,7 @@ namespace GameTests
         public void AGuestTappingTheProfileIsAskedToRegister()
         {
             var play = new Play();
-            play.Do("click Popups/PopupWelcome/m_container/BtnGuest", "wait 10", "click Popups/AccountMenu/BtnProfile", "wait 3");
+            play.Do("click Popups/PopupWelcome/m_container/BtnGuest", "wait 10", "click Lobby/TopBar/BtnProfile", "wait 3");
             Assert.NotNull(Play.Shown("Popups/PopupInfoGuest/m_container/BtnSignIn"));
             Assert.Null(Play.Shown(Account));
         }
@@ -202,6 +202,24 @@ namespace GameTests
                 "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 2");
             Assert.Equal("SeaSkipper", Game.Instance.PlayerDetails.Name);
             Assert.Contains("changed successfully", Play.Shown(Form + "/m_log"));
+            play.Do("wait 10"); // the game signs in again and reloads the lobby, whose profile button shows the new name
+            Assert.Equal("SeaSkipper", Play.Shown("Lobby/TopBar/BtnProfile/ProfileView/nameText"));
+        }
+
+        [Fact]
+        public void DeleteTheAccountEndsAtTheSignInWhichRefusesTheAddress()
+        {
+            const string Form = "Popups/PopupDeleteAccount/m_container";
+            var play = InTheForm("BtnDeleteAccount");
+            play.Do("type " + Form + "/m_inputPassword sailfast", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1",
+                "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 10", "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
+            Assert.IsType<StateLoginIn>(Game.Instance.FSM.CurrState);
+            Assert.Null(Game.Instance.PlayerDetails);
+            Assert.Equal("skipper@example.com", Play.Shown(Play.SignIn + "/email"));
+
+            play.Login();
+            Assert.Equal("Wrong e-mail or password", Play.Shown(Play.SignIn + "/errorText"));
+            Assert.IsType<StateLoginIn>(Game.Instance.FSM.CurrState);
         }
 
         [Fact]
@@ -274,8 +292,23 @@ namespace GameTests
 
             play.Do("type " + Form + "/m_inputfieldPartner Channel27", "click " + Form + "/m_btnCheckCodePartner", "wait 3");
             Assert.Equal("Offshore Racing Club", Play.Shown("Popups/PopupPartnerCode/brandingNameLabel"));
+            Assert.StartsWith("Entry to the special rankings", Play.Shown("Popups/PopupPartnerCode/rankingLabel"));
             Assert.Equal("orc", ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.RaceInfos.branding.id);
             Assert.Null(Play.Shown(Form));
+        }
+
+        [Fact]
+        public void EnteringARaceWithAPartnerCodeChangesOneStateAtATime()
+        {
+            const string Enter = "Lobby/EnterRaceScreen";
+            var play = new Play();
+            play.Login();
+            var changes = new System.Collections.Generic.List<string>();
+            Game.Instance.FSM.SignalOnStateChanged += (from, to) => changes.Add(from.Name + " -> " + to.Name);
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)/m_button", "wait 3", "type " + Enter + "/m_inputfieldPartnerCode Channel27",
+                "click " + Enter + "/m_playButton", "wait 2", "click Popups/PopupPartnerCode/BtnClose", "wait 2", "click " + Enter + "/m_prepareBoatButton", "wait 10");
+            // the race entry's screen, hidden as its state ends, asks for the lobby: that waits and gives way to the change under way
+            Assert.Equal(new[] { "StateInLobby -> StateEnterRace", "StateEnterRace -> StateInGameLoading", "StateInGameLoading -> StateInGame" }, changes);
         }
 
         [Fact]

@@ -13,6 +13,9 @@ public class FSM : MonoBehaviour
   private string m_pushedStateName;
   private object m_pushedStateArg;
 
+  // True while the current state ends, in a change under way
+  private bool m_isEnding;
+
   /// <summary>
   /// Called on each change with the previous and the new state (before the new one begins)
   /// </summary>
@@ -49,6 +52,8 @@ public class FSM : MonoBehaviour
   /// <summary>
   /// Leave the current state (End) and enter the named one (Begin with arg), even when it is the current one.
   /// push: the change is pushed to the next frame, out of the running callbacks (the last pushed one wins).
+  /// A change asked while the current state ends waits as a pushed one: the change under way completes and replaces it,
+  /// so that one change is made at a time and each state begun is ended.
   /// </summary>
   public bool ChangeState(string name, object arg = null, bool push = false)
   {
@@ -58,19 +63,24 @@ public class FSM : MonoBehaviour
       return false;
     }
 
-    if (push)
+    if (push || m_isEnding)
     {
       m_pushedStateName = name;
       m_pushedStateArg = arg;
       return true;
     }
 
-    m_pushedStateName = null;
-    m_pushedStateArg = null;
-
     State prev = CurrState;
     State next = m_states[name];
-    if (prev != null) prev.End();
+    if (prev != null)
+    {
+      m_isEnding = true;
+      try { prev.End(); }
+      finally { m_isEnding = false; }
+    }
+
+    m_pushedStateName = null;
+    m_pushedStateArg = null;
 
     PrevState = prev;
     CurrState = next;
