@@ -218,6 +218,13 @@ namespace Host
             Scenes.Field<ButtonScaleOnMouse>(inputs.Validator, "m_btnValidation").gameObject.name = "validate";
             Set(create, "m_inputsData", inputs);
             Set(create, "m_buttonsShowPopupEmblems", new[] { Scenes.Field<TeamEmblemLoader>(create, "m_emblemIcon").gameObject.AddComponent<ButtonScaleOnMouse>() });
+            // the emblems' popup: a blank emblem image in its container, which the game copies for each emblem; tapped, it is chosen
+            TeamPopupEscutcheon emblems = Scenes.Field<TeamPopupEscutcheon>(create, "m_popupEmblems");
+            GameObject container = Scenes.Field<GameObject>(emblems, "m_container");
+            TeamEmblemLoader emblem = Child(container, "Emblem", null, typeof(ButtonScaleOnMouse), typeof(TeamEmblemLoader)).GetComponent<TeamEmblemLoader>();
+            Own(emblem, "m_button", emblem.GetComponent<ButtonScaleOnMouse>());
+            Scenes.Field<System.Collections.Generic.List<TeamEmblemLoader>>(emblems, "m_emblems").Add(emblem);
+            container.SetActive(false);
             Scenes.Field<ButtonScaleOnMouse>(create, "m_buttonCancel").transform.SetParent(Scenes.Field<GameObject>(create, "m_buttonCancelContainer").transform, false);
         }
 

@@ -187,6 +187,9 @@ namespace GameTests
             // no team yet: the team tab offers to create one
             play.Do("click Popups/SocialBar/BtnTeams", "wait 3", "click Popups/Teams/TabTeam", "wait 3");
             Assert.Equal("Create", Play.Shown(Create + "/m_validationButtonLabel"));
+            // its emblem, chosen in the emblems' popup (the index's second)
+            Assert.Equal("", play.Do("click " + Create + "/m_emblemIcon", "wait 2", "click " + Create + "/m_popupEmblems/m_container/Emblem(Clone)", "wait 1"));
+            Assert.Null(Play.Shown(Create + "/m_popupEmblems/m_container"));
 
             // a name of under three letters cannot be sent
             play.Do("type " + Create + "/name SB", "wait 0.2", "click " + Create + "/Validator/validate", "wait 2");
@@ -194,6 +197,8 @@ namespace GameTests
             play.Do("type " + Create + "/name Sea Breeze", "type " + Create + "/description Sailing for fun.", "wait 0.2", "click " + Create + "/Validator/validate", "wait 3");
             Assert.Equal("Sea Breeze", Game.Instance.PlayerDetails.team.Name);
             Assert.Equal("Sea Breeze", Play.Shown("Popups/Teams/m_panelTeam/m_labelTeamName"));
+            Assert.Equal("compass", Commands.Resolve("Popups/Teams/m_panelTeam/m_emblemIcon").GetComponent<TeamEmblemLoader>().CurrentTag);
+            Assert.NotNull(Play.Shown("Popups/Teams/m_panelTeam/m_emblemIcon/m_emblemIcon"));
 
             // its owner modifies it in the same panel, filled with the team's details
             play.Do("click Popups/Teams/m_panelTeam/Modify/m_buttonModify", "wait 3");
