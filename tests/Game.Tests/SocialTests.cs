@@ -190,6 +190,9 @@ namespace GameTests
             // its emblem, chosen in the emblems' popup (the index's second)
             Assert.Equal("", play.Do("click " + Create + "/m_emblemIcon", "wait 2", "click " + Create + "/m_popupEmblems/m_container/Emblem(Clone)", "wait 1"));
             Assert.Null(Play.Shown(Create + "/m_popupEmblems/m_container"));
+            // a private team asks for its key
+            Assert.Null(Play.Shown(Create + "/m_accessKeyContainer/key"));
+            Assert.Equal("", play.Do("click " + Create + "/m_typeDropdown", "click " + Create + "/m_typeDropdown/DropdownList/Restricted", "type " + Create + "/m_accessKeyContainer/key breezekey"));
 
             // a name of under three letters cannot be sent
             play.Do("type " + Create + "/name SB", "wait 0.2", "click " + Create + "/Validator/validate", "wait 2");
@@ -199,6 +202,7 @@ namespace GameTests
             Assert.Equal("Sea Breeze", Play.Shown("Popups/Teams/m_panelTeam/m_labelTeamName"));
             Assert.Equal("compass", Commands.Resolve("Popups/Teams/m_panelTeam/m_emblemIcon").GetComponent<TeamEmblemLoader>().CurrentTag);
             Assert.NotNull(Play.Shown("Popups/Teams/m_panelTeam/m_emblemIcon/m_emblemIcon"));
+            Assert.Equal("breezekey", Play.Shown("Popups/Teams/m_panelTeam/AccessKey/m_labelAccessKey"));
 
             // its owner modifies it in the same panel, filled with the team's details
             play.Do("click Popups/Teams/m_panelTeam/Modify/m_buttonModify", "wait 3");
