@@ -24,12 +24,12 @@ namespace GameTests
             var play = new Play();
             play.Login();
             const string Account = "Popups/PopupAccount/m_container";
-            play.Do("click Popups/AccountMenu/BtnProfile", "wait 2", "click " + Account + "/m_dropdownGender");
+            play.Do("click Lobby/TopBar/BtnProfile", "wait 2", "click " + Account + "/m_dropdownGender");
             Assert.NotNull(Play.Shown(Account + "/m_dropdownGender/DropdownList/F"));
             play.Do("click " + Account + "/m_dropdownGender/DropdownList/M", "click " + Account + "/m_dropdownYachtClub",
                 "click " + Account + "/m_dropdownYachtClub/DropdownList/Royal Ocean Racing Club", "wait 1");
             Assert.Null(Play.Shown(Account + "/m_dropdownGender/DropdownList"));
-            play.Do("click " + Account + "/BtnClose", "wait 2", "click Popups/AccountMenu/BtnProfile", "wait 2");
+            play.Do("click " + Account + "/BtnClose", "wait 2", "click Lobby/TopBar/BtnProfile", "wait 2");
             Assert.Equal("M", Play.Shown(Account + "/m_dropdownGender/Label"));
             Assert.Equal("Royal Ocean Racing Club", Play.Shown(Account + "/m_dropdownYachtClub/Label"));
         }
