@@ -26,6 +26,7 @@ namespace Host
             RaceEndInside(Field<GameObject>(endRace, "unusedCardPanel"), endRace, "unusedCardLabel", "unusedCardCreditLabel", "unusedCardBtn", "creditsCardSource");
             RaceEndClaim(endRace, "unusedCardBtn", () => endRace.ClaimCredits("cards"));
             RaceEndClaim(endRace, "raceWonBtn", () => endRace.ClaimCredits("leg"));
+            Child(Field<GameObject>(endRace, "definitiveResultContainer"), "Sparkles", null, typeof(PseudoParticleSystemUI));
 
             // the end of a challenge: the same, with whether I beat the champion
             EndChallengePopupManager endChallenge = RaceEndPopup<EndChallengePopupManager, OverlayPopupEndChallenge>(ui, "PopupEndChallenge");

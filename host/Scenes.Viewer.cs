@@ -35,7 +35,8 @@ namespace Host
             Controllers.CameraSystem cameras = Child(world, "CameraSystem", null, typeof(Controllers.CameraSystem)).GetComponent<Controllers.CameraSystem>();
             Set(cameras, "m_cameras", new[] { Child(cameras.gameObject, "Camera", "MainCamera", typeof(Camera)) });
             Helper.SceneIndex index = Child(world, "SceneIndex", null, typeof(Helper.SceneIndex)).GetComponent<Helper.SceneIndex>();
-            Set(index, "m_boatRoot", Child(world, "BoatRoot", null).transform);
+            Transform boatRoot = Child(world, "BoatRoot", null, typeof(FakeBuoyancy)).transform;
+            Set(index, "m_boatRoot", boatRoot);
             Set(index, "m_cameraSystem", cameras);
             GeoController geo = Child(world, "GeoController", null, typeof(GeoController)).GetComponent<GeoController>();
             GameObject sky = Child(world, "Weather", null);
@@ -45,10 +46,19 @@ namespace Host
             Set(geo, "m_weather", weather);
             Child(world, "Fleet", null, typeof(Fleet));
             // the ocean, its texture downloaded from the game's static files as a bundle, its progress on the loading screen
-            Controllers.TextureLoader ocean = Child(world, "Ocean", null, typeof(MeshRenderer), typeof(Controllers.TextureLoader)).GetComponent<Controllers.TextureLoader>();
+            Controllers.TextureLoader ocean = Child(world, "Ocean", null, typeof(MeshRenderer), typeof(MeshFilter), typeof(Controllers.TextureLoader), typeof(Rendering.DisableFrustumCulling), typeof(FollowBoat)).GetComponent<Controllers.TextureLoader>();
             Set(ocean, "rootURL", Constants.CDN_BASE_URL);
             Set(ocean, "textureURL_Android", "ocean");
             Set(ocean, "textureName", "ocean_hd");
+            // the ocean's nearest mesh and its material (PerfManager's), given the reflections and the boat's place (MaterialManager) and the sky's cubemap (CustomProbe); the earth's camera drawn into its image
+            Child(ocean.gameObject, "Ocean_LOD0", null, typeof(MeshRenderer));
+            Controllers.PerfManager perf = Child(world, "PerfManager", null, typeof(Controllers.PerfManager)).GetComponent<Controllers.PerfManager>();
+            object level = Field<object>(perf, "data");
+            Set(level, "SD0", new Material((Shader)null));
+            Set(perf, "data", level);
+            Own(Child(world, "MaterialManager", null, typeof(Rendering.MaterialManager)).GetComponent<Rendering.MaterialManager>(), "boatTransform", boatRoot);
+            Child(world, "CustomProbe", null, typeof(Rendering.CustomProbe));
+            Set(Child(world, "EarthFixer", null, typeof(Helper.EarthFixer)).GetComponent<Helper.EarthFixer>(), "earthTexture", new RenderTexture(256, 256, 0, RenderTextureFormat.ARGB32));
             // the boat's polar beside it, drawn for a 15 knots wind
             PolarDisplayer polar = Child(world, "Polar", null, typeof(PolarDisplayer)).GetComponent<PolarDisplayer>();
             polar.windSpeedKnt = 15f;
@@ -59,7 +69,7 @@ namespace Host
             // the screen: the watched boat's figures and the way out
             GameObject canvas = Obj("Viewer", null, typeof(Canvas));
             Child(canvas, "Loading", null, typeof(GUIHelper.Loading));
-            ViewerUserController hud = Child(canvas, "ViewerUserController", null, typeof(ViewerUserController)).GetComponent<ViewerUserController>();
+            ViewerUserController hud = Child(canvas, "ViewerUserController", null, typeof(ViewerUserController), typeof(TextEmptyOnEnable)).GetComponent<ViewerUserController>();
             Set(hud, "m_cameraSystem", cameras);
             ViewerFleet(world.GetComponentInChildren<Fleet>(), hud);
             GameObject close = Child(canvas, "BtnClose", null, typeof(Button), typeof(CloseViewer));

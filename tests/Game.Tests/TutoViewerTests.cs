@@ -93,7 +93,8 @@ namespace GameTests
             Assert.Equal("Rival", Play.Shown("Viewer/ViewerUserController/nickname"));
             // the server's weather (65% cloud cover) under the cloudy sky
             Assert.Equal(Natural.Weather.WEATHER.CLOUDY, Object.FindObjectOfType<Natural.Weather>().currentWeather);
-            Assert.Equal(225f, Helper.SceneIndex.boat.eulerAngles.y, 1);
+            // its heading (225°), rocked by the swell
+            Assert.InRange(Helper.SceneIndex.boat.eulerAngles.y, 223f, 227f);
             // the ocean's texture, downloaded as a bundle from the static files, its progress to the end on the loading screen
             Controllers.TextureLoader ocean = Object.FindObjectOfType<Controllers.TextureLoader>();
             Assert.True(ocean.loaded);
@@ -105,27 +106,25 @@ namespace GameTests
         }
 
         [Fact]
-        public void ViewerFiguresOfTheWatchedBoat()
+        public void ViewerFiguresOfTheWatchedBoatAndItsDistanceSailedCountingUp()
         {
+            const string Hud = "Viewer/ViewerUserController/";
             var play = new Play();
             play.Login();
-            Services.GameSparks.ResponseGetUserCard card = null;
-            Game.Instance.GameSparksManager.GetUserCard(c => card = c, "000000000000000000000002", 1, 1);
-            play.Do("wait 1");
-            var weather = new DataWeather();
-            weather.FromDefault();
-            weather.temperature.value = 16.5f;
-
-            var hud = new GameObject("Hud").AddComponent<ViewerUserController>();
-            hud.Init(new PlayerViewerData(card, 1, 1), weather);
-            Assert.Equal("Rival", Play.Shown("Hud/nickname"));
-            Assert.Equal("2nd", Play.Shown("Hud/rank"));
-            Assert.Equal("44°30'00\"N - 009°15'00\"W", Play.Shown("Hud/position"));
-            Assert.StartsWith("3210.4", Play.Shown("Hud/distanceRemaining"));
-            Assert.Equal("14.2", Play.Shown("Hud/boatSpeed"));
-            Assert.Equal("18.5", Play.Shown("Hud/windSpeed"));
-            Assert.Equal("-120°", Play.Shown("Hud/windAngle"));
-            Assert.Equal("16.5", Play.Shown("Hud/temperature"));
+            Game.Instance.BundleManager.Reinit(Game.ServerSettings.currentAssetBundleUrl);
+            ViewerButtonForCard(play, "000000000000000000000002");
+            play.Do("click ViewerButton/buttonViewer", "wait 6");
+            Assert.Equal("2nd", Play.Shown(Hud + "rank"));
+            Assert.Equal("44°30'00\"N - 009°15'00\"W", Play.Shown(Hud + "position"));
+            Assert.Equal("3210.4 nm", Play.Shown(Hud + "distanceRemaining"));
+            Assert.Equal("14.2", Play.Shown(Hud + "boatSpeed"));
+            Assert.Equal("18.5", Play.Shown(Hud + "windSpeed"));
+            Assert.Equal("-120°", Play.Shown(Hud + "windAngle"));
+            Assert.Equal("16.5", Play.Shown(Hud + "temperature"));
+            // the distance sailed from the start, 339.6 nm, goes on at the boat's 14.2 knots: a tenth more in 26 s
+            Assert.Equal("339.6 nm", Play.Shown(Hud + "counter/distanceText"));
+            play.Do("wait 26");
+            Assert.Equal("339.7 nm", Play.Shown(Hud + "counter/distanceText"));
         }
 
         [Theory]
