@@ -40,9 +40,17 @@ namespace Host
             Object.DestroyImmediate(Field<DropdownsLocal>(yachtClub, "m_dropdownsLocal").gameObject);
             Set(local, "m_dropdownYachtClub", yachtClub);
             Set(yachtClub, "m_dropdownsLocal", local);
-            OnClick(Child(Field<GameObject>(account, "m_container"), "BtnClose", null, typeof(UnityEngine.UI.Button)), account.Close);
+            // the birth date: a dropdown of days, one of months, one of years
+            DropdownsDate birthdate = Field<DropdownsDate>(account, "m_dropdownsBirthdate");
+            Set(Field<DateDropdown>(birthdate, "m_dropdownMonth"), "m_type", DateDropdown.FillType.Months);
+            Set(Field<DateDropdown>(birthdate, "m_dropdownYear"), "m_type", DateDropdown.FillType.Year);
+            GameObject container = Field<GameObject>(account, "m_container");
+            // the Tab key goes from field to field of the form, which scrolls
+            Own(account, "m_formNavigation", container.AddComponent<FormNavigation>());
+            Field<UnityEngine.UI.ScrollRect>(Field<ScrollBehavior>(account, "m_scollbehavior"), "m_scrollRect").content = (RectTransform)container.transform;
+            OnClick(Child(container, "BtnClose", null, typeof(UnityEngine.UI.Button)), account.Close);
             // the user name's button stands in its row, which the popup shows or hides
-            Field<GameObject>(account, "m_ButtonChangeUserName").transform.SetParent(Child(Field<GameObject>(account, "m_container"), "UserNameRow", null).transform, false);
+            Field<GameObject>(account, "m_ButtonChangeUserName").transform.SetParent(Child(container, "UserNameRow", null).transform, false);
             Inside(account, "m_btnDisconnect", "m_labelEmail", "m_labelFirstName", "m_labelLastName", "m_dropdownGender", "m_dropdownsBirthdate",
                 "m_dropdownsLocal", "m_dropdownYachtClub", "m_toggleRacesInfos", "m_togglePartners", "m_labelUserName", "m_ChangeUsernameSuccessSignal",
                 "m_avatarImage", "m_avatarLabel", "m_buttonRestorePurchases", "m_containerRestorePurchases", "m_scollbehavior");
@@ -97,6 +105,9 @@ namespace Host
             ChangePasswordValidator passwordValidator = Validated(password, "m_validator", password.OnBtnValidate, "m_inputCurrentPassword", "m_inputNewPassword", "m_inputPasswordConfirmation") as ChangePasswordValidator;
             Set(passwordValidator, "m_newPassword", Field<UnityEngine.UI.InputField>(password, "m_inputNewPassword"));
             Set(passwordValidator, "m_passwordConfirmation", Field<UnityEngine.UI.InputField>(password, "m_inputPasswordConfirmation"));
+            // the confirmation's field is marked while it differs from the new password
+            GUIFieldConfirmation confirmation = Field<UnityEngine.UI.InputField>(password, "m_inputPasswordConfirmation").gameObject.AddComponent<GUIFieldConfirmation>();
+            Own(confirmation, "referenceField", Field<UnityEngine.UI.InputField>(password, "m_inputNewPassword"));
             Inside(password, "m_inputCurrentPassword", "m_inputNewPassword", "m_inputPasswordConfirmation", "m_log", "m_validator");
 
             OverlayPopupChangeUserName userName = Popup<OverlayPopupChangeUserName>(popups, "PopupChangeUserName");

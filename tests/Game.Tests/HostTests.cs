@@ -29,9 +29,17 @@ namespace GameTests
             play.Do("click " + Account + "/m_dropdownGender/DropdownList/M", "click " + Account + "/m_dropdownYachtClub",
                 "click " + Account + "/m_dropdownYachtClub/DropdownList/Royal Ocean Racing Club", "wait 1");
             Assert.Null(Play.Shown(Account + "/m_dropdownGender/DropdownList"));
+            // the birth date: a month, a year
+            const string Birth = Account + "/m_dropdownsBirthdate";
+            Assert.Equal("January", Play.Shown(Birth + "/m_dropdownMonth/Label"));
+            Assert.Equal("1990", Play.Shown(Birth + "/m_dropdownYear/Label"));
+            play.Do("click " + Birth + "/m_dropdownMonth", "click " + Birth + "/m_dropdownMonth/DropdownList/March", "click " + Birth + "/m_dropdownYear",
+                "click " + Birth + "/m_dropdownYear/DropdownList/1985", "wait 1");
             play.Do("click " + Account + "/BtnClose", "wait 2", "click Lobby/TopBar/BtnProfile", "wait 2");
             Assert.Equal("M", Play.Shown(Account + "/m_dropdownGender/Label"));
             Assert.Equal("Royal Ocean Racing Club", Play.Shown(Account + "/m_dropdownYachtClub/Label"));
+            Assert.Equal("March", Play.Shown(Birth + "/m_dropdownMonth/Label"));
+            Assert.Equal("1985", Play.Shown(Birth + "/m_dropdownYear/Label"));
         }
     }
 }

@@ -102,11 +102,17 @@ namespace GameTests
             Assert.Equal("Nouvelle-Aquitaine", Chosen(Account + "/m_dropdownsLocal/m_dropdownRegions"));
             Assert.Equal("La Rochelle", Chosen(Account + "/m_dropdownsLocal/m_dropdownCities"));
 
-            play.Do("type " + Account + "/m_labelFirstName Annie", "click " + Account + "/BtnClose", "wait 3");
+            // Tab goes on to the next field; the partners' news, declined, are now accepted
+            play.Do("type " + Account + "/m_labelFirstName Annie", "key Tab", "wait 0.1");
+            Assert.Equal("m_labelLastName", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
+            Assert.NotNull(Play.Shown(Account + "/m_togglePartners/m_toggleOff/m_checker"));
+            play.Do("click " + Account + "/m_togglePartners/m_toggleOn", "click " + Account + "/BtnClose", "wait 3");
             Later();
             play.Do("click Lobby/TopBar/BtnProfile", "wait 5");
             Assert.Equal("Annie", Play.Shown(Account + "/m_labelFirstName"));
             Assert.Equal("Marin", Play.Shown(Account + "/m_labelLastName"));
+            Assert.NotNull(Play.Shown(Account + "/m_togglePartners/m_toggleOn/m_checker"));
+            Assert.True(Game.Instance.PlayerManager.UserInfos.personal.partners);
         }
 
         [Fact]

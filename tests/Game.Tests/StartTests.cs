@@ -43,6 +43,9 @@ namespace GameTests
             int sent = Server.RequestsReceived;
             play.Login(email: "skipperexample.com");
             Assert.Equal("Incorrect e-mail address", Play.Shown(Play.SignIn + "/errorText"));
+            // nor can a new password be asked for it
+            play.Do("click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1");
+            Assert.Null(Play.Shown("Popups/PopupInfoGeneric/m_container"));
             Assert.Equal(sent, Server.RequestsReceived);
         }
 
@@ -85,7 +88,10 @@ namespace GameTests
             play.Do("click " + Welcome + "/SignUpConfirm/confirmButton", "wait 1", "click " + Play.SignIn + "/resendObject/resendButton", "wait 1");
             Assert.Single(Server.Mails); // too soon after the first: the anti-spam delay holds it
             Game.ServerSettings.deltaTS += 30;
-            play.Do("click " + Play.SignIn + "/resendObject/resendButton", "wait 1");
+            play.Do("click " + Play.SignIn + "/resendObject/resendButton");
+            Assert.NotNull(Play.Shown("Popups/GlobalBlocker/m_container")); // the screen is blocked while the mail is sent
+            play.Do("wait 1");
+            Assert.Null(Play.Shown("Popups/GlobalBlocker/m_container"));
             Assert.Equal("The e-mail was sent again", Play.Shown(Play.SignIn + "/errorText"));
             Assert.Equal(2, Server.Mails.Count(m => m.Key == "newsailor@example.com"));
 
@@ -93,7 +99,7 @@ namespace GameTests
             Assert.Null(Play.Shown(Play.SignIn + "/resendObject"));
             Assert.Equal("", Play.Shown(Play.SignIn + "/email"));
 
-            play.Do("type " + Play.SignIn + "/email skipper@example.com", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1",
+            play.Do("type " + Play.SignIn + "/email skipper@example.com", "wait 0.1", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1",
                 "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
             Assert.Equal("An e-mail was sent to reset your password", Play.Shown(Play.SignIn + "/errorText"));
             Assert.StartsWith("Your new password", Server.Mails.Last().Value);
@@ -157,7 +163,7 @@ namespace GameTests
         public void InfoPopupQuestionWindowAndErrorToast()
         {
             var play = new Play();
-            play.Do("type " + Play.SignIn + "/email skipper@example.com", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1");
+            play.Do("type " + Play.SignIn + "/email skipper@example.com", "wait 0.1", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1");
             Assert.Equal("Reset the password", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelTitle"));
             play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonCancel", "wait 3");
             Assert.Null(Play.Shown("Popups/PopupInfoGeneric/m_container"));
