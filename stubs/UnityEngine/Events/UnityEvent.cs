@@ -21,6 +21,7 @@ namespace UnityEngine.Events
         public Object target;
         public string methodName;
         public Object argument;
+        public bool? boolArgument;
     }
 
     [Serializable]
@@ -38,12 +39,18 @@ namespace UnityEngine.Events
         {
             m_persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
+        /// <summary>Stand-in only: a listener as the scene or prefab holds it, with a bool argument.</summary>
+        public void AddPersistentListener(Object target, string methodName, bool argument)
+        {
+            m_persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, boolArgument = argument });
+        }
         protected void CallPersistent()
         {
             foreach (PersistentCall c in m_persistentCalls.ToArray())
             {
                 if (!c.target) { continue; }
-                c.target.GetType().GetMethod(c.methodName).Invoke(c.target, c.argument ? new object[] { c.argument } : new object[0]);
+                object[] args = c.argument ? new object[] { c.argument } : c.boolArgument.HasValue ? new object[] { c.boolArgument.Value } : new object[0];
+                c.target.GetType().GetMethod(c.methodName).Invoke(c.target, args);
             }
         }
         protected void Call(params object[] args)
