@@ -50,6 +50,20 @@ public class WaypointsControlListManager : OptionControlListManager<WaypointsCon
             m_waypointsDisplay.RefreshETAs();
     }
 
+    /// <summary>
+    /// Called on the waypoint card's purchase: the new waypoint stands at the map's centre, from where it is dragged
+    /// </summary>
+    public void OnPurchaseWaypointClick()
+    {
+        CardsManager.Instance.PurchaseAction(_OnWaypointPurchased, BoatCardType.WP, m_controlManager.Count + 1, true);
+    }
+
+    private void _OnWaypointPurchased(bool response)
+    {
+        if (response && MapDisplayGrid.Instance != null)
+            _Add(MapDisplayGrid.Instance.GetViewCenterCoord());
+    }
+
     protected override bool _Add(object value)
     {
         if (!(value is Vector2))
