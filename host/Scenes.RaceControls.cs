@@ -121,7 +121,10 @@ namespace Host
             }
 
             // auto-sail: the card's cost and stock, activated or extended by a card; opened from the sails popup and, while it runs, from the HUD
-            OverlayPopupBase autoSail = ControlsPopup<OverlayPopupBase>(ui, controls, "PopupAutoSail", "BtnAutoSail");
+            // (a secondary popup: it shows over the sails popup)
+            GameObject secondary = Child(ui, "SecondaryControlsPopups", null);
+            Own(Singleton<SecondaryControlsPopupManager>(secondary), "m_popupsContainer", secondary.transform);
+            OverlayPopupBase autoSail = ControlsPopup<OverlayPopupBase>(ui, secondary, "PopupAutoSail", "BtnAutoSail", OverlayPopupBase.Type.ControlsSecondary);
             AutoSailControlManager auto = Child(Inside(autoSail), "AutoSail", null, typeof(AutoSailControlManager)).GetComponent<AutoSailControlManager>();
             Own(auto, "popup", autoSail);
             Under(Field<GameObject>(auto, "useAutoSailSimpleRoot"), Field<Text>(auto, "m_AddAutoSailLabel"));
@@ -206,10 +209,10 @@ namespace Host
         }
 
         /// <summary>A popup of the race's controls and the HUD's button that opens or closes it.</summary>
-        static T ControlsPopup<T>(GameObject ui, GameObject controls, string tag, string button) where T : OverlayPopupBase
+        static T ControlsPopup<T>(GameObject ui, GameObject controls, string tag, string button, OverlayPopupBase.Type type = OverlayPopupBase.Type.ControlsMain) where T : OverlayPopupBase
         {
             T popup = Popup<T>(controls, tag);
-            Set(popup, "m_type", OverlayPopupBase.Type.ControlsMain);
+            Set(popup, "m_type", type);
             Field<GameObject>(popup, "m_container").SetActive(false);
             GameObject go = ui.transform.Find(button) != null ? ui.transform.Find(button).gameObject : Child(ui, button, null, typeof(ButtonScaleOnMouse));
             OnTap(go, popup.Toggle);
