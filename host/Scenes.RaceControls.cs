@@ -157,9 +157,16 @@ namespace Host
             Own(display, "wpPopup", waypointsPopup);
             Under(Field<GameObject>(waypointsList, "m_infoContainer"), Field<WaypointsInfosController>(waypointsList, "m_infosController"));
             OnClick(Child(Field<GameObject>(waypointsList, "m_purchaseContainer"), "BtnPurchase", null, typeof(Button)), waypointsList.OnPurchaseWaypointClick);
-            // programs and waypoints exclude each other: each disables the other's button
-            Own(programs, "m_btnWaypoints", ui.transform.Find("BtnWaypoints").GetComponent<ButtonScaleOnMouse>());
-            Own(managers.GetComponentInChildren<WaypointsControlManager>(true), "m_btnProg", ui.transform.Find("BtnPrograms").GetComponent<ButtonScaleOnMouse>());
+            // programs and waypoints exclude each other: each disables the other's button (the scene's wiring gave them
+            // another button, as it did for their help button and active toggle, which this screen has not)
+            WaypointsControlManager waypoints = managers.GetComponentInChildren<WaypointsControlManager>(true);
+            Set(programs, "m_btnWaypoints", ui.transform.Find("BtnWaypoints").GetComponent<ButtonScaleOnMouse>());
+            Set(waypoints, "m_btnProg", ui.transform.Find("BtnPrograms").GetComponent<ButtonScaleOnMouse>());
+            foreach (Component manager in new Component[] { programs, waypoints })
+            {
+                Set(manager, "m_btnHelp", null);
+                Set(manager, "m_activeToggle", null);
+            }
 
             // stealth: the card's cost, the time left or the wait before the next, a day bought with a card
             OverlayPopupBase stealthPopup = ControlsPopup<OverlayPopupBase>(ui, controls, "PopupStealth", "BtnStealth");
@@ -223,6 +230,7 @@ namespace Host
         static void OptionsIn(Component list, OverlayPopupBase popup)
         {
             list.transform.SetParent(Field<GameObject>(popup, "m_container").transform, false);
+            Set(list, "m_plusButton", Child(list.gameObject, "BtnAdd", null, typeof(ToggleScaleWithLabel)).GetComponent<ToggleScaleWithLabel>());
             Set(Field<List<ToggleScaleWithLabel>>(list, "m_eltsButtons")[0], "m_numPhases", 4);
         }
 
