@@ -154,10 +154,16 @@ public abstract class ControlManager<T> : Singleton<T> where T : Singleton<T>
 
     #region Listeners
 
+    /// <summary>
+    /// A listener added while the control holds a value gets it at once: a view shown again shows what changed while it was hidden
+    /// </summary>
     public void AddUpdateListener(UnityAction<BoatAction> listener)
     {
-        if (listener != null)
-            m_eventUpdate.AddListener(listener);
+        if (listener == null)
+            return;
+        m_eventUpdate.AddListener(listener);
+        if (m_boatAction != null && !float.IsNaN(m_boatAction.value))
+            listener(m_boatAction);
     }
 
     public void RemoveUpdateListener(UnityAction<BoatAction> listener)

@@ -60,8 +60,8 @@ public class WaypointsControlListManager : OptionControlListManager<WaypointsCon
 
     private void _OnWaypointPurchased(bool response)
     {
-        if (response && MapDisplayGrid.Instance != null)
-            _Add(MapDisplayGrid.Instance.GetViewCenterCoord());
+        if (response && MapDisplayGrid.Instance != null && _Add(MapDisplayGrid.Instance.GetViewCenterCoord()) && m_waypointsDisplay != null)
+            m_waypointsDisplay.Refresh(true);
     }
 
     protected override bool _Add(object value)
