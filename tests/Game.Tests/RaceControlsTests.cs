@@ -3,12 +3,25 @@ using Xunit;
 
 namespace GameTests
 {
-    /// <summary>RACE-CONTROLS: the forecast card, cards, the route suggestion, the prediction, the controls popups, programs' time shifts.</summary>
+    /// <summary>RACE-CONTROLS: the forecast card, cards, the route suggestion, the steering controls on the HUD (compass, sails,
+    /// auto-sail, programs, waypoints, stealth), the prediction, the main controls and the menu.</summary>
     public class RaceControlsTests
     {
         const string Meteo = "HUD/MeteoSystem/meteoSystemPopupContainer";
         const string Main = "HUD/ControlsPopups/PopupMainControls/m_container";
         const string Route = "HUD/ControlsPopups/PopupRouteSuggestion/m_container/RouteSuggestion";
+        const string Sails = "HUD/ControlsPopups/PopupSails/m_container/SailsList";
+        const string AutoSail = "HUD/SecondaryControlsPopups/PopupAutoSail/m_container/AutoSail";
+        const string Programs = "HUD/ControlsPopups/PopupPrograms/m_container/ProgramsList";
+        const string Waypoints = "HUD/ControlsPopups/PopupWaypoints/m_container/WaypointsList";
+        const string Stealth = "HUD/ControlsPopups/PopupStealth/m_container/Stealth";
+
+        /// <summary>The boat's actions have gone to the server and its answer came back.</summary>
+        static void AssertSent(Play play)
+        {
+            play.Do("wait 6");
+            Assert.False(BoatActionsManager.Instance.IsDirty);
+        }
 
         [Fact]
         public void TheForecastCardIsBoughtThenThePartnersSiteOpens()
@@ -32,7 +45,8 @@ namespace GameTests
             Assert.Equal("Cost : 1 / ", Play.Shown(Meteo + "/contentContainer/cardCostText"));
             Assert.Equal("1", Play.Shown(Meteo + "/contentContainer/Stock/cardPossessedText"));
             Assert.Equal("Cards stock : 1", Play.Shown(Meteo + "/contentContainer/StockDisplay/m_stockLabel"));
-            Assert.Equal("Cards stock : 2", Play.Shown("HUD/ControlsPopups/ProgramsList/m_stockContainer/m_stockLabel"));
+            play.Do("click HUD/BtnPrograms", "wait 1");
+            Assert.Equal("Cards stock : 2", Play.Shown(Programs + "/m_stockContainer/m_stockLabel"));
             play.Do("click " + Meteo + "/contentContainer/BtnPurchase", "wait 3", "click HUD/BtnWeather", "wait 1");
             Assert.Equal("Cards stock : 0", Play.Shown(Meteo + "/contentContainer/StockDisplay/m_stockLabel"));
             Assert.NotNull(Play.Shown(Meteo + "/contentContainer/Stock/redCirclePicto"));
@@ -49,10 +63,115 @@ namespace GameTests
             Assert.EndsWith("°", heading);
             Assert.EndsWith("°", Play.Shown(Route + "/AfterPurchaseContainer/twaAngleText"));
             Assert.NotEqual("", Play.Shown(Route + "/AfterPurchaseContainer/sailNameText"));
+            Assert.Null(Play.Shown(Main));
             play.Do("click " + Route + "/AfterPurchaseContainer/validateRoadButton", "wait 3");
             Assert.Equal(heading, Mathf.RoundToInt(HeadingControlManager.Instance.Heading) + "°");
             Assert.False(BoatActionsManager.Instance.IsDirty);
             Assert.Null(Play.Shown(Route));
+            // the main controls, hidden while the heading changed, come back with its live TWA
+            Assert.Equal(Mathf.RoundToInt(HeadingControlManager.Instance.Twa) + "°", Play.Shown(Main + "/m_labelTWA"));
+            Assert.Equal(HeadingControlManager.Instance.Twa < 0 ? "Port." : "Strb.", Play.Shown(Main + "/m_labelTwaSide"));
+        }
+
+        [Fact]
+        public void TheSailsShowTheirSpeedsTheBestLitOneChosenIsSentAndOneTheBoatLacksIsBought()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnSail", "wait 1");
+            // each sail's speed in this wind, the fastest of mine lit: downwind, the spinnaker
+            Assert.Matches(@"^<b>\d+\.\d</b> ", Play.Shown(Sails + "/SailJib/m_labelSailSpeed"));
+            Assert.NotNull(Play.Shown(Sails + "/SailSpi/Best"));
+            Assert.Null(Play.Shown(Sails + "/SailJib/Best"));
+            play.Do("click " + Sails + "/SailJib");
+            Assert.Equal("Jib", Play.Shown("HUD/BtnSail/m_label"));
+            AssertSent(play);
+            Assert.Equal((float)Constants.SailsId.Jib, SailControlManager.Instance.BoatAction.value);
+            // the light gennaker needs the light sails, bought with credits
+            play.Do("click " + Sails + "/SailLightGnk", "wait 1");
+            Assert.Equal("200", Play.Shown("Popups/PopupBuyOption/m_container/optionPrice"));
+            play.Do("click Popups/PopupBuyOption/m_container/confirmButton", "wait 2");
+            Assert.Contains(Constants.SailsId.LightGnk, Game.Instance.PlayersManager.Me.OwnedSails);
+        }
+
+        [Fact]
+        public void ASailTheBoatLacksWithTooFewCreditsLeadsToTheCreditsShop()
+        {
+            using (new ServerWorld("Game_GetBoatState.json", "\"light\": 200", "\"light\": 2000"))
+            {
+                var play = RaceTests.EnterRace();
+                play.Do("click HUD/BtnSail", "wait 1", "click " + Sails + "/SailLightGnk", "wait 1", "click Popups/PopupBuyOption/m_container/confirmButton", "wait 2");
+                Assert.NotNull(Play.Shown("Popups/CreditsShop/m_container"));
+                Assert.DoesNotContain(Constants.SailsId.LightGnk, Game.Instance.PlayersManager.Me.OwnedSails);
+            }
+        }
+
+        [Fact]
+        public void AutoSailShowsTheCardsCostAndStockThenRunsForADayOnACard()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1");
+            Assert.Equal("Cost : 1 / ", Play.Shown(AutoSail + "/m_purchaseContainer/cardCostText"));
+            Assert.Equal("1", Play.Shown(AutoSail + "/m_purchaseContainer/cardPossessedText"));
+            play.Do("click " + AutoSail + "/m_purchaseContainer/purchaseButton", "wait 2");
+            Assert.True(SailControlManager.Instance.IsAutoSailActivated);
+            Assert.Equal("23h 59m", Play.Shown("HUD/BtnAutoSail/m_label"));
+            AssertSent(play);
+            // no card left: the shop
+            play.Do("click " + AutoSail + "/m_purchaseContainer/purchaseButton", "wait 2");
+            Assert.NotNull(Play.Shown("Popups/CreditsShop/m_container"));
+        }
+
+        [Fact]
+        public void ProgramsAreAddedOnACardMovedAndRemovedTheNinthBeingTheLast()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnPrograms", "wait 1", "click " + Programs + "/BtnAdd", "click " + Programs + "/m_purchaseContainer/BtnPurchase", "wait 2");
+            // an hour from now at my heading, its dot on the predicted track
+            ProgramControlManager programs = ProgramControlManager.Instance;
+            Assert.Equal(250f, programs.ProgList[0].Heading);
+            string time = Play.Shown(Programs + "/Btn1/Label");
+            Assert.Equal(System.DateTime.Now.AddHours(1).ToString("HH"), time.Substring(0, 2));
+            Assert.Equal("1", Play.Shown("PredictionContainer/Prog_circle_1/m_textMesh"));
+            AssertSent(play);
+            play.Do("click " + Programs + "/m_infoContainer/BtnHourPlus", "click " + Programs + "/m_infoContainer/BtnHeadingPlus");
+            Assert.Equal(System.DateTime.Now.AddHours(2).ToString("HH"), Play.Shown(Programs + "/Btn1/Label").Substring(0, 2));
+            Assert.Equal(251f, programs.ProgList[0].Heading);
+            // the selected program's button: a tap to confirm, another to remove
+            play.Do("click " + Programs + "/Btn1", "click " + Programs + "/Btn1", "wait 1");
+            Assert.Equal(0, programs.Count);
+            for (int i = 0; i < 9; i++) { play.Do("click " + Programs + "/BtnAdd", "click " + Programs + "/m_purchaseContainer/BtnPurchase", "wait 1"); }
+            Assert.Equal(9, programs.Count);
+            Assert.Equal("! no active object at " + Programs + "/BtnAdd", play.Do("click " + Programs + "/BtnAdd").Trim());
+        }
+
+        [Fact]
+        public void AWaypointIsAddedOnACardWithItsBearingDistanceAndEtaThenRemoved()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnWaypoints", "wait 1", "click " + Waypoints + "/BtnAdd", "click " + Waypoints + "/m_purchaseContainer/BtnPurchase", "wait 2");
+            Assert.Equal("W1", Play.Shown("WaypointsDisplay/Waypoint(Clone)/Marker/m_textMesh"));
+            Assert.EndsWith("°", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textAngle"));
+            Assert.EndsWith(" nm", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDistance"));
+            Assert.Matches(@"^\d\d-\d\d-\d{4}$", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDate"));
+            AssertSent(play);
+            play.Do("click " + Waypoints + "/BtnW1", "click " + Waypoints + "/BtnW1", "wait 1");
+            Assert.False(WaypointsControlManager.Instance.HasWaypoints);
+            Assert.Null(Play.Shown("WaypointsDisplay/Waypoint(Clone)"));
+        }
+
+        [Fact]
+        public void StealthShowsTheCardsCostThenADayBoughtIsSentWithItsTimer()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnStealth", "wait 1");
+            Assert.Equal("Cost : 1 / ", Play.Shown(Stealth + "/m_buyStealthPanel/cardCostText"));
+            Assert.Equal("1", Play.Shown(Stealth + "/m_buyStealthPanel/cardPossessedText"));
+            play.Do("click " + Stealth + "/m_buyStealthPanel/BtnPurchase", "wait 1");
+            Assert.Matches(@"^(1d 00h 00m|23h 59m) \d\ds$", Play.Shown(Stealth + "/alreadyHaveStealthRoot/timeOutText"));
+            AssertSent(play);
+            Assert.InRange(StealthControlManager.Instance.GetStealthLeft, 86000, 86400);
+            // while it runs, no other day is bought
+            Assert.Null(Play.Shown(Stealth + "/m_buyStealthPanel/BtnPurchase"));
         }
 
         [Fact]
@@ -92,20 +211,9 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheMainControlsShowTheLiveTwaUnderTheOtherControlsAndTheMenuItsButtons()
+        public void TheMenuOfABoatRacingHasMyCardsAndTheBrandingCode()
         {
             var play = RaceTests.EnterRace();
-            HeadingControlManager.Instance.SetHeading(265f, true);
-            play.Do("wait 1");
-            Assert.Equal(Mathf.RoundToInt(HeadingControlManager.Instance.Twa) + "°", Play.Shown(Main + "/m_labelTWA"));
-            // the route popup shows over the main controls, which come back once it is no more relevant
-            play.Do("click " + Main + "/BtnRouteSuggestion", "wait 1");
-            Assert.Null(Play.Shown(Main));
-            ControlsPopupManager.Instance.HideNonRelevant();
-            play.Do("wait 1");
-            Assert.Null(Play.Shown(Route));
-            Assert.NotNull(Play.Shown(Main));
-            // the menu of a boat racing: my cards and the branding code
             play.Do("click HUD/BtnMenu", "wait 1");
             Assert.True(Host.Scenes.Field<ButtonScaleOnMouse>(Object.FindObjectOfType<OverlayPopupMenu>(), "m_btnMyCards").IsEnabled);
             Assert.NotNull(Play.Shown("HUD/MenuPopups/PopupMenu/m_container/m_btnBrandingCode"));
