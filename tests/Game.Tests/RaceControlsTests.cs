@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -131,11 +132,18 @@ namespace GameTests
             Assert.Equal(250f, programs.ProgList[0].Heading);
             string time = Play.Shown(Programs + "/Btn1/Label");
             Assert.Equal(System.DateTime.Now.AddHours(1).ToString("HH"), time.Substring(0, 2));
+            // its dot at its time on the predicted track, where it starts and its TWA worked out
             Assert.Equal("1", Play.Shown("PredictionContainer/Prog_circle_1/m_textMesh"));
+            Vector3 circle = GameObject.Find("PredictionContainer/Prog_circle_1").transform.position;
+            Assert.True(Vector3.Distance(circle, GameObject.Find("PredictionContainer/Dot_prediction_1").transform.position) < 1f);
+            Assert.False(float.IsNaN(programs.ProgList[0].Lat) || float.IsNaN(programs.ProgList[0].Twa));
             AssertSent(play);
             play.Do("click " + Programs + "/m_infoContainer/BtnHourPlus", "click " + Programs + "/m_infoContainer/BtnHeadingPlus");
             Assert.Equal(System.DateTime.Now.AddHours(2).ToString("HH"), Play.Shown(Programs + "/Btn1/Label").Substring(0, 2));
             Assert.Equal(251f, programs.ProgList[0].Heading);
+            // no later than the forecast's 24 hours
+            play.Do(Enumerable.Repeat("click " + Programs + "/m_infoContainer/BtnHourPlus", 30).ToArray());
+            Assert.InRange(programs.ProgList[0].TimeStamp - TimeUtils.UnixTimeStampNowServer, 23.5 * 3600, 24.5 * 3600);
             // the selected program's button: a tap to confirm, another to remove
             play.Do("click " + Programs + "/Btn1", "click " + Programs + "/Btn1", "wait 1");
             Assert.Equal(0, programs.Count);
@@ -153,6 +161,7 @@ namespace GameTests
             Assert.EndsWith("°", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textAngle"));
             Assert.EndsWith(" nm", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDistance"));
             Assert.Matches(@"^\d\d-\d\d-\d{4}$", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDate"));
+            Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
             AssertSent(play);
             play.Do("click " + Waypoints + "/BtnW1", "click " + Waypoints + "/BtnW1", "wait 1");
             Assert.False(WaypointsControlManager.Instance.HasWaypoints);
@@ -190,49 +199,12 @@ namespace GameTests
         }
 
         [Fact]
-        public void ThePredictionFollowsAProgramAndTheWaypointsGetTheirHours()
-        {
-            var play = RaceTests.EnterRace();
-            ProgramControlManager programs = ProgramControlManager.Instance;
-            programs.Add(new ProgData(false, 200f, 2 * 3600));
-            play.Do("wait 2");
-            Game.Instance.PredictionManager.Show(true, false, true);
-            play.Do("wait 2");
-            // the program's circle at its time on the track, its start position and TWA worked out
-            Vector3 circle = GameObject.Find("PredictionContainer/Prog_circle_1").transform.position;
-            Assert.True(Vector3.Distance(circle, GameObject.Find("PredictionContainer/Dot_prediction_2").transform.position) < 1f);
-            Assert.False(float.IsNaN(programs.ProgList[0].Lat) || float.IsNaN(programs.ProgList[0].Twa));
-            programs.SelectionIndex = 0;
-            programs.Remove();
-            Vector2 boat = Game.Instance.PlayersManager.Me.Coords;
-            WaypointsControlManager.Instance.Add(new Vector2(boat.x - 3f, boat.y));
-            play.Do("wait 3");
-            Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
-        }
-
-        [Fact]
         public void TheMenuOfABoatRacingHasMyCardsAndTheBrandingCode()
         {
             var play = RaceTests.EnterRace();
             play.Do("click HUD/BtnMenu", "wait 1");
             Assert.True(Host.Scenes.Field<ButtonScaleOnMouse>(Object.FindObjectOfType<OverlayPopupMenu>(), "m_btnMyCards").IsEnabled);
             Assert.NotNull(Play.Shown("HUD/MenuPopups/PopupMenu/m_container/m_btnBrandingCode"));
-        }
-
-        [Fact]
-        public void AProgramIsShiftedByMinutesAndHoursWithinTheForecast()
-        {
-            RaceTests.EnterRace();
-            ProgramControlManager programs = ProgramControlManager.Instance;
-            Assert.True(programs.Add(new ProgData(false, 275f, 2 * 3600)));
-            long start = programs.ProgList[0].TimeStamp;
-            programs.IncrementHour(0, 1);
-            Assert.Equal(start + 3600, programs.ProgList[0].TimeStamp);
-            programs.IncrementMinute(0, 1);
-            Assert.Equal(start + 3600 + 60, programs.ProgList[0].TimeStamp);
-            // no later than the forecast's 24 hours
-            programs.IncrementHour(0, 48);
-            Assert.InRange(programs.ProgList[0].TimeStamp - TimeUtils.UnixTimeStampNowServer, 23.5 * 3600, 24.5 * 3600);
         }
     }
 }

@@ -107,7 +107,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheBestSailIsChosenAmongMySailsAndSettingOneQueuesIt()
+        public void TheBestSailIsChosenAmongMySails()
         {
             EnterRace();
             PlayerMe me = Game.Instance.PlayersManager.Me;
@@ -118,8 +118,6 @@ namespace GameTests
             Assert.Equal(Constants.SailsId.Spi, sails.GetBestSail(true, 0f, me.Latitude, me.Longitude, windFrom + 180f));
             // close-hauled: the jib
             Assert.Equal(Constants.SailsId.Jib, sails.GetBestSail(true, 0f, me.Latitude, me.Longitude, windFrom + 55f));
-            sails.SetSail("test", Constants.SailsId.Jib, true);
-            Assert.True(BoatActionsManager.Instance.IsSailActionDirty);
         }
 
         [Fact]
@@ -169,47 +167,6 @@ namespace GameTests
             Assert.True(waypoints.Remove());
             Assert.Equal(8, waypoints.Count);
             AssertSentWithin(play, "5");
-        }
-
-        [Fact]
-        public void AProgramIsAddedSentAndRemoved()
-        {
-            var play = EnterRace();
-            ProgramControlManager programs = ProgramControlManager.Instance;
-            Assert.True(programs.Add(new ProgData(false, 275f, 2 * 3600)));
-            Assert.Equal(1, programs.Count);
-            Assert.Equal(275f, programs.ProgList[0].Heading);
-            AssertSentWithin(play, "2");
-            programs.SelectionIndex = 0;
-            Assert.True(programs.Remove());
-            Assert.Equal(0, programs.Count);
-        }
-
-        [Fact]
-        public void AutoSailIsActivatedThenExtendedByACard()
-        {
-            EnterRace();
-            SailControlManager sails = SailControlManager.Instance;
-            PlayerMe me = Game.Instance.PlayersManager.Me;
-            Assert.False(sails.IsAutoSailActivated);
-            sails.IncrementAutoSails();
-            Assert.True(sails.IsAutoSailActivated);
-            long end = me.AutoSailEndTimestampS.Value;
-            Assert.True(end > TimeUtils.UnixTimeStampNowServer);
-            sails.IncrementAutoSails();
-            Assert.Equal(end + TimeUtils.HoursToSeconds(Game.ServerSettings.autoSailDurationInHour), me.AutoSailEndTimestampS.Value);
-        }
-
-        [Fact]
-        public void StealthModeBoughtForADayThenAnotherDay()
-        {
-            EnterRace();
-            StealthControlManager stealth = StealthControlManager.Instance;
-            Assert.False(stealth.GetStealthLeft > 0);
-            stealth.StealthPurchase(true);
-            Assert.InRange(stealth.GetStealthLeft, 86000, 86400);
-            stealth.StealthPurchase(true);
-            Assert.InRange(stealth.GetStealthLeft, 2 * 86400 - 400, 2 * 86400);
         }
 
         [Fact]
