@@ -11,6 +11,7 @@ namespace GameTests
         const string Meteo = "HUD/MeteoSystem/meteoSystemPopupContainer";
         const string Main = "HUD/ControlsPopups/PopupMainControls/m_container";
         const string Route = "HUD/ControlsPopups/PopupRouteSuggestion/m_container/RouteSuggestion";
+        const string Compass = "HUD/CompassContainer/Compass";
         const string Sails = "HUD/ControlsPopups/PopupSails/m_container/SailsList";
         const string AutoSail = "HUD/SecondaryControlsPopups/PopupAutoSail/m_container/AutoSail";
         const string Programs = "HUD/ControlsPopups/PopupPrograms/m_container/ProgramsList";
@@ -72,6 +73,23 @@ namespace GameTests
             // the main controls, hidden while the heading changed, come back with its live TWA
             Assert.Equal(Mathf.RoundToInt(HeadingControlManager.Instance.Twa) + "°", Play.Shown(Main + "/m_labelTWA"));
             Assert.Equal(HeadingControlManager.Instance.Twa < 0 ? "Port." : "Strb.", Play.Shown(Main + "/m_labelTwaSide"));
+        }
+
+        [Fact]
+        public void TheTwaLockKeepsTheWindAngleWhenTheWindTurns()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/CompassContainer/BtnTwaLock", "wait 1");
+            Assert.True(HeadingControlManager.Instance.IsAutoTwaActivated);
+            AssertSent(play);
+            string twa = Play.Shown(Main + "/m_labelTWA"), heading = Play.Shown(Compass + "/m_labelHeading");
+            // the server pushes my boat's state further north, in another wind
+            var root = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(GameSparks.StandIn.Server.DataFolder, "Game_GetBoatState.json")));
+            root["boatState"]["pos"]["lat"] = 24.0;
+            GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.BoatStatePush, root["boatState"].ToJsonString());
+            play.Do("wait 2");
+            Assert.Equal(twa, Play.Shown(Main + "/m_labelTWA"));
+            Assert.NotEqual(heading, Play.Shown(Compass + "/m_labelHeading"));
         }
 
         [Fact]
