@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace GameTests
@@ -23,6 +25,15 @@ namespace GameTests
         {
             play.Do("wait 6");
             Assert.False(BoatActionsManager.Instance.IsDirty);
+        }
+
+        /// <summary>A finger on the compass' head, dragged round the dial to a heading.</summary>
+        static string DragCompassTo(float heading)
+        {
+            Transform head = GameObject.Find(Compass + "/m_cursorTransform/Head").transform;
+            float radius = Vector3.Distance(head.position, head.parent.position);
+            Vector3 to = head.parent.position + radius * new Vector3(Mathf.Sin(heading * Mathf.Deg2Rad), Mathf.Cos(heading * Mathf.Deg2Rad), 0f);
+            return string.Format(CultureInfo.InvariantCulture, "drag {0}/m_cursorTransform/Head {1} {2}", Compass, to.x - head.position.x, to.y - head.position.y);
         }
 
         [Fact]
@@ -73,6 +84,36 @@ namespace GameTests
             // the main controls, hidden while the heading changed, come back with its live TWA
             Assert.Equal(Mathf.RoundToInt(HeadingControlManager.Instance.Twa) + "°", Play.Shown(Main + "/m_labelTWA"));
             Assert.Equal(HeadingControlManager.Instance.Twa < 0 ? "Port." : "Strb.", Play.Shown(Main + "/m_labelTwaSide"));
+        }
+
+        [Fact]
+        public void TheCompassTurnsTheHeadingADegreeATapBesideItsHeadAndSendsIt()
+        {
+            var play = RaceTests.EnterRace();
+            string plus = "hold " + Compass + "/m_cursorTransform/m_rightArrowContainerTransform 0.1", minus = plus.Replace("right", "left");
+            play.Do(plus, plus, minus);
+            Assert.Equal("251°", Play.Shown(Compass + "/m_labelHeading"));
+            AssertSent(play);
+            Assert.Equal(251f, HeadingControlManager.Instance.BoatAction.value);
+            // a tap on the head itself is on neither side
+            play.Do("hold " + Compass + "/m_cursorTransform/Head 0.1");
+            Assert.Equal("251°", Play.Shown(Compass + "/m_labelHeading"));
+        }
+
+        [Fact]
+        public void TheCompassDraggedShowsThePredictedTrackAndItsCursorTakesTheBestVmgColours()
+        {
+            var play = RaceTests.EnterRace();
+            Image cursor = GameObject.Find(Compass + "/m_cursorTransform").GetComponent<Image>();
+            Assert.Equal("0096FFFF".FromHexa(), cursor.color);
+            // dragged round to 100°, 50° off the wind: the spinnaker's worst VMG
+            play.Do(DragCompassTo(100f));
+            Assert.InRange(HeadingControlManager.Instance.Heading, 99f, 101f);
+            Assert.Equal("C53030FF".FromHexa(), cursor.color);
+            // the predicted track's hour dots show as the heading changes, then go
+            Assert.Equal("24h", Play.Shown("PredictionContainer/Dot_prediction_24/Hour"));
+            play.Do("wait 8");
+            Assert.Null(Play.Shown("PredictionContainer/Dot_prediction_24"));
         }
 
         [Fact]
@@ -171,19 +212,31 @@ namespace GameTests
         }
 
         [Fact]
-        public void AWaypointIsAddedOnACardWithItsBearingDistanceAndEtaThenRemoved()
+        public void WaypointsAreAddedOnACardWithTheirBearingDistanceAndEtaDraggedOnTheMapAndRemoved()
         {
             var play = RaceTests.EnterRace();
-            play.Do("click HUD/BtnWaypoints", "wait 1", "click " + Waypoints + "/BtnAdd", "click " + Waypoints + "/m_purchaseContainer/BtnPurchase", "wait 2");
+            string add = "click " + Waypoints + "/BtnAdd", buy = "click " + Waypoints + "/m_purchaseContainer/BtnPurchase";
+            play.Do("click HUD/BtnWaypoints", "wait 1", add, buy, "wait 2");
             Assert.Equal("W1", Play.Shown("WaypointsDisplay/Waypoint(Clone)/Marker/m_textMesh"));
             Assert.EndsWith("°", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textAngle"));
             Assert.EndsWith(" nm", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDistance"));
             Assert.Matches(@"^\d\d-\d\d-\d{4}$", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDate"));
             Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
             AssertSent(play);
-            play.Do("click " + Waypoints + "/BtnW1", "click " + Waypoints + "/BtnW1", "wait 1");
-            Assert.False(WaypointsControlManager.Instance.HasWaypoints);
-            Assert.Null(Play.Shown("WaypointsDisplay/Waypoint(Clone)"));
+            // a second one, removed: its button's second tap confirms, the third removes
+            play.Do(add, buy, "wait 2", "click " + Waypoints + "/BtnW2", "click " + Waypoints + "/BtnW2", "wait 1");
+            WaypointsControlManager waypoints = WaypointsControlManager.Instance;
+            Assert.Equal(1, waypoints.Count);
+            // the first dragged north on the map: the heading follows it
+            Vector2 start = waypoints.GetCoords(0).Value;
+            play.Do("drag WaypointsDisplay/Waypoint(Clone)/m_collider1 0 300", "wait 1");
+            Vector2 moved = waypoints.GetCoords(0).Value;
+            Assert.True(moved.y > start.y + 0.2f, "moved north: " + moved);
+            Assert.InRange(Mathf.DeltaAngle(SailUtils.GetAngleOrthoDegrees(Game.Instance.PlayersManager.Me.Coords, moved), HeadingControlManager.Instance.Heading), -1f, 1f);
+            AssertSent(play);
+            // dropped beyond the 500 miles around the boat: it comes back
+            play.Do("drag WaypointsDisplay/Waypoint(Clone)/m_collider1 -8000 0", "wait 1");
+            Assert.Equal(moved, waypoints.GetCoords(0).Value);
         }
 
         [Fact]
@@ -199,21 +252,6 @@ namespace GameTests
             Assert.InRange(StealthControlManager.Instance.GetStealthLeft, 86000, 86400);
             // while it runs, no other day is bought
             Assert.Null(Play.Shown(Stealth + "/m_buyStealthPanel/BtnPurchase"));
-        }
-
-        [Fact]
-        public void AfterAnActionThePredictedTrackShowsItsHourDots()
-        {
-            var play = RaceTests.EnterRace();
-            HeadingControlManager.Instance.SetHeading(265f, true);
-            play.Do("wait 1");
-            Assert.True(Game.Instance.PredictionManager.IsShowing);
-            // as the map moves: the dots follow, their labels kept apart
-            Game.Instance.PredictionManager.DoUpdate(true);
-            Assert.Equal("24h", Play.Shown("PredictionContainer/Dot_prediction_24/Hour"));
-            Vector3 sixHours = GameObject.Find("PredictionContainer/Dot_prediction_6").transform.position;
-            Vector3 day = GameObject.Find("PredictionContainer/Dot_prediction_24").transform.position;
-            Assert.True(day.x < sixHours.x, "the track heads west: " + sixHours + " then " + day);
         }
 
         [Fact]

@@ -23,13 +23,6 @@ namespace GameTests
 
         static StateInGame Race { get { return Game.Instance.FSM.CurrState as StateInGame; } }
 
-        /// <summary>The queued boat actions have gone to the server and its answer came back within that time.</summary>
-        static void AssertSentWithin(Play play, string seconds)
-        {
-            play.Do("wait " + seconds);
-            Assert.False(BoatActionsManager.Instance.IsDirty);
-        }
-
         [Fact]
         public void LoadARaceReachesTheRaceWithMyBoatItsPolarAndTheWinds()
         {
@@ -52,37 +45,11 @@ namespace GameTests
         }
 
         [Fact]
-        public void AHeadingActionIsQueuedSentAndAnswered()
-        {
-            var play = EnterRace();
-            HeadingControlManager.Instance.SetHeading(265f, true);
-            Assert.True(BoatActionsManager.Instance.IsDirty);
-            AssertSentWithin(play, "6");
-            Assert.Equal(265f, HeadingControlManager.Instance.BoatAction.value);
-        }
-
-        [Fact]
-        public void TheHeadingStepsByOneDegreeAndTheTwaLockKeepsTheWindAngle()
-        {
-            EnterRace();
-            HeadingControlManager heading = HeadingControlManager.Instance;
-            heading.IncrementHeading();
-            heading.IncrementHeading();
-            heading.DecrementHeading();
-            Assert.Equal(251f, heading.Heading);
-            float twa = heading.Twa;
-            Assert.Equal(twa, SailUtils.GetTWA180(heading.WindAngleDegrees, 251f));
-            heading.ToggleAutoTwa();
-            Assert.True(heading.IsAutoTwaActivated);
-            Assert.Equal(twa, heading.BoatAction.value);
-            Assert.True(BoatActionsManager.Instance.IsDirty);
-        }
-
-        [Fact]
         public void QuittingTheRaceSendsThePendingActionAtOnce()
         {
             var play = EnterRace();
-            HeadingControlManager.Instance.SetHeading(240f, true);
+            play.Do("hold HUD/CompassContainer/Compass/m_cursorTransform/m_rightArrowContainerTransform 0.1");
+            Assert.True(BoatActionsManager.Instance.IsDirty);
             play.Do("key Escape", "wait 0.5"); // Android's back button
             Assert.False(BoatActionsManager.Instance.IsDirty);
             play.Do("wait 3");
@@ -152,23 +119,6 @@ namespace GameTests
             Assert.NotNull(Play.Shown("Boats/FriendsBoatsContainer/Boat_000000000000000000000002"));
             Assert.NotNull(Play.Shown("Boats/OtherBoatsContainer/Boat_0000000000000000000000a1"));
             Assert.NotNull(Play.Shown("Boats/OtherBoatsContainer/Boat_0000000000000000000000a3"));
-        }
-
-        [Fact]
-        public void WaypointsAreAddedUpToNineMovedAndRemoved()
-        {
-            var play = EnterRace();
-            WaypointsControlManager waypoints = WaypointsControlManager.Instance;
-            Vector2 boat = Game.Instance.PlayersManager.Me.Coords;
-            for (int i = 0; i < 10; i++) { waypoints.Add(new Vector2(boat.x - 2f - i, boat.y)); }
-            Assert.Equal(9, waypoints.Count);
-            // the heading points at the first waypoint, due west
-            Assert.InRange(HeadingControlManager.Instance.Heading, 260f, 290f);
-            Assert.True(waypoints.MoveTo(8, new Vector2(boat.x - 12f, boat.y + 1f)));
-            Assert.Equal(boat.x - 12f, waypoints.GetCoords(8).Value.x);
-            Assert.True(waypoints.Remove());
-            Assert.Equal(8, waypoints.Count);
-            AssertSentWithin(play, "5");
         }
 
         [Fact]

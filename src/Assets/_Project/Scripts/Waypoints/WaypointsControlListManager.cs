@@ -64,6 +64,16 @@ public class WaypointsControlListManager : OptionControlListManager<WaypointsCon
             m_waypointsDisplay.Refresh(true);
     }
 
+    /// <summary>
+    /// The map's waypoints follow their control: a waypoint dragged stands where the finger is, and is dropped there
+    /// </summary>
+    protected override void _OnUpdate(BoatAction boatAction)
+    {
+        base._OnUpdate(boatAction);
+        if (m_waypointsDisplay != null)
+            m_waypointsDisplay.Refresh(false, true);
+    }
+
     protected override bool _Add(object value)
     {
         if (!(value is Vector2))

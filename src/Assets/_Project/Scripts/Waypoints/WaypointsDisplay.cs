@@ -278,13 +278,13 @@ public class WaypointsDisplay : MonoBehaviour
             go.transform.position = m_grid.GetWorldPos3DFromCoord(coord.y, coord.x, 0.05f) + m_grid.WorldOffset;
             go.transform.localScale = multiplyVector;
 
+            if (!go.activeSelf)
+                go.SetActive(true);
             TextMeshPro tmPro = go.GetComponentInChildren<TextMeshPro>();
             tmPro.enabled = true; // for reset
             tmPro.text = Constants.GetLabelTextFromPrevTime(m_hoursPoints[i].PrevisionTime, false);
             tmPro.ForceMeshUpdate();
 
-            if (!go.activeSelf)
-                go.SetActive(true);
             if(!string.IsNullOrEmpty(tmPro.text))
             {
                 go.GetComponentInChildren<BoxCollider>().size = new Vector3(tmPro.textBounds.size.x, tmPro.textBounds.size.y, 20);
