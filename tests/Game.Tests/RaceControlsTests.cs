@@ -248,6 +248,7 @@ namespace GameTests
             Assert.Equal("1", Play.Shown(Stealth + "/m_buyStealthPanel/cardPossessedText"));
             play.Do("click " + Stealth + "/m_buyStealthPanel/BtnPurchase", "wait 1");
             Assert.Matches(@"^(1d 00h 00m|23h 59m) \d\ds$", Play.Shown(Stealth + "/alreadyHaveStealthRoot/timeOutText"));
+            Assert.Equal("Option active", Play.Shown(Stealth + "/alreadyHaveStealthRoot/timeOutDesc"));
             AssertSent(play);
             Assert.InRange(StealthControlManager.Instance.GetStealthLeft, 86000, 86400);
             // while it runs, no other day is bought
