@@ -74,6 +74,16 @@ public class WaypointsControlListManager : OptionControlListManager<WaypointsCon
             m_waypointsDisplay.Refresh(false, true);
     }
 
+    /// <summary>
+    /// The map shows the selected waypoint, from which its bearing and distance are read
+    /// </summary>
+    protected override void _UpdateSelection()
+    {
+        base._UpdateSelection();
+        if (m_waypointsDisplay != null)
+            m_waypointsDisplay.SetSelected(m_controlManager.SelectionIndex);
+    }
+
     protected override bool _Add(object value)
     {
         if (!(value is Vector2))
