@@ -179,12 +179,6 @@ namespace Host
             Under(Field<GameObject>(stealth, "alreadyHaveStealthRoot"), Field<Text>(stealth, "timeOutDesc"), Field<Text>(stealth, "timeOutText"));
         }
 
-        /// <summary>The option buying popup (a sail the boat lacks, the recommended sail), among the lobby's popups: its texts and its buy button inside it.</summary>
-        static void BuyOptionPopup(GameObject popups)
-        {
-            Inside(Popup<OptionBuyer>(popups, "PopupBuyOption"), "optionTitle", "optionDesc", "optionImage", "optionSubDesc", "optionPrice", "confirmButton");
-        }
-
         /// <summary>The compass at the screen's bottom right: its dial turns the heading (dragged, or a degree a tap on either side of its head), its TWA lock beside it.</summary>
         static void Compass(GameObject ui, ToggleScaleWithIcon btnSail)
         {

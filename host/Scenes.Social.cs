@@ -21,6 +21,10 @@ namespace Host
             SearchField(Field<SocialButtonSearchField>(social, "m_searchField"));
             PlayerRow(Field<ChatButtonSelectUser>(social, "m_rowTemplate"));
             Asset(social, "m_playerInfosPopupPrefab", PlayerCardPrefab());
+            // the bar's player search: the social popup opens on the players found
+            SearchUserView searchUser = Child(bar, "SearchUser", null, typeof(SearchUserView)).GetComponent<SearchUserView>();
+            Field<InputField>(searchUser, "searchInput").gameObject.name = "input";
+            Field<ButtonScaleOnMouse>(searchUser, "searchValidationButton").gameObject.name = "search";
 
             // the chat popup: conversations (sorted, paged), a private conversation, the team chat
             Set(Child(bar, "BtnChat", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupChat");
@@ -98,6 +102,12 @@ namespace Host
             Field<ButtonScaleOnMouse>(page, "m_buttonAccessCancel").transform.SetParent(access.transform, false);
             Set(validator, "m_fields", new[] { key });
             Field<ButtonScaleOnMouse>(validator, "m_btnValidation").gameObject.name = "validate";
+            // a refused key shakes its field; the page's members scroll
+            Shake shake = key.gameObject.AddComponent<Shake>();
+            Set(shake, "m_speed", 40f);
+            Set(shake, "m_extent", new Vector3(10f, 0f, 0f));
+            Own(page, "m_joinErrorFeedback", shake);
+            Field<ScrollRect>(Field<ScrollBehavior>(page, "m_scrollBehavior"), "m_scrollRect").content = (RectTransform)Field<GameObject>(page, "m_contentTeam").transform;
             TeamCreation(Field<TeamsScreenPanelCreate>(screen, "m_panelCreate"));
             Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());
         }
@@ -224,6 +234,13 @@ namespace Host
             Scenes.Field<ButtonScaleOnMouse>(inputs.Validator, "m_btnValidation").gameObject.name = "validate";
             Set(create, "m_inputsData", inputs);
             Set(create, "m_buttonsShowPopupEmblems", new[] { Scenes.Field<TeamEmblemLoader>(create, "m_emblemIcon").gameObject.AddComponent<ButtonScaleOnMouse>() });
+            // the emblems' popup: a blank emblem image in its container, which the game copies for each emblem; tapped, it is chosen
+            TeamPopupEscutcheon emblems = Scenes.Field<TeamPopupEscutcheon>(create, "m_popupEmblems");
+            GameObject container = Scenes.Field<GameObject>(emblems, "m_container");
+            TeamEmblemLoader emblem = Child(container, "Emblem", null, typeof(ButtonScaleOnMouse), typeof(TeamEmblemLoader)).GetComponent<TeamEmblemLoader>();
+            Own(emblem, "m_button", emblem.GetComponent<ButtonScaleOnMouse>());
+            Scenes.Field<System.Collections.Generic.List<TeamEmblemLoader>>(emblems, "m_emblems").Add(emblem);
+            container.SetActive(false);
             Scenes.Field<ButtonScaleOnMouse>(create, "m_buttonCancel").transform.SetParent(Scenes.Field<GameObject>(create, "m_buttonCancelContainer").transform, false);
         }
 
@@ -308,6 +325,7 @@ namespace Host
                 chat.AddComponent<CanvasGroup>();
                 Set(chat.AddComponent<BtnSocial>(), "popupTag", "PopupSocial");
                 PlayerCardButtons(card);
+                PlayerCardOptions(card);
                 return card.gameObject;
             });
             return Resources.Load<PlayerInfosPopupManager>("Prefabs/Social/PlayerInfosPopup");

@@ -16,11 +16,10 @@ namespace GameTests
         static string SignUp(Play play, string email)
         {
             play.Do("click " + Welcome + "/BtnSignUp", "wait 1", "type " + Welcome + "/SignUp/email " + email,
-                "click " + Welcome + "/SignUp/toggleVirtual/m_toggleOn", "click " + Welcome + "/SignUp/togglePartner/m_toggleOff",
-                "click " + Welcome + "/SignUp/toggleCGU", "click " + Welcome + "/SignUp/confirmButton", "wait 1");
-            // the partners' choice is a yes/no question: "no" is an answer, not a choice left open
+                "click " + Welcome + "/SignUp/toggleVirtual/m_toggleOn", "click " + Welcome + "/SignUp/toggleCGU", "click " + Welcome + "/SignUp/confirmButton", "wait 1");
+            // the partners' question left unanswered is refused; "no" is an answer
             Assert.Equal("Please choose whether to receive the partners' news", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
-            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "click " + Welcome + "/SignUp/togglePartner/m_toggleOn",
+            play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "click " + Welcome + "/SignUp/togglePartner/m_toggleOff",
                 "click " + Welcome + "/SignUp/confirmButton", "wait 6");
             string mail = Server.Mails.Last(m => m.Key == email).Value;
             return mail.Substring(mail.LastIndexOf(' ') + 1);
@@ -44,6 +43,9 @@ namespace GameTests
             int sent = Server.RequestsReceived;
             play.Login(email: "skipperexample.com");
             Assert.Equal("Incorrect e-mail address", Play.Shown(Play.SignIn + "/errorText"));
+            // nor can a new password be asked for it
+            play.Do("click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1");
+            Assert.Null(Play.Shown("Popups/PopupInfoGeneric/m_container"));
             Assert.Equal(sent, Server.RequestsReceived);
         }
 
@@ -57,6 +59,8 @@ namespace GameTests
                 "click " + Play.SignIn + "/confirmButton", "wait 6", "type " + Welcome + "/SetUserDetails/nameInputField Newbie",
                 "click " + Welcome + "/SetUserDetails/confirmButton", "wait 8");
             Assert.Equal("Newbie", Game.Instance.PlayerDetails.DisplayName);
+            Assert.True(Game.Instance.PlayerManager.UserInfos.personal.raceInfos);
+            Assert.False(Game.Instance.PlayerManager.UserInfos.personal.partners);
             Assert.Null(Play.Shown(Welcome));
             Assert.True(Game.Instance.PlayerDetails.IsRegistered);
             Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
@@ -84,7 +88,10 @@ namespace GameTests
             play.Do("click " + Welcome + "/SignUpConfirm/confirmButton", "wait 1", "click " + Play.SignIn + "/resendObject/resendButton", "wait 1");
             Assert.Single(Server.Mails); // too soon after the first: the anti-spam delay holds it
             Game.ServerSettings.deltaTS += 30;
-            play.Do("click " + Play.SignIn + "/resendObject/resendButton", "wait 1");
+            play.Do("click " + Play.SignIn + "/resendObject/resendButton");
+            Assert.NotNull(Play.Shown("Popups/GlobalBlocker/m_container")); // the screen is blocked while the mail is sent
+            play.Do("wait 1");
+            Assert.Null(Play.Shown("Popups/GlobalBlocker/m_container"));
             Assert.Equal("The e-mail was sent again", Play.Shown(Play.SignIn + "/errorText"));
             Assert.Equal(2, Server.Mails.Count(m => m.Key == "newsailor@example.com"));
 
@@ -92,7 +99,7 @@ namespace GameTests
             Assert.Null(Play.Shown(Play.SignIn + "/resendObject"));
             Assert.Equal("", Play.Shown(Play.SignIn + "/email"));
 
-            play.Do("type " + Play.SignIn + "/email skipper@example.com", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1",
+            play.Do("type " + Play.SignIn + "/email skipper@example.com", "wait 0.1", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1",
                 "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
             Assert.Equal("An e-mail was sent to reset your password", Play.Shown(Play.SignIn + "/errorText"));
             Assert.StartsWith("Your new password", Server.Mails.Last().Value);
@@ -156,7 +163,7 @@ namespace GameTests
         public void InfoPopupQuestionWindowAndErrorToast()
         {
             var play = new Play();
-            play.Do("type " + Play.SignIn + "/email skipper@example.com", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1");
+            play.Do("type " + Play.SignIn + "/email skipper@example.com", "wait 0.1", "click " + Play.SignIn + "/m_resetPasswordContainer/m_resetPasswordButton", "wait 1");
             Assert.Equal("Reset the password", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelTitle"));
             play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonCancel", "wait 3");
             Assert.Null(Play.Shown("Popups/PopupInfoGeneric/m_container"));
