@@ -110,7 +110,7 @@ namespace GameTests
             Assert.Equal("Skipper", Play.Shown(Ghosts + "Boat_000000000000000000000001_ghost/GhostBeacon/nameLabel"));
             // a ghost tapped tells how far it is from my boat
             Assert.False(WorldMapInputs.Instance.OnPlayerTouched(RecordGhostManager.Instance.GhostPlayerBest));
-            Assert.EndsWith(" miles", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel"));
+            Assert.EndsWith(" nm", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel"));
         }
     }
 }

@@ -43,6 +43,7 @@ namespace UnityEngine.EventSystems
             if (go.GetComponentsInParent<CanvasGroup>().Any(g => g.enabled && !g.blocksRaycasts)) { return false; }
             EventSystem system = current;
             var data = new PointerEventData(system) { position = go.transform.position };
+            Input.MoveMouse(data.position);   // the pointer is where the finger taps
             UI.Selectable pressed = go.GetComponentInParent<UI.Selectable>();
             if (pressed == null || pressed.gameObject != system.currentSelectedGameObject) { system.SetSelectedGameObject(null); }
             bool down = Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
