@@ -435,7 +435,7 @@ namespace GameTests
             play.Login();
             const string Ranking = "Popups/PopupRanking", Slider = Ranking + "/racelegGameObject/legRaceSlider";
             // the first leg of a race of two legs, from the history
-            play.Do("click Lobby/BtnLegHistory", "wait 2", "click Popups/PopupLegHistory/listRoot/RaceHistory(Clone)/BtnFullRanking", "wait 4");
+            play.Do("click Lobby/BtnLegHistory", "wait 2", "click Popups/PopupLegHistory/m_container/listContent/listRoot/RaceHistory(Clone)/BtnFullRanking", "wait 4");
             Assert.Equal("Noah Gale", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
             Assert.Equal("01d 02h 00m 00s", Play.Shown(Ranking + "/topRoot/Row/time"));
             Assert.Equal("15m 00s", Play.Shown(Ranking + "/topRoot/Row(Clone)/time"));
