@@ -113,7 +113,7 @@ namespace Host
 
         /// <summary>
         /// The rating popup, on its own canvas: rate (the store's page), later (the remind-me-later button, hidden when the player asked for
-        /// the popup) and never, over its background; the update popup beside it. Their listeners as the prefab holds them.
+        /// the popup) and never, over its background (a tap there is a later); the update popup beside it. Their listeners as the prefab holds them.
         /// </summary>
         static GameObject RatingCanvas()
         {
@@ -122,8 +122,11 @@ namespace Host
             GameObject rating = Field<GameObject>(popup, "ratingPopup");
             rating.transform.SetAsLastSibling();
             Child(rating, "BtnRate", null, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(popup, "OnRateButtonClicked");
-            Field<GameObject>(popup, "remindMeLaterButton").AddComponent<UnityEngine.UI.Button>().transform.SetParent(rating.transform, false);
-            Child(rating, "BtnNever", null, typeof(UnityEngine.UI.Button));
+            GameObject later = Field<GameObject>(popup, "remindMeLaterButton");
+            later.transform.SetParent(rating.transform, false);
+            later.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(popup, "OnLaterClicked", false);
+            Child(rating, "BtnNever", null, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(popup, "OnLaterClicked", true);
+            Field<UnityEngine.UI.Button>(popup, "backgroundButton").onClick.AddPersistentListener(popup, "OnLaterClicked", false);
             return canvas;
         }
 

@@ -338,12 +338,30 @@ namespace GameTests
         }
 
         [Fact]
+        public void RatingLaterAsksAgainDaysLaterAndNeverNotForAYear()
+        {
+            const string Rating = "RatingCanvas(Clone)/ratingPopup/";
+            var play = new Play();
+            UnityEngine.PlayerPrefs.SetInt("deviceLogin", 4);
+            play.Login();
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 20", "key Escape", "wait 5", "click " + Rating + "remindMeLaterButton");
+            Assert.Null(Play.Shown(Rating));
+            Assert.InRange(ZPlayerPrefs.GetInt("remindLaterRatingTime"), TimeUtils.UnixTimeStampNowServer - 60, TimeUtils.UnixTimeStampNowServer);
+
+            foreach (string key in new[] { "ratingLastShownTime", "remindLaterRatingTime" }) { ZPlayerPrefs.SetInt(key, ZPlayerPrefs.GetInt(key) - 4 * 24 * 3600); } // four days later
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 20", "key Escape", "wait 5", "click " + Rating + "BtnNever");
+            Assert.Null(Play.Shown(Rating));
+            Assert.True(ZPlayerPrefs.GetInt("remindLaterRatingTime") > TimeUtils.UnixTimeStampNowServer + 300 * 24 * 3600);
+        }
+
+        [Fact]
         public void RatingIsNotAskedBeforeTheFifthLogin()
         {
             var play = new Play();
             play.Login();
-            RatingManager.OnShowRatingPopup(false); // as the lobby does back from a race
-            Assert.False(UnityEngine.Resources.FindObjectsOfTypeAll<RatingPopup>()[0].gameObject.activeSelf);
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 20", "key Escape", "wait 5");
+            Assert.NotNull(Play.Shown("Lobby/RaceList"));
+            Assert.Null(Play.Shown("RatingCanvas(Clone)/ratingPopup"));
         }
     }
 }
