@@ -30,8 +30,9 @@ namespace Host
             Configure();
             Engine.Reset();
             GameSparks.StandIn.Server.Reset();
-            // A new process: the game's "already created" guard starts unset.
+            // A new process: the game's "already created" guard starts unset, the preparation's invitation not yet shown.
             typeof(Game).GetField("m_isCreated", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            RacePrepButton.openOneTime = true;
             ForgetCachedAnswers();
             Scenes.Register();
             SceneManager.StartFirstScene(FirstScene);

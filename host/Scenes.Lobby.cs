@@ -8,13 +8,20 @@ namespace Host
     {
         static void RegisterLobby()
         {
-            // a race card of the list, as the prefab holds it (its sponsor sits in the card's horizontal layout)
-            Engine.RegisterPrefab("Prefabs/Lobby/RaceLauncherButton", () => Obj("RaceLauncherButton", null, typeof(HorizontalLayoutGroup), typeof(RaceLauncherButton)));
+            // a race card of the list, as the prefab holds it (its sponsor sits in the card's horizontal layout; its title and its skippers take turns)
+            Engine.RegisterPrefab("Prefabs/Lobby/RaceLauncherButton", () =>
+            {
+                RaceLauncherButton card = Obj("RaceLauncherButton", null, typeof(HorizontalLayoutGroup), typeof(RaceLauncherButton)).GetComponent<RaceLauncherButton>();
+                Field<Text>(card, "m_RaceTitle").gameObject.AddComponent<AlphaUIElementBackAndForth>();
+                Set(Field<Text>(card, "m_PlayerNumTitle").gameObject.AddComponent<AlphaUIElementBackAndForth>(), "m_isShownFirst", false);
+                return card.gameObject;
+            });
             Engine.RegisterScene("Lobby", () =>
             {
                 GameObject lobby = Obj("Lobby", null);
                 LobbyBranding(lobby);
                 LobbyTopBar(lobby);
+                LobbyLoginButton(lobby.transform.Find("TopBar").gameObject);
                 GameObject list = Child(lobby, "RaceList", null, typeof(RaceListView));
                 LobbyField(list.GetComponent<RaceListView>(), "raceLauncherPrefab", Resources.Load<GameObject>("Prefabs/Lobby/RaceLauncherButton"));
                 Child(lobby, "RaceGlobalCounter", null, typeof(RaceGlobalCounter));
@@ -28,10 +35,26 @@ namespace Host
             Engine.RegisterScene("Maintenance", () => { Obj("Maintenance", null, typeof(MaintenanceLocalizedText)); });
         }
 
-        /// <summary>The screen entering a race: its details, the partner code form, then the gift and the boat preparation; hidden until a race is picked.</summary>
+        /// <summary>A guest's button to log in (hidden for a registered player): it opens the welcome popup.</summary>
+        static void LobbyLoginButton(GameObject topBar)
+        {
+            GSLoginButton login = Child(topBar, "GSLoginButton", null, typeof(GSLoginButton)).GetComponent<GSLoginButton>();
+            Child(Field<GameObject>(login, "loginButtonContainer"), "BtnLogin", null, typeof(ButtonScaleOnMouse));
+        }
+
+        /// <summary>
+        /// The screen entering a race: its details, the partner code form (shaken when the code is refused), then the gift (its amount
+        /// counting up, the 3D coin over it) and the boat preparation; hidden until a race is picked.
+        /// </summary>
         static void EnterRace(GameObject lobby)
         {
             EnterRaceScreen screen = Singleton<EnterRaceScreen>(Child(lobby, "EnterRaceScreen", null));
+            Field<GameObject>(Singleton<Credit3DDisplay>(Child(lobby, "Credit3D", null)), "m_coin").SetActive(false);
+            Under(Field<GameObject>(screen, "m_contentGiftContainer"), Field<Component>(screen, "m_giftCreditsAnim"));
+            Shake shake = Field<InputField>(screen, "m_inputfieldPartnerCode").gameObject.AddComponent<Shake>();
+            Set(shake, "m_speed", 40f);
+            Set(shake, "m_extent", new Vector3(10f, 0f, 0f));
+            Own(screen, "m_partnerCodeErrorFeedback", shake);
             // the lobby's 3D boat, which the race entry and the challenge show
             LobbyField(screen, "m_boat3DDisplay", Child(lobby, "BoatPrep3D", "BoatPrep3D", typeof(Boat3DDisplay)).GetComponent<Boat3DDisplay>());
             Field<GameObject>(screen, "m_overallContainer").SetActive(false);
@@ -63,12 +86,19 @@ namespace Host
             GameObject events = Child(popups, "IngameSettingsEvents", null, typeof(IngameSettingsEventsManager));
             GameObject eventList = Field<Transform>(events.GetComponent<IngameSettingsEventsManager>(), "m_eventsContentContainer").gameObject;
             IngameSettingsEventDisplayer firstEvent = Child(eventList, "Event", null, typeof(IngameSettingsEventDisplayer)).GetComponent<IngameSettingsEventDisplayer>();
+            GameObject loadingCircle = Field<GameObject>(firstEvent.EventImage, "m_eventImageLoadingCircleGameObject");
+            Own(loadingCircle.AddComponent<AutoRotateImage>(), "m_image", loadingCircle.AddComponent<Image>());
             Child(firstEvent.gameObject, "BtnAccess", null, typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(firstEvent, "Access");
             OnClick(Child(events, "BtnClose", null, typeof(Button)), () => events.SetActive(false));
             events.SetActive(false);
             OnClick(Child(popups, "BtnIngameSettingsEvents", null, typeof(Button)), () => events.SetActive(true));
 
             LobbyCloseButton(Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos"));
+            // the invitation to prepare the boat, once a race's preparation shows: its button opens the preparation
+            OverlayPopupModifyRace modify = Popup<OverlayPopupModifyRace>(popups, "PopupModifyRace");
+            GameObject prepare = Child(Label(Inside(modify), "Message", "vro.app.information.racePrepBoat"), "BtnOpenBoatPrep", null, typeof(Button), typeof(BtnOpenBoatPrep));
+            OnClick(prepare, modify.Close);
+            LobbyCloseButton(modify);
             LobbyCloseButton(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
             OverlayPopupEnterChallenge challenge = Popup<OverlayPopupEnterChallenge>(popups, "PopupEnterChallenge");
             LobbyLabelBoxes(challenge.gameObject);
@@ -85,6 +115,11 @@ namespace Host
             GameObject scheduleRow = Child(scheduleList, "RaceSchedule", null, typeof(RaceScheduleDisplay));
             LobbyField(scheduleRow.GetComponent<RaceScheduleDisplay>(), "VSRrank", Child(Child(scheduleRow, "VSR", null), "VSRrank", null, typeof(Text)).GetComponent<Text>());
             LobbyField(schedule, "raceSchedulePrefab", scheduleRow);
+            // the scroll bar's shadow follows its value along the bar
+            Slider scrollBar = Field<FakeScrollBar>(schedule, "scrollBar").GetComponent<Slider>();
+            ScrollBarShadow shadow = scrollBar.gameObject.AddComponent<ScrollBarShadow>();
+            Own(shadow, "m_optionalRectTransformHeightCourseToFollow", scrollBar.GetComponent<RectTransform>());
+            scrollBar.onValueChanged.AddListener(shadow.OnSlideValueChange);
             Field<ButtonScaleOnMouse>(schedule, "prevPage").AddClickListener(schedule.OnPagePrevious);
             Field<ButtonScaleOnMouse>(schedule, "nextPage").AddClickListener(schedule.OnPageNext);
             LobbyList(schedule);

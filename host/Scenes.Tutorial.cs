@@ -46,6 +46,11 @@ namespace Host
             // fake polars (boat speed / 2 by TWA): the jib upwind, the spinnaker downwind
             Set(wind, "m_fakeVppsFoc", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(45f, 3f), new Keyframe(90f, 4f), new Keyframe(135f, 3.5f), new Keyframe(180f, 2.5f)));
             Set(wind, "m_fakeVppsSpi", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(45f, 1.5f), new Keyframe(90f, 3.5f), new Keyframe(135f, 5f), new Keyframe(180f, 4f)));
+            // its streams flowing on the map, blown from 190° (toward 10°: u east, v north)
+            WindStreamDisplayTutorial streams = wind.gameObject.AddComponent<WindStreamDisplayTutorial>();
+            Set(streams, "windMapMat", new Material((Shader)null));
+            streams.u = 0.17f;
+            streams.v = 0.98f;
 
             // the race screen: clock, compass, sail and help buttons, popups, menu
             GameObject canvas = Obj("Tutorial", null, typeof(Canvas), typeof(CanvasScaler));
@@ -65,6 +70,10 @@ namespace Host
             Image sailIcon = Child(canvas, "SailIcon", null, typeof(Image)).GetComponent<Image>();
             GameObject btnSails = Child(canvas, "BtnSails", null, typeof(ButtonScaleOnMouse));
             GameObject btnHelp = Child(Child(canvas, "Help", null), "BtnHelp", null, typeof(ButtonScaleOnMouse));
+            // the help button moves up and back to draw the eye
+            MoveUIElementBackAndForth helpMove = btnHelp.AddComponent<MoveUIElementBackAndForth>();
+            Set(helpMove, "m_isAutoPlay", true);
+            Set(helpMove, "m_moveSettings", new MoveUIElementBackAndForth.MoveSettings(new Vector2(0f, 20f), Transitions.Type.easeOut, Transitions.Type.easeIn, 0.5f));
             GameObject btnMenu = Child(canvas, "BtnMenu", null, typeof(ButtonScaleOnMouse));
             TutorialPopup sailPopup = Child(canvas, "SailPopup", null, typeof(TutorialPopup)).GetComponent<TutorialPopup>();
             GameObject btnBestSail = Child(Field<GameObject>(sailPopup, "m_container"), "BtnBestSail", null, typeof(ButtonScaleOnMouse));
@@ -190,6 +199,8 @@ namespace Host
                 TutorialText(slide, "Title", "Slide" + names[i] + "Title");
                 GameObject element = Child(slide, "Element", null, typeof(TutoBumpsAndMove));
                 Child(element, "Bump", null, typeof(Bump));
+                Set(Child(element, "BumpFromTo", null, typeof(BumpFromTo)).GetComponent<BumpFromTo>(), "m_origScale", Vector3.one);
+                if (i == 0) { Set(element.AddComponent<RotateBackAndForth>(), "m_extentsRotation", new Vector3(0f, 0f, 15f)); }
                 var loadables = new List<TutoSlideLoadable> { element.GetComponent<TutoBumpsAndMove>() };
                 if (i == 0) { loadables.Add(TutoWinds(slide)); }
                 if (i == 1) { loadables.AddRange(TutoBoat(slide)); }

@@ -33,11 +33,21 @@ namespace GameTests
             Assert.Equal("In race", racing);
             // only the running races' skippers count
             Assert.Equal("1 495", Play.Shown("Lobby/RaceGlobalCounter/nbBoatsTotal").Trim());
+            // a registered player has no login button
+            Assert.Null(Play.Shown("Lobby/TopBar/GSLoginButton/loginButtonContainer"));
 
             int requests = GameSparks.StandIn.Server.RequestsReceived;
             play.Do("wait 125");
             Assert.True(GameSparks.StandIn.Server.RequestsReceived > requests);
             Assert.Equal(6, Object.FindObjectsOfType<RaceLauncherButton>().Length);
+        }
+
+        [Fact]
+        public void AGuestLogsInFromTheLobbysLoginButton()
+        {
+            var play = new Play();
+            play.Do("click Popups/PopupWelcome/m_container/BtnGuest", "wait 14", "click Lobby/TopBar/GSLoginButton/loginButtonContainer/BtnLogin", "wait 2");
+            Assert.NotNull(Play.Shown(Play.SignIn + "/email"));
         }
 
         [Fact]
@@ -74,7 +84,8 @@ namespace GameTests
             play.Do("type " + Enter + "/m_inputfieldPartnerCode Channel27", "click " + Enter + "/m_playButton", "wait 2");
             Assert.Equal("Offshore Racing Club", Play.Shown("Popups/PopupPartnerCode/brandingNameLabel"));
             play.Do("click Popups/PopupPartnerCode/BtnClose", "wait 2");
-            Assert.Equal("300", Play.Shown(Enter + "/m_giftCreditsAnim/m_labelAmount"));
+            Assert.Equal("300", Play.Shown(Enter + "/m_contentGiftContainer/m_giftCreditsAnim/m_labelAmount"));
+            Assert.NotNull(Play.Shown("Lobby/Credit3D/m_coin"));
 
             // entered: on to the race's loading with the boat the server gives for race 2
             EnterRaceData loading = null;
@@ -199,7 +210,10 @@ namespace GameTests
             Input.Click(Card("Cowes - Poole").transform.Find("m_button").gameObject);
             play.Do("wait 3", "click " + Enter + "/m_playButton", "wait 2", "click " + Enter + "/m_prepareBoatButton", "wait 10");
             Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
-            play.Do("click HUD/RacePrep/prepGameObject/BtnPrepareBoat", "wait 8");
+            // the race before its start invites to prepare the boat
+            Assert.Equal("Prepare your boat", Play.Shown("Popups/PopupModifyRace/m_container/Message"));
+            play.Do("click Popups/PopupModifyRace/m_container/BtnOpenBoatPrep", "wait 8");
+            Assert.Null(Play.Shown("Popups/PopupModifyRace/m_container"));
             return play;
         }
 
