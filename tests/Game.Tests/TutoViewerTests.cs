@@ -54,8 +54,8 @@ namespace GameTests
             Assert.Equal("", play.Do("wait 2", "click " + Steps + "Start/Display/BtnContinue", "wait 1"));
             Assert.Equal("Set your heading to 138°", Play.Shown(Steps + "Heading0/m_labelTitle"));
 
-            // the compass turns a degree a tap, from 135°; within 2° of 138° it snaps and the boat sails
-            Assert.Equal("", play.Do("click Tutorial/CompassContainer/Compass", "wait 3"));
+            // the compass turns a degree a tap beside its head, from 135°; within 2° of 138° it snaps and the boat sails
+            Assert.Equal("", play.Do("click Tutorial/CompassContainer/Compass/m_cursorTransform/m_rightArrowContainerTransform", "wait 3"));
             Assert.Equal("138°", Play.Shown("Tutorial/CompassContainer/Compass/m_labelHeading"));
             Assert.Equal(138f, TutorialBoat.Instance.Heading);
             Assert.NotNull(Play.Shown(Steps + "Sailing0"));
