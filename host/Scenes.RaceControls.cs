@@ -80,8 +80,15 @@ namespace Host
             Singleton<MenuPopupManager>(menus);
             OverlayPopupMenu menu = Popup<OverlayPopupMenu>(menus, "PopupMenu");
             Set(menu, "m_type", OverlayPopupBase.Type.Menu);
-            Inside(menu, "profileButton", "m_btnMyCards", "m_btnRankings", "m_btnBrandingCode");
+            GameObject container = Inside(menu, "profileButton", "m_btnRankings", "m_btnBrandingCode");
+            // my cards: the credits shop
+            BtnCard cards = Child(container, "BtnCards", null, typeof(Button), typeof(BtnCard)).GetComponent<BtnCard>();
+            Set(cards, "popupTag", "CreditsShop");
+            Under(Field<GameObject>(cards, "counterRoot"), Field<Text>(cards, "counterText"));    // the count's badge
+            Under(cards.gameObject, Field<ButtonScaleOnMouse>(menu, "m_btnMyCards"));
             OnClick(Child(ui, "BtnMenu", null, typeof(Button)), menu.Toggle);
+            // the information popups, closed when the boat starts racing
+            Singleton<InfoPopupManager>(Child(ui, "InfoPopups", null));
         }
 
         /// <summary>
@@ -129,6 +136,7 @@ namespace Host
             Own(auto, "popup", autoSail);
             Under(Field<GameObject>(auto, "useAutoSailSimpleRoot"), Field<Text>(auto, "m_AddAutoSailLabel"));
             Under(Field<GameObject>(auto, "alreadyHaveAutoSailRoot"), Field<Text>(auto, "m_labelExtendedTime"));
+            Unset(Field<UIAnimFall>(auto, "m_animAutoSailIncrement"), "m_rectTransform");    // its "+1" falls by its own transform
             GameObject buy = Field<GameObject>(auto, "m_purchaseContainer");
             Under(buy, Field<Text>(auto, "cardCostText"), Field<Text>(auto, "cardPossessedText"), Field<GameObject>(auto, "redCirclePicto").transform, Field<ButtonScaleOnMouse>(auto, "purchaseButton"));
             OnTap(Field<ButtonScaleOnMouse>(auto, "purchaseButton").gameObject, auto.OnPurchaseButtonClick);
@@ -147,6 +155,11 @@ namespace Host
             OnClick(Child(edit, "BtnHeadingMinus", null, typeof(Button)), () => programs.IncrementHeading(-1, true));
             OnClick(Child(edit, "BtnHeadingPlus", null, typeof(Button)), () => programs.IncrementHeading(1, true));
             OnClick(Child(edit, "BtnTwaLock", null, typeof(Button)), programs.ToggleAutoTwa);
+            // the selected program's compass takes its best-VMG colours
+            BestVMGProgram vmg = Singleton<BestVMGProgram>(Child(edit, "Compass", null, typeof(Image)));
+            Own(vmg, "m_controlManager", programs);
+            Own(vmg, "m_compassContour", vmg.GetComponent<Image>());
+            Set(vmg, "m_compassCursors", new[] { Child(vmg.gameObject, "Cursor", null, typeof(Image)).GetComponent<Image>() });
 
             // waypoints: the list's add button buys a waypoint card, the waypoint is dragged on the map; the selected one's ETA, bearing, distance
             OverlayPopupWaypoints waypointsPopup = ControlsPopup<OverlayPopupWaypoints>(ui, controls, "PopupWaypoints", "BtnWaypoints");
@@ -177,6 +190,7 @@ namespace Host
             Under(panel.gameObject, Field<Text>(stealth, "cardCostText"), Field<Text>(stealth, "cardPossessedText"), Field<GameObject>(stealth, "redCirclePicto").transform);
             OnClick(Child(panel.gameObject, "BtnPurchase", null, typeof(Button)), stealth.OnPurchaseButtonClick);
             Under(Field<GameObject>(stealth, "alreadyHaveStealthRoot"), Field<Text>(stealth, "timeOutDesc"), Field<Text>(stealth, "timeOutText"));
+            Unset(Field<UIAnimFall>(stealth, "m_animStealthIncrement"), "m_rectTransform");
         }
 
         /// <summary>The compass at the screen's bottom right: its dial turns the heading (dragged, or a degree a tap on either side of its head), its TWA lock beside it.</summary>
@@ -248,6 +262,7 @@ namespace Host
             Set(stock, "m_type", BoatCardType.WF);
             OnClick(Child(content, "BtnPurchase", null, typeof(Button)), meteo.PurchaseCardMeteoSystem);
             Under(Field<GameObject>(meteo, "brandingContainer"), Field<Component>(meteo, "brandingLinkBtn"), Field<Component>(meteo, "brandingLogo"));
+            Field<GameObject>(meteo, "loadingContainer").AddComponent<AutoRotateTransform>().RotateVector = Vector3.back;    // the spinner while the forecast loads
             OnClick(Child(ui, "BtnWeather", null, typeof(Button)), meteo.Toggle);
         }
     }

@@ -90,18 +90,18 @@ namespace GameTests
         public void TheCompassTurnsTheHeadingADegreeATapBesideItsHeadAndSendsIt()
         {
             var play = RaceTests.EnterRace();
-            string plus = "hold " + Compass + "/m_cursorTransform/m_rightArrowContainerTransform 0.1", minus = plus.Replace("right", "left");
+            string plus = "click " + Compass + "/m_cursorTransform/m_rightArrowContainerTransform", minus = plus.Replace("right", "left");
             play.Do(plus, plus, minus);
             Assert.Equal("251°", Play.Shown(Compass + "/m_labelHeading"));
             AssertSent(play);
             Assert.Equal(251f, HeadingControlManager.Instance.BoatAction.value);
             // a tap on the head itself is on neither side
-            play.Do("hold " + Compass + "/m_cursorTransform/Head 0.1");
+            play.Do("click " + Compass + "/m_cursorTransform/Head");
             Assert.Equal("251°", Play.Shown(Compass + "/m_labelHeading"));
         }
 
         [Fact]
-        public void TheCompassDraggedShowsThePredictedTrackAndItsCursorTakesTheBestVmgColours()
+        public void TheCompassDraggedShowsThePredictedTrackAndItsCursorTakesTheBestVmgColoursAsDoesAProgramsCompass()
         {
             var play = RaceTests.EnterRace();
             Image cursor = GameObject.Find(Compass + "/m_cursorTransform").GetComponent<Image>();
@@ -114,6 +114,9 @@ namespace GameTests
             Assert.Equal("24h", Play.Shown("PredictionContainer/Dot_prediction_24/Hour"));
             play.Do("wait 8");
             Assert.Null(Play.Shown("PredictionContainer/Dot_prediction_24"));
+            // a program added there: its compass takes the colours of its heading
+            play.Do("click HUD/BtnPrograms", "wait 1", "click " + Programs + "/BtnAdd", "click " + Programs + "/m_purchaseContainer/BtnPurchase", "wait 2");
+            Assert.Equal("C53030FF".FromHexa(), GameObject.Find(Programs + "/m_infoContainer/Compass/Cursor").GetComponent<Image>().color);
         }
 
         [Fact]
@@ -179,6 +182,15 @@ namespace GameTests
             // no card left: the shop
             play.Do("click " + AutoSail + "/m_purchaseContainer/purchaseButton", "wait 2");
             Assert.NotNull(Play.Shown("Popups/CreditsShop/m_container"));
+        }
+
+        [Fact]
+        public void TheAutoSailPopupClosesWithTheMainControlsWhenAnotherControlOpens()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1", "click HUD/BtnPrograms", "wait 1");
+            Assert.NotNull(Play.Shown(Programs));
+            Assert.Null(Play.Shown(AutoSail));
         }
 
         [Fact]
@@ -256,12 +268,13 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheMenuOfABoatRacingHasMyCardsAndTheBrandingCode()
+        public void TheMenuOfABoatRacingHasTheBrandingCodeAndMyCardsInTheShop()
         {
             var play = RaceTests.EnterRace();
             play.Do("click HUD/BtnMenu", "wait 1");
-            Assert.True(Host.Scenes.Field<ButtonScaleOnMouse>(Object.FindObjectOfType<OverlayPopupMenu>(), "m_btnMyCards").IsEnabled);
             Assert.NotNull(Play.Shown("HUD/MenuPopups/PopupMenu/m_container/m_btnBrandingCode"));
+            play.Do("click HUD/MenuPopups/PopupMenu/m_container/BtnCards/m_btnMyCards", "wait 2");
+            Assert.NotNull(Play.Shown("Popups/CreditsShop/m_container"));
         }
     }
 }

@@ -48,7 +48,7 @@ namespace GameTests
         public void QuittingTheRaceSendsThePendingActionAtOnce()
         {
             var play = EnterRace();
-            play.Do("hold HUD/CompassContainer/Compass/m_cursorTransform/m_rightArrowContainerTransform 0.1");
+            play.Do("click HUD/CompassContainer/Compass/m_cursorTransform/m_rightArrowContainerTransform");
             Assert.True(BoatActionsManager.Instance.IsDirty);
             play.Do("key Escape", "wait 0.5"); // Android's back button
             Assert.False(BoatActionsManager.Instance.IsDirty);
