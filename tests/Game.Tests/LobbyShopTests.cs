@@ -36,13 +36,12 @@ namespace GameTests
             Assert.Null(Play.Shown(Earned + "Cards/Card3"));
             Assert.Equal(2, Deck().Count(BoatCardType.AS));
 
-            // the periodic pack, offered once the game refreshes the boat state: classic (two WP, a PR) or three random cards; the race's
-            // boat state older than five minutes, the game asks for it again at the clock's next minute once its refresh's cooldown is over
+            // the periodic pack, offered once the game has the boat state again: classic (two WP, a PR) or three random cards; the
+            // player leaves the race (the game sends and refreshes the boat's state) and comes back to it
             play.Do("click " + Earned + "validationButton", "wait 1");
             Assert.Null(Play.Shown(Packs + "AvailableContainer"));
-            play.Do("wait 60");
-            System.Threading.Thread.Sleep((61 - System.DateTime.UtcNow.Second) * 1000);
-            play.Do("wait 3", "click " + Packs + "AvailableContainer/getButton", "wait 3");
+            play.Do("key Escape", "wait 6", "click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 20");
+            play.Do("click " + Packs + "AvailableContainer/getButton", "wait 3");
             Assert.Equal("x2", Play.Shown("HUD/regPackPopup/m_container/Classic/Card1/m_labelCount"));
             Assert.Equal("x3", Play.Shown("HUD/regPackPopup/m_container/randomPackDisplayer/m_labelCount"));
             play.Do("click HUD/regPackPopup/m_container/randomPackButton", "wait 4");
