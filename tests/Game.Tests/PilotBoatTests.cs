@@ -9,8 +9,7 @@ namespace GameTests
         {
             const string Card = "MapDisplay/m_playerInfosContainerTransform/PlayerInfosPopup(Clone)";
             Play play = RaceTests.EnterRace();
-            Assert.True(WorldMapInputs.Instance.OnPlayerTouched(Game.Instance.PlayersManager.GetById("pilotBoat")));
-            play.Do("wait 3");
+            play.Do("click Boats/OtherBoatsContainer/Boat_pilotBoat", "wait 3");
             Assert.Equal("Cost : 200", Play.Shown(Card + "/pilotBoatPanel/pilotBoatPrice"));
 
             play.Do("click " + Card + "/pilotBoatPanel/BtnJoin", "wait 2");

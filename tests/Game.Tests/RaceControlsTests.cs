@@ -130,8 +130,7 @@ namespace GameTests
             // the server pushes my boat's state further north, in another wind
             var root = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(GameSparks.StandIn.Server.DataFolder, "Game_GetBoatState.json")));
             root["boatState"]["pos"]["lat"] = 24.0;
-            GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.BoatStatePush, root["boatState"].ToJsonString());
-            play.Do("wait 2");
+            play.Do("push " + Services.GameSparks.MessagesManager.BoatStatePush + " " + root["boatState"].ToJsonString(), "wait 2");
             Assert.Equal(twa, Play.Shown(Main + "/m_labelTWA"));
             Assert.NotEqual(heading, Play.Shown(Compass + "/m_labelHeading"));
         }

@@ -18,8 +18,7 @@ namespace GameTests
             // the server pushes my boat's state: the sample race's boat, now arrived
             var root = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Server.DataFolder, "Game_GetBoatState.json")));
             root["boatState"]["state"] = "arrived";
-            Server.PushScriptMessage(Services.GameSparks.MessagesManager.BoatStatePush, root["boatState"].ToJsonString());
-            play.Do("wait 3");
+            play.Do("push " + Services.GameSparks.MessagesManager.BoatStatePush + " " + root["boatState"].ToJsonString(), "wait 3");
             Assert.Equal("The Atlantic Crossing collection at the partner shop", Play.Shown(Shop + "desc"));
             play.Do("click " + Shop + "BtnClose", "wait 1");
             Assert.Equal("187", Play.Shown(EndRace + "rankLabel"));

@@ -156,8 +156,7 @@ namespace GameTests
             Assert.Equal("Rounding the Azores now.", Messages().Last());
 
             // a message pushed by the server marks its conversation unread
-            GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.MessagePush, "{\"id\":\"0000000000000000000000a1\",\"displayName\":\"Maud Mistral\",\"msg\":\"Hello\"}");
-            play.Do("wait 1");
+            play.Do("push " + Services.GameSparks.MessagesManager.MessagePush + " {\"id\":\"0000000000000000000000a1\",\"displayName\":\"Maud Mistral\",\"msg\":\"Hello\"}", "wait 1");
             Assert.True(Row("Maud Mistral").UnreadGameobject.activeSelf);
         }
 
@@ -183,7 +182,7 @@ namespace GameTests
             // the server now counts the player in the crew and says so: he may leave it
             using (new ServerWorld("Team_Get.team_id=team0000000000000000000b.json", "\"members\": [", "\"members\": [ { \"id\": \"000000000000000000000001\", \"displayName\": \"Skipper\", \"role\": \"member\" },"))
             {
-                Notice(Services.GameSparks.MessagesManager.TeamJoin, "000000000000000000000001");
+                Notice(play, Services.GameSparks.MessagesManager.TeamJoin, "000000000000000000000001");
                 play.Do("wait 3");
                 Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
                 play.Do("click " + Page + "/Quit/m_btnMain", "wait 0.5", "click " + Page + "/Quit/m_btnConfirm", "wait 3");
@@ -253,7 +252,7 @@ namespace GameTests
             const string Noah = ", { \"id\": \"0000000000000000000000a2\", \"displayName\": \"Noah Gale\", \"role\": \"member\" }";
             using (new ServerWorld(Team, Me, Me + Maud + Noah))
             {
-                Notice(Services.GameSparks.MessagesManager.TeamJoin, "0000000000000000000000a2");
+                Notice(play, Services.GameSparks.MessagesManager.TeamJoin, "0000000000000000000000a2");
                 play.Do("wait 3");
                 Assert.Equal("3 / 50", Play.Shown(Page + "/m_labelNumMembers"));
                 play.Do("click " + Page + "/m_contentTeam/Member_1", "wait 0.2");
@@ -262,23 +261,23 @@ namespace GameTests
             }
             using (new ServerWorld(Team, Me, Me + Maud.Replace("\"member\"", "\"cocoach\"") + Noah))
             {
-                Notice(Services.GameSparks.MessagesManager.TeamPromote, "0000000000000000000000a1");
+                Notice(play, Services.GameSparks.MessagesManager.TeamPromote, "0000000000000000000000a1");
                 play.Do("wait 3");
                 Assert.Equal("Co-coach", Play.Shown(Page + "/m_contentTeam/Member_1/m_labelRole"));
                 play.Do("click " + Page + "/m_contentTeam/Member_2", "wait 0.2", "click " + Bubble + "/m_buttonsGroupKickOut/m_btnMain", "wait 0.2", "click " + Bubble + "/m_buttonsGroupKickOut/m_btnConfirm", "wait 3");
             }
             using (new ServerWorld(Team, Me, Me + Maud.Replace("\"member\"", "\"cocoach\"")))
             {
-                Notice(Services.GameSparks.MessagesManager.TeamBan, "0000000000000000000000a2");
+                Notice(play, Services.GameSparks.MessagesManager.TeamBan, "0000000000000000000000a2");
                 play.Do("wait 3");
                 Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
             }
         }
 
         /// <summary>A team notice pushed by the server about a player.</summary>
-        static void Notice(string extCode, string playerId)
+        static void Notice(Play play, string extCode, string playerId)
         {
-            GameSparks.StandIn.Server.PushScriptMessage(extCode, "{\"playerId\":\"" + playerId + "\",\"template\":\"" + extCode + "\",\"data\":{\"who\":\"" + playerId + "\"}}");
+            play.Do("push " + extCode + " {\"playerId\":\"" + playerId + "\",\"template\":\"" + extCode + "\",\"data\":{\"who\":\"" + playerId + "\"}}");
         }
     
         [Fact]
@@ -291,8 +290,7 @@ namespace GameTests
             play.Do("click Popups/SocialBar/BtnNotifGift", "wait 1", "click " + Gift + "/m_content1/BtnEnable", "wait 1");
             Assert.NotNull(Play.Shown(Gift + "/m_content2"));
             // the player goes to the phone's settings (the game asks the server to send the code), then comes back
-            Engine.SendApplicationMessage("OnApplicationFocus", false);
-            play.Do("wait 1", "click " + Gift + "/BtnClose", "wait 1");
+            play.Do("focus off", "wait 1", "focus on", "click " + Gift + "/BtnClose", "wait 1");
 
             // a wrong code (not the one sent) is refused: the popup closes with an error
             StateInLobby.receiviedNotifGift = "AAAA";
@@ -323,8 +321,7 @@ namespace GameTests
 
                 // the message sent comes back to the crew, the sender too, pushed by the server
                 play.Do("type " + Team + "/m_inputFieldChatTeam/input Tacking at dawn.", "click " + Team + "/m_inputFieldChatTeam/send", "wait 1");
-                GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.TeamMessagePush, "{\"id\":\"000000000000000000000001\",\"displayName\":\"Skipper\",\"msg\":\"Tacking at dawn.\"}");
-                play.Do("wait 1");
+                play.Do("push " + Services.GameSparks.MessagesManager.TeamMessagePush + " {\"id\":\"000000000000000000000001\",\"displayName\":\"Skipper\",\"msg\":\"Tacking at dawn.\"}", "wait 1");
                 Assert.Equal("Tacking at dawn.", Messages(Team).Last());
             }
         }
