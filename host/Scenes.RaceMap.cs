@@ -1,6 +1,6 @@
 // The race map's content (RACE-MAP) in the InGame scene, as the host registers it: the map's player card, the
 // record race's ghosts, the fleet density layer, place names, latitude and longitude lines, the scale bar, the
-// race sponsor's logo and the debug panel.
+// race sponsor's logo, the debug panel, the course's route, the boats' filters, names and radar, and the winds' displays.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -55,6 +55,73 @@ namespace Host
             Asset(debug, "m_data", Object.FindObjectOfType<MapDataManager>());
             Asset(debug, "m_qualityManager", Object.FindObjectOfType<InGameQualityManager>());
             OnClick(Child(hud, "BtnDebug", null, typeof(Button)), debug.TogglePanelVisibility);
+
+            // the course's route from the race's checkpoints, its arrows running along it (the buoys and gates stand in its container)
+            Asset(Obj("RaceCourseTrajectory", null, typeof(RaceCourseTrajectory)).GetComponent<RaceCourseTrajectory>(), "m_grid", grid);
+            RaceMapBoats(grid, hud);
+            RaceMapWinds(grid, hud);
+        }
+
+        /// <summary>The boats' filters (all, friends, mine), their names on or off, and the near-fleet radar.</summary>
+        static void RaceMapBoats(MapDisplayGrid grid, GameObject hud)
+        {
+            GameObject others = GameObject.FindGameObjectWithTag("OtherBoatsContainer"), friends = GameObject.FindGameObjectWithTag("FriendsBoatsContainer");
+            ToggleBoatsVisibility filter = Singleton<ToggleBoatsVisibility>(Child(hud, "BoatsFilter", null));
+            Asset(grid, "toggleBoatVisibility", filter);
+            Asset(filter, "m_boatContainerOthers", others);
+            Asset(filter, "m_boatContainerFriends", friends);
+            string[] fields = { "m_Alltoggle", "m_Friendtoggle", "m_Selftoggle" };
+            UnityEngine.Events.UnityAction[] clicks = { filter.OnAllBoatClick, filter.OnFriendBoatClick, filter.OnSelfBoatClick };
+            for (int i = 0; i < 3; i++)
+            {
+                ToggleScaleWithIcon toggle = Field<ToggleScaleWithIcon>(filter, fields[i]);
+                toggle.gameObject.name = new[] { "BtnAll", "BtnFriends", "BtnMine" }[i];
+                toggle.IsAutoToggle = false;
+                toggle.AddClickListener(clicks[i]);
+            }
+            // the button that steps through the same three views, its icon showing the view
+            BoatsShowHideButton showHide = Child(hud, "BtnBoatsShowHide", null, typeof(Button), typeof(BoatsShowHideButton)).GetComponent<BoatsShowHideButton>();
+            Asset(showHide, "m_otherBoatsContainer", others);
+            Asset(showHide, "m_friendsBoatContainer", friends);
+            Asset(showHide, "m_myBoatContainer", GameObject.FindGameObjectWithTag("MyBoatContainer"));
+            foreach (string icon in new[] { "m_boatsAllShownTexture", "m_boatsMeAndFriendsTexture", "m_boatsMeOnlyTexture" }) { Set(showHide, icon, new Texture2D(64, 64)); }
+            OnClick(showHide.gameObject, showHide.ToggleOtherBoatsVisibility);
+            // the boats' names, on or off
+            GameObject names = Child(hud, "BtnBoatNames", null, typeof(ToggleScaleWithIcon), typeof(BoatNameToggle));
+            names.GetComponent<ToggleScaleWithIcon>().AddToggleEventListener(phase => names.GetComponent<BoatNameToggle>().OnToggleFire());
+
+            // the radar around my boat: it brings the near fleet in and out as the radar button asks it
+            // (it finds the boats' containers by their tags as it wakes)
+            GameObject radar = Obj("BoatRadar", null);
+            radar.SetActive(false);
+            BoatRadarActivated activated = radar.AddComponent<BoatRadarActivated>();
+            foreach (string container in new[] { "m_otherBoatsContainer", "m_friendsBoatsContainer", "m_ghostBoatsContainer", "m_nearBoatsContainer" }) { Unset(activated, container); }
+            Field<Transform>(activated, "boatActivator").gameObject.AddComponent<SpriteRenderer>().size = new Vector2(10f, 10f);
+            radar.SetActive(true);
+        }
+
+        /// <summary>The winds on the map: the fixed wind arrows (shown by a hidden tap), the wind button, the wind lines' drawer.</summary>
+        static void RaceMapWinds(MapDisplayGrid grid, GameObject hud)
+        {
+            WindsListController list = hud.GetComponentInChildren<WindsListController>(true);
+            FixedWindDisplay arrows = Obj("FixedWindDisplay", null, typeof(FixedWindDisplay)).GetComponent<FixedWindDisplay>();
+            Asset(arrows, "grid", grid);
+            Asset(arrows, "m_windListController", list);
+            Set(arrows, "windArrowsNb", 16);
+            Engine.RegisterPrefab("Prefabs/Winds/FixedWindArrow", () => Obj("WindArrow", null, typeof(SpriteRenderer)));
+            Asset(arrows, "windArrowClone", Resources.Load<GameObject>("Prefabs/Winds/FixedWindArrow"));
+            arrows.gameObject.SetActive(false);
+            // five taps on the wind's figure, then one more, show the fixed arrows; six more hide them
+            Set(Field<Component>(hud.GetComponentInChildren<NavigationInfosManager>(true), "m_labelWindSpeedValue").gameObject.AddComponent<SpecialWindToggle>(), "windDisplay", arrows.gameObject);
+            // the wind button shows or hides the winds on the map and the forecast times' list
+            GameObject button = Child(hud, "BtnWinds", null, typeof(Button), typeof(WindButton));
+            WindButton winds = button.GetComponent<WindButton>();
+            Asset(winds, "m_btnWindsToggle", list.gameObject);
+            Asset(winds, "m_windDisplay", Object.FindObjectOfType<WindsDisplay>());
+            OnClick(button, winds.ToggleWinds);
+            // the wind lines drawn after the map camera renders
+            WindDraw draw = grid.GetComponentInChildren<Camera>(true).gameObject.AddComponent<WindDraw>();
+            Asset(draw, "m_windsListController", list);
         }
     }
 }

@@ -162,7 +162,8 @@ namespace GameSparks.StandIn
             foreach (KeyValuePair<string, object> attribute in attributes)
             {
                 if (attribute.Key == "eventKey" || attribute.Key.StartsWith("@") || attribute.Value == null) { continue; }
-                string name = eventKey + "." + attribute.Key + "=" + attribute.Value;
+                // (a list of values: its values joined by commas, e.g. Game_GetFleet.filter=nearest.json)
+                string name = eventKey + "." + attribute.Key + "=" + (attribute.Value is List<object> values ? string.Join(",", values) : attribute.Value);
                 foreach (string earlier in s_eventsReceived)
                 {
                     object after = ReadData(name + ".after." + earlier);

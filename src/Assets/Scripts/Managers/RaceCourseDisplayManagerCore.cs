@@ -236,6 +236,10 @@ public class RaceCourseDisplayManager
 		Vector3 position = m_grid.GetWorldPos3DFromCoord(player.Latitude, player.Longitude, 0f, true) + m_grid.WorldOffset;
 		boat.SetTransformation(position, new Vector3(0f, player.Heading, 0f), m_scale, animationTimeS, m_shouldShowDetails);
 		boat.UpdateColorStatus();
+		// its name shows with its details (and while the names are on)
+		BoatNameDisplay nameDisplay = boat.GetComponentInChildren<BoatNameDisplay>(true);
+		if (nameDisplay != null)
+			nameDisplay.OnToggleNameVisibility(m_shouldShowDetails);
 
 		if (shouldForceTrajectoryUpdate)
 			UpdateBoatTrajectory(player, true);
@@ -272,15 +276,21 @@ public class RaceCourseDisplayManager
 			m_courseTrajectory.ForceUpdate();
 	}
 
+	/// <summary>
+	/// The near fleet's boats, brought in (or out) by the radar around my boat
+	/// </summary>
 	public void UpdateNearFleet(bool shouldShow)
 	{
-		if (m_nearBoatsContainer != null)
-			m_nearBoatsContainer.SetActive(shouldShow);
 		PlayersManager playersManager = Game.Instance.PlayersManager;
 		List<PlayerOpponent> nearPlayers = playersManager != null ? playersManager.NearPlayers : new List<PlayerOpponent>();
 		for (int i = 0; i < nearPlayers.Count; i++)
 			ResetBoatByPlayer(nearPlayers[i], shouldShow, 0f, false);
 		SortCurrentBoats();
+		BoatRadarActivated radar = UnityEngine.Object.FindObjectOfType<BoatRadarActivated>();
+		if (radar != null)
+			radar.ToggleFleet(shouldShow, this);
+		else if (m_nearBoatsContainer != null)
+			m_nearBoatsContainer.SetActive(shouldShow);
 	}
 	#endregion
 
@@ -410,6 +420,10 @@ public class RaceCourseDisplayManager
 		GhostBeacon ghostBeacon = player.PlayerType == PlayerType.Ghost ? boatGO.GetComponentInChildren<GhostBeacon>(true) : null;
 		if (ghostBeacon != null)
 			ghostBeacon.Init(boat, player.Name);
+		// the other boats a name label (shown while the names are on)
+		BoatNameDisplay nameDisplay = player.PlayerType != PlayerType.Ghost ? boatGO.GetComponentInChildren<BoatNameDisplay>(true) : null;
+		if (nameDisplay != null)
+			nameDisplay.Init(boat, player.Name);
 		m_boats[player.Id] = boat;
 		m_sortedBoats.Add(boat);
 		return boat;
