@@ -101,6 +101,80 @@ namespace GameTests
             Assert.Equal("2 miles", Play.Shown(Scale));
         }
 
+        const string Boats = "Boats/", Filter = "HUD/BoatsFilter/";
+
+        [Fact]
+        public void TheBoatsFilterShowsAllThenFriendsThenMineAndTheNamesComeAndGo()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Rival = Boats + "FriendsBoatsContainer/Boat_000000000000000000000002", Others = Boats + "OtherBoatsContainer";
+            play.Do("click " + Filter + "BtnFriends", "wait 0.5");
+            Assert.NotNull(Play.Shown(Rival));
+            Assert.Null(Play.Shown(Others));
+            play.Do("click " + Filter + "BtnMine", "wait 0.5");
+            Assert.Null(Play.Shown(Rival));
+            Assert.NotNull(Play.Shown(Boats + "MyBoatContainer/Boat_000000000000000000000001"));
+            play.Do("click " + Filter + "BtnAll", "wait 0.5");
+            Assert.NotNull(Play.Shown(Others + "/Boat_0000000000000000000000a1"));
+            // the names: on, then off again
+            Assert.Null(Play.Shown(Rival + "/BoatName/nameLabel"));
+            play.Do("click HUD/BtnBoatNames", "wait 0.5");
+            Assert.Equal("Rival", Play.Shown(Rival + "/BoatName/nameLabel"));
+            play.Do("click HUD/BtnBoatNames", "wait 0.5");
+            Assert.Null(Play.Shown(Rival + "/BoatName/nameLabel"));
+            // the show/hide button steps through the same views: friends, mine, all
+            play.Do("click HUD/BtnBoatsShowHide", "wait 0.5");
+            Assert.Null(Play.Shown(Others));
+            Assert.NotNull(Play.Shown(Rival));
+            play.Do("click HUD/BtnBoatsShowHide", "wait 0.5");
+            Assert.Null(Play.Shown(Rival));
+            play.Do("click HUD/BtnBoatsShowHide", "wait 0.5");
+            Assert.NotNull(Play.Shown(Others));
+        }
+
+        [Fact]
+        public void TheRadarBringsTheNearFleetInForAStaffAccountAndHoldsTheFilter()
+        {
+            var play = new Play();
+            // the device keeps the staff account's sign-in: playing on signs it in
+            PlayerPrefs.SetString("GSEmail", "crew@sailstudio.example");
+            PlayerPrefs.SetString("GSPassword", "seabreeze");
+            play.Do("click Popups/PopupWelcome/m_container/BtnGuest", "wait 10", "click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 20");
+            play.Do("click HUD/Radar/BtnNearFleet/Toggle", "wait 5");
+            Assert.NotNull(Play.Shown(Boats + "NearBoatsContainer/Boat_0000000000000000000000b1"));
+            Assert.Null(Play.Shown(Boats + "OtherBoatsContainer"));
+            Assert.Null(Play.Shown(Boats + "FriendsBoatsContainer"));
+            // while the radar is on, the filter's buttons do nothing
+            play.Do("click " + Filter + "BtnAll", "wait 0.5");
+            Assert.Null(Play.Shown(Boats + "OtherBoatsContainer"));
+        }
+
+        [Fact]
+        public void AForecastTimePickedInTheListMovesTheWindsOnTheMapAndAtTheProbe()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Probe = "MapDisplay/probeController/m_speedText", Wind = "HUD/NavigationInfos/m_labelWindSpeedValue";
+            // the fixed wind arrows show after six taps on the wind's figure
+            play.Do("click HUD/BtnProbe", "click " + Wind, "click " + Wind, "click " + Wind, "click " + Wind, "click " + Wind);
+            Assert.Null(Play.Shown("FixedWindDisplay"));
+            play.Do("click " + Wind, "wait 1");
+            Transform arrow = GameObject.Find("FixedWindDisplay/WindArrow(Clone)").transform;
+            Quaternion now = arrow.rotation;
+            string probe = Play.Shown(Probe);
+            float hours = Object.FindObjectOfType<WindElement>().CurrentDeltaHours;
+            play.Do("click HUD/WindsList/Wind+24h", "wait 3");
+            Assert.Equal(Constants.PrevisionTime._24h, WindsListController.Instance.PrevisionTimeSelection);
+            Assert.Equal(hours + 24f, Object.FindObjectOfType<WindElement>().CurrentDeltaHours, 1);
+            Assert.NotEqual(probe, Play.Shown(Probe));
+            Assert.NotEqual(now, arrow.rotation);
+            // the wind button hides the winds on the map and the list, then shows them again
+            play.Do("click HUD/BtnWinds", "wait 0.5");
+            Assert.Null(Play.Shown("HUD/WindsList"));
+            Assert.Null(Play.Shown("WindsDisplay/WindElement(Clone)"));
+            play.Do("click HUD/BtnWinds", "wait 0.5");
+            Assert.NotNull(Play.Shown("WindsDisplay/WindElement(Clone)"));
+        }
+
         [Fact]
         public void ARecordRaceShowsTheLeadersAndMyBestAttemptsAsGhosts()
         {

@@ -136,12 +136,17 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheCourseShowsItsNumberedBuoyAndGate()
+        public void TheCourseShowsItsRouteItsNumberedBuoyAndGate()
         {
             EnterRace();
-            Assert.Equal("1", Play.Shown("CheckPoint_1_0/m_labelNumber"));
-            Assert.Equal("2", Play.Shown("CheckPoint_2_1/m_labelNumber"));
-            Assert.NotNull(Play.Shown("Gate_2"));
+            const string Course = "RaceCourseTrajectory/m_trajectoriesContainer/";
+            Assert.Equal("1", Play.Shown(Course + "CheckPoint_1_0/m_labelNumber"));
+            Assert.Equal("2", Play.Shown(Course + "CheckPoint_2_1/m_labelNumber"));
+            Assert.NotNull(Play.Shown(Course + "Gate_2"));
+            // the route from the start by the buoys to the finish: two curves, its arrows on them
+            Assert.NotNull(Play.Shown(Course + "RaceLine_1_0"));
+            Assert.NotNull(Play.Shown(Course + "RaceLine_1_1"));
+            Assert.NotNull(Play.Shown(Course + "RaceTrajectoryArrow(Clone)"));
         }
 
         [Fact]
@@ -210,18 +215,6 @@ namespace GameTests
             Assert.InRange(stealth.GetStealthLeft, 86000, 86400);
             stealth.StealthPurchase(true);
             Assert.InRange(stealth.GetStealthLeft, 2 * 86400 - 400, 2 * 86400);
-        }
-
-        [Fact]
-        public void TheForecastTimeListSelectsTheWindsShown()
-        {
-            var play = EnterRace();
-            WindsListController list = WindsListController.Instance;
-            Assert.Equal(Constants.PrevisionTime.Now, list.PrevisionTimeSelection);
-            Assert.True(list.ForcePrevision(Constants.PrevisionTime._24h));
-            play.Do("wait 2");
-            Assert.Equal(Constants.PrevisionTime._24h, list.PrevisionTimeSelection);
-            Assert.NotNull(Play.Shown("HUD/WindsList/Wind+168h"));
         }
 
         [Fact]
