@@ -14,6 +14,8 @@ namespace Host
             MapDisplayGrid grid = map.GetComponent<MapDisplayGrid>();
             // a boat tapped on the map opens the player card that the lobby's popups use
             Asset(map.GetComponent<WorldMapInputs>(), "playerInfosPopupPrefab", PlayerCardPrefab());
+            // a zoom button held zooms by half the view a second
+            Set(map.GetComponent<WorldMapInputs>(), "m_buttonUpDownVelocity", 0.5f);
             // the card's boat is shown by the scene's boat view (found by its tag: RaceEnd gives the scene one)
 
             // in a record race, the leader's and my best attempts sail again as ghosts

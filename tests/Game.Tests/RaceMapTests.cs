@@ -33,8 +33,7 @@ namespace GameTests
         {
             Play play = RaceTests.EnterRace();
             PlayerBase rival = Game.Instance.PlayersManager.GetById("000000000000000000000002");
-            Assert.True(WorldMapInputs.Instance.OnPlayerTouched(rival));
-            play.Do("wait 3");
+            play.Do("click Boats/FriendsBoatsContainer/Boat_000000000000000000000002", "wait 3");
             Assert.Equal("Rival", Play.Shown(MapCard + "/normalBoatName"));
             // his boat is pointed and his track asked for and drawn
             Assert.True(rival.BoatGameObject.GetComponent<BoatDisplay>().IsPointed);
@@ -86,19 +85,26 @@ namespace GameTests
         }
 
         [Fact]
-        public void ZoomingInShowsTheNearPlaceNamesTheLinesAndAShorterScale()
+        public void HoldingTheZoomButtonsAndDraggingTheMapChangeTheScaleThePlaceNamesAndTheCentre()
         {
             Play play = RaceTests.EnterRace();
             const string Name = "GeoInfos/InfoCartoDisplay(Clone)/nameLabel", Scale = "HUD/MapScale/m_labelDistance";
             Assert.Equal("North Atlantic Ocean", Play.Shown(Name));
             Assert.Equal("10 miles", Play.Shown(Scale));
-            MapDisplayGrid.Instance.ZoomTo(1f);
-            play.Do("wait 2");
+            play.Do("hold MapDisplay/m_btnZoomIn 3", "wait 1");
             // the ocean's name gives way to the ridge's; the nearest 10° lines are labelled
             Assert.Equal("Researcher Ridge", Play.Shown(Name));
             Assert.Equal("-50°", Play.Shown("GeoLines/GeoLineInfoLon_0/m_label"));
             Assert.Equal("10°", Play.Shown("GeoLines/GeoLineInfoLat_0/m_label"));
-            Assert.Equal("2 miles", Play.Shown(Scale));
+            Assert.Equal("7 miles", Play.Shown(Scale));
+            play.Do("hold MapDisplay/m_btnZoomOut 8", "wait 1");
+            Assert.Equal("North Atlantic Ocean", Play.Shown(Name));
+            Assert.Equal("90 miles", Play.Shown(Scale));
+            Assert.Equal("-60°", Play.Shown("GeoLines/GeoLineInfoLon_0/m_label"));
+            // the map dragged to the right: the view goes west, to the finish
+            play.Do("drag MapDisplay 900 0", "wait 1");
+            Assert.Equal("-70°", Play.Shown("GeoLines/GeoLineInfoLon_0/m_label"));
+            Assert.Equal("Gustavia", Play.Shown(Name));
         }
 
         const string Boats = "Boats/", Filter = "HUD/BoatsFilter/";
@@ -183,7 +189,7 @@ namespace GameTests
             Assert.Equal("Trade Wind", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/nameLabel"));
             Assert.Equal("Skipper", Play.Shown(Ghosts + "Boat_000000000000000000000001_ghost/GhostBeacon/nameLabel"));
             // a ghost tapped tells how far it is from my boat
-            Assert.False(WorldMapInputs.Instance.OnPlayerTouched(RecordGhostManager.Instance.GhostPlayerBest));
+            play.Do("click " + Ghosts + "Boat_0000000000000000000000a1_ghost", "wait 0.5");
             Assert.EndsWith(" miles", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel"));
         }
     }

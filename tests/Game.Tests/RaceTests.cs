@@ -90,25 +90,6 @@ namespace GameTests
         }
 
         [Fact]
-        public void HoldingTheZoomButtonsZoomsTheMapInAndOut()
-        {
-            var play = EnterRace();
-            MapDisplayGrid map = MapDisplayGrid.Instance;
-            BtnZoom zoomIn = Host.Scenes.Field<BtnZoom>(WorldMapInputs.Instance, "m_btnZoomIn");
-            BtnZoom zoomOut = Host.Scenes.Field<BtnZoom>(WorldMapInputs.Instance, "m_btnZoomOut");
-            float start = map.Resolution;
-            zoomOut.OnPointerDown(null);
-            play.Do("wait 1");
-            zoomOut.OnPointerUp(null);
-            float zoomedOut = map.Resolution;
-            zoomIn.OnPointerDown(null);
-            play.Do("wait 2");
-            zoomIn.OnPointerUp(null);
-            Assert.NotEqual(start, zoomedOut);
-            Assert.True((zoomedOut - start) * (map.Resolution - zoomedOut) < 0, "zooming in goes back the other way");
-        }
-
-        [Fact]
         public void TheBestSailIsChosenAmongMySailsAndSettingOneQueuesIt()
         {
             EnterRace();
