@@ -189,8 +189,10 @@ namespace GameTests
             Assert.Equal("Trade Wind", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/nameLabel"));
             Assert.Equal("Skipper", Play.Shown(Ghosts + "Boat_000000000000000000000001_ghost/GhostBeacon/nameLabel"));
             // a ghost tapped tells how far it is from my boat
+            const string Distance = Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel";
+            Assert.DoesNotContain(" nm", Play.Shown(Distance) ?? "");
             play.Do("click " + Ghosts + "Boat_0000000000000000000000a1_ghost", "wait 0.5");
-            Assert.EndsWith(" miles", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel"));
+            Assert.EndsWith(" nm", Play.Shown(Distance));
         }
     }
 }
