@@ -1,14 +1,40 @@
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace GameTests
 {
-    /// <summary>RACE-CONTROLS: the forecast card, cards, the route suggestion, the prediction, the controls popups, programs' time shifts.</summary>
+    /// <summary>RACE-CONTROLS: the forecast card, cards, the route suggestion, the steering controls on the HUD (compass, sails,
+    /// auto-sail, programs, waypoints, stealth), the prediction, the main controls and the menu.</summary>
     public class RaceControlsTests
     {
         const string Meteo = "HUD/MeteoSystem/meteoSystemPopupContainer";
         const string Main = "HUD/ControlsPopups/PopupMainControls/m_container";
         const string Route = "HUD/ControlsPopups/PopupRouteSuggestion/m_container/RouteSuggestion";
+        const string Compass = "HUD/CompassContainer/Compass";
+        const string Sails = "HUD/ControlsPopups/PopupSails/m_container/SailsList";
+        const string AutoSail = "HUD/SecondaryControlsPopups/PopupAutoSail/m_container/AutoSail";
+        const string Programs = "HUD/ControlsPopups/PopupPrograms/m_container/ProgramsList";
+        const string Waypoints = "HUD/ControlsPopups/PopupWaypoints/m_container/WaypointsList";
+        const string Stealth = "HUD/ControlsPopups/PopupStealth/m_container/Stealth";
+
+        /// <summary>The boat's actions have gone to the server and its answer came back.</summary>
+        static void AssertSent(Play play)
+        {
+            play.Do("wait 6");
+            Assert.False(BoatActionsManager.Instance.IsDirty);
+        }
+
+        /// <summary>A finger on the compass' head, dragged round the dial to a heading.</summary>
+        static string DragCompassTo(float heading)
+        {
+            Transform head = GameObject.Find(Compass + "/m_cursorTransform/Head").transform;
+            float radius = Vector3.Distance(head.position, head.parent.position);
+            Vector3 to = head.parent.position + radius * new Vector3(Mathf.Sin(heading * Mathf.Deg2Rad), Mathf.Cos(heading * Mathf.Deg2Rad), 0f);
+            return string.Format(CultureInfo.InvariantCulture, "drag {0}/m_cursorTransform/Head {1} {2}", Compass, to.x - head.position.x, to.y - head.position.y);
+        }
 
         [Fact]
         public void TheForecastCardIsBoughtThenThePartnersSiteOpens()
@@ -32,7 +58,8 @@ namespace GameTests
             Assert.Equal("Cost : 1 / ", Play.Shown(Meteo + "/contentContainer/cardCostText"));
             Assert.Equal("1", Play.Shown(Meteo + "/contentContainer/Stock/cardPossessedText"));
             Assert.Equal("Cards stock : 1", Play.Shown(Meteo + "/contentContainer/StockDisplay/m_stockLabel"));
-            Assert.Equal("Cards stock : 2", Play.Shown("HUD/ControlsPopups/ProgramsList/m_stockContainer/m_stockLabel"));
+            play.Do("click HUD/BtnPrograms", "wait 1");
+            Assert.Equal("Cards stock : 2", Play.Shown(Programs + "/m_stockContainer/m_stockLabel"));
             play.Do("click " + Meteo + "/contentContainer/BtnPurchase", "wait 3", "click HUD/BtnWeather", "wait 1");
             Assert.Equal("Cards stock : 0", Play.Shown(Meteo + "/contentContainer/StockDisplay/m_stockLabel"));
             Assert.NotNull(Play.Shown(Meteo + "/contentContainer/Stock/redCirclePicto"));
@@ -49,82 +76,192 @@ namespace GameTests
             Assert.EndsWith("°", heading);
             Assert.EndsWith("°", Play.Shown(Route + "/AfterPurchaseContainer/twaAngleText"));
             Assert.NotEqual("", Play.Shown(Route + "/AfterPurchaseContainer/sailNameText"));
+            Assert.Null(Play.Shown(Main));
             play.Do("click " + Route + "/AfterPurchaseContainer/validateRoadButton", "wait 3");
             Assert.Equal(heading, Mathf.RoundToInt(HeadingControlManager.Instance.Heading) + "°");
             Assert.False(BoatActionsManager.Instance.IsDirty);
             Assert.Null(Play.Shown(Route));
-        }
-
-        [Fact]
-        public void AfterAnActionThePredictedTrackShowsItsHourDots()
-        {
-            var play = RaceTests.EnterRace();
-            HeadingControlManager.Instance.SetHeading(265f, true);
-            play.Do("wait 1");
-            Assert.True(Game.Instance.PredictionManager.IsShowing);
-            // as the map moves: the dots follow, their labels kept apart
-            Game.Instance.PredictionManager.DoUpdate(true);
-            Assert.Equal("24h", Play.Shown("PredictionContainer/Dot_prediction_24/Hour"));
-            Vector3 sixHours = GameObject.Find("PredictionContainer/Dot_prediction_6").transform.position;
-            Vector3 day = GameObject.Find("PredictionContainer/Dot_prediction_24").transform.position;
-            Assert.True(day.x < sixHours.x, "the track heads west: " + sixHours + " then " + day);
-        }
-
-        [Fact]
-        public void ThePredictionFollowsAProgramAndTheWaypointsGetTheirHours()
-        {
-            var play = RaceTests.EnterRace();
-            ProgramControlManager programs = ProgramControlManager.Instance;
-            programs.Add(new ProgData(false, 200f, 2 * 3600));
-            play.Do("wait 2");
-            Game.Instance.PredictionManager.Show(true, false, true);
-            play.Do("wait 2");
-            // the program's circle at its time on the track, its start position and TWA worked out
-            Vector3 circle = GameObject.Find("PredictionContainer/Prog_circle_1").transform.position;
-            Assert.True(Vector3.Distance(circle, GameObject.Find("PredictionContainer/Dot_prediction_2").transform.position) < 1f);
-            Assert.False(float.IsNaN(programs.ProgList[0].Lat) || float.IsNaN(programs.ProgList[0].Twa));
-            programs.SelectionIndex = 0;
-            programs.Remove();
-            Vector2 boat = Game.Instance.PlayersManager.Me.Coords;
-            WaypointsControlManager.Instance.Add(new Vector2(boat.x - 3f, boat.y));
-            play.Do("wait 3");
-            Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
-        }
-
-        [Fact]
-        public void TheMainControlsShowTheLiveTwaUnderTheOtherControlsAndTheMenuItsButtons()
-        {
-            var play = RaceTests.EnterRace();
-            HeadingControlManager.Instance.SetHeading(265f, true);
-            play.Do("wait 1");
+            // the main controls, hidden while the heading changed, come back with its live TWA
             Assert.Equal(Mathf.RoundToInt(HeadingControlManager.Instance.Twa) + "°", Play.Shown(Main + "/m_labelTWA"));
-            // the route popup shows over the main controls, which come back once it is no more relevant
-            play.Do("click " + Main + "/BtnRouteSuggestion", "wait 1");
-            Assert.Null(Play.Shown(Main));
-            ControlsPopupManager.Instance.HideNonRelevant();
-            play.Do("wait 1");
-            Assert.Null(Play.Shown(Route));
-            Assert.NotNull(Play.Shown(Main));
-            // the menu of a boat racing: my cards and the branding code
+            Assert.Equal(HeadingControlManager.Instance.Twa < 0 ? "Port." : "Strb.", Play.Shown(Main + "/m_labelTwaSide"));
+        }
+
+        [Fact]
+        public void TheCompassTurnsTheHeadingADegreeATapBesideItsHeadAndSendsIt()
+        {
+            var play = RaceTests.EnterRace();
+            string plus = "hold " + Compass + "/m_cursorTransform/m_rightArrowContainerTransform 0.1", minus = plus.Replace("right", "left");
+            play.Do(plus, plus, minus);
+            Assert.Equal("251°", Play.Shown(Compass + "/m_labelHeading"));
+            AssertSent(play);
+            Assert.Equal(251f, HeadingControlManager.Instance.BoatAction.value);
+            // a tap on the head itself is on neither side
+            play.Do("hold " + Compass + "/m_cursorTransform/Head 0.1");
+            Assert.Equal("251°", Play.Shown(Compass + "/m_labelHeading"));
+        }
+
+        [Fact]
+        public void TheCompassDraggedShowsThePredictedTrackAndItsCursorTakesTheBestVmgColours()
+        {
+            var play = RaceTests.EnterRace();
+            Image cursor = GameObject.Find(Compass + "/m_cursorTransform").GetComponent<Image>();
+            Assert.Equal("0096FFFF".FromHexa(), cursor.color);
+            // dragged round to 100°, 50° off the wind: the spinnaker's worst VMG
+            play.Do(DragCompassTo(100f));
+            Assert.InRange(HeadingControlManager.Instance.Heading, 99f, 101f);
+            Assert.Equal("C53030FF".FromHexa(), cursor.color);
+            // the predicted track's hour dots show as the heading changes, then go
+            Assert.Equal("24h", Play.Shown("PredictionContainer/Dot_prediction_24/Hour"));
+            play.Do("wait 8");
+            Assert.Null(Play.Shown("PredictionContainer/Dot_prediction_24"));
+        }
+
+        [Fact]
+        public void TheTwaLockKeepsTheWindAngleWhenTheWindTurns()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/CompassContainer/BtnTwaLock", "wait 1");
+            Assert.True(HeadingControlManager.Instance.IsAutoTwaActivated);
+            AssertSent(play);
+            string twa = Play.Shown(Main + "/m_labelTWA"), heading = Play.Shown(Compass + "/m_labelHeading");
+            // the server pushes my boat's state further north, in another wind
+            var root = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(GameSparks.StandIn.Server.DataFolder, "Game_GetBoatState.json")));
+            root["boatState"]["pos"]["lat"] = 24.0;
+            GameSparks.StandIn.Server.PushScriptMessage(Services.GameSparks.MessagesManager.BoatStatePush, root["boatState"].ToJsonString());
+            play.Do("wait 2");
+            Assert.Equal(twa, Play.Shown(Main + "/m_labelTWA"));
+            Assert.NotEqual(heading, Play.Shown(Compass + "/m_labelHeading"));
+        }
+
+        [Fact]
+        public void TheSailsShowTheirSpeedsTheBestLitOneChosenIsSentAndOneTheBoatLacksIsBought()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnSail", "wait 1");
+            // each sail's speed in this wind, the fastest of mine lit: downwind, the spinnaker
+            Assert.Matches(@"^<b>\d+\.\d</b> ", Play.Shown(Sails + "/SailJib/m_labelSailSpeed"));
+            Assert.NotNull(Play.Shown(Sails + "/SailSpi/Best"));
+            Assert.Null(Play.Shown(Sails + "/SailJib/Best"));
+            play.Do("click " + Sails + "/SailJib");
+            Assert.Equal("Jib", Play.Shown("HUD/BtnSail/m_label"));
+            AssertSent(play);
+            Assert.Equal((float)Constants.SailsId.Jib, SailControlManager.Instance.BoatAction.value);
+            // the light gennaker needs the light sails, bought with credits
+            play.Do("click " + Sails + "/SailLightGnk", "wait 1");
+            Assert.Equal("200", Play.Shown("Popups/PopupBuyOption/m_container/optionPrice"));
+            play.Do("click Popups/PopupBuyOption/m_container/confirmButton", "wait 2");
+            Assert.Contains(Constants.SailsId.LightGnk, Game.Instance.PlayersManager.Me.OwnedSails);
+        }
+
+        [Fact]
+        public void ASailTheBoatLacksWithTooFewCreditsLeadsToTheCreditsShop()
+        {
+            using (new ServerWorld("Game_GetBoatState.json", "\"light\": 200", "\"light\": 2000"))
+            {
+                var play = RaceTests.EnterRace();
+                play.Do("click HUD/BtnSail", "wait 1", "click " + Sails + "/SailLightGnk", "wait 1", "click Popups/PopupBuyOption/m_container/confirmButton", "wait 2");
+                Assert.NotNull(Play.Shown("Popups/CreditsShop/m_container"));
+                Assert.DoesNotContain(Constants.SailsId.LightGnk, Game.Instance.PlayersManager.Me.OwnedSails);
+            }
+        }
+
+        [Fact]
+        public void AutoSailShowsTheCardsCostAndStockThenRunsForADayOnACard()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1");
+            Assert.Equal("Cost : 1 / ", Play.Shown(AutoSail + "/m_purchaseContainer/cardCostText"));
+            Assert.Equal("1", Play.Shown(AutoSail + "/m_purchaseContainer/cardPossessedText"));
+            play.Do("click " + AutoSail + "/m_purchaseContainer/purchaseButton", "wait 2");
+            Assert.True(SailControlManager.Instance.IsAutoSailActivated);
+            Assert.Equal("23h 59m", Play.Shown("HUD/BtnAutoSail/m_label"));
+            AssertSent(play);
+            // no card left: the shop
+            play.Do("click " + AutoSail + "/m_purchaseContainer/purchaseButton", "wait 2");
+            Assert.NotNull(Play.Shown("Popups/CreditsShop/m_container"));
+        }
+
+        [Fact]
+        public void ProgramsAreAddedOnACardMovedAndRemovedTheNinthBeingTheLast()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnPrograms", "wait 1", "click " + Programs + "/BtnAdd", "click " + Programs + "/m_purchaseContainer/BtnPurchase", "wait 2");
+            // an hour from now at my heading, its dot on the predicted track
+            ProgramControlManager programs = ProgramControlManager.Instance;
+            Assert.Equal(250f, programs.ProgList[0].Heading);
+            string time = Play.Shown(Programs + "/Btn1/Label");
+            Assert.Equal(System.DateTime.Now.AddHours(1).ToString("HH"), time.Substring(0, 2));
+            // its dot at its time on the predicted track, where it starts and its TWA worked out
+            Assert.Equal("1", Play.Shown("PredictionContainer/Prog_circle_1/m_textMesh"));
+            Vector3 circle = GameObject.Find("PredictionContainer/Prog_circle_1").transform.position;
+            Assert.True(Vector3.Distance(circle, GameObject.Find("PredictionContainer/Dot_prediction_1").transform.position) < 1f);
+            Assert.False(float.IsNaN(programs.ProgList[0].Lat) || float.IsNaN(programs.ProgList[0].Twa));
+            AssertSent(play);
+            play.Do("click " + Programs + "/m_infoContainer/BtnHourPlus", "click " + Programs + "/m_infoContainer/BtnHeadingPlus");
+            Assert.Equal(System.DateTime.Now.AddHours(2).ToString("HH"), Play.Shown(Programs + "/Btn1/Label").Substring(0, 2));
+            Assert.Equal(251f, programs.ProgList[0].Heading);
+            // no later than the forecast's 24 hours
+            play.Do(Enumerable.Repeat("click " + Programs + "/m_infoContainer/BtnHourPlus", 30).ToArray());
+            Assert.InRange(programs.ProgList[0].TimeStamp - TimeUtils.UnixTimeStampNowServer, 23.5 * 3600, 24.5 * 3600);
+            // the selected program's button: a tap to confirm, another to remove
+            play.Do("click " + Programs + "/Btn1", "click " + Programs + "/Btn1", "wait 1");
+            Assert.Equal(0, programs.Count);
+            for (int i = 0; i < 9; i++) { play.Do("click " + Programs + "/BtnAdd", "click " + Programs + "/m_purchaseContainer/BtnPurchase", "wait 1"); }
+            Assert.Equal(9, programs.Count);
+            Assert.Equal("! no active object at " + Programs + "/BtnAdd", play.Do("click " + Programs + "/BtnAdd").Trim());
+        }
+
+        [Fact]
+        public void WaypointsAreAddedOnACardWithTheirBearingDistanceAndEtaDraggedOnTheMapAndRemoved()
+        {
+            var play = RaceTests.EnterRace();
+            string add = "click " + Waypoints + "/BtnAdd", buy = "click " + Waypoints + "/m_purchaseContainer/BtnPurchase";
+            play.Do("click HUD/BtnWaypoints", "wait 1", add, buy, "wait 2");
+            Assert.Equal("W1", Play.Shown("WaypointsDisplay/Waypoint(Clone)/Marker/m_textMesh"));
+            Assert.EndsWith("°", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textAngle"));
+            Assert.EndsWith(" nm", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDistance"));
+            Assert.Matches(@"^\d\d-\d\d-\d{4}$", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDate"));
+            Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
+            AssertSent(play);
+            // a second one, removed: its button's second tap confirms, the third removes
+            play.Do(add, buy, "wait 2", "click " + Waypoints + "/BtnW2", "click " + Waypoints + "/BtnW2", "wait 1");
+            WaypointsControlManager waypoints = WaypointsControlManager.Instance;
+            Assert.Equal(1, waypoints.Count);
+            // the first dragged north on the map: the heading follows it
+            Vector2 start = waypoints.GetCoords(0).Value;
+            play.Do("drag WaypointsDisplay/Waypoint(Clone)/m_collider1 0 300", "wait 1");
+            Vector2 moved = waypoints.GetCoords(0).Value;
+            Assert.True(moved.y > start.y + 0.2f, "moved north: " + moved);
+            Assert.InRange(Mathf.DeltaAngle(SailUtils.GetAngleOrthoDegrees(Game.Instance.PlayersManager.Me.Coords, moved), HeadingControlManager.Instance.Heading), -1f, 1f);
+            AssertSent(play);
+            // dropped beyond the 500 miles around the boat: it comes back
+            play.Do("drag WaypointsDisplay/Waypoint(Clone)/m_collider1 -8000 0", "wait 1");
+            Assert.Equal(moved, waypoints.GetCoords(0).Value);
+        }
+
+        [Fact]
+        public void StealthShowsTheCardsCostThenADayBoughtIsSentWithItsTimer()
+        {
+            var play = RaceTests.EnterRace();
+            play.Do("click HUD/BtnStealth", "wait 1");
+            Assert.Equal("Cost : 1 / ", Play.Shown(Stealth + "/m_buyStealthPanel/cardCostText"));
+            Assert.Equal("1", Play.Shown(Stealth + "/m_buyStealthPanel/cardPossessedText"));
+            play.Do("click " + Stealth + "/m_buyStealthPanel/BtnPurchase", "wait 1");
+            Assert.Matches(@"^(1d 00h 00m|23h 59m) \d\ds$", Play.Shown(Stealth + "/alreadyHaveStealthRoot/timeOutText"));
+            Assert.Equal("Option active", Play.Shown(Stealth + "/alreadyHaveStealthRoot/timeOutDesc"));
+            AssertSent(play);
+            Assert.InRange(StealthControlManager.Instance.GetStealthLeft, 86000, 86400);
+            // while it runs, no other day is bought
+            Assert.Null(Play.Shown(Stealth + "/m_buyStealthPanel/BtnPurchase"));
+        }
+
+        [Fact]
+        public void TheMenuOfABoatRacingHasMyCardsAndTheBrandingCode()
+        {
+            var play = RaceTests.EnterRace();
             play.Do("click HUD/BtnMenu", "wait 1");
             Assert.True(Host.Scenes.Field<ButtonScaleOnMouse>(Object.FindObjectOfType<OverlayPopupMenu>(), "m_btnMyCards").IsEnabled);
             Assert.NotNull(Play.Shown("HUD/MenuPopups/PopupMenu/m_container/m_btnBrandingCode"));
-        }
-
-        [Fact]
-        public void AProgramIsShiftedByMinutesAndHoursWithinTheForecast()
-        {
-            RaceTests.EnterRace();
-            ProgramControlManager programs = ProgramControlManager.Instance;
-            Assert.True(programs.Add(new ProgData(false, 275f, 2 * 3600)));
-            long start = programs.ProgList[0].TimeStamp;
-            programs.IncrementHour(0, 1);
-            Assert.Equal(start + 3600, programs.ProgList[0].TimeStamp);
-            programs.IncrementMinute(0, 1);
-            Assert.Equal(start + 3600 + 60, programs.ProgList[0].TimeStamp);
-            // no later than the forecast's 24 hours
-            programs.IncrementHour(0, 48);
-            Assert.InRange(programs.ProgList[0].TimeStamp - TimeUtils.UnixTimeStampNowServer, 23.5 * 3600, 24.5 * 3600);
         }
     }
 }

@@ -50,6 +50,40 @@ public class WaypointsControlListManager : OptionControlListManager<WaypointsCon
             m_waypointsDisplay.RefreshETAs();
     }
 
+    /// <summary>
+    /// Called on the waypoint card's purchase: the new waypoint stands at the map's centre, from where it is dragged
+    /// </summary>
+    public void OnPurchaseWaypointClick()
+    {
+        CardsManager.Instance.PurchaseAction(_OnWaypointPurchased, BoatCardType.WP, m_controlManager.Count + 1, true);
+    }
+
+    private void _OnWaypointPurchased(bool response)
+    {
+        if (response && MapDisplayGrid.Instance != null && _Add(MapDisplayGrid.Instance.GetViewCenterCoord()) && m_waypointsDisplay != null)
+            m_waypointsDisplay.Refresh(true);
+    }
+
+    /// <summary>
+    /// The map's waypoints follow their control: a waypoint dragged stands where the finger is, and is dropped there
+    /// </summary>
+    protected override void _OnUpdate(BoatAction boatAction)
+    {
+        base._OnUpdate(boatAction);
+        if (m_waypointsDisplay != null)
+            m_waypointsDisplay.Refresh(false, true);
+    }
+
+    /// <summary>
+    /// The map shows the selected waypoint, from which its bearing and distance are read
+    /// </summary>
+    protected override void _UpdateSelection()
+    {
+        base._UpdateSelection();
+        if (m_waypointsDisplay != null)
+            m_waypointsDisplay.SetSelected(m_controlManager.SelectionIndex);
+    }
+
     protected override bool _Add(object value)
     {
         if (!(value is Vector2))
