@@ -33,8 +33,7 @@ namespace GameTests
         {
             Play play = RaceTests.EnterRace();
             PlayerBase rival = Game.Instance.PlayersManager.GetById("000000000000000000000002");
-            Assert.True(WorldMapInputs.Instance.OnPlayerTouched(rival));
-            play.Do("wait 3");
+            play.Do("click Boats/FriendsBoatsContainer/Boat_000000000000000000000002", "wait 3");
             Assert.Equal("Rival", Play.Shown(MapCard + "/normalBoatName"));
             // his boat is pointed and his track asked for and drawn
             Assert.True(rival.BoatGameObject.GetComponent<BoatDisplay>().IsPointed);
@@ -86,19 +85,100 @@ namespace GameTests
         }
 
         [Fact]
-        public void ZoomingInShowsTheNearPlaceNamesTheLinesAndAShorterScale()
+        public void HoldingTheZoomButtonsAndDraggingTheMapChangeTheScaleThePlaceNamesAndTheCentre()
         {
             Play play = RaceTests.EnterRace();
             const string Name = "GeoInfos/InfoCartoDisplay(Clone)/nameLabel", Scale = "HUD/MapScale/m_labelDistance";
             Assert.Equal("North Atlantic Ocean", Play.Shown(Name));
             Assert.Equal("10 miles", Play.Shown(Scale));
-            MapDisplayGrid.Instance.ZoomTo(1f);
-            play.Do("wait 2");
+            play.Do("hold MapDisplay/m_btnZoomIn 3", "wait 1");
             // the ocean's name gives way to the ridge's; the nearest 10° lines are labelled
             Assert.Equal("Researcher Ridge", Play.Shown(Name));
             Assert.Equal("-50°", Play.Shown("GeoLines/GeoLineInfoLon_0/m_label"));
             Assert.Equal("10°", Play.Shown("GeoLines/GeoLineInfoLat_0/m_label"));
-            Assert.Equal("2 miles", Play.Shown(Scale));
+            Assert.Equal("7 miles", Play.Shown(Scale));
+            play.Do("hold MapDisplay/m_btnZoomOut 8", "wait 1");
+            Assert.Equal("North Atlantic Ocean", Play.Shown(Name));
+            Assert.Equal("90 miles", Play.Shown(Scale));
+            Assert.Equal("-60°", Play.Shown("GeoLines/GeoLineInfoLon_0/m_label"));
+            // the map dragged to the right: the view goes west, to the finish
+            play.Do("drag MapDisplay 900 0", "wait 1");
+            Assert.Equal("-70°", Play.Shown("GeoLines/GeoLineInfoLon_0/m_label"));
+            Assert.Equal("Gustavia", Play.Shown(Name));
+        }
+
+        const string Boats = "Boats/", Filter = "HUD/BoatsFilter/";
+
+        [Fact]
+        public void TheBoatsFilterShowsAllThenFriendsThenMineAndTheNamesComeAndGo()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Rival = Boats + "FriendsBoatsContainer/Boat_000000000000000000000002", Others = Boats + "OtherBoatsContainer";
+            play.Do("click " + Filter + "BtnFriends", "wait 0.5");
+            Assert.NotNull(Play.Shown(Rival));
+            Assert.Null(Play.Shown(Others));
+            play.Do("click " + Filter + "BtnMine", "wait 0.5");
+            Assert.Null(Play.Shown(Rival));
+            Assert.NotNull(Play.Shown(Boats + "MyBoatContainer/Boat_000000000000000000000001"));
+            play.Do("click " + Filter + "BtnAll", "wait 0.5");
+            Assert.NotNull(Play.Shown(Others + "/Boat_0000000000000000000000a1"));
+            // the names: on, then off again
+            Assert.Null(Play.Shown(Rival + "/BoatName/nameLabel"));
+            play.Do("click HUD/BtnBoatNames", "wait 0.5");
+            Assert.Equal("Rival", Play.Shown(Rival + "/BoatName/nameLabel"));
+            play.Do("click HUD/BtnBoatNames", "wait 0.5");
+            Assert.Null(Play.Shown(Rival + "/BoatName/nameLabel"));
+            // the show/hide button steps through the same views: friends, mine, all
+            play.Do("click HUD/BtnBoatsShowHide", "wait 0.5");
+            Assert.Null(Play.Shown(Others));
+            Assert.NotNull(Play.Shown(Rival));
+            play.Do("click HUD/BtnBoatsShowHide", "wait 0.5");
+            Assert.Null(Play.Shown(Rival));
+            play.Do("click HUD/BtnBoatsShowHide", "wait 0.5");
+            Assert.NotNull(Play.Shown(Others));
+        }
+
+        [Fact]
+        public void TheRadarBringsTheNearFleetInForAStaffAccountAndHoldsTheFilter()
+        {
+            var play = new Play();
+            // the device keeps the staff account's sign-in: playing on signs it in
+            PlayerPrefs.SetString("GSEmail", "crew@sailstudio.example");
+            PlayerPrefs.SetString("GSPassword", "seabreeze");
+            play.Do("click Popups/PopupWelcome/m_container/BtnGuest", "wait 10", "click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 20");
+            play.Do("click HUD/Radar/BtnNearFleet/Toggle", "wait 5");
+            Assert.NotNull(Play.Shown(Boats + "NearBoatsContainer/Boat_0000000000000000000000b1"));
+            Assert.Null(Play.Shown(Boats + "OtherBoatsContainer"));
+            Assert.Null(Play.Shown(Boats + "FriendsBoatsContainer"));
+            // while the radar is on, the filter's buttons do nothing
+            play.Do("click " + Filter + "BtnAll", "wait 0.5");
+            Assert.Null(Play.Shown(Boats + "OtherBoatsContainer"));
+        }
+
+        [Fact]
+        public void AForecastTimePickedInTheListMovesTheWindsOnTheMapAndAtTheProbe()
+        {
+            Play play = RaceTests.EnterRace();
+            const string Probe = "MapDisplay/probeController/m_speedText", Wind = "HUD/NavigationInfos/m_labelWindSpeedValue";
+            // the fixed wind arrows show after six taps on the wind's figure
+            play.Do("click HUD/BtnProbe", "click " + Wind, "click " + Wind, "click " + Wind, "click " + Wind, "click " + Wind);
+            Assert.Null(Play.Shown("FixedWindDisplay"));
+            play.Do("click " + Wind, "wait 1");
+            Transform arrow = GameObject.Find("FixedWindDisplay/WindArrow(Clone)").transform;
+            Quaternion now = arrow.rotation;
+            string probe = Play.Shown(Probe);
+            float hours = Object.FindObjectOfType<WindElement>().CurrentDeltaHours;
+            play.Do("click HUD/WindsList/Wind+24h", "wait 3");
+            Assert.Equal(Constants.PrevisionTime._24h, WindsListController.Instance.PrevisionTimeSelection);
+            Assert.Equal(hours + 24f, Object.FindObjectOfType<WindElement>().CurrentDeltaHours, 1);
+            Assert.NotEqual(probe, Play.Shown(Probe));
+            Assert.NotEqual(now, arrow.rotation);
+            // the wind button hides the winds on the map and the list, then shows them again
+            play.Do("click HUD/BtnWinds", "wait 0.5");
+            Assert.Null(Play.Shown("HUD/WindsList"));
+            Assert.Null(Play.Shown("WindsDisplay/WindElement(Clone)"));
+            play.Do("click HUD/BtnWinds", "wait 0.5");
+            Assert.NotNull(Play.Shown("WindsDisplay/WindElement(Clone)"));
         }
 
         [Fact]
@@ -109,8 +189,10 @@ namespace GameTests
             Assert.Equal("Trade Wind", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/nameLabel"));
             Assert.Equal("Skipper", Play.Shown(Ghosts + "Boat_000000000000000000000001_ghost/GhostBeacon/nameLabel"));
             // a ghost tapped tells how far it is from my boat
-            Assert.False(WorldMapInputs.Instance.OnPlayerTouched(RecordGhostManager.Instance.GhostPlayerBest));
-            Assert.EndsWith(" nm", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel"));
+            const string Distance = Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel";
+            Assert.DoesNotContain(" nm", Play.Shown(Distance) ?? "");
+            play.Do("click " + Ghosts + "Boat_0000000000000000000000a1_ghost", "wait 0.5");
+            Assert.EndsWith(" nm", Play.Shown(Distance));
         }
     }
 }

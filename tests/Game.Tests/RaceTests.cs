@@ -57,25 +57,6 @@ namespace GameTests
         }
 
         [Fact]
-        public void HoldingTheZoomButtonsZoomsTheMapInAndOut()
-        {
-            var play = EnterRace();
-            MapDisplayGrid map = MapDisplayGrid.Instance;
-            BtnZoom zoomIn = Host.Scenes.Field<BtnZoom>(WorldMapInputs.Instance, "m_btnZoomIn");
-            BtnZoom zoomOut = Host.Scenes.Field<BtnZoom>(WorldMapInputs.Instance, "m_btnZoomOut");
-            float start = map.Resolution;
-            zoomOut.OnPointerDown(null);
-            play.Do("wait 1");
-            zoomOut.OnPointerUp(null);
-            float zoomedOut = map.Resolution;
-            zoomIn.OnPointerDown(null);
-            play.Do("wait 2");
-            zoomIn.OnPointerUp(null);
-            Assert.NotEqual(start, zoomedOut);
-            Assert.True((zoomedOut - start) * (map.Resolution - zoomedOut) < 0, "zooming in goes back the other way");
-        }
-
-        [Fact]
         public void TheBestSailIsChosenAmongMySails()
         {
             EnterRace();
@@ -103,12 +84,17 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheCourseShowsItsNumberedBuoyAndGate()
+        public void TheCourseShowsItsRouteItsNumberedBuoyAndGate()
         {
             EnterRace();
-            Assert.Equal("1", Play.Shown("CheckPoint_1_0/m_labelNumber"));
-            Assert.Equal("2", Play.Shown("CheckPoint_2_1/m_labelNumber"));
-            Assert.NotNull(Play.Shown("Gate_2"));
+            const string Course = "RaceCourseTrajectory/m_trajectoriesContainer/";
+            Assert.Equal("1", Play.Shown(Course + "CheckPoint_1_0/m_labelNumber"));
+            Assert.Equal("2", Play.Shown(Course + "CheckPoint_2_1/m_labelNumber"));
+            Assert.NotNull(Play.Shown(Course + "Gate_2"));
+            // the route from the start by the buoys to the finish: two curves, its arrows on them
+            Assert.NotNull(Play.Shown(Course + "RaceLine_1_0"));
+            Assert.NotNull(Play.Shown(Course + "RaceLine_1_1"));
+            Assert.NotNull(Play.Shown(Course + "RaceTrajectoryArrow(Clone)"));
         }
 
         [Fact]
@@ -119,18 +105,6 @@ namespace GameTests
             Assert.NotNull(Play.Shown("Boats/FriendsBoatsContainer/Boat_000000000000000000000002"));
             Assert.NotNull(Play.Shown("Boats/OtherBoatsContainer/Boat_0000000000000000000000a1"));
             Assert.NotNull(Play.Shown("Boats/OtherBoatsContainer/Boat_0000000000000000000000a3"));
-        }
-
-        [Fact]
-        public void TheForecastTimeListSelectsTheWindsShown()
-        {
-            var play = EnterRace();
-            WindsListController list = WindsListController.Instance;
-            Assert.Equal(Constants.PrevisionTime.Now, list.PrevisionTimeSelection);
-            Assert.True(list.ForcePrevision(Constants.PrevisionTime._24h));
-            play.Do("wait 2");
-            Assert.Equal(Constants.PrevisionTime._24h, list.PrevisionTimeSelection);
-            Assert.NotNull(Play.Shown("HUD/WindsList/Wind+168h"));
         }
 
         [Fact]
