@@ -1,3 +1,4 @@
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -108,21 +109,21 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheWindProbeReadsTheWindWhereItIsDropped()
+        public void TheWindProbeDraggedOnTheMapReadsTheWindWhereItIsDropped()
         {
             var play = EnterRace();
+            const string Probe = "MapDisplay/probeController";
             play.Do("click HUD/BtnProbe", "wait 0.5");
-            MapDisplayGrid map = MapDisplayGrid.Instance;
-            ProbeController probe = Host.Scenes.Field<ProbeController>(WorldMapInputs.Instance, "probeController");
-            Assert.True(probe.gameObject.activeInHierarchy);
-            Vector3 at = map.GetWorldPos3DFromCoord(15f, -50f, probe.transform.position.y, true) + map.WorldOffset;
-            probe.transform.position = at;
-            play.Do("wait 1");
+            string angle = Play.Shown(Probe + "/m_angleText"), speed = Play.Shown(Probe + "/m_speedText");
+            Vector3 from = Commands.Resolve(Probe).transform.position;
+            play.Do("drag " + Probe + " 200 150", "wait 1");
+            Assert.NotEqual(from, Commands.Resolve(Probe).transform.position);
             // the trade wind there, in knots, and how far it is from my boat
-            float knots = float.Parse(Host.Scenes.Field<TMPro.TextMeshPro>(probe, "m_speedText").text.Trim(), System.Globalization.CultureInfo.InvariantCulture);
-            Assert.InRange(knots, 8f, 25f);
-            Assert.EndsWith("°", Host.Scenes.Field<TMPro.TextMeshPro>(probe, "m_angleText").text);
-            Assert.NotEqual("", Host.Scenes.Field<TMPro.TextMeshPro>(probe, "m_distAndAngleText").text.Trim());
+            Assert.NotEqual(angle + speed, Play.Shown(Probe + "/m_angleText") + Play.Shown(Probe + "/m_speedText"));
+            Assert.EndsWith("°", Play.Shown(Probe + "/m_angleText"));
+            Assert.InRange(float.Parse(Play.Shown(Probe + "/m_speedText").Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture), 8f, 25f);
+            Assert.EndsWith(" Kts", Play.Shown(Probe + "/m_speedText"));
+            Assert.NotEmpty(Play.Shown(Probe + "/m_distAndAngleText"));
         }
 
         [Fact]

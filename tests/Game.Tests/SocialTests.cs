@@ -420,7 +420,7 @@ namespace GameTests
             Assert.Equal("Noah Gale", Play.Shown(Card + "/normalBoatName"));
             Assert.Equal("2", Play.Shown(Card + "/legRanking"));
             Assert.Equal("8th", Play.Shown(Card + "/VSRSlider/currentRank"));
-            Assert.Equal("13.9 ", Play.Shown(Card + "/sliderManager/slider/speedSlide/speedLabel"));
+            Assert.Equal("13.9 Kts", Play.Shown(Card + "/sliderManager/slider/speedSlide/speedLabel"));
             play.Do("click " + Ranking + "/aroundMeRoot/Row/seeUserButton", "wait 3");
             Assert.Equal("Skipper", Play.Shown(Card + "/normalBoatName"));
         }
