@@ -128,6 +128,7 @@ namespace GameTests
             Assert.Null(Play.Shown("Popups/DisconnectedScreen/m_container"));
             Assert.True(GS.Authenticated);
             Assert.IsType<StateInLobby>(Game.Instance.FSM.CurrState);
+            Assert.NotNull(Play.Shown("Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button")); // the race list asked again, once its request refused offline has come back
 
             play.Do("push session-end", "wait 4");
             Assert.Equal("You have been disconnected, please sign in again", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));

@@ -57,6 +57,7 @@ namespace Services.GameSparks
 				if (disconnectedScreen.IsNetworkIdle || disconnectedScreen.IsShown)
 				{					
 					Debug.LogErrorFormat("Event {0} not send because there's no network".ColorTo("ff4000ff"), eventName);
+					m_callback = callback;
 					_OnResponse(null);							
 					return;
 				}
