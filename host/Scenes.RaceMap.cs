@@ -45,6 +45,9 @@ namespace Host
             Field<RectTransform>(scale, "m_anchorLeft").position = new Vector3(60f, 60f, 0f);
             Field<RectTransform>(scale, "m_anchorRight").position = new Vector3(260f, 60f, 0f);
 
+            // the map blurs while it zooms
+            Asset(Child(hud, "ZoomBlur", null, typeof(Image), typeof(BlurImage)).GetComponent<BlurImage>(), "m_grid", grid);
+
             // the race sponsor's logo, a link to the sponsor's page
             Child(hud, "RaceSponsorLogo", null, typeof(Image), typeof(ButtonScaleOnMouse), typeof(RaceSponsorDisplayer));
 

@@ -424,6 +424,10 @@ public class RaceCourseDisplayManager
 		BoatNameDisplay nameDisplay = player.PlayerType != PlayerType.Ghost ? boatGO.GetComponentInChildren<BoatNameDisplay>(true) : null;
 		if (nameDisplay != null)
 			nameDisplay.Init(boat, player.Name);
+		// its shadow on the sea
+		BoatShadow shadow = boatGO.GetComponentInChildren<BoatShadow>(true);
+		if (shadow != null)
+			shadow.Init(boat, player.Name);
 		m_boats[player.Id] = boat;
 		m_sortedBoats.Add(boat);
 		return boat;
