@@ -51,10 +51,7 @@ namespace Host
             EnterRaceScreen screen = Singleton<EnterRaceScreen>(Child(lobby, "EnterRaceScreen", null));
             Field<GameObject>(Singleton<Credit3DDisplay>(Child(lobby, "Credit3D", null)), "m_coin").SetActive(false);
             Under(Field<GameObject>(screen, "m_contentGiftContainer"), Field<Component>(screen, "m_giftCreditsAnim"));
-            Shake shake = Field<InputField>(screen, "m_inputfieldPartnerCode").gameObject.AddComponent<Shake>();
-            Set(shake, "m_speed", 40f);
-            Set(shake, "m_extent", new Vector3(10f, 0f, 0f));
-            Own(screen, "m_partnerCodeErrorFeedback", shake);
+            ErrorShake(screen, "m_partnerCodeErrorFeedback", Field<InputField>(screen, "m_inputfieldPartnerCode").gameObject);
             // the lobby's 3D boat, which the race entry and the challenge show
             LobbyField(screen, "m_boat3DDisplay", Child(lobby, "BoatPrep3D", "BoatPrep3D", typeof(Boat3DDisplay)).GetComponent<Boat3DDisplay>());
             Field<GameObject>(screen, "m_overallContainer").SetActive(false);

@@ -208,12 +208,7 @@ namespace Host
             Transform cursor = Field<Transform>(compass, "m_cursorTransform");
             Own(compass, "m_cursorHeadTransform", Child(cursor.gameObject, "Head", null).transform);
             Field<Transform>(compass, "m_cursorHeadTransform").localPosition = new Vector3(0f, 80f, 0f);
-            // the minus and plus sides of the head turn with it
-            Transform minus = Field<Transform>(compass, "m_leftArrowContainerTransform"), plus = Field<Transform>(compass, "m_rightArrowContainerTransform");
-            minus.SetParent(cursor, false);
-            plus.SetParent(cursor, false);
-            minus.localPosition = new Vector3(-40f, 80f, 0f);
-            plus.localPosition = new Vector3(40f, 80f, 0f);
+            CompassSides(compass, 80f);
             ToggleScaleWithIcon twaLock = Child(container, "BtnTwaLock", null, typeof(ToggleScaleWithIcon), typeof(ToggleAutoTwa)).GetComponent<ToggleScaleWithIcon>();
             Own(twaLock.GetComponent<ToggleAutoTwa>(), "m_toggle", twaLock);
             Own(compass, "m_toggleAutoTwa", twaLock);
@@ -221,6 +216,17 @@ namespace Host
             BestVMG vmg = Singleton<BestVMG>(compass.gameObject);
             Set(vmg, "m_compassCursors", new[] { cursor.gameObject.AddComponent<Image>() });
             Own(vmg, "m_compassContour", compass.GetComponent<Image>());
+        }
+
+        /// <summary>A compass's (the race's or the tutorial's) minus and plus sides, beside its head at that height on its cursor: they turn with it.</summary>
+        static void CompassSides(Component compass, float height)
+        {
+            Transform cursor = Field<Transform>(compass, "m_cursorTransform");
+            Transform minus = Field<Transform>(compass, "m_leftArrowContainerTransform"), plus = Field<Transform>(compass, "m_rightArrowContainerTransform");
+            minus.SetParent(cursor, false);
+            plus.SetParent(cursor, false);
+            minus.localPosition = new Vector3(-40f, height, 0f);
+            plus.localPosition = new Vector3(40f, height, 0f);
         }
 
         /// <summary>A popup of the race's controls and the HUD's button that opens or closes it.</summary>

@@ -103,10 +103,7 @@ namespace Host
             Set(validator, "m_fields", new[] { key });
             Field<ButtonScaleOnMouse>(validator, "m_btnValidation").gameObject.name = "validate";
             // a refused key shakes its field; the page's members scroll
-            Shake shake = key.gameObject.AddComponent<Shake>();
-            Set(shake, "m_speed", 40f);
-            Set(shake, "m_extent", new Vector3(10f, 0f, 0f));
-            Own(page, "m_joinErrorFeedback", shake);
+            ErrorShake(page, "m_joinErrorFeedback", key.gameObject);
             Field<ScrollRect>(Field<ScrollBehavior>(page, "m_scrollBehavior"), "m_scrollRect").content = (RectTransform)Field<GameObject>(page, "m_contentTeam").transform;
             TeamCreation(Field<TeamsScreenPanelCreate>(screen, "m_panelCreate"));
             Field<System.Collections.Generic.List<TeamMemberDisplayer>>(page, "m_membersDisplayers").Add(Child(Field<GameObject>(page, "m_contentTeam"), "Member", null, typeof(TeamMemberDisplayer)).GetComponent<TeamMemberDisplayer>());

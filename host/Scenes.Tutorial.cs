@@ -66,12 +66,7 @@ namespace Host
             GameObject cursor = Field<Transform>(compass, "m_cursorTransform").gameObject;
             Set(compass, "m_cursorHeadTransform", Child(cursor, "Head", null).transform);
             Field<Transform>(compass, "m_cursorHeadTransform").localPosition = new Vector3(0f, 100f, 0f);
-            // the minus and plus sides of the head turn with it
-            Transform minus = Field<Transform>(compass, "m_leftArrowContainerTransform"), plus = Field<Transform>(compass, "m_rightArrowContainerTransform");
-            minus.SetParent(cursor.transform, false);
-            plus.SetParent(cursor.transform, false);
-            minus.localPosition = new Vector3(-40f, 100f, 0f);
-            plus.localPosition = new Vector3(40f, 100f, 0f);
+            CompassSides(compass, 100f);
             Text sailLabel = Child(canvas, "SailName", null, typeof(Text)).GetComponent<Text>();
             Image sailIcon = Child(canvas, "SailIcon", null, typeof(Image)).GetComponent<Image>();
             GameObject btnSails = Child(canvas, "BtnSails", null, typeof(ButtonScaleOnMouse));
