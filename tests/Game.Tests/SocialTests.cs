@@ -319,10 +319,16 @@ namespace GameTests
                 play.Do("click Popups/SocialBar/BtnChat", "wait 3", "click Popups/PopupChat/m_toggleGroup/Team", "wait 2");
                 Assert.Equal(new[] { "Crew, we route south of the Azores high.", "Maud Mistral joined the team", "Aye, south it is." }, Messages(Team));
 
-                // the message sent comes back to the crew, the sender too, pushed by the server
-                play.Do("type " + Team + "/m_inputFieldChatTeam/input Tacking at dawn.", "click " + Team + "/m_inputFieldChatTeam/send", "wait 1");
-                play.Do("push " + Services.GameSparks.MessagesManager.TeamMessagePush + " {\"id\":\"000000000000000000000001\",\"displayName\":\"Skipper\",\"msg\":\"Tacking at dawn.\"}", "wait 1");
-                Assert.Equal("Tacking at dawn.", Messages(Team).Last());
+                // each message sent comes back to the crew, the sender too, pushed by the server, in the order sent
+                foreach (string text in new[] { "Reefing before the squall", "Tacking at the buoy" })
+                {
+                    play.Do("type " + Team + "/m_inputFieldChatTeam/input " + text, "click " + Team + "/m_inputFieldChatTeam/send", "wait 1");
+                }
+                Assert.Equal(new[] { "Reefing before the squall", "Tacking at the buoy" }, Messages(Team).Skip(3));
+                Assert.Equal("Skipper", Commands.Shown(Commands.Resolve(Team).GetComponentsInChildren<SocialMessageBox>().Last().transform.Find("m_nameLabel").gameObject));
+                // an empty message is not sent (no message comes back)
+                play.Do("type " + Team + "/m_inputFieldChatTeam/input", "click " + Team + "/m_inputFieldChatTeam/send", "wait 1");
+                Assert.Equal(5, Messages(Team).Length);
             }
         }
     

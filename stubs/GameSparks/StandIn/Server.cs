@@ -47,13 +47,18 @@ namespace GameSparks.StandIn
         /// <summary>Pushes a ScriptMessage to the connected player: extCode and its data as JSON.</summary>
         public static void PushScriptMessage(string extCode, string dataJson)
         {
+            PushScript(extCode, GSJson.Parse(dataJson));
+        }
+
+        static void PushScript(string extCode, object data)
+        {
             var message = new Dictionary<string, object>
             {
                 { "@class", ".ScriptMessage" },
                 { "extCode", extCode },
                 { "messageId", (++s_nextMessage).ToString("x24") },
                 { "playerId", s_session?.Id },
-                { "data", GSJson.Parse(dataJson) },
+                { "data", data },
             };
             Push(message);
         }
@@ -154,6 +159,11 @@ namespace GameSparks.StandIn
             if (eventKey == "Shop_ValidateIOSSubscription" && !UnityEngine.Purchasing.StandInStore.IsGenuine(Text(attributes, "signedData"), Text(attributes, "signature")))
             {
                 return Script(new Dictionary<string, object> { { "rc", "ERR_RECEIPT" }, { "msg", "Invalid receipt" } }); // the store's receipt is checked first
+            }
+            if (eventKey == "Team_MessageSend")
+            {
+                // the server hands a team message to the team's members, the sender among them, as a teamMessage push
+                PushScript("teamMessage", new Dictionary<string, object> { { "id", s_session.Id }, { "displayName", s_session.DisplayName }, { "msg", Text(attributes, "text") } });
             }
             // an answer kept for one of the request's values comes first: <EventKey>.<attribute>=<value>.json,
             // and before it the one kept for after another event of the session: <EventKey>.<attribute>=<value>.after.<OtherEventKey>.json
