@@ -50,7 +50,7 @@ namespace Host
         {
             EnterRaceScreen screen = Singleton<EnterRaceScreen>(Child(lobby, "EnterRaceScreen", null));
             Field<GameObject>(Singleton<Credit3DDisplay>(Child(lobby, "Credit3D", null)), "m_coin").SetActive(false);
-            Under(Field<GameObject>(screen, "m_contentGiftContainer"), Field<Component>(screen, "m_giftCreditsAnim"));
+            Under(Field<GameObject>(screen, "m_contentGiftContainer"), Field<Component>(screen, "m_giftCreditsAnim"), Field<Component>(screen, "m_prepareBoatButton"));
             ErrorShake(screen, "m_partnerCodeErrorFeedback", Field<InputField>(screen, "m_inputfieldPartnerCode").gameObject);
             // the lobby's 3D boat, which the race entry and the challenge show
             LobbyField(screen, "m_boat3DDisplay", Child(lobby, "BoatPrep3D", "BoatPrep3D", typeof(Boat3DDisplay)).GetComponent<Boat3DDisplay>());
@@ -64,6 +64,22 @@ namespace Host
         static void LobbyCloseButton(OverlayPopupBase popup)
         {
             OnClick(Child(popup.gameObject, "BtnClose", null, typeof(Button)), popup.Close);
+        }
+
+        /// <summary>A popup's close button, in the container that the popup hides.</summary>
+        static void CloseButtonInside(OverlayPopupBase popup)
+        {
+            OnClick(Child(Field<GameObject>(popup, "m_container"), "BtnClose", null, typeof(Button)), popup.Close);
+        }
+
+        /// <summary>A popup whose parts (its fields' objects, its setups' too) all stand in its container, hidden until it shows, with its close button.</summary>
+        static void LobbyAllInside(OverlayPopupBase popup)
+        {
+            GameObject container = Inside(popup);
+            var parts = new System.Collections.Generic.List<Component>();
+            foreach (Transform part in popup.transform) { if (part != container.transform) { parts.Add(part); } }
+            Under(container, parts.ToArray());
+            CloseButtonInside(popup);
         }
 
         /// <summary>Each label of an object in its own box, which the game shows or hides with the label.</summary>
@@ -90,13 +106,13 @@ namespace Host
             events.SetActive(false);
             OnClick(Child(popups, "BtnIngameSettingsEvents", null, typeof(Button)), () => events.SetActive(true));
 
-            LobbyCloseButton(Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos"));
+            LobbyAllInside(Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos"));
             // the invitation to prepare the boat, once a race's preparation shows: its button opens the preparation
             OverlayPopupModifyRace modify = Popup<OverlayPopupModifyRace>(popups, "PopupModifyRace");
             GameObject prepare = Child(Label(Inside(modify), "Message", "vro.app.information.racePrepBoat"), "BtnOpenBoatPrep", null, typeof(Button), typeof(BtnOpenBoatPrep));
             OnClick(prepare, modify.Close);
             LobbyCloseButton(modify);
-            LobbyCloseButton(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
+            LobbyAllInside(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
             OverlayPopupEnterChallenge challenge = Popup<OverlayPopupEnterChallenge>(popups, "PopupEnterChallenge");
             LobbyLabelBoxes(challenge.gameObject);
             LobbyCloseButton(challenge);

@@ -77,7 +77,7 @@ namespace Host
 
             // the in-race menu, opened from the HUD's menu button
             GameObject menus = Child(ui, "MenuPopups", null);
-            Singleton<MenuPopupManager>(menus);
+            PopupsManager<MenuPopupManager>(menus);
             OverlayPopupMenu menu = Popup<OverlayPopupMenu>(menus, "PopupMenu");
             Set(menu, "m_type", OverlayPopupBase.Type.Menu);
             GameObject container = Inside(menu, "profileButton", "m_btnRankings", "m_btnBrandingCode");
@@ -88,7 +88,7 @@ namespace Host
             Under(cards.gameObject, Field<ButtonScaleOnMouse>(menu, "m_btnMyCards"));
             OnClick(Child(ui, "BtnMenu", null, typeof(Button)), menu.Toggle);
             // the information popups, closed when the boat starts racing
-            Singleton<InfoPopupManager>(Child(ui, "InfoPopups", null));
+            PopupsManager<InfoPopupManager>(Child(ui, "InfoPopups", null));
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace Host
             // auto-sail: the card's cost and stock, activated or extended by a card; opened from the sails popup and, while it runs, from the HUD
             // (a secondary popup: it shows over the sails popup)
             GameObject secondary = Child(ui, "SecondaryControlsPopups", null);
-            Own(Singleton<SecondaryControlsPopupManager>(secondary), "m_popupsContainer", secondary.transform);
+            Own(PopupsManager<SecondaryControlsPopupManager>(secondary), "m_popupsContainer", secondary.transform);
             OverlayPopupBase autoSail = ControlsPopup<OverlayPopupBase>(ui, secondary, "PopupAutoSail", "BtnAutoSail", OverlayPopupBase.Type.ControlsSecondary);
             AutoSailControlManager auto = Child(Inside(autoSail), "AutoSail", null, typeof(AutoSailControlManager)).GetComponent<AutoSailControlManager>();
             Own(auto, "popup", autoSail);

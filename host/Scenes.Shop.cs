@@ -39,6 +39,8 @@ namespace Host
             OnToggled(Field<ToggleScaleWithLabel>(shop, "m_subscriptionToggle"), shop.OpenSubscriptionsTab);
 
             // the popup's content shows with it; the purchases' confirmations are popups of their own
+            // its close button, in the lobby and in a race
+            CloseButtonInside(shop);
             Inside(shop, "creditsToggle", "cardsToggle", "m_subscriptionToggle", "m_cardsPanel", "m_overlayPopupManager", "m_creditsAmountPermanent",
                 "m_creditsAmountRaceOnly", "m_creditsPlusImageContainer", "m_anim", "m_scrollRect", "displayersRoot", "shopRoot", "fullPackPanel",
                 "m_innerBlocker", "m_restorationContainer", "m_restorationButton", "m_subsLegalLabel");

@@ -75,7 +75,7 @@ namespace Host
             GameObject close = Child(canvas, "BtnClose", null, typeof(Button), typeof(CloseViewer));
             OnClick(close, close.GetComponent<CloseViewer>().OnButtonPressed);
             GameObject popups = Child(canvas, "Popups", null);
-            Singleton<ViewerPopupManager>(popups);
+            PopupsManager<ViewerPopupManager>(popups);
             PrepRace(popups);
         }
 
