@@ -60,7 +60,7 @@ namespace GameTests
             play.Login();
             // a race that has not started: prepared and validated, the free cards come with the boat
             UnityEngine.Input.Click(System.Array.Find(UnityEngine.Object.FindObjectsOfType<RaceLauncherButton>(), c => Host.Commands.Shown(c.transform.Find("m_RaceTitle").gameObject) == "Cowes - Poole").transform.Find("m_button").gameObject);
-            play.Do("wait 3", "click Lobby/EnterRaceScreen/m_playButton", "wait 2", "click Lobby/EnterRaceScreen/m_prepareBoatButton", "wait 10",
+            play.Do("wait 3", "click Lobby/EnterRaceScreen/m_playButton", "wait 2", "click Lobby/EnterRaceScreen/m_contentGiftContainer/m_prepareBoatButton", "wait 10",
                 "click HUD/RacePrep/prepGameObject/BtnPrepareBoat", "wait 8", "click Viewer/Popups/PopupPrepRace/racePrepValidationButton", "wait 2",
                 "click Viewer/Popups/PopupPrepRace/racePrepValidationButton", "wait 15"); // the fullpack offered at the first tap, without option bought
             Assert.Equal("x2", Play.Shown("Popups/PopupFreeCards/m_container/displayersRoot/CardWP/m_labelCount"));

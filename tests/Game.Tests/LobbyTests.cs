@@ -55,15 +55,15 @@ namespace GameTests
         {
             var play = InLobby();
             play.Do("click " + FirstCard + "/m_buttonInfos", "wait 3");
-            Assert.Equal("Cherbourg - Brighton", Play.Shown("Popups/PopupRaceInfos/m_labelTitle"));
+            Assert.Equal("Cherbourg - Brighton", Play.Shown("Popups/PopupRaceInfos/m_container/m_labelTitle"));
             string tree = play.Tree();
             Assert.Contains("= 340 skippers", tree);
             Assert.Contains("\"Brighton\"", tree);
             Assert.Contains("110 nm", tree);
 
             // closed, another card's details replace them
-            play.Do("click Popups/PopupRaceInfos/BtnClose", "wait 1", "click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_buttonInfos", "wait 3");
-            Assert.Equal("La Rochelle - Gustavia", Play.Shown("Popups/PopupRaceInfos/m_labelTitle"));
+            play.Do("click Popups/PopupRaceInfos/m_container/BtnClose", "wait 1", "click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_buttonInfos", "wait 3");
+            Assert.Equal("La Rochelle - Gustavia", Play.Shown("Popups/PopupRaceInfos/m_container/m_labelTitle"));
         }
 
         [Fact]
@@ -82,15 +82,15 @@ namespace GameTests
             Assert.Null(Play.Shown(Enter + "/m_contentGiftContainer"));
 
             play.Do("type " + Enter + "/m_inputfieldPartnerCode Channel27", "click " + Enter + "/m_playButton", "wait 2");
-            Assert.Equal("Offshore Racing Club", Play.Shown("Popups/PopupPartnerCode/brandingNameLabel"));
-            play.Do("click Popups/PopupPartnerCode/BtnClose", "wait 2");
+            Assert.Equal("Offshore Racing Club", Play.Shown("Popups/PopupPartnerCode/m_container/brandingNameLabel"));
+            play.Do("click Popups/PopupPartnerCode/m_container/BtnClose", "wait 2");
             Assert.Equal("300", Play.Shown(Enter + "/m_contentGiftContainer/m_giftCreditsAnim/m_labelAmount"));
             Assert.NotNull(Play.Shown("Lobby/Credit3D/m_coin"));
 
             // entered: on to the race's loading with the boat the server gives for race 2
             EnterRaceData loading = null;
             Game.Instance.FSM.SignalOnStateChanged += (from, to) => { if (to is StateInGameLoading && from is StateEnterRace entering) { loading = entering.EnterRaceData; } };
-            play.Do("click " + Enter + "/m_prepareBoatButton", "wait 0.5");
+            play.Do("click " + Enter + "/m_contentGiftContainer/m_prepareBoatButton", "wait 0.5");
             Assert.NotNull(loading);
             Assert.Equal(2, loading.CurrentBoatState.boatState._id.race_id);
             Assert.Equal(StateInRace.waiting, loading.CurrentBoatState.boatState.state);
@@ -208,7 +208,7 @@ namespace GameTests
         {
             var play = InLobby();
             Input.Click(Card("Cowes - Poole").transform.Find("m_button").gameObject);
-            play.Do("wait 3", "click " + Enter + "/m_playButton", "wait 2", "click " + Enter + "/m_prepareBoatButton", "wait 10");
+            play.Do("wait 3", "click " + Enter + "/m_playButton", "wait 2", "click " + Enter + "/m_contentGiftContainer/m_prepareBoatButton", "wait 10");
             Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
             // the race before its start invites to prepare the boat
             Assert.Equal("Prepare your boat", Play.Shown("Popups/PopupModifyRace/m_container/Message"));

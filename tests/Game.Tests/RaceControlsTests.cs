@@ -267,13 +267,22 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheMenuOfABoatRacingHasTheBrandingCodeAndMyCardsInTheShop()
+        public void TheMenuOfABoatRacingHasTheBrandingCodeAndMyCardsInTheShopClosedByItsButtonOrATapBesideIt()
         {
+            const string MyCards = "click HUD/MenuPopups/PopupMenu/m_container/BtnCards/m_btnMyCards";
             var play = RaceTests.EnterRace();
             play.Do("click HUD/BtnMenu", "wait 1");
             Assert.NotNull(Play.Shown("HUD/MenuPopups/PopupMenu/m_container/m_btnBrandingCode"));
-            play.Do("click HUD/MenuPopups/PopupMenu/m_container/BtnCards/m_btnMyCards", "wait 2");
+            play.Do(MyCards, "wait 2");
             Assert.NotNull(Play.Shown("Popups/CreditsShop/m_container"));
+            // closed by its close button, then by a tap on the popups' blocker; the race goes on
+            play.Do("click Popups/CreditsShop/m_container/BtnClose", "wait 1");
+            Assert.Null(Play.Shown("Popups/CreditsShop/m_container"));
+            play.Do(MyCards, "wait 2", "click Popups/m_blocker", "wait 1");
+            Assert.Null(Play.Shown("Popups/CreditsShop/m_container"));
+            play.Do("click " + Compass + "/m_cursorTransform/m_rightArrowContainerTransform");
+            AssertSent(play);
+            Assert.Equal(251f, HeadingControlManager.Instance.BoatAction.value);
         }
     }
 }

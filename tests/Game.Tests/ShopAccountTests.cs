@@ -257,7 +257,7 @@ namespace GameTests
             var play = new Play();
             play.Login();
             play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#5/m_button", "wait 3", "click Lobby/EnterRaceScreen/m_playButton", "wait 2",
-                "click Lobby/EnterRaceScreen/m_prepareBoatButton", "wait 10", EarlyBird, "wait 3");
+                "click Lobby/EnterRaceScreen/m_contentGiftContainer/m_prepareBoatButton", "wait 10", EarlyBird, "wait 3");
             Assert.Equal("-30%", Play.Shown(Offer + "/percentPrice"));
             string countdown = Play.Shown(Offer + "/earlyBirdCounterText");
             Assert.Matches("^[0-9]+d [0-9]{2}h [0-9]{2}m [0-9]{2}s$", countdown);
@@ -302,8 +302,8 @@ namespace GameTests
             Assert.NotEqual("orc", ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.RaceInfos.branding.id); // refused by the server
 
             play.Do("type " + Form + "/m_inputfieldPartner Channel27", "click " + Form + "/m_btnCheckCodePartner", "wait 3");
-            Assert.Equal("Offshore Racing Club", Play.Shown("Popups/PopupPartnerCode/brandingNameLabel"));
-            Assert.StartsWith("Entry to the special rankings", Play.Shown("Popups/PopupPartnerCode/rankingLabel"));
+            Assert.Equal("Offshore Racing Club", Play.Shown("Popups/PopupPartnerCode/m_container/brandingNameLabel"));
+            Assert.StartsWith("Entry to the special rankings", Play.Shown("Popups/PopupPartnerCode/m_container/rankingLabel"));
             Assert.Equal("orc", ((StateInGame)Game.Instance.FSM.CurrState).EnterRaceData.RaceInfos.branding.id);
             Assert.Null(Play.Shown(Form));
         }
@@ -317,7 +317,7 @@ namespace GameTests
             var changes = new System.Collections.Generic.List<string>();
             Game.Instance.FSM.SignalOnStateChanged += (from, to) => changes.Add(from.Name + " -> " + to.Name);
             play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)/m_button", "wait 3", "type " + Enter + "/m_inputfieldPartnerCode Channel27",
-                "click " + Enter + "/m_playButton", "wait 2", "click Popups/PopupPartnerCode/BtnClose", "wait 2", "click " + Enter + "/m_prepareBoatButton", "wait 10");
+                "click " + Enter + "/m_playButton", "wait 2", "click Popups/PopupPartnerCode/m_container/BtnClose", "wait 2", "click " + Enter + "/m_contentGiftContainer/m_prepareBoatButton", "wait 10");
             // the race entry's screen, hidden as its state ends, asks for the lobby: that waits and gives way to the change under way
             Assert.Equal(new[] { "StateInLobby -> StateEnterRace", "StateEnterRace -> StateInGameLoading", "StateInGameLoading -> StateInGame" }, changes);
         }

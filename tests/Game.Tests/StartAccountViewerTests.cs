@@ -44,7 +44,7 @@ namespace GameTests
                 world.Change("Leg_GetList.json", "\"panicMode\"", "\"brandingLobbyBackground\": \"orc.png\", \"panicMode\"", "Leg_GetList.after.Game_AddPartnerCode.json");
                 var play = RaceTests.EnterRace();
                 play.Do("click Popups/AccountMenu/BtnBrandingCode", "wait 2", "type Popups/PopupBrandingCode/m_container/m_inputfieldPartner Channel27",
-                    "click Popups/PopupBrandingCode/m_container/m_btnCheckCodePartner", "wait 3", "click Popups/PopupPartnerCode/BtnClose",
+                    "click Popups/PopupBrandingCode/m_container/m_btnCheckCodePartner", "wait 3", "click Popups/PopupPartnerCode/m_container/BtnClose",
                     "click HUD/BtnSettings", "click HUD/Settings/m_backButton", "wait 10");
                 Assert.Equal("Lobby", Game.Instance.SceneController.CurrSceneName);
                 Image background = Commands.Resolve("Lobby/BrandingBackground/m_container/m_backgroundImage").GetComponent<Image>();
