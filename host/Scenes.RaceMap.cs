@@ -101,7 +101,10 @@ namespace Host
             radar.SetActive(false);
             BoatRadarActivated activated = radar.AddComponent<BoatRadarActivated>();
             foreach (string container in new[] { "m_otherBoatsContainer", "m_friendsBoatsContainer", "m_ghostBoatsContainer", "m_nearBoatsContainer" }) { Unset(activated, container); }
-            Field<Transform>(activated, "boatActivator").gameObject.AddComponent<SpriteRenderer>().size = new Vector2(10f, 10f);
+            // its activator is the radar's pulse, over the ocean: the boats come in as it passes them, and go out as it starts again
+            SpriteRenderer sweep = Field<Transform>(activated, "boatActivator").gameObject.AddComponent<SpriteRenderer>();
+            sweep.size = new Vector2(2000f, 2000f);
+            RadarPulse(sweep);
             radar.SetActive(true);
         }
 

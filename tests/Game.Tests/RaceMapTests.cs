@@ -139,7 +139,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheRadarBringsTheNearFleetInForAStaffAccountAndHoldsTheFilter()
+        public void TheRadarBringsTheNearFleetInForAStaffAccountAndHoldsTheFilterThenTakesItOut()
         {
             var play = new Play();
             // the device keeps the staff account's sign-in: playing on signs it in
@@ -153,6 +153,13 @@ namespace GameTests
             // while the radar is on, the filter's buttons do nothing
             play.Do("click " + Filter + "BtnAll", "wait 0.5");
             Assert.Null(Play.Shown(Boats + "OtherBoatsContainer"));
+            // off: the near fleet goes, the other boats and the friends come back; then on again
+            play.Do("click HUD/Radar/BtnNearFleet/Toggle", "wait 5");
+            Assert.Null(Play.Shown(Boats + "NearBoatsContainer"));
+            Assert.NotNull(Play.Shown(Boats + "OtherBoatsContainer/Boat_0000000000000000000000a1"));
+            Assert.NotNull(Play.Shown(Boats + "FriendsBoatsContainer/Boat_000000000000000000000002"));
+            play.Do("click HUD/Radar/BtnNearFleet/Toggle", "wait 5");
+            Assert.NotNull(Play.Shown(Boats + "NearBoatsContainer/Boat_0000000000000000000000b1"));
         }
 
         [Fact]

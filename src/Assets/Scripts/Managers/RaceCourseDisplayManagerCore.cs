@@ -284,7 +284,10 @@ public class RaceCourseDisplayManager
 		PlayersManager playersManager = Game.Instance.PlayersManager;
 		List<PlayerOpponent> nearPlayers = playersManager != null ? playersManager.NearPlayers : new List<PlayerOpponent>();
 		for (int i = 0; i < nearPlayers.Count; i++)
+		{
+			nearPlayers[i].BoatState.distFromPlayer = SailUtils.DistanceBetweenUsers(playersManager.Me, nearPlayers[i]);
 			ResetBoatByPlayer(nearPlayers[i], shouldShow, 0f, false);
+		}
 		SortCurrentBoats();
 		BoatRadarActivated radar = UnityEngine.Object.FindObjectOfType<BoatRadarActivated>();
 		if (radar != null)
