@@ -1,10 +1,11 @@
 using System;
 using System.IO;
-using System.Xml.Serialization;
+using System.Runtime.Serialization;
 using UnityEngine;
 
 /// <summary>
-/// Objects cached on the device as XML files (leg infos, polars, map labels, pending purchases).
+/// Objects cached on the device as XML files (leg infos, polars, map labels, pending purchases): a [Serializable] class
+/// keeps all its fields, those behind private setters too (XmlSerializer could not set them).
 /// </summary>
 public class LocalStorage
 {
@@ -35,7 +36,7 @@ public class LocalStorage
     {
       using (FileStream stream = File.OpenRead(path))
       {
-        return new XmlSerializer(typeof(T)).Deserialize(stream) as T;
+        return new DataContractSerializer(typeof(T)).ReadObject(stream) as T;
       }
     }
     catch (Exception e)
@@ -52,11 +53,13 @@ public class LocalStorage
     string path = _GetPath(fileName, folder);
     try
     {
+      // written whole beside the file, then put in its place: a failure leaves the file as it was
+      MemoryStream stream = new MemoryStream();
+      new DataContractSerializer(typeof(T)).WriteObject(stream, obj);
       Directory.CreateDirectory(Path.GetDirectoryName(path));
-      using (FileStream stream = File.Create(path))
-      {
-        new XmlSerializer(typeof(T)).Serialize(stream, obj);
-      }
+      File.WriteAllBytes(path + ".tmp", stream.ToArray());
+      File.Delete(path);
+      File.Move(path + ".tmp", path);
       return true;
     }
     catch (Exception e)

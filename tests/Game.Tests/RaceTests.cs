@@ -37,6 +37,18 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheBoatsPolarIsKeptOnTheDeviceAndTakenFromItAtTheNextStart()
+        {
+            EnterRace();
+            // the server's polar changes, not its update time: the game's next start takes the device's copy, not asking
+            using (new ServerWorld("Meta_GetPolar.json", "\"IMOCA 60\"", "\"IMOCA 60 (new)\""))
+            {
+                EnterRace();
+                Assert.Equal("IMOCA 60", Game.Instance.VPPDataManager.BoatPolar.label);
+            }
+        }
+
+        [Fact]
         public void TheBoatSailsOnFromItsLastServerPosition()
         {
             EnterRace();
