@@ -58,8 +58,7 @@ public class LocalStorage
       new DataContractSerializer(typeof(T)).WriteObject(stream, obj);
       Directory.CreateDirectory(Path.GetDirectoryName(path));
       File.WriteAllBytes(path + ".tmp", stream.ToArray());
-      File.Delete(path);
-      File.Move(path + ".tmp", path);
+      File.Move(path + ".tmp", path, true);
       return true;
     }
     catch (Exception e)
