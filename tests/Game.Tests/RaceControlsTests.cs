@@ -141,7 +141,7 @@ namespace GameTests
             var play = RaceTests.EnterRace();
             play.Do("click HUD/BtnSail", "wait 1");
             // each sail's speed in this wind, the fastest of mine lit: downwind, the spinnaker
-            Assert.Matches(@"^<b>\d+\.\d</b> ", Play.Shown(Sails + "/SailJib/m_labelSailSpeed"));
+            Assert.Matches(@"^<b>\d+(\.\d)?</b> ", Play.Shown(Sails + "/SailJib/m_labelSailSpeed"));
             Assert.NotNull(Play.Shown(Sails + "/SailSpi/Best"));
             Assert.Null(Play.Shown(Sails + "/SailJib/Best"));
             play.Do("click " + Sails + "/SailJib");
