@@ -179,8 +179,8 @@ namespace GameTests
             Assert.Equal("Night Watch", Game.Instance.PlayerDetails.team.Name);
             Assert.Null(Play.Shown(Page + "/Join"));
 
-            // the server now counts the player in the crew and says so: he may leave it
-            using (new ServerWorld("Team_Get.team_id=team0000000000000000000b.json", "\"members\": [", "\"members\": [ { \"id\": \"000000000000000000000001\", \"displayName\": \"Skipper\", \"role\": \"member\" },"))
+            // the server now counts the player in the crew (the team's page after his joining) and says so: he may leave it
+            using (new ServerWorld())
             {
                 Notice(play, Services.GameSparks.MessagesManager.TeamJoin, "000000000000000000000001");
                 play.Do("wait 3");
