@@ -111,7 +111,7 @@ namespace Host
 
         /// <summary>
         /// The race ranking: its button (it opens the ranking of the race sailed), the popup with a selector per partition,
-        /// the leg/race choice, pages, my row, the champion's row, the search and the card of a player.
+        /// the leg/race choice, pages, my row (and its button that shows my rank's page), the champion's row, the search and the card of a player.
         /// </summary>
         static void RaceRanking(GameObject popups, GameObject bar, OverlayPopupSocial social)
         {
@@ -139,6 +139,7 @@ namespace Host
             Field<ButtonScaleOnMouse>(ranking, "previousPageBtn").transform.SetParent(Field<GameObject>(ranking, "paginator").transform, false);
             Field<ButtonScaleOnMouse>(ranking, "nextPageBtn").transform.SetParent(Field<GameObject>(ranking, "paginator").transform, false);
             Field<Text>(ranking, "pageNumberLabel").transform.SetParent(Field<GameObject>(ranking, "paginator").transform, false);
+            Persistent(Field<ButtonScaleOnMouse>(ranking, "focusMeBtn"), ranking, "FocusOnMe", null);
             SearchField(Field<SocialButtonSearchField>(ranking, "searchInput"));
             var found = new ChatButtonSelectUser[3];
             for (int i = 0; i < found.Length; i++)

@@ -444,6 +444,15 @@ namespace GameTests
 
             play.Do("click " + Slider + "/m_buttonFirstChoice", "wait 3");
             Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/topRoot/Row/userName"));
+
+            // its next page, then back to my rank's page (my row below the list); my friends' ranking
+            play.Do("click " + Ranking + "/paginator/nextPageBtn", "wait 3");
+            Assert.Equal("201.", Play.Shown(Ranking + "/topRoot/Row/position"));
+            Assert.Equal("30.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
+            play.Do("click " + Ranking + "/focusMeBtn", "wait 3");
+            Assert.Equal("Page 1 / 3", Play.Shown(Ranking + "/paginator/pageNumberLabel"));
+            play.Do("click " + Ranking + "/m_container/Partitions/friends", "wait 3");
+            Assert.Equal("Rival", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
         }
     
         /// <summary>Race 1 sailed as a record: its final ranking gives each skipper's best attempt (its duration, in ms).</summary>
