@@ -23,7 +23,7 @@ namespace GameTests
             var play = InLobby();
             // the entry without a race id is left out
             RaceLauncherButton[] cards = Object.FindObjectsOfType<RaceLauncherButton>();
-            Assert.Equal(6, cards.Length);
+            Assert.Equal(7, cards.Length);
             Assert.Equal("Cherbourg - Brighton", Play.Shown(FirstCard + "/m_RaceTitle"));
             Assert.StartsWith("Start in ", Play.Shown(FirstCard + "/m_mainLabel"));
             Assert.Equal("Subscribe!", Play.Shown(FirstCard + "/m_secondaryLabel"));
@@ -32,14 +32,14 @@ namespace GameTests
             string racing = Host.Commands.Shown(cards[1].transform.Find("m_mainLabel").gameObject);
             Assert.Equal("In race", racing);
             // only the running races' skippers count
-            Assert.Equal("1 495", Play.Shown("Lobby/RaceGlobalCounter/nbBoatsTotal").Trim());
+            Assert.Equal("1 855", Play.Shown("Lobby/RaceGlobalCounter/nbBoatsTotal").Trim());
             // a registered player has no login button
             Assert.Null(Play.Shown("Lobby/TopBar/GSLoginButton/loginButtonContainer"));
 
             int requests = GameSparks.StandIn.Server.RequestsReceived;
             play.Do("wait 125");
             Assert.True(GameSparks.StandIn.Server.RequestsReceived > requests);
-            Assert.Equal(6, Object.FindObjectsOfType<RaceLauncherButton>().Length);
+            Assert.Equal(7, Object.FindObjectsOfType<RaceLauncherButton>().Length);
         }
 
         [Fact]
@@ -167,7 +167,7 @@ namespace GameTests
             play.Do("click Popups/BtnIngameSettingsEvents", "wait 2");
             const string Events = "Popups/IngameSettingsEvents/m_eventsContentContainer/";
             Assert.Equal("Channel Sprint", Play.Shown(Events + "Event/m_labelTitle"));
-            Assert.Equal(6, Object.FindObjectsOfType<IngameSettingsEventDisplayer>().Length);
+            Assert.Equal(7, Object.FindObjectsOfType<IngameSettingsEventDisplayer>().Length);
 
             // the list's copies of the first event: the third, a challenge, opens the challenge's page; the second, a race the skipper is in, the race
             play.Do("click " + Events + "Event(Clone)#2/BtnAccess", "wait 10");

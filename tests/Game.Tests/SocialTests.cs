@@ -57,6 +57,7 @@ namespace GameTests
         }
     
         const string TeamSearch = "Popups/Teams/m_panelSearch";
+        const string RankingPopup = "Popups/PopupRanking";
 
         [Fact]
         public void TeamSearchListsTeamsPagesAndOpensOne()
@@ -423,6 +424,19 @@ namespace GameTests
             Assert.Equal("13.9 Kts", Play.Shown(Card + "/sliderManager/slider/speedSlide/speedLabel"));
             play.Do("click " + Ranking + "/aroundMeRoot/Row/seeUserButton", "wait 3");
             Assert.Equal("Skipper", Play.Shown(Card + "/normalBoatName"));
+        }
+
+        [Fact]
+        public void ARaceOnItsSecondLegRanksTheLegOrTheWholeRace()
+        {
+            var play = new Play();
+            play.Login();
+            // the Celtic Tour on its second leg: the leg ranked by the distance to go (me 48th), the whole race by the legs' times (me 35th)
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#7/m_button", "wait 20", "click Popups/SocialBar/BtnRanking", "wait 3");
+            Assert.Equal("48.", Play.Shown(RankingPopup + "/aroundMeRoot/Row/position"));
+            play.Do("click " + RankingPopup + "/racelegGameObject/legRaceSlider/m_buttonSecondChoice", "wait 3");
+            Assert.Equal("01d 00h 00m 00s", Play.Shown(RankingPopup + "/topRoot/Row/time"));
+            Assert.Equal("35.", Play.Shown(RankingPopup + "/aroundMeRoot/Row/position"));
         }
 
         [Fact]

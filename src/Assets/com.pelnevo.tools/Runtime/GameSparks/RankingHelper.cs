@@ -296,7 +296,7 @@ public class RankingHelper
 			if (bestTime == 0)
 			{
 				bestTime = rank.time;
-				rankLine.unitsDisplayed = TimeUtils.DurationToReadable(bestTime, durationDeltaFormatLoc, true);
+				rankLine.unitsDisplayed = TimeUtils.DurationToReadable(bestTime / 1000, durationDeltaFormatLoc, true);
 			}
 			else
 			{
