@@ -57,6 +57,7 @@ namespace GameTests
         }
     
         const string TeamSearch = "Popups/Teams/m_panelSearch";
+        const string RankingPopup = "Popups/PopupRanking";
 
         [Fact]
         public void TeamSearchListsTeamsPagesAndOpensOne()
@@ -179,8 +180,8 @@ namespace GameTests
             Assert.Equal("Night Watch", Game.Instance.PlayerDetails.team.Name);
             Assert.Null(Play.Shown(Page + "/Join"));
 
-            // the server now counts the player in the crew and says so: he may leave it
-            using (new ServerWorld("Team_Get.team_id=team0000000000000000000b.json", "\"members\": [", "\"members\": [ { \"id\": \"000000000000000000000001\", \"displayName\": \"Skipper\", \"role\": \"member\" },"))
+            // the server now counts the player in the crew (the team's page after his joining) and says so: he may leave it
+            using (new ServerWorld())
             {
                 Notice(play, Services.GameSparks.MessagesManager.TeamJoin, "000000000000000000000001");
                 play.Do("wait 3");
@@ -432,6 +433,19 @@ namespace GameTests
         }
 
         [Fact]
+        public void ARaceOnItsSecondLegRanksTheLegOrTheWholeRace()
+        {
+            var play = new Play();
+            play.Login();
+            // the Celtic Tour on its second leg: the leg ranked by the distance to go (me 48th), the whole race by the legs' times (me 35th)
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#7/m_button", "wait 20", "click Popups/SocialBar/BtnRanking", "wait 3");
+            Assert.Equal("48.", Play.Shown(RankingPopup + "/aroundMeRoot/Row/position"));
+            play.Do("click " + RankingPopup + "/racelegGameObject/legRaceSlider/m_buttonSecondChoice", "wait 3");
+            Assert.Equal("01d 00h 00m 00s", Play.Shown(RankingPopup + "/topRoot/Row/time"));
+            Assert.Equal("35.", Play.Shown(RankingPopup + "/aroundMeRoot/Row/position"));
+        }
+
+        [Fact]
         public void APastLegsRankingShowsItsSkippersTimesAndSwitchesToTheWholeRace()
         {
             var play = new Play();
@@ -450,6 +464,15 @@ namespace GameTests
 
             play.Do("click " + Slider + "/m_buttonFirstChoice", "wait 3");
             Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/topRoot/Row/userName"));
+
+            // its next page, then back to my rank's page (my row below the list); my friends' ranking
+            play.Do("click " + Ranking + "/paginator/nextPageBtn", "wait 3");
+            Assert.Equal("201.", Play.Shown(Ranking + "/topRoot/Row/position"));
+            Assert.Equal("30.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
+            play.Do("click " + Ranking + "/focusMeBtn", "wait 3");
+            Assert.Equal("Page 1 / 3", Play.Shown(Ranking + "/paginator/pageNumberLabel"));
+            play.Do("click " + Ranking + "/m_container/Partitions/friends", "wait 3");
+            Assert.Equal("Rival", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
         }
     
         /// <summary>Race 1 sailed as a record: its final ranking gives each skipper's best attempt (its duration, in ms).</summary>
