@@ -176,7 +176,8 @@ namespace GameTests
             Assert.Equal("1", Play.Shown(AutoSail + "/m_purchaseContainer/cardPossessedText"));
             play.Do("click " + AutoSail + "/m_purchaseContainer/purchaseButton", "wait 2");
             Assert.True(SailControlManager.Instance.IsAutoSailActivated);
-            Assert.Equal("23h 59m", Play.Shown("HUD/BtnAutoSail/m_label"));
+            // a day from the clock's second of the activation: a day, or a second less once that second has passed
+            Assert.Matches("^(1d 00h 00m|23h 59m)$", Play.Shown("HUD/BtnAutoSail/m_label"));
             AssertSent(play);
             // no card left: the shop
             play.Do("click " + AutoSail + "/m_purchaseContainer/purchaseButton", "wait 2");
@@ -187,7 +188,11 @@ namespace GameTests
         public void TheAutoSailPopupClosesWithTheMainControlsWhenAnotherControlOpens()
         {
             var play = RaceTests.EnterRace();
-            play.Do("click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1", "click HUD/BtnPrograms", "wait 1");
+            // the sample boat state is a day old: each time the clock's minute turns the game asks the server for it again, and the
+            // answer closes the controls' popups; these taps are made early in a minute, once a pending answer has come
+            int second = System.DateTime.UtcNow.Second;
+            if (second >= 50) { System.Threading.Thread.Sleep((61 - second) * 1000); }
+            play.Do("wait 2", "click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1", "click HUD/BtnPrograms", "wait 1");
             Assert.NotNull(Play.Shown(Programs));
             Assert.Null(Play.Shown(AutoSail));
         }
