@@ -57,7 +57,6 @@ namespace GameTests
         }
     
         const string TeamSearch = "Popups/Teams/m_panelSearch";
-        const string RankingPopup = "Popups/PopupRanking";
 
         [Fact]
         public void TeamSearchListsTeamsPagesAndOpensOne()
@@ -181,15 +180,14 @@ namespace GameTests
             Assert.Null(Play.Shown(Page + "/Join"));
 
             // the server now counts the player in the crew (the team's page after his joining) and says so: he may leave it
-            using (new ServerWorld())
-            {
-                Notice(play, Services.GameSparks.MessagesManager.TeamJoin, "000000000000000000000001");
-                play.Do("wait 3");
-                Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
-                play.Do("click " + Page + "/Quit/m_btnMain", "wait 0.5", "click " + Page + "/Quit/m_btnConfirm", "wait 3");
-                Assert.Null(Game.Instance.PlayerDetails.team);
-                Assert.Equal("Trade Winds", Play.Shown(TeamSearch + "/Results/Team_0/m_labelName"));
-            }
+            // (the game asks a team again after its call rate, 1 s of the clock)
+            System.Threading.Thread.Sleep(2000);
+            Notice(play, Services.GameSparks.MessagesManager.TeamJoin, "000000000000000000000001");
+            play.Do("wait 3");
+            Assert.Equal("2 / 50", Play.Shown(Page + "/m_labelNumMembers"));
+            play.Do("click " + Page + "/Quit/m_btnMain", "wait 0.5", "click " + Page + "/Quit/m_btnConfirm", "wait 3");
+            Assert.Null(Game.Instance.PlayerDetails.team);
+            Assert.Equal("Trade Winds", Play.Shown(TeamSearch + "/Results/Team_0/m_labelName"));
         }
     
         [Fact]
@@ -435,14 +433,15 @@ namespace GameTests
         [Fact]
         public void ARaceOnItsSecondLegRanksTheLegOrTheWholeRace()
         {
+            const string Ranking = "Popups/PopupRanking";
             var play = new Play();
             play.Login();
             // the Celtic Tour on its second leg: the leg ranked by the distance to go (me 48th), the whole race by the legs' times (me 35th)
             play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#7/m_button", "wait 20", "click Popups/SocialBar/BtnRanking", "wait 3");
-            Assert.Equal("48.", Play.Shown(RankingPopup + "/aroundMeRoot/Row/position"));
-            play.Do("click " + RankingPopup + "/racelegGameObject/legRaceSlider/m_buttonSecondChoice", "wait 3");
-            Assert.Equal("01d 00h 00m 00s", Play.Shown(RankingPopup + "/topRoot/Row/time"));
-            Assert.Equal("35.", Play.Shown(RankingPopup + "/aroundMeRoot/Row/position"));
+            Assert.Equal("48.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
+            play.Do("click " + Ranking + "/racelegGameObject/legRaceSlider/m_buttonSecondChoice", "wait 3");
+            Assert.Equal("01d 00h 00m 00s", Play.Shown(Ranking + "/topRoot/Row/time"));
+            Assert.Equal("35.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
         }
 
         [Fact]
