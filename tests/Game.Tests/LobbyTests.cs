@@ -176,6 +176,11 @@ namespace GameTests
             play.Do("click Popups/PopupEnterChallenge/BtnClose", "wait 3", "click " + Events + "Event(Clone)/BtnAccess", "wait 20");
             Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
             Assert.Equal(1, Game.Instance.FSM.CurrState.RaceInfos.raceId);
+
+            // the last, a race on its second leg, enters that leg
+            play.Do("key Escape", "wait 10", "click Popups/BtnIngameSettingsEvents", "wait 2", "click " + Events + "Event(Clone)#6/BtnAccess", "wait 20");
+            Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
+            Assert.Equal("Cork - Brest", Game.Instance.FSM.CurrState.RaceInfos.legName);
         }
 
         [Fact]

@@ -48,6 +48,6 @@ public class IngameSettingsEventDisplayer : MonoBehaviour
             return;
 		}
 
-        Game.Instance.FSM.ChangeState("StateLoginIn", m_raceInfos.raceId);
+        Game.Instance.FSM.ChangeState("StateLoginIn", m_raceInfos);
     }
 }

@@ -14,10 +14,13 @@ public class StateLoginIn : State
     bool m_hasPopupWelcomeBeenShown;
 
     int m_pushedRaceId;     // the race to go to once logged in (an event of the in-game settings)
+    int m_pushedLegNum;     // the leg it is on
 
     public override void Begin(object arg = null)
     {
-        m_pushedRaceId = arg is int ? (int)arg : 0;
+        RaceLegInfos pushedLeg = arg as RaceLegInfos;
+        m_pushedRaceId = pushedLeg != null ? pushedLeg.raceId : 0;
+        m_pushedLegNum = pushedLeg != null ? pushedLeg.legNum : 0;
         if (!Singleton<DisconnectedScreen>.Instance.CheckNetwork())
         {
             return;
@@ -341,6 +344,6 @@ public class StateLoginIn : State
         {
             return;
         }
-        Game.Instance.FSM.ChangeState("StateInLobby", m_pushedRaceId > 0 ? new StateInLobby.PushedEnterRace { RaceId = m_pushedRaceId, LegNum = 1 } : null);
+        Game.Instance.FSM.ChangeState("StateInLobby", m_pushedRaceId > 0 ? new StateInLobby.PushedEnterRace { RaceId = m_pushedRaceId, LegNum = m_pushedLegNum } : null);
     }
 }
