@@ -54,16 +54,10 @@ namespace Host
             ErrorShake(screen, "m_partnerCodeErrorFeedback", Field<InputField>(screen, "m_inputfieldPartnerCode").gameObject);
             // the lobby's 3D boat, which the race entry and the challenge show
             LobbyField(screen, "m_boat3DDisplay", Child(lobby, "BoatPrep3D", "BoatPrep3D", typeof(Boat3DDisplay)).GetComponent<Boat3DDisplay>());
-            Field<GameObject>(screen, "m_overallContainer").SetActive(false);
             UIValidator validator = Field<UIValidator>(screen, "m_partnerCodeUIValidator");
             Set(validator, "m_fields", new[] { Field<InputField>(screen, "m_inputfieldPartnerCode") });
             LobbyLabelBoxes(screen.gameObject);
-        }
-
-        /// <summary>A popup's close button.</summary>
-        static void LobbyCloseButton(OverlayPopupBase popup)
-        {
-            OnClick(Child(popup.gameObject, "BtnClose", null, typeof(Button)), popup.Close);
+            AllInside(screen, Field<GameObject>(screen, "m_overallContainer"));
         }
 
         /// <summary>A popup's close button, in the container that the popup hides.</summary>
@@ -75,10 +69,7 @@ namespace Host
         /// <summary>A popup whose parts (its fields' objects, its setups' too) all stand in its container, hidden until it shows, with its close button.</summary>
         static void LobbyAllInside(OverlayPopupBase popup)
         {
-            GameObject container = Inside(popup);
-            var parts = new System.Collections.Generic.List<Component>();
-            foreach (Transform part in popup.transform) { if (part != container.transform) { parts.Add(part); } }
-            Under(container, parts.ToArray());
+            AllInside(popup);
             CloseButtonInside(popup);
         }
 
@@ -111,15 +102,18 @@ namespace Host
             OverlayPopupModifyRace modify = Popup<OverlayPopupModifyRace>(popups, "PopupModifyRace");
             GameObject prepare = Child(Label(Inside(modify), "Message", "vro.app.information.racePrepBoat"), "BtnOpenBoatPrep", null, typeof(Button), typeof(BtnOpenBoatPrep));
             OnClick(prepare, modify.Close);
-            LobbyCloseButton(modify);
+            LobbyAllInside(modify);
             LobbyAllInside(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
             OverlayPopupEnterChallenge challenge = Popup<OverlayPopupEnterChallenge>(popups, "PopupEnterChallenge");
             LobbyLabelBoxes(challenge.gameObject);
-            LobbyCloseButton(challenge);
-            LobbyCloseButton(Field<OverlayPopupBuyFullpack>(challenge, "fullPackPopup"));
+            OverlayPopupBuyFullpack fullPack = Field<OverlayPopupBuyFullpack>(challenge, "fullPackPopup");
+            LobbyAllInside(fullPack);
+            LobbyAllInside(challenge);
+            // the pay-per-play offer shows on its own, once the challenge's page has closed
+            Under(challenge.gameObject, fullPack);
             OverlayPopupGuestBrandingCode guestBranding = Popup<OverlayPopupGuestBrandingCode>(popups, "PopupGuestBranding");
             OnClick(Child(guestBranding.gameObject, "BtnConnection", null, typeof(Button)), guestBranding.OnClickOnConnection);
-            LobbyCloseButton(guestBranding);
+            LobbyAllInside(guestBranding);
 
             // the schedule: its list holds a title and a row, the first of each, copied for the others
             OverlayPopupLegSchedule schedule = Popup<OverlayPopupLegSchedule>(popups, "PopupSchedule");
@@ -155,13 +149,12 @@ namespace Host
             LobbyList(history);
         }
 
-        /// <summary>A paged list popup: its rows in the list's content (hidden while a page loads), the page buttons at its bottom, all in its container; and its close button.</summary>
+        /// <summary>A paged list popup: its rows in the list's content (hidden while a page loads), the page buttons at its bottom, all in its container with its close button.</summary>
         static void LobbyList(OverlayPopupBase popup)
         {
             Under(Field<GameObject>(popup, "listContent"), Field<RectTransform>(popup, "listRoot"));
             Under(Field<GameObject>(popup, "bottomContainer"), Field<Component>(popup, "prevPage"), Field<Component>(popup, "nextPage"));
-            Inside(popup, "listContent", "pageNumberLabel", "scrollBar", "bottomContainer", "loadingIcon");
-            LobbyCloseButton(popup);
+            LobbyAllInside(popup);
         }
 
         /// <summary>A field that the scene points at an object placed elsewhere (a list's first item, a label in its box), in place of the blank child the stand-in gave it.</summary>

@@ -87,7 +87,7 @@ namespace Host
         {
             OverlayPopupBuyFullpack offer = Popup<OverlayPopupBuyFullpack>(popups, "PopupBuyFullpack");
             Inside(offer, "buyButton", "earlyBirdCounterText", "earlyBirdGameObject", "earlyBirdTimer", "realPrice", "oldPrice", "percentPrice",
-                "boatPromoLabel", "skinPromoLabel", "cardsPromoLabel", "bottomHint");
+                "boatPromoLabel", "skinPromoLabel", "cardsPromoLabel", "bottomHint", "m_blocker");
             Inside(Confirmation<OverlayPopupBase>(offer, "m_fullpackPurchaseError", popups));
 
             OverlayPopupFullpackPurchaseConfirm confirm = Popup<OverlayPopupFullpackPurchaseConfirm>(popups, "PopupFullpackPurchaseConfirm");

@@ -21,6 +21,7 @@ namespace Host
             SearchField(Field<SocialButtonSearchField>(social, "m_searchField"));
             PlayerRow(Field<ChatButtonSelectUser>(social, "m_rowTemplate"));
             Asset(social, "m_playerInfosPopupPrefab", PlayerCardPrefab());
+            AllInside(social);
             // the bar's player search: the social popup opens on the players found
             SearchUserView searchUser = Child(bar, "SearchUser", null, typeof(SearchUserView)).GetComponent<SearchUserView>();
             Field<InputField>(searchUser, "searchInput").gameObject.name = "input";
@@ -57,6 +58,7 @@ namespace Host
             Set(Child(bar, "BtnVSR", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupVSRRanking");
             OverlayPopupVSRRanking vsr = Popup<OverlayPopupVSRRanking>(popups, "PopupVSRRanking");
             Child(Field<Transform>(vsr, "rankingListRoot").gameObject, "Row", null, typeof(RankingRow));
+            AllInside(vsr);
 
             RaceRanking(popups, bar, social);
             RecordRanking(popups, social);
@@ -149,6 +151,7 @@ namespace Host
                 found[i].gameObject.SetActive(false);
             }
             Set(ranking, "searchResults", found);
+            AllInside(ranking);
         }
 
         /// <summary>
@@ -167,6 +170,7 @@ namespace Host
             var partitions = new[] { LeaderboardPartition.world, LeaderboardPartition.country, LeaderboardPartition.region, LeaderboardPartition.town, LeaderboardPartition.club, LeaderboardPartition.friends, LeaderboardPartition.gs };
             ToggleScaleWithIcon[] toggles = Toggles(Child(records.gameObject, "Partitions", null), System.Array.ConvertAll(partitions, p => p.ToString()));
             Set(Field<RecordToggles>(records, "m_toggles"), "m_selectors", System.Array.ConvertAll(partitions, p => new PartitionSelector { selectorButton = toggles[System.Array.IndexOf(partitions, p)], selectorPartition = p }));
+            AllInside(records);
         }
 
         static void Chat(OverlayPopupChat chat)
@@ -203,6 +207,7 @@ namespace Host
             Asset(chat, "m_chatSystemPlayerPrefab", MessageBox("MessageSystemMine", false, true, false));
             Asset(chat, "m_chatSystemOtherPrefab", MessageBox("MessageSystemOther", true, true, false));
             Asset(chat, "m_chatSystemModelInvitePrefab", MessageBox("MessageInvite", false, true, true));
+            AllInside(chat);
         }
 
         /// <summary>The create/modify panel: name, description and access key fields (each shown by its Text), the validation.</summary>
@@ -324,6 +329,11 @@ namespace Host
                 Set(chat.AddComponent<BtnSocial>(), "popupTag", "PopupSocial");
                 PlayerCardButtons(card);
                 PlayerCardOptions(card);
+                GameObject container = AllInside(card, Field<GameObject>(card, "container"));
+                // the viewer button's script stays on the card's root: the game starts the way to the viewer on it once the card has closed
+                ChangeStateToViewer viewer = Field<ChangeStateToViewer>(card, "buttonViewer");
+                viewer.transform.SetParent(card.transform, false);
+                Under(container, Field<GameObject>(viewer, "buttonContainer").transform, Field<Component>(viewer, "bump"));
                 return card.gameObject;
             });
             return Resources.Load<PlayerInfosPopupManager>("Prefabs/Social/PlayerInfosPopup");

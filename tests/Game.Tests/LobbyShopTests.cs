@@ -12,12 +12,12 @@ namespace GameTests
             var play = new Play();
             play.Login();
             play.Do("click Lobby/BtnLegHistory", "wait 2", "click " + Rows + "RaceHistory/BtnFullRanking", "wait 4");
-            Assert.Equal("Noah Gale", Play.Shown("Popups/PopupRanking/topRoot/Row/userName")); // the second leg's winner
+            Assert.Equal("Noah Gale", Play.Shown("Popups/PopupRanking/m_container/topRoot/Row/userName")); // the second leg's winner
 
             // the second row is a copy of the first: its tap calls the popup with the copied row
             System.Threading.Thread.Sleep(1100); // popups stack by the wall clock's second
             play.Do("click Lobby/BtnLegHistory", "wait 2", "click " + Rows + "RaceHistory(Clone)/BtnFullRanking", "wait 4");
-            Assert.Equal("Maud Mistral", Play.Shown("Popups/PopupRanking/topRoot/Row/userName"));
+            Assert.Equal("Maud Mistral", Play.Shown("Popups/PopupRanking/m_container/topRoot/Row/userName"));
             RaceLegInfos leg = Host.Scenes.Field<RaceLegInfos>(UnityEngine.Object.FindObjectOfType<OverlayPopupRanking>(), "currentRaceInfos");
             Assert.Equal(4, leg.raceId);
             Assert.Equal(1, leg.legNum);
@@ -60,7 +60,7 @@ namespace GameTests
             play.Login();
             // a race that has not started: prepared and validated, the free cards come with the boat
             UnityEngine.Input.Click(System.Array.Find(UnityEngine.Object.FindObjectsOfType<RaceLauncherButton>(), c => Host.Commands.Shown(c.transform.Find("m_RaceTitle").gameObject) == "Cowes - Poole").transform.Find("m_button").gameObject);
-            play.Do("wait 3", "click Lobby/EnterRaceScreen/m_playButton", "wait 2", "click Lobby/EnterRaceScreen/m_contentGiftContainer/m_prepareBoatButton", "wait 10",
+            play.Do("wait 3", "click Lobby/EnterRaceScreen/m_overallContainer/m_playButton", "wait 2", "click Lobby/EnterRaceScreen/m_overallContainer/m_contentGiftContainer/m_prepareBoatButton", "wait 10",
                 "click HUD/RacePrep/prepGameObject/BtnPrepareBoat", "wait 8", "click Viewer/Popups/PopupPrepRace/racePrepValidationButton", "wait 2",
                 "click Viewer/Popups/PopupPrepRace/racePrepValidationButton", "wait 15"); // the fullpack offered at the first tap, without option bought
             Assert.Equal("x2", Play.Shown("Popups/PopupFreeCards/m_container/displayersRoot/CardWP/m_labelCount"));

@@ -8,7 +8,7 @@ namespace GameTests
     public class LobbyTests
     {
         const string FirstCard = "Lobby/RaceList/RaceLauncherButton(Clone)";
-        const string Enter = "Lobby/EnterRaceScreen";
+        const string Enter = "Lobby/EnterRaceScreen/m_overallContainer";
 
         static Play InLobby()
         {
@@ -40,6 +40,29 @@ namespace GameTests
             play.Do("wait 125");
             Assert.True(GameSparks.StandIn.Server.RequestsReceived > requests);
             Assert.Equal(7, Object.FindObjectsOfType<RaceLauncherButton>().Length);
+        }
+
+        [Fact]
+        public void NoPartOfAClosedPopupNorOfTheRaceEntryShowsInTheLobbyNorInARace()
+        {
+            var play = InLobby();
+            string[] parts = { "m_playButton", "m_labelRaceNameBox", "m_btnStart", "buyButton", "BtnConnection", "m_searchField", "OrderUnread", "myRankingBlocker", "focusMeBtn", "m_attemptCurrentOrLastTitleLabel", "sliderManager" };
+            void NoneShows()
+            {
+                string tree = play.Tree();
+                foreach (string part in parts) { Assert.DoesNotContain(" " + part, tree); }
+            }
+            NoneShows();
+            // a race picked then left, a challenge's page and the chat opened then closed
+            play.Do("click " + FirstCard + "/m_button", "wait 3", "key Escape", "wait 3", "click Lobby/RaceList/RaceLauncherButton(Clone)#3/m_button", "wait 3");
+            Assert.Equal("Round the Solent", Play.Shown("Popups/PopupEnterChallenge/m_container/m_labelRaceTitleBox/m_labelRaceTitle"));
+            play.Do("click Popups/PopupEnterChallenge/m_container/BtnClose", "wait 3", "click Popups/SocialBar/BtnChat", "wait 3");
+            Assert.NotNull(Play.Shown("Popups/PopupChat/m_container/OrderUnread"));
+            play.Do("click Popups/m_blocker", "wait 2");
+            NoneShows();
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#2/m_button", "wait 20");
+            Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
+            NoneShows();
         }
 
         [Fact]
@@ -105,18 +128,18 @@ namespace GameTests
 
             Input.Click(Card("Night Sprint").transform.Find("m_button").gameObject);
             play.Do("wait 3");
-            Assert.Equal("Already 45 skippers!", Play.Shown("Popups/PopupEnterChallenge/m_labelNbRegisteredBox/m_labelNbRegistered"));
+            Assert.Equal("Already 45 skippers!", Play.Shown("Popups/PopupEnterChallenge/m_container/m_labelNbRegisteredBox/m_labelNbRegistered"));
             // pay per play: the fullpack offer (after the challenge's page), unpaid, so the challenge is not entered
-            play.Do("click Popups/PopupEnterChallenge/m_btnStart", "wait 2", "click Popups/PopupEnterChallenge/BtnClose", "wait 4");
+            play.Do("click Popups/PopupEnterChallenge/m_container/m_btnStart", "wait 2", "click Popups/PopupEnterChallenge/m_container/BtnClose", "wait 4");
             Assert.True(Host.Scenes.Field<OverlayPopupBuyFullpack>(Object.FindObjectOfType<OverlayPopupEnterChallenge>(), "fullPackPopup").IsShown);
             Assert.IsType<StateEnterRace>(Game.Instance.FSM.CurrState);
             Assert.Null(loading);
-            play.Do("click Popups/PopupEnterChallenge/fullPackPopup/BtnClose", "wait 1");
+            play.Do("click Popups/PopupEnterChallenge/fullPackPopup/m_container/BtnClose", "wait 1");
 
             Input.Click(Card("Round the Solent").transform.Find("m_button").gameObject);
             play.Do("wait 3");
-            Assert.Equal("Round the Solent", Play.Shown("Popups/PopupEnterChallenge/m_labelRaceTitleBox/m_labelRaceTitle"));
-            play.Do("click Popups/PopupEnterChallenge/m_btnStart", "wait 1");
+            Assert.Equal("Round the Solent", Play.Shown("Popups/PopupEnterChallenge/m_container/m_labelRaceTitleBox/m_labelRaceTitle"));
+            play.Do("click Popups/PopupEnterChallenge/m_container/m_btnStart", "wait 1");
             Assert.Equal(10, loading.CurrentBoatState.boatState._id.race_id);
         }
 
@@ -156,8 +179,8 @@ namespace GameTests
             Assert.Contains("\"Race Archives\"", tree);
 
             play.Do("click " + row + "/multiLegButton", "wait 2");
-            Assert.Equal("Tour de Bretagne", Play.Shown("Popups/PopupLegHistory/multiLegBubble/raceTitle"));
-            Assert.Equal("21 / 415", Play.Shown("Popups/PopupLegHistory/multiLegBubble/raceRanking"));
+            Assert.Equal("Tour de Bretagne", Play.Shown("Popups/PopupLegHistory/m_container/multiLegBubble/raceTitle"));
+            Assert.Equal("21 / 415", Play.Shown("Popups/PopupLegHistory/m_container/multiLegBubble/raceRanking"));
         }
 
         [Fact]
@@ -172,8 +195,8 @@ namespace GameTests
             // the list's copies of the first event: the third, a challenge, opens the challenge's page; the second, a race the skipper is in, the race
             play.Do("click " + Events + "Event(Clone)#2/BtnAccess", "wait 10");
             Assert.Equal(10, Game.Instance.FSM.CurrState.RaceInfos.raceId);
-            Assert.Equal("Round the Solent", Play.Shown("Popups/PopupEnterChallenge/m_labelRaceTitleBox/m_labelRaceTitle"));
-            play.Do("click Popups/PopupEnterChallenge/BtnClose", "wait 3", "click " + Events + "Event(Clone)/BtnAccess", "wait 20");
+            Assert.Equal("Round the Solent", Play.Shown("Popups/PopupEnterChallenge/m_container/m_labelRaceTitleBox/m_labelRaceTitle"));
+            play.Do("click Popups/PopupEnterChallenge/m_container/BtnClose", "wait 3", "click " + Events + "Event(Clone)/BtnAccess", "wait 20");
             Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
             Assert.Equal(1, Game.Instance.FSM.CurrState.RaceInfos.raceId);
 

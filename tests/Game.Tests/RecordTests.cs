@@ -96,9 +96,9 @@ namespace GameTests
         public void ACardsLinksAskBeforeOpeningAndARacingPlayerIsWatchedInTheViewer()
         {
             Play play = RaceTests.EnterRace();
-            const string Ranking = "Popups/PopupRanking", Card = Ranking + "/PlayerInfosPopup(Clone)";
+            const string Ranking = "Popups/PopupRanking", Card = Ranking + "/PlayerInfosPopup(Clone)/container";
             // a certified skipper: his website and facebook page, no twitter, no follow
-            play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click " + Ranking + "/topRoot/Row/seeUserButton", "wait 3");
+            play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click " + Ranking + "/m_container/topRoot/Row/seeUserButton", "wait 3");
             Assert.Equal("Certified skipper", Play.Shown(Card + "/specialLabel"));
             Assert.NotNull(Play.Shown(Card + "/facebookBtn"));
             Assert.Null(Play.Shown(Card + "/twitterBtn"));
@@ -109,7 +109,7 @@ namespace GameTests
             Assert.Equal("https://maud-mistral.example.com", Application.LastOpenedURL);
 
             // the rival sails this leg: watch him in the viewer
-            play.Do("click " + Ranking + "/topRoot/Row(Clone)#2/seeUserButton", "wait 3", "click " + Card + "/buttonViewer/buttonContainer/buttonViewer", "wait 10");
+            play.Do("click " + Ranking + "/m_container/topRoot/Row(Clone)#2/seeUserButton", "wait 3", "click " + Card + "/buttonContainer/buttonViewer", "wait 10");
             StateInViewer viewer = Assert.IsType<StateInViewer>(Game.Instance.FSM.CurrState);
             Assert.Equal("Rival", viewer.currentPlayer.displayName);
         }
@@ -118,8 +118,8 @@ namespace GameTests
         public void MyCardBuysAMissingOptionThenExplainsItAndSendsMeToTheCreditsShopForOneBeyondMyCredits()
         {
             Play play = RaceTests.EnterRace();
-            const string Options = "Popups/PopupRanking/PlayerInfosPopup(Clone)/m_optionsDisplayContainer/m_profileOptionsDisplayer", Buy = "Popups/PopupBuyOption/m_container";
-            play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click Popups/PopupRanking/aroundMeRoot/Row/seeUserButton", "wait 3");
+            const string Options = "Popups/PopupRanking/PlayerInfosPopup(Clone)/container/m_optionsDisplayContainer/m_profileOptionsDisplayer", Buy = "Popups/PopupBuyOption/m_container";
+            play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click Popups/PopupRanking/m_container/aroundMeRoot/Row/seeUserButton", "wait 3");
             play.Do("click " + Options + "/m_btnOptionRadio", "wait 1");
             Assert.Equal("Radio", Play.Shown(Buy + "/optionTitle"));
             Assert.Equal("50", Play.Shown(Buy + "/optionPrice"));
@@ -135,8 +135,8 @@ namespace GameTests
         public void APlayerOutOfMyLegIsInvitedToIt()
         {
             Play play = EnterRecordRace();
-            const string Card = "Popups/PopupSocial/PlayerInfosPopup(Clone)";
-            play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click Popups/PopupSocial/Player", "wait 3");
+            const string Card = "Popups/PopupSocial/PlayerInfosPopup(Clone)/container";
+            play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click Popups/PopupSocial/m_container/Player", "wait 3");
             Assert.Null(Play.Shown(Card + "/WarningOutOfLeg/m_inviteCheck"));
             play.Do("click " + Card + "/WarningOutOfLeg/m_btnInvite", "wait 2");
             Assert.NotNull(Play.Shown(Card + "/WarningOutOfLeg/m_inviteCheck"));

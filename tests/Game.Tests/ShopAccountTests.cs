@@ -256,8 +256,8 @@ namespace GameTests
             // a leg entered before its start: its boat state's early-bird timer shows the discount beside the race-prep button
             var play = new Play();
             play.Login();
-            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#5/m_button", "wait 3", "click Lobby/EnterRaceScreen/m_playButton", "wait 2",
-                "click Lobby/EnterRaceScreen/m_contentGiftContainer/m_prepareBoatButton", "wait 10", EarlyBird, "wait 3");
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#5/m_button", "wait 3", "click Lobby/EnterRaceScreen/m_overallContainer/m_playButton", "wait 2",
+                "click Lobby/EnterRaceScreen/m_overallContainer/m_contentGiftContainer/m_prepareBoatButton", "wait 10", EarlyBird, "wait 3");
             Assert.Equal("-30%", Play.Shown(Offer + "/percentPrice"));
             string countdown = Play.Shown(Offer + "/earlyBirdCounterText");
             Assert.Matches("^[0-9]+d [0-9]{2}h [0-9]{2}m [0-9]{2}s$", countdown);
@@ -311,7 +311,7 @@ namespace GameTests
         [Fact]
         public void EnteringARaceWithAPartnerCodeChangesOneStateAtATime()
         {
-            const string Enter = "Lobby/EnterRaceScreen";
+            const string Enter = "Lobby/EnterRaceScreen/m_overallContainer";
             var play = new Play();
             play.Login();
             var changes = new System.Collections.Generic.List<string>();

@@ -16,15 +16,15 @@ namespace GameTests
             var play = new Play();
             play.Login();
             play.Do("click Popups/SocialBar/BtnSocial", "wait 2");
-            Assert.Equal("Rival", Play.Shown(Social + "/Player/ModelNameLabel"));
-            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
+            Assert.Equal("Rival", Play.Shown(Social + "/m_container/Player/ModelNameLabel"));
+            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Social + "/m_container/Player(Clone)/ModelNameLabel"));
 
             // under three letters the game does not search: no one is listed
-            play.Do("type " + Social + "/m_searchField/input Ri", "click " + Social + "/m_searchField/send", "wait 2");
-            Assert.Null(Play.Shown(Social + "/Player"));
+            play.Do("type " + Social + "/m_container/m_searchField/input Ri", "click " + Social + "/m_container/m_searchField/send", "wait 2");
+            Assert.Null(Play.Shown(Social + "/m_container/Player"));
 
-            play.Do("type " + Social + "/m_searchField/input Riv", "click " + Social + "/m_searchField/send", "wait 2");
-            Assert.Equal("Rivière\u00A0Noire", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
+            play.Do("type " + Social + "/m_container/m_searchField/input Riv", "click " + Social + "/m_container/m_searchField/send", "wait 2");
+            Assert.Equal("Rivière\u00A0Noire", Play.Shown(Social + "/m_container/Player(Clone)/ModelNameLabel"));
         }
     
         [Fact]
@@ -37,7 +37,7 @@ namespace GameTests
             play.Do("type " + Search + "/input Riv", "wait 6", "key Return", "wait 2");
             Assert.Equal("Riv", Play.Shown(Search + "/input"));
             play.Do("click " + Search + "/search", "wait 2");
-            Assert.Equal("Rivi\u00E8re\u00A0Noire", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
+            Assert.Equal("Rivi\u00E8re\u00A0Noire", Play.Shown(Social + "/m_container/Player(Clone)/ModelNameLabel"));
             Assert.Equal("", Play.Shown(Search + "/input"));
         }
 
@@ -48,12 +48,12 @@ namespace GameTests
             play.Login();
             play.Do("click Popups/SocialBar/BtnVSR", "wait 3");
             const string Vsr = "Popups/PopupVSRRanking";
-            Assert.Equal("3rd", Play.Shown(Vsr + "/currentRank"));
-            Assert.Equal("1 250", Play.Shown(Vsr + "/currentPoints"));
-            Assert.Equal("2", Play.Shown(Vsr + "/VSRSlider/currentLevel"));
-            Assert.Equal("La Rochelle - Gustavia", Play.Shown(Vsr + "/lastRaceName"));
-            Assert.Equal("Maud Mistral", Play.Shown(Vsr + "/rankingListRoot/Row/userName"));
-            Assert.Equal("+350", Play.Shown(Vsr + "/rankingListRoot/Row(Clone)/pointsDelta"));
+            Assert.Equal("3rd", Play.Shown(Vsr + "/m_container/currentRank"));
+            Assert.Equal("1 250", Play.Shown(Vsr + "/m_container/currentPoints"));
+            Assert.Equal("2", Play.Shown(Vsr + "/m_container/VSRSlider/currentLevel"));
+            Assert.Equal("La Rochelle - Gustavia", Play.Shown(Vsr + "/m_container/lastRaceName"));
+            Assert.Equal("Maud Mistral", Play.Shown(Vsr + "/m_container/rankingListRoot/Row/userName"));
+            Assert.Equal("+350", Play.Shown(Vsr + "/m_container/rankingListRoot/Row(Clone)/pointsDelta"));
         }
     
         const string TeamSearch = "Popups/Teams/m_panelSearch";
@@ -107,7 +107,7 @@ namespace GameTests
             Assert.Null(Play.Shown("Lobby/BtnNews/Badge"));
         }
     
-        const string Conversation = "Popups/PopupChat/ViewFriendChat";
+        const string Conversation = "Popups/PopupChat/m_container/ViewFriendChat";
 
         /// <summary>The conversations listed (the list may stand behind an open conversation).</summary>
         static ChatButtonSelectUser[] Rows()
@@ -140,7 +140,7 @@ namespace GameTests
             Assert.Equal(new[] { "Community Team", "Maud Mistral", "Noah Gale", "Rival" }, Names());
             Assert.True(Row("Rival").UnreadGameobject.activeSelf);
             Assert.False(Row("Maud Mistral").UnreadGameobject.activeSelf);
-            play.Do("click Popups/PopupChat/OrderDate", "wait 1");
+            play.Do("click Popups/PopupChat/m_container/OrderDate", "wait 1");
             Assert.Equal(new[] { "Community Team", "Rival", "Noah Gale", "Maud Mistral" }, Names());
 
             Input.Click(Row("Rival").gameObject);
@@ -310,12 +310,12 @@ namespace GameTests
         public void TeamChatIsReadAndWrittenByTheCrew()
         {
             var play = new Play();
-            const string Team = "Popups/PopupChat/ViewTeamChat";
+            const string Team = "Popups/PopupChat/m_container/ViewTeamChat";
             // a crew member of Trade Winds
             using (new ServerWorld("AccountDetailsRequest.json", "\"scriptData\": {", "\"scriptData\": { \"team\": { \"id\": \"team0000000000000000000a\", \"name\": \"Trade Winds\" },"))
             {
                 play.Login();
-                play.Do("click Popups/SocialBar/BtnChat", "wait 3", "click Popups/PopupChat/m_toggleGroup/Team", "wait 2");
+                play.Do("click Popups/SocialBar/BtnChat", "wait 3", "click Popups/PopupChat/m_container/m_toggleGroup/Team", "wait 2");
                 Assert.Equal(new[] { "Crew, we route south of the Azores high.", "Maud Mistral joined the team", "Aye, south it is." }, Messages(Team));
 
                 // each message sent comes back to the crew, the sender too, pushed by the server, in the order sent
@@ -376,8 +376,8 @@ namespace GameTests
         {
             var play = new Play();
             play.Login();
-            const string Card = Social + "/PlayerInfosPopup(Clone)", Friend = Card + "/friendBtn";
-            play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click " + Social + "/Player", "wait 3");
+            const string Card = Social + "/PlayerInfosPopup(Clone)/container", Friend = Card + "/friendBtn";
+            play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click " + Social + "/m_container/Player", "wait 3");
             Assert.Equal("Rival", Play.Shown(Card + "/normalBoatName"));
             Assert.Equal("12th", Play.Shown(Card + "/VSRSlider/currentRank"));
             Assert.Equal("3", Play.Shown(Card + "/VSRSlider/currentLevel"));
@@ -386,12 +386,12 @@ namespace GameTests
             SendsNothing(play, "click " + Friend + "/ButtonUnfriendIcon", "wait 1");
             play.Do("click " + Friend + "/ButtonUnfriendIcon", "wait 2");
             Assert.Equal("You no longer follow this player", Play.Shown(Friend + "/messageText"));
-            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Social + "/Player/ModelNameLabel"));
+            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Social + "/m_container/Player/ModelNameLabel"));
 
             play.Do("click " + Friend + "/ButtonFriendIcon", "wait 1", "click " + Friend + "/ButtonFriendIcon", "wait 2");
             Assert.Equal("You follow this player", Play.Shown(Friend + "/messageText"));
             Assert.NotNull(Play.Shown(Friend + "/ButtonUnfriendIcon"));
-            Assert.Equal("Rival", Play.Shown(Social + "/Player(Clone)/ModelNameLabel"));
+            Assert.Equal("Rival", Play.Shown(Social + "/m_container/Player(Clone)/ModelNameLabel"));
         }
     
         [Fact]
@@ -400,33 +400,33 @@ namespace GameTests
             Play play = RaceTests.EnterRace();
             const string Ranking = "Popups/PopupRanking";
             play.Do("click Popups/SocialBar/BtnRanking", "wait 3");
-            Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/topRoot/Row/userName"));
-            Assert.Equal("+ 24.8 nm", Play.Shown(Ranking + "/topRoot/Row(Clone)#2/time"));
-            Assert.Equal("212.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
+            Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/m_container/topRoot/Row/userName"));
+            Assert.Equal("+ 24.8 nm", Play.Shown(Ranking + "/m_container/topRoot/Row(Clone)#2/time"));
+            Assert.Equal("212.", Play.Shown(Ranking + "/m_container/aroundMeRoot/Row/position"));
 
             // no team, and a team ranking only once the race's ranking is final: its selector does nothing
             SendsNothing(play, "click " + Ranking + "/m_container/Partitions/team", "wait 2");
 
             play.Do("click " + Ranking + "/m_container/Partitions/country", "wait 3");
-            Assert.Equal("France", Play.Shown(Ranking + "/rankingTitle"));
-            Assert.Equal("2.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
-            Assert.Equal("Skipper", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
+            Assert.Equal("France", Play.Shown(Ranking + "/m_container/rankingTitle"));
+            Assert.Equal("2.", Play.Shown(Ranking + "/m_container/aroundMeRoot/Row/position"));
+            Assert.Equal("Skipper", Play.Shown(Ranking + "/m_container/topRoot/Row(Clone)/userName"));
 
             // the players found by the text searched
-            play.Do("type " + Ranking + "/searchInput/input Maud", "click " + Ranking + "/searchInput/send", "wait 2");
-            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Ranking + "/searchButton/Player/ModelNameLabel"));
-            Assert.Null(Play.Shown(Ranking + "/searchButton/Player#2"));
-            play.Do("type " + Ranking + "/searchInput/input Riv", "click " + Ranking + "/searchInput/send", "wait 2");
-            Assert.Equal("Rivi\u00E8re\u00A0Noire", Play.Shown(Ranking + "/searchButton/Player#2/ModelNameLabel"));
+            play.Do("type " + Ranking + "/m_container/searchInput/input Maud", "click " + Ranking + "/m_container/searchInput/send", "wait 2");
+            Assert.Equal("Maud\u00A0Mistral", Play.Shown(Ranking + "/m_container/searchButton/Player/ModelNameLabel"));
+            Assert.Null(Play.Shown(Ranking + "/m_container/searchButton/Player#2"));
+            play.Do("type " + Ranking + "/m_container/searchInput/input Riv", "click " + Ranking + "/m_container/searchInput/send", "wait 2");
+            Assert.Equal("Rivi\u00E8re\u00A0Noire", Play.Shown(Ranking + "/m_container/searchButton/Player#2/ModelNameLabel"));
 
-            play.Do("click " + Ranking + "/m_container/Partitions/world", "wait 3", "click " + Ranking + "/topRoot/Row(Clone)/seeUserButton", "wait 3");
+            play.Do("click " + Ranking + "/m_container/Partitions/world", "wait 3", "click " + Ranking + "/m_container/topRoot/Row(Clone)/seeUserButton", "wait 3");
             // the card of the row's player: his rank in this leg, his VSR rank, his boat's figures
-            const string Card = Ranking + "/PlayerInfosPopup(Clone)";
+            const string Card = Ranking + "/PlayerInfosPopup(Clone)/container";
             Assert.Equal("Noah Gale", Play.Shown(Card + "/normalBoatName"));
             Assert.Equal("2", Play.Shown(Card + "/legRanking"));
             Assert.Equal("8th", Play.Shown(Card + "/VSRSlider/currentRank"));
             Assert.Equal("13.9 Kts", Play.Shown(Card + "/sliderManager/slider/speedSlide/speedLabel"));
-            play.Do("click " + Ranking + "/aroundMeRoot/Row/seeUserButton", "wait 3");
+            play.Do("click " + Ranking + "/m_container/aroundMeRoot/Row/seeUserButton", "wait 3");
             Assert.Equal("Skipper", Play.Shown(Card + "/normalBoatName"));
         }
 
@@ -438,10 +438,10 @@ namespace GameTests
             play.Login();
             // the Celtic Tour on its second leg: the leg ranked by the distance to go (me 48th), the whole race by the legs' times (me 35th)
             play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#7/m_button", "wait 20", "click Popups/SocialBar/BtnRanking", "wait 3");
-            Assert.Equal("48.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
-            play.Do("click " + Ranking + "/racelegGameObject/legRaceSlider/m_buttonSecondChoice", "wait 3");
-            Assert.Equal("01d 00h 00m 00s", Play.Shown(Ranking + "/topRoot/Row/time"));
-            Assert.Equal("35.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
+            Assert.Equal("48.", Play.Shown(Ranking + "/m_container/aroundMeRoot/Row/position"));
+            play.Do("click " + Ranking + "/m_container/racelegGameObject/legRaceSlider/m_buttonSecondChoice", "wait 3");
+            Assert.Equal("01d 00h 00m 00s", Play.Shown(Ranking + "/m_container/topRoot/Row/time"));
+            Assert.Equal("35.", Play.Shown(Ranking + "/m_container/aroundMeRoot/Row/position"));
         }
 
         [Fact]
@@ -449,29 +449,29 @@ namespace GameTests
         {
             var play = new Play();
             play.Login();
-            const string Ranking = "Popups/PopupRanking", Slider = Ranking + "/racelegGameObject/legRaceSlider";
+            const string Ranking = "Popups/PopupRanking", Slider = Ranking + "/m_container/racelegGameObject/legRaceSlider";
             // the first leg of a race of two legs, from the history
             play.Do("click Lobby/BtnLegHistory", "wait 2", "click Popups/PopupLegHistory/m_container/listContent/listRoot/RaceHistory(Clone)/BtnFullRanking", "wait 4");
-            Assert.Equal("Noah Gale", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
-            Assert.Equal("01d 02h 00m 00s", Play.Shown(Ranking + "/topRoot/Row/time"));
-            Assert.Equal("15m 00s", Play.Shown(Ranking + "/topRoot/Row(Clone)/time"));
+            Assert.Equal("Noah Gale", Play.Shown(Ranking + "/m_container/topRoot/Row(Clone)/userName"));
+            Assert.Equal("01d 02h 00m 00s", Play.Shown(Ranking + "/m_container/topRoot/Row/time"));
+            Assert.Equal("15m 00s", Play.Shown(Ranking + "/m_container/topRoot/Row(Clone)/time"));
 
             play.Do("click " + Slider + "/m_buttonSecondChoice", "wait 3");
-            Assert.Equal("Noah Gale", Play.Shown(Ranking + "/topRoot/Row/userName"));
-            Assert.Equal("03d 03h 15m 00s", Play.Shown(Ranking + "/topRoot/Row/time"));
-            Assert.Equal("01h 15m 00s", Play.Shown(Ranking + "/topRoot/Row(Clone)#2/time"));
+            Assert.Equal("Noah Gale", Play.Shown(Ranking + "/m_container/topRoot/Row/userName"));
+            Assert.Equal("03d 03h 15m 00s", Play.Shown(Ranking + "/m_container/topRoot/Row/time"));
+            Assert.Equal("01h 15m 00s", Play.Shown(Ranking + "/m_container/topRoot/Row(Clone)#2/time"));
 
             play.Do("click " + Slider + "/m_buttonFirstChoice", "wait 3");
-            Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/topRoot/Row/userName"));
+            Assert.Equal("Maud Mistral", Play.Shown(Ranking + "/m_container/topRoot/Row/userName"));
 
             // its next page, then back to my rank's page (my row below the list); my friends' ranking
-            play.Do("click " + Ranking + "/paginator/nextPageBtn", "wait 3");
-            Assert.Equal("201.", Play.Shown(Ranking + "/topRoot/Row/position"));
-            Assert.Equal("30.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
-            play.Do("click " + Ranking + "/focusMeBtn", "wait 3");
-            Assert.Equal("Page 1 / 3", Play.Shown(Ranking + "/paginator/pageNumberLabel"));
+            play.Do("click " + Ranking + "/m_container/paginator/nextPageBtn", "wait 3");
+            Assert.Equal("201.", Play.Shown(Ranking + "/m_container/topRoot/Row/position"));
+            Assert.Equal("30.", Play.Shown(Ranking + "/m_container/aroundMeRoot/Row/position"));
+            play.Do("click " + Ranking + "/m_container/focusMeBtn", "wait 3");
+            Assert.Equal("Page 1 / 3", Play.Shown(Ranking + "/m_container/paginator/pageNumberLabel"));
             play.Do("click " + Ranking + "/m_container/Partitions/friends", "wait 3");
-            Assert.Equal("Rival", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
+            Assert.Equal("Rival", Play.Shown(Ranking + "/m_container/topRoot/Row(Clone)/userName"));
         }
     
         /// <summary>Race 1 sailed as a record: its final ranking gives each skipper's best attempt (its duration, in ms).</summary>
@@ -494,19 +494,19 @@ namespace GameTests
                 const string Records = "Popups/PopupRankingRecords";
                 // the current attempt has not reached a gate yet: no ranking
                 play.Do("click Popups/SocialBar/BtnRanking", "wait 3");
-                Assert.Equal("Your ranking in the current attempt is not available yet.\\nIt will be once you'll reach the first gate.", Play.Shown(Records + "/m_waitingLabel"));
-                Assert.Null(Play.Shown(Records + "/m_contentRoot/Row"));
+                Assert.Equal("Your ranking in the current attempt is not available yet.\\nIt will be once you'll reach the first gate.", Play.Shown(Records + "/m_container/m_waitingLabel"));
+                Assert.Null(Play.Shown(Records + "/m_container/m_contentRoot/Row"));
 
-                play.Do("click " + Records + "/m_slider", "wait 3");
-                Assert.Equal("Total time", Play.Shown(Records + "/m_unitsLabel"));
-                Assert.Equal("Maud Mistral", Play.Shown(Records + "/m_contentRoot/Row/userName"));
+                play.Do("click " + Records + "/m_container/m_slider", "wait 3");
+                Assert.Equal("Total time", Play.Shown(Records + "/m_container/m_unitsLabel"));
+                Assert.Equal("Maud Mistral", Play.Shown(Records + "/m_container/m_contentRoot/Row/userName"));
                 // behind the best attempt by an hour; my own attempt in full
-                Assert.Equal("01h 00m 00s", Play.Shown(Records + "/m_contentRoot/Row(Clone)/time"));
-                Assert.Equal("10d 00h 00m 00s", Play.Shown(Records + "/m_myRow/time"));
+                Assert.Equal("01h 00m 00s", Play.Shown(Records + "/m_container/m_contentRoot/Row(Clone)/time"));
+                Assert.Equal("10d 00h 00m 00s", Play.Shown(Records + "/m_container/m_myRow/time"));
 
-                play.Do("click " + Records + "/Partitions/country", "wait 3");
-                Assert.Equal("Country", Play.Shown(Records + "/m_rankingTitle"));
-                Assert.Equal("Skipper", Play.Shown(Records + "/m_contentRoot/Row(Clone)/userName"));
+                play.Do("click " + Records + "/m_container/Partitions/country", "wait 3");
+                Assert.Equal("Country", Play.Shown(Records + "/m_container/m_rankingTitle"));
+                Assert.Equal("Skipper", Play.Shown(Records + "/m_container/m_contentRoot/Row(Clone)/userName"));
             }
         }
     }

@@ -72,7 +72,7 @@ namespace GameTests
             play.Do("click " + Infos + "showPopupButton", "wait 2");
             const string Card = "Viewer/ViewerUserController/otherBoatContainer/otherBoatInfos/playerInfosPopupParent/PlayerInfosPopup(Clone)/";
             Assert.NotNull(Play.Shown(Card + "container"));
-            Assert.Equal("Sea Breeze", Play.Shown(Card + "normalBoatName"));
+            Assert.Equal("Sea Breeze", Play.Shown(Card + "container/normalBoatName"));
         }
     }
 }
