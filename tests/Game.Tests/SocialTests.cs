@@ -412,6 +412,13 @@ namespace GameTests
             Assert.Equal("2.", Play.Shown(Ranking + "/aroundMeRoot/Row/position"));
             Assert.Equal("Skipper", Play.Shown(Ranking + "/topRoot/Row(Clone)/userName"));
 
+            // my club's gaps, then my friends' from their own leader (not from the club's)
+            play.Do("click " + Ranking + "/m_container/Partitions/club", "wait 3");
+            Assert.Equal("+ 110.3 nm", Play.Shown(Ranking + "/topRoot/Row(Clone)/time"));
+            play.Do("click " + Ranking + "/m_container/Partitions/friends", "wait 3");
+            Assert.Equal("+ 24.8 nm", Play.Shown(Ranking + "/topRoot/Row(Clone)/time"));
+            Assert.Equal("+ 170.1 nm", Play.Shown(Ranking + "/topRoot/Row(Clone)#2/time"));
+
             // the players found by the text searched
             play.Do("type " + Ranking + "/searchInput/input Maud", "click " + Ranking + "/searchInput/send", "wait 2");
             Assert.Equal("Maud\u00A0Mistral", Play.Shown(Ranking + "/searchButton/Player/ModelNameLabel"));

@@ -366,6 +366,7 @@ public class RankingHelper
 		List<RankingLine> processedLines = new List<RankingLine>();
 
 		bestTime = 0;
+		bestDistance = 0;
 
 		durationDeltaFormatLoc = Game.Instance.Localizator.GetLoc("vro.app.ranking.durationDeltaFormat", "dd'j' HH'h' mm'm' ss's'");
 		distanceLoc = Game.Instance.Localizator.GetLoc(PlayerPreferences.Current.IsUsingMetric ? "vro.app.general.Km" : "vro.app.general.Mille", string.Empty);
