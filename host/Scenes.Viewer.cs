@@ -72,6 +72,8 @@ namespace Host
             ViewerUserController hud = Child(canvas, "ViewerUserController", null, typeof(ViewerUserController), typeof(TextEmptyOnEnable)).GetComponent<ViewerUserController>();
             Set(hud, "m_cameraSystem", cameras);
             ViewerFleet(world.GetComponentInChildren<Fleet>(), hud);
+            // the boat that a fleet boat's card shows, as the race's and the lobby's cards show theirs
+            Child(canvas, "BoatPrep3D", "BoatPrep3D", typeof(Boat3DDisplay));
             GameObject close = Child(canvas, "BtnClose", null, typeof(Button), typeof(CloseViewer));
             OnClick(close, close.GetComponent<CloseViewer>().OnButtonPressed);
             GameObject popups = Child(canvas, "Popups", null);

@@ -69,10 +69,17 @@ namespace GameTests
             Commands.Resolve("BoatSimulation/CameraSystem/Camera").transform.rotation = Quaternion.LookRotation(Commands.Resolve(Boat).transform.position);
             play.Do("click " + Boat, "wait 1");
             Assert.Equal("Sea Breeze", Play.Shown(Infos + "name"));
+            var thrown = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) { thrown.Add(text); } };
+            Application.logMessageReceived += log;
             play.Do("click " + Infos + "showPopupButton", "wait 2");
+            Application.logMessageReceived -= log;
             const string Card = "Viewer/ViewerUserController/otherBoatContainer/otherBoatInfos/playerInfosPopupParent/PlayerInfosPopup(Clone)/";
             Assert.NotNull(Play.Shown(Card + "container"));
             Assert.Equal("Sea Breeze", Play.Shown(Card + "normalBoatName"));
+            // its boat in 3D, on the viewer's own 3D boat (the card found none: a NullReferenceException)
+            Assert.Empty(thrown);
+            Assert.NotNull(Play.Shown("Viewer/BoatPrep3D/imoca_InGame(Clone)"));
         }
     }
 }
