@@ -39,6 +39,13 @@ namespace Host
             // (the map's GUI camera looks straight down on the map, orthographic, as the scale bar reads it)
             grid.MapGUIBotCamera.orthographic = true;
             grid.MapGUIBotCamera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            // the map's view is the screen: its corners stand at the screen's, in pixels, on the HUD (not on the moving map)
+            string[] corners = { "m_viewRectBotLeftTransform", "m_viewRectTopLeftTransform", "m_viewRectBotRightTransform", "m_viewRectTopRightTransform" };
+            for (int i = 0; i < 4; i++)
+            {
+                Under(hud, Field<RectTransform>(grid, corners[i]));
+                Field<RectTransform>(grid, corners[i]).position = new Vector3(i / 2 * Screen.width, i % 2 * Screen.height, 0f);
+            }
             UIMapScale scale = Singleton<UIMapScale>(Child(hud, "MapScale", null));
             Asset(scale, "m_grid", grid);
             Field<RectTransform>(scale, "m_anchorRight").anchoredPosition = new Vector2(200f, 0f);

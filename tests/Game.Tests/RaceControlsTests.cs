@@ -120,6 +120,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void AWaitingBoatsMapOpensFramedOnItsCourseAndTheCompassDraggedShowsThePredictedTrack()
+        {
+            var play = new Play();
+            play.Login();
+            // race 10, a challenge: my boat waits at its start, the map zoomed out until the course is on the screen
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#3/m_button", "wait 3");
+            Input.Click(Host.Scenes.Field<Component>(Object.FindObjectOfType<OverlayPopupEnterChallenge>(), "m_btnStart").gameObject);
+            play.Do("wait 20");
+            Assert.Equal("20 miles", Play.Shown("HUD/MapScale/m_labelDistance"));
+            PlayerMe me = Game.Instance.PlayersManager.Me;
+            Assert.False(MapDisplayGrid.Instance.Projection.CheckIfInvisibleOnScreenFromCoord(me.Latitude, me.Longitude));
+            play.Do(DragCompassTo(202f));
+            Assert.Equal("24h", Play.Shown("PredictionContainer/Dot_prediction_24/Hour"));
+        }
+
+        [Fact]
         public void TheTwaLockKeepsTheWindAngleWhenTheWindTurns()
         {
             var play = RaceTests.EnterRace();
@@ -234,6 +250,9 @@ namespace GameTests
             string add = "click " + Waypoints + "/BtnAdd", buy = "click " + Waypoints + "/m_purchaseContainer/BtnPurchase";
             play.Do("click HUD/BtnWaypoints", "wait 1", add, buy, "wait 2");
             Assert.Equal("W1", Play.Shown("WaypointsDisplay/Waypoint(Clone)/Marker/m_textMesh"));
+            // at the centre of what the map shows: the boat's position from the server, where the map opened
+            WaypointsControlManager waypoints = WaypointsControlManager.Instance;
+            Assert.True(Vector2.Distance(new Vector2(-45.0f, 16.2f), waypoints.GetCoords(0).Value) < 0.05f, "W1 at " + waypoints.GetCoords(0).Value);
             Assert.EndsWith("°", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textAngle"));
             Assert.EndsWith(" nm", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDistance"));
             Assert.Matches(@"^\d\d-\d\d-\d{4}$", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDate"));
@@ -241,7 +260,6 @@ namespace GameTests
             AssertSent(play);
             // a second one, removed: its button's second tap confirms, the third removes
             play.Do(add, buy, "wait 2", "click " + Waypoints + "/BtnW2", "click " + Waypoints + "/BtnW2", "wait 1");
-            WaypointsControlManager waypoints = WaypointsControlManager.Instance;
             Assert.Equal(1, waypoints.Count);
             // the first dragged north on the map: the heading follows it
             Vector2 start = waypoints.GetCoords(0).Value;
