@@ -37,10 +37,7 @@ namespace Host
             // the notifications gift: turn the notifications on (the code comes by a notification), then the credits
             Set(Child(bar, "BtnNotifGift", null, typeof(Button), typeof(BtnOpenOverlayPopup)).GetComponent<BtnOpenOverlayPopup>(), "popupTag", "PopupNotifGift");
             OverlayPopupNotifGift gift = Popup<OverlayPopupNotifGift>(popups, "PopupNotifGift");
-            foreach (string content in new[] { "m_content1", "m_content2", "m_content3", "m_content4" })
-            {
-                Field<GameObject>(gift, content).transform.SetParent(Field<GameObject>(gift, "m_container").transform, false);
-            }
+            Inside(gift, "m_content1", "m_content2", "m_content3", "m_content4");
             GameObject enable = Child(Field<GameObject>(gift, "m_content1"), "BtnEnable", null, typeof(Button));
             OnClick(enable, gift.SendCode);
             OnClick(enable, gift.OpenNotificationSettings);
