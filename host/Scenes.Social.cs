@@ -326,11 +326,14 @@ namespace Host
                 Set(chat.AddComponent<BtnSocial>(), "popupTag", "PopupSocial");
                 PlayerCardButtons(card);
                 PlayerCardOptions(card);
-                GameObject container = AllInside(card, Field<GameObject>(card, "container"));
+                // every part in the card's content, hidden until a player's card is set up, in its frame, which its opening shows and its closing hides
+                GameObject content = AllInside(card, Field<GameObject>(card, "m_rootContainer"));
+                Field<GameObject>(card, "container").transform.SetParent(card.transform, false);
+                content.transform.SetParent(Field<GameObject>(card, "container").transform, false);
                 // the viewer button's script stays on the card's root: the game starts the way to the viewer on it once the card has closed
                 ChangeStateToViewer viewer = Field<ChangeStateToViewer>(card, "buttonViewer");
                 viewer.transform.SetParent(card.transform, false);
-                Under(container, Field<GameObject>(viewer, "buttonContainer").transform, Field<Component>(viewer, "bump"));
+                Under(content, Field<GameObject>(viewer, "buttonContainer").transform, Field<Component>(viewer, "bump"));
                 return card.gameObject;
             });
             return Resources.Load<PlayerInfosPopupManager>("Prefabs/Social/PlayerInfosPopup");

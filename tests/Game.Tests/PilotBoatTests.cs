@@ -7,7 +7,7 @@ namespace GameTests
         [Fact]
         public void JoiningThePilotBoatFromItsCardOnTheMapTakesTheBoatAhead()
         {
-            const string Card = "MapDisplay/m_playerInfosContainerTransform/PlayerInfosPopup(Clone)/container";
+            const string Card = "MapDisplay/m_playerInfosContainerTransform/PlayerInfosPopup(Clone)/container/m_rootContainer";
             Play play = RaceTests.EnterRace();
             play.Do("click Boats/OtherBoatsContainer/Boat_pilotBoat", "wait 3");
             Assert.Equal("Cost : 200", Play.Shown(Card + "/pilotBoatPanel/pilotBoatPrice"));

@@ -16,7 +16,7 @@ namespace GameTests
             Assert.Contains(grid.Vertices, v => Mathf.Abs(v.y + 4.8f * grid.ResolutionRatioMultiplier) < 0.01f);
         }
 
-        const string MapCard = "MapDisplay/m_playerInfosContainerTransform/PlayerInfosPopup(Clone)/container";
+        const string MapCard = "MapDisplay/m_playerInfosContainerTransform/PlayerInfosPopup(Clone)/container/m_rootContainer";
 
         [Fact]
         public void MyTrackComesFromTheServerWithADailyBeacon()
@@ -47,7 +47,7 @@ namespace GameTests
             const string Ranking = "Popups/PopupRanking";
             play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click " + Ranking + "/m_container/topRoot/Row(Clone)#2/seeUserButton", "wait 3");
             Assert.NotEqual("Rival", Play.Shown(MapCard + "/normalBoatName"));
-            play.Do("click " + Ranking + "/PlayerInfosPopup(Clone)/container/m_btnTargetPlayer", "wait 3");
+            play.Do("click " + Ranking + "/PlayerInfosPopup(Clone)/container/m_rootContainer/m_btnTargetPlayer", "wait 3");
             // the map's card takes the player over, on his boat
             Assert.Equal("Rival", Play.Shown(MapCard + "/normalBoatName"));
             Assert.True(Game.Instance.PlayersManager.GetById("000000000000000000000002").BoatGameObject.GetComponent<BoatDisplay>().IsPointed);

@@ -96,7 +96,7 @@ namespace GameTests
         public void ACardsLinksAskBeforeOpeningAndARacingPlayerIsWatchedInTheViewer()
         {
             Play play = RaceTests.EnterRace();
-            const string Ranking = "Popups/PopupRanking", Card = Ranking + "/PlayerInfosPopup(Clone)/container";
+            const string Ranking = "Popups/PopupRanking", Card = Ranking + "/PlayerInfosPopup(Clone)/container/m_rootContainer";
             // a certified skipper: his website and facebook page, no twitter, no follow
             play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click " + Ranking + "/m_container/topRoot/Row/seeUserButton", "wait 3");
             Assert.Equal("Certified skipper", Play.Shown(Card + "/specialLabel"));
@@ -118,7 +118,7 @@ namespace GameTests
         public void MyCardBuysAMissingOptionThenExplainsItAndSendsMeToTheCreditsShopForOneBeyondMyCredits()
         {
             Play play = RaceTests.EnterRace();
-            const string Options = "Popups/PopupRanking/PlayerInfosPopup(Clone)/container/m_optionsDisplayContainer/m_profileOptionsDisplayer", Buy = "Popups/PopupBuyOption/m_container";
+            const string Options = "Popups/PopupRanking/PlayerInfosPopup(Clone)/container/m_rootContainer/m_optionsDisplayContainer/m_profileOptionsDisplayer", Buy = "Popups/PopupBuyOption/m_container";
             play.Do("click Popups/SocialBar/BtnRanking", "wait 3", "click Popups/PopupRanking/m_container/aroundMeRoot/Row/seeUserButton", "wait 3");
             play.Do("click " + Options + "/m_btnOptionRadio", "wait 1");
             Assert.Equal("Radio", Play.Shown(Buy + "/optionTitle"));
@@ -135,7 +135,7 @@ namespace GameTests
         public void APlayerOutOfMyLegIsInvitedToIt()
         {
             Play play = EnterRecordRace();
-            const string Card = "Popups/PopupSocial/PlayerInfosPopup(Clone)/container";
+            const string Card = "Popups/PopupSocial/PlayerInfosPopup(Clone)/container/m_rootContainer";
             play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click Popups/PopupSocial/m_container/Player", "wait 3");
             Assert.Null(Play.Shown(Card + "/WarningOutOfLeg/m_inviteCheck"));
             play.Do("click " + Card + "/WarningOutOfLeg/m_btnInvite", "wait 2");

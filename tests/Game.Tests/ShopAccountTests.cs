@@ -260,7 +260,7 @@ namespace GameTests
                 "click Lobby/EnterRaceScreen/m_overallContainer/m_contentGiftContainer/m_prepareBoatButton", "wait 10", EarlyBird, "wait 3");
             Assert.Equal("-30%", Play.Shown(Offer + "/percentPrice"));
             string countdown = Play.Shown(Offer + "/earlyBirdCounterText");
-            Assert.Matches("^[0-9]+d [0-9]{2}h [0-9]{2}m [0-9]{2}s$", countdown);
+            Assert.Matches("^[0-9]+d [0-9]{2}h [0-9]{2}m( [0-9]{2}s)?$", countdown);   // a whole minute shows no seconds
             Later();
             play.Do("wait 1");
             Assert.True(string.CompareOrdinal(Play.Shown(Offer + "/earlyBirdCounterText"), countdown) < 0);

@@ -376,7 +376,7 @@ namespace GameTests
         {
             var play = new Play();
             play.Login();
-            const string Card = Social + "/PlayerInfosPopup(Clone)/container", Friend = Card + "/friendBtn";
+            const string Card = Social + "/PlayerInfosPopup(Clone)/container/m_rootContainer", Friend = Card + "/friendBtn";
             play.Do("click Popups/SocialBar/BtnSocial", "wait 2", "click " + Social + "/m_container/Player", "wait 3");
             Assert.Equal("Rival", Play.Shown(Card + "/normalBoatName"));
             Assert.Equal("12th", Play.Shown(Card + "/VSRSlider/currentRank"));
@@ -428,7 +428,7 @@ namespace GameTests
 
             play.Do("click " + Ranking + "/m_container/Partitions/world", "wait 3", "click " + Ranking + "/m_container/topRoot/Row(Clone)/seeUserButton", "wait 3");
             // the card of the row's player: his rank in this leg, his VSR rank, his boat's figures
-            const string Card = Ranking + "/PlayerInfosPopup(Clone)/container";
+            const string Card = Ranking + "/PlayerInfosPopup(Clone)/container/m_rootContainer";
             Assert.Equal("Noah Gale", Play.Shown(Card + "/normalBoatName"));
             Assert.Equal("2", Play.Shown(Card + "/legRanking"));
             Assert.Equal("8th", Play.Shown(Card + "/VSRSlider/currentRank"));

@@ -76,7 +76,7 @@ namespace GameTests
             Application.logMessageReceived -= log;
             const string Card = "Viewer/ViewerUserController/otherBoatContainer/otherBoatInfos/playerInfosPopupParent/PlayerInfosPopup(Clone)/";
             Assert.NotNull(Play.Shown(Card + "container"));
-            Assert.Equal("Sea Breeze", Play.Shown(Card + "container/normalBoatName"));
+            Assert.Equal("Sea Breeze", Play.Shown(Card + "container/m_rootContainer/normalBoatName"));
             // its boat in 3D, on the viewer's own 3D boat (the card found none: a NullReferenceException)
             Assert.Empty(thrown);
             Assert.NotNull(Play.Shown("Viewer/BoatPrep3D/imoca_InGame(Clone)"));
