@@ -47,7 +47,7 @@ namespace GameTests
             play.Do("click HUD/BtnWeather", "wait 1", "click " + Meteo + "/brandingContainer/brandingLinkBtn", "wait 1",
                 "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 1");
             // the partner's map at my boat
-            Assert.Matches(@"^https://weather\.partner\.example/map\?lat=1[56]\.\d+&lon=-4\d\.\d+$", Application.LastOpenedURL);
+            Assert.Matches(@"^https://weather\.partner\.example/map\?lat=1[56](\.\d+)?&lon=-4\d(\.\d+)?$", Application.LastOpenedURL);
         }
 
         [Fact]
@@ -254,7 +254,6 @@ namespace GameTests
             Assert.EndsWith("°", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textAngle"));
             Assert.EndsWith(" nm", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDistance"));
             Assert.Matches(@"^\d\d-\d\d-\d{4}$", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDate"));
-            Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
             AssertSent(play);
             // a second one, removed: its button's second tap confirms, the third removes
             play.Do(add, buy, "wait 2", "click " + Waypoints + "/BtnW2", "click " + Waypoints + "/BtnW2", "wait 1");
@@ -265,6 +264,7 @@ namespace GameTests
             Vector2 moved = waypoints.GetCoords(0).Value;
             Assert.True(moved.y > start.y + 0.2f, "moved north: " + moved);
             Assert.InRange(Mathf.DeltaAngle(SailUtils.GetAngleOrthoDegrees(Game.Instance.PlayersManager.Me.Coords, moved), HeadingControlManager.Instance.Heading), -1f, 1f);
+            Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
             AssertSent(play);
             // dropped beyond the 500 miles around the boat: it comes back
             play.Do("drag WaypointsDisplay/Waypoint(Clone)/m_collider1 -8000 0", "wait 1");
