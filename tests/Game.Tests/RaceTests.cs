@@ -51,10 +51,15 @@ namespace GameTests
         [Fact]
         public void TheBoatSailsOnFromItsLastServerPosition()
         {
-            EnterRace();
-            Vector2 start = new Vector2(-45.0f, 16.2f);
-            Vector2 now = Game.Instance.PlayersManager.Me.Coords;
-            Assert.True(now.x < start.x, "the boat heads west, downwind in the trades: " + now);
+            // the server computed the boat's position an hour ago (the sample's date ages with the clock)
+            long hourAgo = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 3600000;
+            using (new ServerWorld("Game_GetBoatState.json", "\"lastCalcDate\": 1796904000000", "\"lastCalcDate\": " + hourAgo))
+            {
+                EnterRace();
+                Vector2 start = new Vector2(-45.0f, 16.2f);
+                Vector2 now = Game.Instance.PlayersManager.Me.Coords;
+                Assert.True(now.x < start.x, "the boat heads west, downwind in the trades: " + now);
+            }
         }
 
         [Fact]
