@@ -201,14 +201,16 @@ namespace GameTests
         [Fact]
         public void TheAutoSailPopupClosesWithTheMainControlsWhenAnotherControlOpens()
         {
-            var play = RaceTests.EnterRace();
-            // the sample boat state is a day old: each time the clock's minute turns the game asks the server for it again, and the
-            // answer closes the controls' popups; these taps are made early in a minute, once a pending answer has come
-            int second = System.DateTime.UtcNow.Second;
-            if (second >= 50) { System.Threading.Thread.Sleep((61 - second) * 1000); }
-            play.Do("wait 2", "click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1", "click HUD/BtnPrograms", "wait 1");
-            Assert.NotNull(Play.Shown(Programs));
-            Assert.Null(Play.Shown(AutoSail));
+            // a boat state computed now: a day-old one makes the game ask the server for it again as the clock's minute turns, and the
+            // answer closes the controls' popups
+            string now = "\"lastCalcDate\": " + System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            using (new ServerWorld("Game_GetBoatState.json", "\"lastCalcDate\": 1796904000000", now))
+            {
+                var play = RaceTests.EnterRace();
+                play.Do("wait 2", "click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1", "click HUD/BtnPrograms", "wait 1");
+                Assert.NotNull(Play.Shown(Programs));
+                Assert.Null(Play.Shown(AutoSail));
+            }
         }
 
         [Fact]
