@@ -327,9 +327,9 @@ namespace Host
                 PlayerCardButtons(card);
                 PlayerCardOptions(card);
                 // every part in the card's content, hidden until a player's card is set up, in its frame, which its opening shows and its closing hides
-                GameObject content = AllInside(card, Field<GameObject>(card, "m_rootContainer"));
-                Field<GameObject>(card, "container").transform.SetParent(card.transform, false);
-                content.transform.SetParent(Field<GameObject>(card, "container").transform, false);
+                GameObject content = AllInside(card, Field<GameObject>(card, "m_rootContainer")), frame = Field<GameObject>(card, "container");
+                frame.transform.SetParent(card.transform, false);
+                content.transform.SetParent(frame.transform, false);
                 // the viewer button's script stays on the card's root: the game starts the way to the viewer on it once the card has closed
                 ChangeStateToViewer viewer = Field<ChangeStateToViewer>(card, "buttonViewer");
                 viewer.transform.SetParent(card.transform, false);

@@ -203,8 +203,7 @@ namespace GameTests
         {
             // a boat state computed now: a day-old one makes the game ask the server for it again as the clock's minute turns, and the
             // answer closes the controls' popups
-            string now = "\"lastCalcDate\": " + System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            using (new ServerWorld("Game_GetBoatState.json", "\"lastCalcDate\": 1796904000000", now))
+            using (RaceTests.BoatStateComputedAgo(0))
             {
                 var play = RaceTests.EnterRace();
                 play.Do("wait 2", "click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1", "click HUD/BtnPrograms", "wait 1");

@@ -48,12 +48,18 @@ namespace GameTests
             }
         }
 
+        /// <summary>The server's world where it computed my boat's state that many milliseconds ago, in place of the sample's fixed date.</summary>
+        public static ServerWorld BoatStateComputedAgo(long milliseconds)
+        {
+            long date = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - milliseconds;
+            return new ServerWorld("Game_GetBoatState.json", "\"lastCalcDate\": 1796904000000", "\"lastCalcDate\": " + date);
+        }
+
         [Fact]
         public void TheBoatSailsOnFromItsLastServerPosition()
         {
             // the server computed the boat's position an hour ago (the sample's date ages with the clock)
-            long hourAgo = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 3600000;
-            using (new ServerWorld("Game_GetBoatState.json", "\"lastCalcDate\": 1796904000000", "\"lastCalcDate\": " + hourAgo))
+            using (BoatStateComputedAgo(3600000))
             {
                 EnterRace();
                 Vector2 start = new Vector2(-45.0f, 16.2f);
