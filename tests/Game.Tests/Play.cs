@@ -36,6 +36,9 @@ namespace GameTests
             return Do("type " + SignIn + "/email " + email, "type " + SignIn + "/password " + password, "click " + SignIn + "/confirmButton", "wait 8");
         }
 
+        /// <summary>A player's pace: the popups stack by the wall clock's second, which the host's simulated waits do not move.</summary>
+        public static void Later() { System.Threading.Thread.Sleep(1100); }
+
         /// <summary>What the game shows at a path (its text), or null when nothing active stands there.</summary>
         public static string Shown(string path)
         {

@@ -207,9 +207,7 @@ namespace GameTests
             {
                 var play = RaceTests.EnterRace();
                 play.Do("wait 2", "click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1");
-                // the game orders its popups by the clock's second they opened at: one opened in the second of the one shown stays
-                // behind it, so the programs are tapped a second of the clock after the sails (the waits are simulated)
-                System.Threading.Thread.Sleep(1000);
+                Play.Later();   // the programs' popup opened in the sails' second would stay behind them
                 play.Do("click HUD/BtnPrograms", "wait 1");
                 Assert.NotNull(Play.Shown(Programs));
                 Assert.Null(Play.Shown(AutoSail));

@@ -10,9 +10,6 @@ namespace GameTests
         const string Shop = "Popups/CreditsShop";
         const string Tiles = Shop + "/m_container/m_overlayPopupManager/";
 
-        /// <summary>A player's pace: the popups stack by the wall clock's second, which the host's simulated waits do not move.</summary>
-        static void Later() { System.Threading.Thread.Sleep(1100); }
-
         static Play InTheShop()
         {
             var play = new Play();
@@ -40,14 +37,14 @@ namespace GameTests
         public void BuyingCreditsIsDeclinedUnpaidAndCreditedOnceThePaidReceiptIsVerified()
         {
             var play = InTheShop();
-            Later();
+            Play.Later();
             play.Do("click " + Tiles + "m_creditsPanel/Pack2/m_button", "wait 3");
             Assert.Equal("The purchase failed", Play.Shown("Popups/PopupInfoGeneric/m_container/m_labelMain"));
             Assert.Equal(250, Game.Instance.PermanentCredits);
 
             play.Do("click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 3");
             StandInStore.MarkNextPurchasePaid("vro.credits.1200");
-            Later();
+            Play.Later();
             play.Do("click " + Tiles + "m_creditsPanel/Pack2/m_button", "wait 3");
             Assert.Equal(1450, Game.Instance.PermanentCredits);
             Assert.Contains("1200 credits added", Play.Shown("Popups/m_creditsPurchaseConfirm/m_container/m_mainLabel"));
@@ -58,7 +55,7 @@ namespace GameTests
         {
             var play = InTheShop();
             play.Do("click " + Shop + "/m_container/m_subscriptionToggle", "wait 2");
-            Later();
+            Play.Later();
             StandInStore.MarkNextPurchasePaid("vro.subscription.12m");
             play.Do("click " + Tiles + "m_subscriptionsPanel/Subscription2/m_button", "wait 3");
             Assert.NotNull(Play.Shown("Popups/m_subscriptionPurchaseConfirm/m_container/m_purchaseTextGameObject"));
@@ -80,7 +77,7 @@ namespace GameTests
         static Play InTheForm(string button)
         {
             var play = InTheAccount();
-            Later();
+            Play.Later();
             play.Do("click " + Account + "/" + button, "wait 2");
             return play;
         }
@@ -107,7 +104,7 @@ namespace GameTests
             Assert.Equal("m_labelLastName", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
             Assert.NotNull(Play.Shown(Account + "/m_togglePartners/m_toggleOff/m_checker"));
             play.Do("click " + Account + "/m_togglePartners/m_toggleOn", "click " + Account + "/BtnClose", "wait 3");
-            Later();
+            Play.Later();
             play.Do("click Lobby/TopBar/BtnProfile", "wait 5");
             Assert.Equal("Annie", Play.Shown(Account + "/m_labelFirstName"));
             Assert.Equal("Marin", Play.Shown(Account + "/m_labelLastName"));
@@ -203,7 +200,7 @@ namespace GameTests
             play.Do("type " + Form + "/m_inputNewUserName AVeryLongSkipperNameIndeed", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1");
             Assert.Contains("at least 3 characters and 20 at the most", Play.Shown(Form + "/m_log"));
 
-            Later();
+            Play.Later();
             play.Do("type " + Form + "/m_inputNewUserName SeaSkipper", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1",
                 "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 2");
             Assert.Equal("SeaSkipper", Game.Instance.PlayerDetails.Name);
@@ -261,7 +258,7 @@ namespace GameTests
             Assert.Equal("-30%", Play.Shown(Offer + "/percentPrice"));
             string countdown = Play.Shown(Offer + "/earlyBirdCounterText");
             Assert.Matches("^[0-9]+d [0-9]{2}h [0-9]{2}m( [0-9]{2}s)?$", countdown);   // a whole minute shows no seconds
-            Later();
+            Play.Later();
             play.Do("wait 1");
             Assert.True(string.CompareOrdinal(Play.Shown(Offer + "/earlyBirdCounterText"), countdown) < 0);
             Assert.Equal("The full pack gives every option for this race", Play.Shown(Offer + "/bottomHint"));
@@ -269,7 +266,7 @@ namespace GameTests
             play.Do("click " + Offer + "/buyButton", "wait 3"); // the store declines: the offer closes
             Assert.Null(Play.Shown(Offer));
 
-            Later();
+            Play.Later();
             StandInStore.MarkNextPurchasePaid("vro.fullpack");
             play.Do(EarlyBird, "wait 3", "click " + Offer + "/buyButton", "wait 4");
             Assert.Equal("Foils: more speed at the reaches", Play.Shown("Popups/PopupFullpackPurchaseConfirm/m_container/m_bubbleTransform/m_bubbleText"));
