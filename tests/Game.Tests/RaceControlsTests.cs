@@ -201,17 +201,12 @@ namespace GameTests
         [Fact]
         public void TheAutoSailPopupClosesWithTheMainControlsWhenAnotherControlOpens()
         {
-            // a boat state computed now: a day-old one makes the game ask the server for it again as the clock's minute turns, and the
-            // answer closes the controls' popups
-            using (RaceTests.BoatStateComputedAgo(0))
-            {
-                var play = RaceTests.EnterRace();
-                play.Do("wait 2", "click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1");
-                Play.Later();   // the programs' popup opened in the sails' second would stay behind them
-                play.Do("click HUD/BtnPrograms", "wait 1");
-                Assert.NotNull(Play.Shown(Programs));
-                Assert.Null(Play.Shown(AutoSail));
-            }
+            var play = RaceTests.EnterRace();
+            play.Do("wait 2", "click HUD/BtnSail", "wait 1", "click HUD/ControlsPopups/PopupSails/m_container/BtnAutoSail", "wait 1");
+            Play.Later();   // the programs' popup opened in the sails' second would stay behind them
+            play.Do("click HUD/BtnPrograms", "wait 1");
+            Assert.NotNull(Play.Shown(Programs));
+            Assert.Null(Play.Shown(AutoSail));
         }
 
         [Fact]
