@@ -275,9 +275,11 @@ namespace Host
             OverlayPopupNews news = Popup<OverlayPopupNews>(lobby, "PopupNews");
             Asset(news, "m_buttonNews", Child(btnNews.gameObject, "Badge", null, typeof(BtnNotif)).GetComponent<BtnNotif>());
             var rows = Field<System.Collections.Generic.List<OverlayPopupNews.NewsRow>>(news, "m_rows");
+            // the rows stand in the popup's container, hidden until the news is opened
+            GameObject container = Inside(news);
             for (int i = 0; i < 3; i++)
             {
-                GameObject root = Child(Field<GameObject>(news, "m_container"), "News" + i, null);
+                GameObject root = Child(container, "News" + i, null);
                 rows.Add(new OverlayPopupNews.NewsRow
                 {
                     Root = root,

@@ -46,7 +46,7 @@ namespace GameTests
         public void NoPartOfAClosedPopupNorOfTheRaceEntryShowsInTheLobbyNorInARace()
         {
             var play = InLobby();
-            string[] parts = { "m_playButton", "m_labelRaceNameBox", "m_btnStart", "buyButton", "BtnConnection", "m_searchField", "OrderUnread", "myRankingBlocker", "focusMeBtn", "m_attemptCurrentOrLastTitleLabel", "sliderManager", "BtnEnable" };
+            string[] parts = { "m_playButton", "m_labelRaceNameBox", "m_btnStart", "buyButton", "BtnConnection", "m_searchField", "OrderUnread", "myRankingBlocker", "focusMeBtn", "m_attemptCurrentOrLastTitleLabel", "sliderManager", "BtnEnable", "News0" };
             void NoneShows()
             {
                 string tree = play.Tree();
