@@ -106,11 +106,7 @@ namespace Host
             LobbyAllInside(Popup<OverlayPopupPartnerCode>(popups, "PopupPartnerCode"));
             OverlayPopupEnterChallenge challenge = Popup<OverlayPopupEnterChallenge>(popups, "PopupEnterChallenge");
             LobbyLabelBoxes(challenge.gameObject);
-            OverlayPopupBuyFullpack fullPack = Field<OverlayPopupBuyFullpack>(challenge, "fullPackPopup");
-            LobbyAllInside(fullPack);
             LobbyAllInside(challenge);
-            // the pay-per-play offer shows on its own, once the challenge's page has closed
-            Under(challenge.gameObject, fullPack);
             OverlayPopupGuestBrandingCode guestBranding = Popup<OverlayPopupGuestBrandingCode>(popups, "PopupGuestBranding");
             OnClick(Child(guestBranding.gameObject, "BtnConnection", null, typeof(Button)), guestBranding.OnClickOnConnection);
             LobbyAllInside(guestBranding);

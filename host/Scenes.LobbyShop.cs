@@ -1,4 +1,4 @@
-// The Unity project's content for the lobby's and the shop's parts in a race (free card packs) and those that join other areas' popups (the history's ranking), as the host registers it.
+// The Unity project's content for the lobby's and the shop's parts in a race (free card packs) and those that join other areas' popups (the history's ranking, the challenge's offer), as the host registers it.
 using UnityEngine;
 
 namespace Host
@@ -9,6 +9,8 @@ namespace Host
         {
             // a past leg's full ranking opens in the race ranking popup
             LobbyField(popups.transform.Find("PopupLegHistory").GetComponent<OverlayPopupLegHistory>(), "rankingPopup", popups.transform.Find("PopupRanking").GetComponent<OverlayPopupRanking>());
+            // a pay-per-play challenge's offer is the fullpack offer, which closes itself (by its tag) once the store has answered
+            LobbyField(popups.transform.Find("PopupEnterChallenge").GetComponent<OverlayPopupEnterChallenge>(), "fullPackPopup", popups.transform.Find("PopupBuyFullpack").GetComponent<OverlayPopupBuyFullpack>());
 
             // the cards earned: laid out in the popup's bounds, a card for each (built before it wakes, as the prefab holds its cards)
             GameObject earned = Child(popups, "PopupEarnedCards", "PopupEarnedCards");

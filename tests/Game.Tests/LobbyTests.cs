@@ -131,10 +131,12 @@ namespace GameTests
             Assert.Equal("Already 45 skippers!", Play.Shown("Popups/PopupEnterChallenge/m_container/m_labelNbRegisteredBox/m_labelNbRegistered"));
             // pay per play: the fullpack offer (after the challenge's page), unpaid, so the challenge is not entered
             play.Do("click Popups/PopupEnterChallenge/m_container/m_btnStart", "wait 2", "click Popups/PopupEnterChallenge/m_container/BtnClose", "wait 4");
-            Assert.True(Host.Scenes.Field<OverlayPopupBuyFullpack>(Object.FindObjectOfType<OverlayPopupEnterChallenge>(), "fullPackPopup").IsShown);
+            Assert.Equal("-30%", Play.Shown("Popups/PopupBuyFullpack/m_container/percentPrice"));
             Assert.IsType<StateEnterRace>(Game.Instance.FSM.CurrState);
             Assert.Null(loading);
-            play.Do("click Popups/PopupEnterChallenge/fullPackPopup/m_container/BtnClose", "wait 1");
+            // bought, the store declines: the offer closes
+            play.Do("click Popups/PopupBuyFullpack/m_container/buyButton", "wait 3");
+            Assert.Null(Play.Shown("Popups/PopupBuyFullpack/m_container"));
 
             Input.Click(Card("Round the Solent").transform.Find("m_button").gameObject);
             play.Do("wait 3");
