@@ -159,7 +159,8 @@ namespace GameTests
             // the leg without a race id is left out; the others sorted by their start
             Assert.Equal(new[] { "La Rochelle - Gustavia", "Cherbourg - Brighton", "Plymouth - Plymouth" },
                 rows.Select(r => Commands(r.transform.Find("legName").gameObject)).ToArray());
-            Assert.Equal("December 2026", Play.Shown("Popups/PopupSchedule/m_container/listContent/listRoot/RaceScheduleTitle/date"));
+            // the month of the first leg's start: 1 December 2026 in the sample's world, which the stand-in moves to today
+            Assert.Equal(new System.DateTime(2026, 12, 1).AddDays(GameSparks.StandIn.Server.DaysMoved).ToString("MMMM yyyy", System.Globalization.CultureInfo.InvariantCulture), Play.Shown("Popups/PopupSchedule/m_container/listContent/listRoot/RaceScheduleTitle/date"));
             Assert.Equal("provisional", Commands(rows[2].transform.Find("statusSchedule").gameObject));
             Assert.Equal("1", Play.Shown("Popups/PopupSchedule/m_container/pageNumberLabel"));
         }

@@ -48,10 +48,10 @@ namespace GameTests
             }
         }
 
-        /// <summary>The server's world where it computed my boat's state that many milliseconds ago, in place of the sample's fixed date.</summary>
+        /// <summary>The server's world where it computed my boat's state that many milliseconds ago, in place of the sample's fixed date (written a sample's date: the stand-in moves it to today).</summary>
         public static ServerWorld BoatStateComputedAgo(long milliseconds)
         {
-            long date = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - milliseconds;
+            long date = System.DateTimeOffset.UtcNow.AddDays(-GameSparks.StandIn.Server.DaysMoved).ToUnixTimeMilliseconds() - milliseconds;
             return new ServerWorld("Game_GetBoatState.json", "\"lastCalcDate\": 1796904000000", "\"lastCalcDate\": " + date);
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the game's GameSparks server (the GameSparks service is gone): its callback URLs
 // (https://KEY.live.gamesparks.net/callback/KEY/NAME/SECRET), answered in process. sendPassword gives a
-// known address a new password, sent by mail: {"result":"MailSent"}, else {"result":"Unknown"}.
+// known address a new password, sent by mail: {"result":"MailSent"}, else {"result":"Unknown"}. The wind forecast's
+// references among the game's CDN files (file://.../winds/references.txt) are answered dated (Server.Dates.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,10 +12,11 @@ namespace GameSparks.StandIn
 {
     public static partial class Server
     {
-        /// <summary>The answer to a callback URL of the service; null for any other URL.</summary>
+        /// <summary>The answer to a callback URL of the service, or the dated wind references; null for any other URL.</summary>
         static byte[] Callback(string url, byte[] body)
         {
             Uri uri;
+            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile && uri.AbsolutePath.EndsWith("/winds/references.txt")) { return DatedWindReferences(uri.LocalPath); }
             if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || !uri.Host.EndsWith(".gamesparks.net", StringComparison.OrdinalIgnoreCase)) { return null; }
             string[] path = uri.AbsolutePath.Trim('/').Split('/');
             string name = path.Length >= 3 && path[0] == "callback" ? path[2] : null;

@@ -221,7 +221,7 @@ namespace GameSparks.StandIn
             return null;
         }
 
-        /// <summary>The JSON kept in the data folder under that name; null when there is none.</summary>
+        /// <summary>The JSON kept in the data folder under that name, its dates moved to today (Server.Dates.cs); null when there is none.</summary>
         static object ReadData(string name)
         {
             string path = Path.Combine(DataFolder, name + ".json");
@@ -234,7 +234,7 @@ namespace GameSparks.StandIn
             {
                 Debug.LogError("GameSparks stand-in: " + path + " is not JSON");
             }
-            return data;
+            return Dated(data, FirstDate, 86400000);
         }
 
         static string Text(Dictionary<string, object> data, string key)
