@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics (Unity cannot run here): colliders hold their shape and give their
-// world box; a ray hits the active, enabled colliders whose box it crosses, on the layers that its mask
-// allows, the nearest first. No physics runs.
+// world box; a ray hits the active, enabled colliders whose box it crosses (a box collider's own box, turned
+// with it), on the layers that its mask allows, the nearest first. No physics runs.
 using System.Linq;
 
 namespace UnityEngine
@@ -31,7 +31,7 @@ namespace UnityEngine
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) { continue; }
-                float d = Enter(ray, c.bounds);
+                float d = c.RayEnter(ray.origin, ray.direction);
                 if (d > maxDistance || d >= nearest) { continue; }
                 nearest = d;
                 hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
@@ -40,12 +40,12 @@ namespace UnityEngine
         }
 
         // where the ray enters the box (0 from inside it), infinity when it misses it
-        static float Enter(Ray ray, Bounds box)
+        internal static float Enter(Vector3 origin, Vector3 direction, Bounds box)
         {
             float near = 0f, far = float.PositiveInfinity;
             for (int axis = 0; axis < 3; axis++)
             {
-                float o = ray.origin[axis], d = ray.direction[axis], min = box.min[axis], max = box.max[axis];
+                float o = origin[axis], d = direction[axis], min = box.min[axis], max = box.max[axis];
                 if (Mathf.Abs(d) < 1e-9f)
                 {
                     if (o < min || o > max) { return float.PositiveInfinity; }
@@ -67,6 +67,8 @@ namespace UnityEngine
         /// <summary>The collider's box in world axes.</summary>
         public Bounds bounds { get { return WorldBounds(); } }
         internal virtual Bounds WorldBounds() { return new Bounds(transform.position, transform.lossyScale); }
+        /// <summary>How far along the ray it enters the collider (0 from inside it), infinity when it misses it.</summary>
+        internal virtual float RayEnter(Vector3 origin, Vector3 direction) { return Physics.Enter(origin, direction, bounds); }
     }
 
     public partial class BoxCollider : Collider
@@ -85,6 +87,12 @@ namespace UnityEngine
                 max = i == 0 ? p : Vector3.Max(max, p);
             }
             return new Bounds((min + max) * 0.5f, max - min);
+        }
+        /// <summary>The ray against the box itself, turned and scaled with its transform (not its box in world axes), as Unity casts it.</summary>
+        internal override float RayEnter(Vector3 origin, Vector3 direction)
+        {
+            Vector3 local = transform.InverseTransformPoint(origin);
+            return Physics.Enter(local, transform.InverseTransformPoint(origin + direction) - local, new Bounds(center, size));
         }
     }
 

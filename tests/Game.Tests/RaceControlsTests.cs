@@ -242,31 +242,35 @@ namespace GameTests
         [Fact]
         public void WaypointsAreAddedOnACardWithTheirBearingDistanceAndEtaDraggedOnTheMapAndRemoved()
         {
-            var play = RaceTests.EnterRace();
-            string add = "click " + Waypoints + "/BtnAdd", buy = "click " + Waypoints + "/m_purchaseContainer/BtnPurchase";
-            play.Do("click HUD/BtnWaypoints", "wait 1", add, buy, "wait 2");
-            Assert.Equal("W1", Play.Shown("WaypointsDisplay/Waypoint(Clone)/Marker/m_textMesh"));
-            // at the centre of what the map shows: the boat's position from the server, where the map opened
-            WaypointsControlManager waypoints = WaypointsControlManager.Instance;
-            Assert.True(Vector2.Distance(new Vector2(-45.0f, 16.2f), waypoints.GetCoords(0).Value) < 0.05f, "W1 at " + waypoints.GetCoords(0).Value);
-            Assert.EndsWith("°", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textAngle"));
-            Assert.EndsWith(" nm", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDistance"));
-            Assert.Matches(@"^\d\d-\d\d-\d{4}$", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDate"));
-            AssertSent(play);
-            // a second one, removed: its button's second tap confirms, the third removes
-            play.Do(add, buy, "wait 2", "click " + Waypoints + "/BtnW2", "click " + Waypoints + "/BtnW2", "wait 1");
-            Assert.Equal(1, waypoints.Count);
-            // the first dragged north on the map: the heading follows it
-            Vector2 start = waypoints.GetCoords(0).Value;
-            play.Do("drag WaypointsDisplay/Waypoint(Clone)/m_collider1 0 300", "wait 1");
-            Vector2 moved = waypoints.GetCoords(0).Value;
-            Assert.True(moved.y > start.y + 0.2f, "moved north: " + moved);
-            Assert.InRange(Mathf.DeltaAngle(SailUtils.GetAngleOrthoDegrees(Game.Instance.PlayersManager.Me.Coords, moved), HeadingControlManager.Instance.Heading), -1f, 1f);
-            Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
-            AssertSent(play);
-            // dropped beyond the 500 miles around the boat: it comes back
-            play.Do("drag WaypointsDisplay/Waypoint(Clone)/m_collider1 -8000 0", "wait 1");
-            Assert.Equal(moved, waypoints.GetCoords(0).Value);
+            // my boat's state just computed: the boat has not sailed off the map's centre, where the first waypoint lands on it
+            using (RaceTests.BoatStateComputedAgo(0))
+            {
+                var play = RaceTests.EnterRace();
+                string add = "click " + Waypoints + "/BtnAdd", buy = "click " + Waypoints + "/m_purchaseContainer/BtnPurchase";
+                play.Do("click HUD/BtnWaypoints", "wait 1", add, buy, "wait 2");
+                Assert.Equal("W1", Play.Shown("WaypointsDisplay/Waypoint(Clone)/Marker/m_textMesh"));
+                // at the centre of what the map shows: the boat's position from the server, where the map opened
+                WaypointsControlManager waypoints = WaypointsControlManager.Instance;
+                Assert.True(Vector2.Distance(new Vector2(-45.0f, 16.2f), waypoints.GetCoords(0).Value) < 0.05f, "W1 at " + waypoints.GetCoords(0).Value);
+                Assert.EndsWith("°", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textAngle"));
+                Assert.EndsWith(" nm", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDistance"));
+                Assert.Matches(@"^\d\d-\d\d-\d{4}$", Play.Shown(Waypoints + "/m_infoContainer/m_infosController/m_textDate"));
+                AssertSent(play);
+                // a second one, removed: its button's second tap confirms, the third removes
+                play.Do(add, buy, "wait 2", "click " + Waypoints + "/BtnW2", "click " + Waypoints + "/BtnW2", "wait 1");
+                Assert.Equal(1, waypoints.Count);
+                // the first dragged north on the map: the heading follows it
+                Vector2 start = waypoints.GetCoords(0).Value;
+                play.Do("drag WaypointsDisplay/Waypoint(Clone)/m_collider1 0 300", "wait 1");
+                Vector2 moved = waypoints.GetCoords(0).Value;
+                Assert.True(moved.y > start.y + 0.2f, "moved north: " + moved);
+                Assert.InRange(Mathf.DeltaAngle(SailUtils.GetAngleOrthoDegrees(Game.Instance.PlayersManager.Me.Coords, moved), HeadingControlManager.Instance.Heading), -1f, 1f);
+                Assert.Equal("1h", Play.Shown("WaypointsDisplay/DotWaypoint(Clone)/Hour"));
+                AssertSent(play);
+                // dropped beyond the 500 miles around the boat: it comes back
+                play.Do("drag WaypointsDisplay/Waypoint(Clone)/m_collider1 -8000 0", "wait 1");
+                Assert.Equal(moved, waypoints.GetCoords(0).Value);
+            }
         }
 
         [Fact]
