@@ -96,6 +96,8 @@ namespace Host
             OnClick(Child(events, "BtnClose", null, typeof(Button)), () => events.SetActive(false));
             events.SetActive(false);
             OnClick(Child(popups, "BtnIngameSettingsEvents", null, typeof(Button)), () => events.SetActive(true));
+            // kept with the popups from scene to scene, it closes when the scene changes, as the screens of a scene do
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => events.SetActive(false);
 
             LobbyAllInside(Popup<OverlayPopupRaceInfos>(popups, "PopupRaceInfos"));
             // the invitation to prepare the boat, once a race's preparation shows: its button opens the preparation

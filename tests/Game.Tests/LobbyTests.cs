@@ -199,9 +199,12 @@ namespace GameTests
             play.Do("click " + Events + "Event(Clone)#2/BtnAccess", "wait 10");
             Assert.Equal(10, Game.Instance.FSM.CurrState.RaceInfos.raceId);
             Assert.Equal("Round the Solent", Play.Shown("Popups/PopupEnterChallenge/m_container/m_labelRaceTitleBox/m_labelRaceTitle"));
-            play.Do("click Popups/PopupEnterChallenge/m_container/BtnClose", "wait 3", "click " + Events + "Event(Clone)/BtnAccess", "wait 20");
+            // the page closes as the scene changes, and does not stay over the race entered
+            Assert.Null(Play.Shown("Popups/IngameSettingsEvents"));
+            play.Do("click Popups/PopupEnterChallenge/m_container/BtnClose", "wait 3", "click Popups/BtnIngameSettingsEvents", "wait 2", "click " + Events + "Event(Clone)/BtnAccess", "wait 20");
             Assert.IsType<StateInGame>(Game.Instance.FSM.CurrState);
             Assert.Equal(1, Game.Instance.FSM.CurrState.RaceInfos.raceId);
+            Assert.Null(Play.Shown("Popups/IngameSettingsEvents"));
 
             // the last, a race on its second leg, enters that leg
             play.Do("key Escape", "wait 10", "click Popups/BtnIngameSettingsEvents", "wait 2", "click " + Events + "Event(Clone)#6/BtnAccess", "wait 20");

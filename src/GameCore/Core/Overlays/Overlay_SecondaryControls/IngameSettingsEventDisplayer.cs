@@ -22,7 +22,15 @@ public class IngameSettingsEventDisplayer : MonoBehaviour
 
         set
         {
-            m_raceInfos = value ?? new RaceLegInfos();
+            // a copy of the leg shown, its own: Clear() zeroes the race id it holds, which must not be the race list's leg
+            m_raceInfos = new RaceLegInfos();
+            if (value != null)
+            {
+                m_raceInfos.raceId = value.raceId;
+                m_raceInfos.legNum = value.legNum;
+                m_raceInfos.raceName = value.raceName;
+                m_raceInfos.legName = value.legName;
+            }
             m_labelTitle.text = m_raceInfos.raceName;
             m_labelInfos.text = m_raceInfos.legName;
             EventImage.OnImageURL(m_raceInfos.raceId > 0 ? m_raceInfos.RaceImageUrl : null);
