@@ -124,9 +124,10 @@ namespace GameTests
         {
             var play = new Play();
             play.Login();
-            // race 10, a challenge: my boat waits at its start, the map zoomed out until the course is on the screen
+            // race 10, a challenge: my boat waits at its start, the map framed on the course at its own zoom (its start, mark
+            // and finish are one point, Cowes: close in)
             play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#3/m_button", "wait 3", "click Popups/PopupEnterChallenge/m_container/m_btnStart", "wait 20");
-            Assert.Equal("20 miles", Play.Shown("HUD/MapScale/m_labelDistance"));
+            Assert.Equal("2 miles", Play.Shown("HUD/MapScale/m_labelDistance"));
             PlayerMe me = Game.Instance.PlayersManager.Me;
             Assert.False(MapDisplayGrid.Instance.Projection.CheckIfInvisibleOnScreenFromCoord(me.Latitude, me.Longitude));
             play.Do(DragCompassTo(202f));

@@ -107,6 +107,40 @@ namespace GameTests
             Assert.Equal("Gustavia", Play.Shown(Name));
         }
 
+        /// <summary>Where a coordinate stands on the screen, in pixels.</summary>
+        static Vector3 OnScreen(Vector2 coord)
+        {
+            MapDisplayGrid grid = MapDisplayGrid.Instance;
+            return grid.MapGUIBotCamera.WorldToScreenPoint(grid.GetWorldPos3DFromCoord(coord.y, coord.x) + grid.WorldOffset);
+        }
+
+        [Fact]
+        public void ZoomingKeepsTheViewsCentreInPlaceAndADragMovesTheMapAsFarUpAsAcross()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#3/m_button", "wait 3", "click Popups/PopupEnterChallenge/m_container/m_btnStart", "wait 20");
+            MapDisplayGrid grid = MapDisplayGrid.Instance;
+            const string Scale = "HUD/MapScale/m_labelDistance";
+            Vector2 centre = grid.GetViewCenterCoord();
+            string scale = Play.Shown(Scale);
+            // race 10, off Cowes (50.76 N): the zoom buttons zoom about the view's centre, which stays where it was
+            play.Do("hold MapDisplay/m_btnZoomOut 3", "wait 1");
+            Assert.NotEqual(scale, Play.Shown(Scale));
+            Assert.InRange(SailUtils.GetDistLoxoMiles(centre, grid.GetViewCenterCoord()), 0f, 0.1f);
+            play.Do("hold MapDisplay/m_btnZoomIn 2", "wait 1");
+            Assert.InRange(SailUtils.GetDistLoxoMiles(centre, grid.GetViewCenterCoord()), 0f, 0.1f);
+            // the map follows the finger as far up as across (within one row of the map's grid)
+            Vector3 before = OnScreen(centre);
+            play.Do("drag MapDisplay 0 300");
+            Vector3 after = OnScreen(centre);
+            float up = after.y - before.y;
+            play.Do("drag MapDisplay 300 0");
+            float across = OnScreen(centre).x - after.x;
+            Assert.True(up > 100f, "moved up " + up);
+            Assert.InRange(up / across, 0.95f, 1.05f);
+        }
+
         const string Boats = "Boats/", Filter = "HUD/BoatsFilter/";
 
         [Fact]

@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Mercator IProjection: the map's vertical axis is the Mercator ordinate of the latitude (in degrees, 180 at 85.05°).
-/// Works through an EquiCylProjection fed with "equirectangular latitudes": the latitude whose distance to the grid's
-/// bottom latitude, in degrees, equals the Mercator distance.
+/// The grid's BotLeftLat is that ordinate at its bottom row, as the grid moves it (MapDisplayGrid.MoveBy and ZoomBy step it
+/// by rows / Resolution): a row is 1 / Resolution of ordinate as a column is 1 / Resolution of longitude. Works through an
+/// EquiCylProjection fed with the ordinates in place of the latitudes.
 /// </summary>
 public class WebMercatorProjection : IProjection
 {
@@ -35,12 +36,12 @@ public class WebMercatorProjection : IProjection
 
     private float _ToEqui(float lat)
     {
-        return Projection(lat) - Projection(m_grid.BotLeftLat) + m_grid.BotLeftLat;
+        return Projection(lat);
     }
 
     private float _FromEqui(float equiLat)
     {
-        return InvertedProjection(equiLat - m_grid.BotLeftLat + Projection(m_grid.BotLeftLat));
+        return InvertedProjection(equiLat);
     }
 
     private Vector2 _FromEqui(Vector2 equiCoord)
@@ -66,28 +67,13 @@ public class WebMercatorProjection : IProjection
     {
         m_equiCyl.UpdateCoords();
         List<float> latitudes = m_equiCyl.Latitudes;
-        float botProjected = Projection(m_grid.BotLeftLat);
-        float invResolution = 1f / m_grid.Resolution;
         for (int y = 0; y < latitudes.Count; y++)
-            latitudes[y] = InvertedProjection(botProjected + y * invResolution);
+            latitudes[y] = InvertedProjection(latitudes[y]);
     }
 
     public bool CheckBounds(float maxLat)
     {
-        bool boundsAdjusted = false;
-        if (m_grid.BotLeftLat < -maxLat)
-        {
-            m_grid.BotLeftLat = -maxLat;
-            boundsAdjusted = true;
-        }
-
-        float heightProjected = MapDisplayGrid.Height / m_grid.Resolution;
-        if (InvertedProjection(Projection(m_grid.BotLeftLat) + heightProjected) > maxLat)
-        {
-            m_grid.BotLeftLat = InvertedProjection(Projection(maxLat) - heightProjected);
-            boundsAdjusted = true;
-        }
-        return boundsAdjusted;
+        return m_equiCyl.CheckBounds(Projection(maxLat));
     }
 
     public Vector3 GetWorldPos3DFromCoord(float lat, float lon, float yOffset = 0f, bool alwaysOnScreen = true)
@@ -161,9 +147,10 @@ public class WebMercatorProjection : IProjection
         return _FromEqui(m_equiCyl.GetViewCenterCoord());
     }
 
+    // The grid's BotLeftLon and BotLeftLat (an ordinate) that put the coordinate at the given ratios of the grid
     public Vector2 GetBotLeftCoordFromCenteredCoord(float lat, float lon, float xRatio = 0.5f, float yRatio = 0.5f)
     {
-        return _FromEqui(m_equiCyl.GetBotLeftCoordFromCenteredCoord(_ToEqui(lat), lon, xRatio, yRatio));
+        return m_equiCyl.GetBotLeftCoordFromCenteredCoord(_ToEqui(lat), lon, xRatio, yRatio);
     }
 
     public Rect GetCoordBorders()
