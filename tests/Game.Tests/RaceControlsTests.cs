@@ -106,9 +106,10 @@ namespace GameTests
             var play = RaceTests.EnterRace();
             Image cursor = GameObject.Find(Compass + "/m_cursorTransform").GetComponent<Image>();
             Assert.Equal("0096FFFF".FromHexa(), cursor.color);
-            // dragged round to 100°, 50° off the wind: the spinnaker's worst VMG
-            play.Do(DragCompassTo(100f));
-            Assert.InRange(HeadingControlManager.Instance.Heading, 99f, 101f);
+            // dragged round to 50° off the wind at my boat (the forecast's, which turns through the day): the spinnaker's worst VMG
+            float heading = SailUtils.GetHeading(-50f, HeadingControlManager.Instance.WindAngleDegrees);
+            play.Do(DragCompassTo(heading));
+            Assert.InRange(Mathf.DeltaAngle(heading, HeadingControlManager.Instance.Heading), -1f, 1f);
             Assert.Equal("C53030FF".FromHexa(), cursor.color);
             // the predicted track's hour dots show as the heading changes, then go
             Assert.Equal("24h", Play.Shown("PredictionContainer/Dot_prediction_24/Hour"));
