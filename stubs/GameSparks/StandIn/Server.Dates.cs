@@ -17,11 +17,15 @@ namespace GameSparks.StandIn
 {
     public static partial class Server
     {
-        /// <summary>The day the data folder's sample world was written for.</summary>
-        public static readonly DateTime SampleDay = new DateTime(2026, 12, 10);
+        /// <summary>
+        /// The moment the data folder's sample world stands at: 2026-12-10, three hours after its boat states were computed (the
+        /// game replays a state computed less than 2 h 46 min before minute by minute at each answer, and the stand-in's answers
+        /// do not change as a server's do).
+        /// </summary>
+        public static readonly DateTime SampleDay = new DateTime(2026, 12, 10, 15, 0, 0, DateTimeKind.Utc);
 
-        /// <summary>The whole days from SampleDay to today: what every date served is moved by.</summary>
-        public static int DaysMoved { get { return (DateTime.Today - SampleDay).Days; } }
+        /// <summary>The whole days from SampleDay to now: what every date served is moved by.</summary>
+        public static int DaysMoved { get { return (int)Math.Floor((DateTime.UtcNow - SampleDay).TotalDays); } }
 
         /// <summary>2001-09-09 in milliseconds since 1970: a larger number of an answer is a date, a smaller one a duration.</summary>
         const long FirstDate = 1000000000000;

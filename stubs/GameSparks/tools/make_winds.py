@@ -28,13 +28,13 @@ for name, data in files.items():
 start = calendar.timegm((2026, 12, 10, 0, 0, 0))
 fmt = lambda ts: time.strftime("%Y-%m-%dT%H:%M:%SZ", time.gmtime(ts))
 refs = []
-# a day on one grid, the next on the other: the forecast a day on differs from now (the sample day on gfs_a, the
-# wind that its boat states were written with)
+# a day on one grid, the next on the other: the forecast a day on differs from now (from 15:00 of the sample day, the
+# moment its world stands at, a day on gfs_a, the wind that its boat states were written with)
 for n, delta in enumerate(range(0, 169, 3)):
     valid = start + delta * 3600
     refs.append([{"reference": "20261210-00", "reference_ts": start, "valid_ts": valid, "valid_time": fmt(valid),
                   "delta_ref": 0, "delta": delta, "avail_ts": start, "avail_time": fmt(start),
-                  "rel_path": "gfs_a.wnd" if (delta // 24) % 2 == 0 else "gfs_b.wnd"}])
+                  "rel_path": "gfs_a.wnd" if ((delta + 9) // 24) % 2 == 1 else "gfs_b.wnd"}])
 doc = {"export_ts": start, "export_time": start, "publish_ts": start, "publish_time": start,
        "start_time": start, "start_ts": start, "references": refs}
 raw = json.dumps(doc).encode()
