@@ -16,8 +16,9 @@ namespace GameSparks.StandIn
         static byte[] Callback(string url, byte[] body)
         {
             Uri uri;
-            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile && uri.AbsolutePath.EndsWith("/winds/references.txt")) { return DatedWindReferences(uri.LocalPath); }
-            if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || !uri.Host.EndsWith(".gamesparks.net", StringComparison.OrdinalIgnoreCase)) { return null; }
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) { return null; }
+            if (uri.IsFile && uri.AbsolutePath.EndsWith("/winds/references.txt")) { return DatedWindReferences(uri.LocalPath); }
+            if (!uri.Host.EndsWith(".gamesparks.net", StringComparison.OrdinalIgnoreCase)) { return null; }
             string[] path = uri.AbsolutePath.Trim('/').Split('/');
             string name = path.Length >= 3 && path[0] == "callback" ? path[2] : null;
             Dictionary<string, string> form = (body != null ? Encoding.UTF8.GetString(body) : "")

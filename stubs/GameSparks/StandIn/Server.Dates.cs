@@ -32,24 +32,24 @@ namespace GameSparks.StandIn
 
         const string TimeFormat = "yyyy-MM-ddTHH:mm:ssZ";
 
-        /// <summary>The data with its dates moved by DaysMoved: the numbers from first on (a day being that many of them), the times written out, and last_seen_rank.ts in seconds.</summary>
-        static object Dated(object data, long first, long day, string key = null)
+        /// <summary>The data with its dates moved by that many days: the numbers from first on (a day being that many of them), the times written out, and last_seen_rank.ts in seconds.</summary>
+        static object Dated(object data, long first, long day, int days, string key = null)
         {
             switch (data)
             {
                 case Dictionary<string, object> d:
                     foreach (string k in d.Keys.ToList())
                     {
-                        d[k] = key == "last_seen_rank" && k == "ts" ? Dated(d[k], first / 1000, day / 1000) : Dated(d[k], first, day, k);
+                        d[k] = key == "last_seen_rank" && k == "ts" ? Dated(d[k], first / 1000, day / 1000, days) : Dated(d[k], first, day, days, k);
                     }
                     return d;
                 case List<object> l:
-                    for (int i = 0; i < l.Count; i++) { l[i] = Dated(l[i], first, day); }
+                    for (int i = 0; i < l.Count; i++) { l[i] = Dated(l[i], first, day, days); }
                     return l;
                 case long n when n >= first:
-                    return n + DaysMoved * day;
+                    return n + days * day;
                 case string s when DateTime.TryParseExact(s, TimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out DateTime time):
-                    return time.AddDays(DaysMoved).ToString(TimeFormat, CultureInfo.InvariantCulture);
+                    return time.AddDays(days).ToString(TimeFormat, CultureInfo.InvariantCulture);
             }
             return data;
         }
@@ -69,7 +69,7 @@ namespace GameSparks.StandIn
                 var deflated = new MemoryStream();
                 using (var deflate = new DeflateStream(deflated, CompressionLevel.Optimal))
                 {
-                    byte[] dated = Encoding.UTF8.GetBytes(GSJson.Write(Dated(GSJson.Parse(json), FirstDate / 1000, 86400)));
+                    byte[] dated = Encoding.UTF8.GetBytes(GSJson.Write(Dated(GSJson.Parse(json), FirstDate / 1000, 86400, DaysMoved)));
                     deflate.Write(dated, 0, dated.Length);
                 }
                 byte[] plain = deflated.ToArray();

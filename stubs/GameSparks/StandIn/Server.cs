@@ -234,7 +234,7 @@ namespace GameSparks.StandIn
             {
                 Debug.LogError("GameSparks stand-in: " + path + " is not JSON");
             }
-            return Dated(data, FirstDate, 86400000);
+            return Dated(data, FirstDate, 86400000, DaysMoved);
         }
 
         static string Text(Dictionary<string, object> data, string key)
