@@ -256,11 +256,10 @@ namespace GameTests
             play.Do("click Lobby/RaceList/RaceLauncherButton(Clone)#5/m_button", "wait 3", "click Lobby/EnterRaceScreen/m_overallContainer/m_playButton", "wait 2",
                 "click Lobby/EnterRaceScreen/m_overallContainer/m_contentGiftContainer/m_prepareBoatButton", "wait 10", EarlyBird, "wait 3");
             Assert.Equal("-30%", Play.Shown(Offer + "/percentPrice"));
-            string countdown = Play.Shown(Offer + "/earlyBirdCounterText");
-            Assert.Matches("^[0-9]+d [0-9]{2}h [0-9]{2}m( [0-9]{2}s)?$", countdown);   // a whole minute shows no seconds
+            long countdown = SecondsLeft(Play.Shown(Offer + "/earlyBirdCounterText"));
             Play.Later();
             play.Do("wait 1");
-            Assert.True(string.CompareOrdinal(Play.Shown(Offer + "/earlyBirdCounterText"), countdown) < 0);
+            Assert.InRange(SecondsLeft(Play.Shown(Offer + "/earlyBirdCounterText")), 1, countdown - 1);
             Assert.Equal("The full pack gives every option for this race", Play.Shown(Offer + "/bottomHint"));
 
             play.Do("click " + Offer + "/buyButton", "wait 3"); // the store declines: the offer closes
@@ -270,6 +269,18 @@ namespace GameTests
             StandInStore.MarkNextPurchasePaid("vro.fullpack");
             play.Do(EarlyBird, "wait 3", "click " + Offer + "/buyButton", "wait 4");
             Assert.Equal("Foils: more speed at the reaches", Play.Shown("Popups/PopupFullpackPurchaseConfirm/m_container/m_bubbleTransform/m_bubbleText"));
+        }
+
+        /// <summary>The seconds of a countdown as the offer writes it, "1117d 01h 49m 18s", its zero units after the days left out.</summary>
+        static long SecondsLeft(string countdown)
+        {
+            var units = System.Text.RegularExpressions.Regex.Match(countdown ?? "", "^([0-9]+)d(?: ([0-9]{2})h)?(?: ([0-9]{2})m)?(?: ([0-9]{2})s)?$");
+            Assert.True(units.Success, "countdown: " + countdown);
+            long seconds = 0;
+            long[] unitSeconds = { 86400, 3600, 60, 1 };
+            for (int i = 0; i < 4; i++)
+                if (units.Groups[i + 1].Success) seconds += long.Parse(units.Groups[i + 1].Value) * unitSeconds[i];
+            return seconds;
         }
 
         [Fact]
