@@ -201,6 +201,7 @@ namespace Host
             CompassController compass = Singleton<CompassController>(Child(container, "Compass", null, typeof(Image)));
             var dial = new Texture2D(200, 200);
             dial.SetPixels(System.Array.ConvertAll(new Color[200 * 200], c => Color.white));
+            dial.Apply();
             compass.GetComponent<Image>().sprite = Sprite.Create(dial, new Rect(0f, 0f, 200f, 200f), new Vector2(0.5f, 0.5f));
             Set(compass, "m_isEnabled", true);
             Unset(compass, "m_canvasGroup");    // the container's, found as it wakes
