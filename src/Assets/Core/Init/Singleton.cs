@@ -12,7 +12,7 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
         if (Instance == null)
         {
             T[] foundItems = Resources.FindObjectsOfTypeAll<T>();
-            Instance = foundItems != null && foundItems.Length > 0 ? foundItems[0] : null;
+            Instance = foundItems != null ? System.Array.Find(foundItems, item => item.gameObject.scene.IsValid()) : null;
         }
         if (Instance == null)
         {
