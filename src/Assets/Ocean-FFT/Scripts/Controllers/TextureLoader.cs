@@ -51,8 +51,11 @@ namespace Controllers
 		void LoadText()
 		{
 			loading = true;
+#if UNITY_WEBGL
 			textureURL = textureURL_webGL;
+#else
 			textureURL = textureURL_Android;
+#endif
 			StartCoroutine("RequestURL");
 		}
 		static Dictionary<string, AssetBundle> loadedBundles = new Dictionary<string, AssetBundle>();
@@ -95,9 +98,11 @@ namespace Controllers
 					bundle = AssetBundle.LoadFromMemory(request.bytes);
 					if (!bundle)
 					{
+						loading = false;
+						GUIHelper.Loading.Instance.Finish();
 						yield break;
 					}
-					loadedBundles.Add(bundle.name, bundle);
+					loadedBundles.Add(bundleName, bundle);
 				}
 			}
 			else
@@ -124,6 +129,11 @@ namespace Controllers
 				loaded = true;
 
 				GUIHelper.Loading.Instance.setPercent(100);
+				GUIHelper.Loading.Instance.Finish();
+			}
+			else
+			{
+				loading = false;
 				GUIHelper.Loading.Instance.Finish();
 			}
 
