@@ -44,7 +44,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, WebGLPlayer = 17 }
     public enum SystemLanguage { English = 10, Unknown = 42 }
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 }

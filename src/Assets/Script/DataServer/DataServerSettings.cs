@@ -83,7 +83,17 @@ public struct DataServerSettings
     {
         get
         {
-            return androidVersionsKey;
+            switch (Application.platform)
+            {
+                case RuntimePlatform.Android: return androidVersionsKey;
+                case RuntimePlatform.IPhonePlayer: return iOSVersionsKey;
+                case RuntimePlatform.WebGLPlayer: return webGLVersionsKey;
+                case RuntimePlatform.WindowsPlayer:
+                case RuntimePlatform.WindowsEditor: return windowsVersionsKey;
+                case RuntimePlatform.OSXPlayer:
+                case RuntimePlatform.OSXEditor: return osxVersionsKey;
+                default: return defaultVersionsKey;
+            }
         }
     }
 
