@@ -189,12 +189,14 @@ public class TeamExtendedData
         if (!(IsOwner = (curUserId == Definition.OwnerId)))
         {
             IsMember = false;
+            IsCoOwner = false;
             int l = Definition.Members.Count;
             for (int i = 0; i < l; i++)
             {
                 if (Definition.Members[i].Id == curUserId)
                 {
                     IsMember = true;
+                    IsCoOwner = Definition.Members[i].Role == TeamRole.cocoach;
                     break;
                 }
             }
@@ -230,6 +232,7 @@ public class TeamSearchQueryData
         if (previous.Filter != Filter) return true;
         if (previous.PageNumber != PageNumber) return true;
         if (previous.Query != Query) return true;
+        if (previous.Sort != Sort) return true;
         return false;
     }
 }
