@@ -34,7 +34,9 @@ namespace Services.GameSparks
                 return FromDefault();
 
             freeCardDeck = default(DataCardDeck);
-            freeCardDeck.FromJsonDict(dictRoot["freeCards"] as Dictionary<string, object>);
+            object item_freeCardDeck;
+            if (dictRoot.TryGetValue("freeCards", out item_freeCardDeck))
+                freeCardDeck.FromJsonDict(item_freeCardDeck as Dictionary<string, object>);
             object item_freeCards;
             if (dictRoot.TryGetValue("leg", out item_freeCards))
                 leg = new LegInfos().FromJsonDict(item_freeCards as Dictionary<string, object>);
