@@ -128,6 +128,7 @@ public static class ImageUtils
                     {
                         Texture2D mipmappedTexture = new Texture2D(textureHandle.width, textureHandle.height, textureHandle.format, true);
                         mipmappedTexture.SetPixels(textureHandle.GetPixels(0, 0, textureHandle.width, textureHandle.height));
+                        UnityEngine.Object.Destroy(textureHandle);
                         textureHandle = mipmappedTexture;
                     }
 
@@ -385,6 +386,7 @@ public static class ImageUtils
             }
             w += 2;
         }
+        penalty = Mathf.Max(penalty, 1);
         Color c = new Color((rAccumulate) / (float)penalty, (gAccumulate) / (float)penalty, (bAccumulate) / (float)penalty);
         return c;
     }
