@@ -343,7 +343,7 @@ public class ProgramControlManager : SelectableControlManager<ProgramControlMana
 		long maxTSSecs = minTSSecs + MaxPredictionDurationS;
 		
 		
-		_AdjustTimestamp(Values, ref timestamp, m_selectionIndex, minTSSecs, maxTSSecs, 0, DefaultRescheduleOffsetS);
+		_AdjustTimestamp(Values, ref timestamp, m_selectionIndex, minTSSecs, maxTSSecs, 0, timeOffsetSecs);
 		
         if (Values[m_selectionIndex].Timestamp == timestamp) return false;
 
