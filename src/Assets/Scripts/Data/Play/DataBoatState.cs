@@ -348,7 +348,7 @@ public class DataBoatState
             EnumExtensions.TryParse<StateInRace>(state, value.ToString(), out this.state);
         }
 
-        if (dictRoot.TryGetValue("type", out value) && PlayerStatus.IsValid(value.ToString()))
+        if (dictRoot.TryGetValue("type", out value) && value != null && PlayerStatus.IsValid(value.ToString()))
         {
             this.type = value.ToString();
         }
