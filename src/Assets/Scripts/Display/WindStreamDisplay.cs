@@ -234,7 +234,7 @@ public class WindStreamDisplay : Singleton<WindStreamDisplay>
         //useful on high res device to keep good performance
         lowQuality = false;
         CreateWindTexture();
-        currentDeltaHours = 0.0f;
+        currentDeltaHours = float.NaN;
         SetupRessources();
     }
 
