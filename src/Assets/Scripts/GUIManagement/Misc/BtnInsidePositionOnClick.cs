@@ -19,9 +19,9 @@ public class BtnInsidePositionOnClick : MonoBehaviour, IPointerDownHandler, IPoi
 			//first child is not the button itself
 			foreach (var rect in insideRects) {
 				if (rect.gameObject != gameObject) {
-					originalPositions[index++] = rect.anchoredPosition;
-					break;
+					originalPositions[index] = rect.anchoredPosition;
 				}
+				index++;
 			}
 		}else{
         enabled = false;
