@@ -22,6 +22,14 @@ public class BtnOpenLinkByPlatform : MonoBehaviour {
     }
 
 	void _OpenURL () {
-		Constants.OpenURL( TargetURLAndroid, false, string.Empty, string.Empty, "_blank" );
+		string url = TargetURLDefault;
+#if UNITY_ANDROID
+		url = TargetURLAndroid;
+#elif UNITY_IOS
+		url = TargetURLiOS;
+#elif UNITY_WEBGL
+		url = TargetURLWebGL;
+#endif
+		Constants.OpenURL( url, false, string.Empty, string.Empty, "_blank" );
 	}
 }
