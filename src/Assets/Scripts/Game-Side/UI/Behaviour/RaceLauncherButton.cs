@@ -113,6 +113,8 @@ public class RaceLauncherButton : MonoBehaviour
 
     private void OnEnable()
     {
+        m_buttonInfos.RemoveAllClickListeners();
+        m_buttonInfos.AddClickListener(_OnBtnInfosClicked);
         if (shouldRefresh) RefreshRace(m_raceInfos);
     }
 
