@@ -484,8 +484,13 @@ public class OverlayPopupChat : OverlayPopupBase
             d.gameObject.SetActive(false);
         }
 
+        _nbUnreadPersonal = 0;
+
         for (int i = 0; i < _listConversation.Count; i++){
             _listConversation[i].ClearScript();
+
+            if (_listConversation[i].unread > 0)
+                _nbUnreadPersonal += _listConversation[i].unread;
         }
 
         bool isOddLine                  = false;
@@ -520,9 +525,6 @@ public class OverlayPopupChat : OverlayPopupBase
                 _listConversation[i].chatButtonScript.GetComponentInChildren<AvatarMarker>().DisplayAvatarWithHash(_listConversation[i].avatarHash, "default");
 
             _listConversation[i].chatButtonScript.UnreadGameobject.SetActive(_listConversation[i].unread > 0);
-            
-            if (_listConversation[i].unread > 0)
-                _nbUnreadPersonal += _listConversation[i].unread;
 
             _listConversation[i].chatButtonScript.ModelColorBg.enabled = isOddLine;
             
@@ -1388,8 +1390,7 @@ public class OverlayPopupChat : OverlayPopupBase
 
     public void UpdateNbUnread()
     {
-        if(_nbUnreadPersonal > 0)
-            Game.Instance.GameSparksManager.SocialGetNbUnread(_OnGetNbUnreadRetrieved);
+        Game.Instance.GameSparksManager.SocialGetNbUnread(_OnGetNbUnreadRetrieved);
     }
 
     private void UpdateNbTeamUnread(bool increment = false)
