@@ -177,7 +177,7 @@ public class EnterRaceScreen : Singleton<EnterRaceScreen>
         m_playStatus = PlayStatus.Idle;
         m_partnerCodeStatus = PartnerCodeStatus.Unchecked;
 
-        _Boat3DDisplay.Clear();
+        if (_Boat3DDisplay != null) _Boat3DDisplay.Clear();
         _StopLoading(true);
 
         StartCoroutine(_Show(raceData));
@@ -858,7 +858,7 @@ public class EnterRaceScreen : Singleton<EnterRaceScreen>
                 _SetupLabel(airDraught, "{0}m", m_labelHeight);
                 _SetupLabel(draught, "{0}m", m_labelDraught);
                 _SetupLabel(weight, "{0}kg", m_labelWeight);
-                _SetupLabel(maxSpeed, speedStr, m_labelMaxSpeed);
+                _SetupLabel(isUsingMetric ? maxSpeed * 1.852f : maxSpeed, speedStr, m_labelMaxSpeed);
                 _SetupLabel(upwindSails, "{0}m²", m_labelUpwindSails);
                 _SetupLabel(downwindSails, "{0}m²", m_labelDownwindSails);
             }
