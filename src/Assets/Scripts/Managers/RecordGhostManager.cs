@@ -296,6 +296,7 @@ public class RecordGhostManager : Singleton<RecordGhostManager>
 			}
 			if (playersManager != null)
 				playersManager.RemoveById(m_ghostPlayerBest.Id, false);
+			m_ghostPlayerBest = null;
 		}
 
 		if (m_ghostPlayerMe != null)
@@ -310,6 +311,7 @@ public class RecordGhostManager : Singleton<RecordGhostManager>
 			}
 			if (playersManager != null)
 				playersManager.RemoveById(m_ghostPlayerMe.Id, false);
+			m_ghostPlayerMe = null;
 		}
 	}
 	#endregion
