@@ -119,7 +119,13 @@ public class MapDataManager : MonoBehaviour
             {
                 var tile = tilesToLoadKeys[i];
 
-                if (tile.LastIndexOf(key) == tile.Length - length - 1)
+                var baseLength = tile.IndexOf('?');
+                if (baseLength < 0)
+                {
+                    baseLength = tile.Length;
+                }
+
+                if (baseLength >= length && string.CompareOrdinal(tile, baseLength - length, key, 0, length) == 0)
                 {
                     isLastDegStep++;
                 }
@@ -738,7 +744,10 @@ public class MapDataManager : MonoBehaviour
             --stepDegIndex;
             ++index;
         }
-        m_degStepsToRemove[lastIndexDegStepToRemove] = CurrDegStep;
+        if (CurrDegStep != LastDegStep)
+        {
+            m_degStepsToRemove[lastIndexDegStepToRemove] = CurrDegStep;
+        }
         ++lastIndexDegStepToRemove;
         for (int i = 0; i < lastIndexDegStepToRemove; i++)
         {
