@@ -240,12 +240,12 @@ public class SphericalTrigo
         }
 
         // line A before 180 and line B beyond 180 (french eusko sud et golfe nantais)
-        if (coordA2.x > 90f && coordA1.x > 90f)
+        if (coordA2.x > 90f && coordA1.x < -90f)
         {
             coordA1.x += 360f;
         }
         // here line A is on the left and line B on the right
-        else if (coordA2.x < -90f ||  coordA1.x > 90f)
+        else if (coordA2.x < -90f &&  coordA1.x > 90f)
         {
             coordA1.x -= 360f;
         }
