@@ -59,7 +59,7 @@ public class ControlsPopupManager : OverlayPopupsManager<ControlsPopupManager>
 
 		int len = (this.m_stack != null ? this.m_stack.Count : 0);
 		PopupData data;
-		for (int i = 0; i < len; ++i)
+		for (int i = len - 1; i >= 0; --i)
 		{
 			data = this.m_stack[i];
 			if(data == null || (popup = data.Popup) == null)
