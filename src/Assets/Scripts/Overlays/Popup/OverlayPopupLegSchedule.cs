@@ -144,7 +144,7 @@ public class OverlayPopupLegSchedule : OverlayPopupBase
 		if (response != null && response.IsValid && response.LegSchedule != null && response.LegSchedule.Count > 0)
 		{
 			bottomContainer.SetActive(response.LegSchedule.Count > maxEltPerPages);
-			ManagePageButton(response.LegSchedule.Count <= maxEltPerPages);
+			ManagePageButton(response.LegSchedule.Count <= pageNumber * maxEltPerPages);
 
 			response.LegSchedule.Sort((RaceLegInfos x, RaceLegInfos y) => 
 				{
@@ -153,9 +153,10 @@ public class OverlayPopupLegSchedule : OverlayPopupBase
 			
 			i = -1;
 			int titleOffset = 0;
-			while (++i < response.LegSchedule.Count && i < maxEltPerPages)
+			int pageOffset = (pageNumber - 1) * maxEltPerPages;
+			while (++i < response.LegSchedule.Count - pageOffset && i < maxEltPerPages)
 			{
-				DateTime date = TimeUtils.UnixTimeToDateTime(response.LegSchedule[i].StartDateTS);
+				DateTime date = TimeUtils.UnixTimeToDateTime(response.LegSchedule[pageOffset + i].StartDateTS);
 				mCurrent = date.Month;
 
 				//month 
@@ -176,7 +177,7 @@ public class OverlayPopupLegSchedule : OverlayPopupBase
 					raceList.Add(GameObject.Instantiate(raceSchedulePrefab, listRoot).GetComponent<RaceScheduleDisplay>());
 				}
 
-				raceList[i].Init(response.LegSchedule[i], nbOfRace++);
+				raceList[i].Init(response.LegSchedule[pageOffset + i], nbOfRace++);
 				raceList[i].gameObject.SetActive(true);
 				raceList[i].transform.SetSiblingIndex(i + titleOffset);
 			}
