@@ -26,7 +26,7 @@ public struct RaceCourseTrajectoryHelper
         m_color = color;
 
         int totalSize = coords.Count;
-        while ((totalSize / 2) != (int)(totalSize / 2f))
+        while ((totalSize / 2) == (totalSize / 2f))
         {
             totalSize --;
         }
@@ -102,6 +102,18 @@ public struct RaceCourseTrajectoryHelper
         }
 
         m_arrows = null;
+
+        int numCurveLines = (Curves != null ? Curves.GetLength(1) : 0);
+        for (int i=0; i<numCurveLines; i++)
+        {
+            for (int l=0; l<3; l++)
+            {
+                if (Curves[l, i] != null)
+                {
+                    VectorLine.Destroy(ref Curves[l, i]);
+                }
+            }
+        }
     }
 
     public int GetCurveIndex(float allCurvesDistanceRatio, out float curvePartRatio)
