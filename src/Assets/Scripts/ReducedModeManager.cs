@@ -102,7 +102,7 @@ public class ReducedModeManager : MonoBehaviour
     {
 
         Game game = Game.Instance;
-        yield return new WaitUntil( () => game != null && game.SceneController != null);
+        yield return new WaitUntil( () => (game = Game.Instance) != null && game.SceneController != null);
 
         if (game == null)
         {
