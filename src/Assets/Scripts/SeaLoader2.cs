@@ -60,11 +60,13 @@ public class SeaLoader2 : MonoBehaviour
         {
             using (var decompress = new DeflateStream(inStream, CompressionMode.Decompress))
             {
+                var offset = 0;
                 while(true)
                 {
-                    var step = decompress.Read(destBytes, 0, expectedNumBytes);
+                    var step = decompress.Read(destBytes, offset, expectedNumBytes - offset);
                     if (step == 0)
                         break;
+                    offset += step;
                 }
             }
         }
