@@ -181,7 +181,7 @@ namespace Services.GameSparks
         {
             StringBuilder strb = new StringBuilder("Leaderboard: ");
             strb.Append("ME: ".Bold()).Append(me).Append(", res: ");
-            foreach (LeaderboardRank item in res) strb.Append("-- " + item);
+            if (res != null) foreach (LeaderboardRank item in res) strb.Append("-- " + item);
             strb.Append(", Nb Legs: ").Append(nbLegs);
             return strb.ToString();
         }
