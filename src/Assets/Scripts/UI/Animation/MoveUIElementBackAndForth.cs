@@ -291,9 +291,11 @@ public class MoveUIElementBackAndForth : MonoBehaviour
 	private void _OnStopped()
 	{
 		m_isRunning = false;
-		if (StopCallback != null)
+		Action stopCallback = StopCallback;
+		StopCallback = null;
+		if (stopCallback != null)
 		{
-			StopCallback();
+			stopCallback();
 		}
 	}
 }
