@@ -145,7 +145,7 @@ public class MoveUIElementTo : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if (m_autoPlay)
+		if (m_autoPlay || m_shouldUpdate)
 		{
 			Play();
 		}
