@@ -298,7 +298,7 @@ public class Boat3DDisplay : MonoBehaviour {
                 return true;
             }
         }
-        loadingIcon.SetActive(false);
+        HideLoading();
         return false;
     }
 
