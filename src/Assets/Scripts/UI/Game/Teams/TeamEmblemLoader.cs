@@ -133,6 +133,7 @@ public class TeamEmblemLoader : MonoBehaviour
 	{
 		if (string.IsNullOrEmpty(tag))
 		{
+			m_currentUrl = null;
 			_OnImageLoaded(null);
 
 			m_emblemIcon.gameObject.SetActive(true);
