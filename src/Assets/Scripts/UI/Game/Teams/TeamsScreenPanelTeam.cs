@@ -539,6 +539,11 @@ public class TeamsScreenPanelTeam : TeamScreenPanel
 
 		m_currentMemberSelected = button.GetComponent<TeamMemberDisplayer>().UserId;
 
+		if (m_buttonView.transform.parent.gameObject.activeSelf)
+		{
+			_UpdateBubbleButtons(m_currentMemberSelected);
+		}
+
 		RectTransform buttonTransform = button.GetComponent<RectTransform>();
 		Vector2 buttonPivot = buttonTransform.pivot;
 
@@ -687,6 +692,41 @@ public class TeamsScreenPanelTeam : TeamScreenPanel
 		if (response != null && response.IsValid)
 		{
 			TeamsScreen.Instance.ForceSelection(2);
+		}
+	}
+
+	private void _UpdateBubbleButtons(string userId)
+	{
+		if (CurrentData == null)
+		{
+			return;
+		}
+
+		int numMembers = CurrentData.Definition.Members.Count;
+		for (int i = 0; i < numMembers; i++)
+		{
+			TeamMember member = CurrentData.Definition.Members[i];
+			if (member.Id != userId)
+			{
+				continue;
+			}
+
+			if (CurrentData.IsOwner)
+			{
+				m_buttonsGroupMakeCoach.gameObject.SetActive(true);
+				m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamRole.coach);
+			}
+			else if (CurrentData.IsCoOwner)
+			{
+				m_buttonsGroupMakeCoach.gameObject.SetActive(false);
+				m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamRole.cocoach);
+			}
+			else
+			{
+				m_buttonsGroupMakeCoach.gameObject.SetActive(false);
+				m_buttonsGroupKickOut.gameObject.SetActive(false);
+			}
+			return;
 		}
 	}
 
