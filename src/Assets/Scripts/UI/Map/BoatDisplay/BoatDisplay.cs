@@ -336,8 +336,10 @@ public class BoatDisplay : MonoBehaviour {
                          scaleUpTransition,
                          scaleUpTweenDuration);
 
-        StopCoroutine("ToggleAnimation");
-        StartCoroutine(ToggleAnimation(true, tween, startScale));
+        if (m_toggleCoroutine != null) {
+            StopCoroutine(m_toggleCoroutine);
+        }
+        m_toggleCoroutine = StartCoroutine(ToggleAnimation(true, tween, startScale));
     }
 
     public void ScaleDown() {
@@ -348,11 +350,14 @@ public class BoatDisplay : MonoBehaviour {
                          scaleDownTransition,
                          scaleDownTweenDuration);
 
-        StopCoroutine("ToggleAnimation");
-        StartCoroutine(ToggleAnimation(false, tween, initScale));
+        if (m_toggleCoroutine != null) {
+            StopCoroutine(m_toggleCoroutine);
+        }
+        m_toggleCoroutine = StartCoroutine(ToggleAnimation(false, tween, initScale));
     }
 
     Vector3 initScale;
+    private Coroutine m_toggleCoroutine;
 
     IEnumerator ToggleAnimation(bool scaleUp, Tween toggleTween, Vector3 startScale) {
         gameObject.transform.localScale = startScale;
