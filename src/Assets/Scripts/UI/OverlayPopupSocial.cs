@@ -48,6 +48,7 @@ public class OverlayPopupSocial : OverlayPopupBase
 	private List<SocialInfoPlayer> m_shownPlayers = new List<SocialInfoPlayer>();
 	private List<ChatButtonSelectUser> m_rows = new List<ChatButtonSelectUser>();
 	private ListType m_currentList = ListType.Followed;
+	private int m_listRequest = 0;
 	private PlayerInfosPopupManager m_playerInfosPopup = null;
 
 	public bool AreFolloweesRetrieved { get; private set; }
@@ -148,6 +149,7 @@ public class OverlayPopupSocial : OverlayPopupBase
 	private void _OnTabSelected(int index)
 	{
 		m_currentList = (ListType)index;
+		int request = ++m_listRequest;
 		_ShowLoading(true);
 		if (m_currentList == ListType.Followed)
 		{
@@ -155,13 +157,14 @@ public class OverlayPopupSocial : OverlayPopupBase
 		}
 		else
 		{
-			Game.Instance.GameSparksManager.SocialGetPlayersList(_OnListRetrieved, ListRequestTypes[index], 1, PageSize, _OnListRetrieved, _OnListRetrieved);
+			Game.Instance.GameSparksManager.SocialGetPlayersList(r => _OnListRetrieved(r, request), ListRequestTypes[index], 1, PageSize, r => _OnListRetrieved(r, request), r => _OnListRetrieved(r, request));
 		}
 	}
 
 	private void _Search(string text)
 	{
 		m_currentList = ListType.Search;
+		int request = ++m_listRequest;
 		text = text != null ? text.Trim() : string.Empty;
 		if (text.Length < SearchMinLength)
 		{
@@ -170,7 +173,7 @@ public class OverlayPopupSocial : OverlayPopupBase
 		}
 
 		_ShowLoading(true);
-		Game.Instance.GameSparksManager.SocialSearchUser(_OnListRetrieved, text.Sanitize(), _OnListRetrieved, _OnListRetrieved);
+		Game.Instance.GameSparksManager.SocialSearchUser(r => _OnListRetrieved(r, request), text.Sanitize(), r => _OnListRetrieved(r, request), r => _OnListRetrieved(r, request));
 	}
 
 	private void _OnFolloweesRetrieved(ResponseSocialGetPlayers response)
@@ -182,6 +185,14 @@ public class OverlayPopupSocial : OverlayPopupBase
 		if (IsShown && m_currentList == ListType.Followed)
 		{
 			_ShowPlayers(m_followees);
+		}
+	}
+
+	private void _OnListRetrieved(ResponseSocialGetPlayers response, int request)
+	{
+		if (request == m_listRequest)
+		{
+			_OnListRetrieved(response);
 		}
 	}
 
