@@ -416,6 +416,7 @@ public class PopupEndRaceRecord : Singleton<PopupEndRaceRecord>
         recordButtons.OnRecordReset();
 
         // close the popup
+        m_isOpen = false;
         Close();
     }
 
