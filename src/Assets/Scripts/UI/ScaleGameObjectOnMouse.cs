@@ -92,6 +92,12 @@ public class ScaleGameObjectOnMouse : MonoBehaviour
             SoundsManager.Instance.TryPlaySound(soundOnDown);
     }
 
+	public void OnMouseUp()
+	{
+		m_isDown = false;
+		m_targetScale = m_isOver ? m_scaleOver : m_scaleUp;
+	}
+
 	public void OnMouseUpAsButton()
 	{
 		m_isDown = false;
