@@ -40,6 +40,11 @@ public class UIAnimFall : MonoBehaviour
         m_tweenAlphaBack = new Tween(this);
 
         m_isInit = true;
+
+        if (m_shouldPlayOnEnable)
+        {
+            Play();
+        }
     }
 
     void OnEnable()
