@@ -112,7 +112,7 @@ public class WindDraw : MonoBehaviour {
 		float				numTrailsVerticalFloat		= (float) m_numTrailsVertical;
 
 		float				x					= (float) MapDisplayGrid.Width / numTrailsHorizontalFloat;
-		float				y					= (float) MapDisplayGrid.Width / numTrailsVerticalFloat;
+		float				y					= (float) MapDisplayGrid.Height / numTrailsVerticalFloat;
 
 		float				ix					= x;
 		float				iy					= y;
