@@ -69,10 +69,14 @@ public class TransitionCountText : MonoBehaviour
 				t = (float)(currentValue - startValue) * 1f / (1f * (float)(targetValue - startValue));
 				num *= Mathf.Max(0.2f, animationCurve.Evaluate(t));
 			}
-			currentValue += (long)(Time.deltaTime * num);
-			if (currentValue > targetValue)
+			long step = Math.Max(1L, (long)(Time.deltaTime * num));
+			if (targetValue > currentValue)
 			{
-				currentValue = targetValue;
+				currentValue = Math.Min(targetValue, currentValue + step);
+			}
+			else
+			{
+				currentValue = Math.Max(targetValue, currentValue - step);
 			}
 			string text = currentValue.ToString();
 			if (FormatText)
