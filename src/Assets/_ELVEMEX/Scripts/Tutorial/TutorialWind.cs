@@ -133,7 +133,7 @@ public class TutorialWind : Singleton<TutorialWind>
 	{
 		if (float.IsNaN(twa))
 		{
-			twa = m_currenTwa;
+			twa = Mathf.Abs(m_currenTwa);
 		}
 		bool flag = isInFocNullable ?? IsInFoc;
 		return (flag ? m_fakeVppsFoc.Evaluate(twa) : m_fakeVppsSpi.Evaluate(twa)) * m_speedMultiplier;
