@@ -65,7 +65,7 @@ namespace Services.GameSparks
 
             if (countLegs == 0)
             {
-                return FromDefault();
+                FromDefault();
             }
 
             this.LegInfos = new List<RaceLegInfos>();
