@@ -78,7 +78,7 @@ namespace Services.GameSparks {
 				}
 				this.championLastCalcDate /= 1000;
 
-				this.championId = dictRoot.TryGetValue("_id.user_id",out auxObject) && auxObject != null ? auxObject.ToString() : null;
+				this.championId = championDict.TryGetValue("_id.user_id",out auxObject) && auxObject != null ? auxObject.ToString() : null;
 			}
 
 			this.wonCreditsPaid = true;
