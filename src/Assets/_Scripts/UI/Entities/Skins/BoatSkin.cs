@@ -106,6 +106,7 @@ public struct BoatSkin {
 	internal bool FromDefault(string id) {
 		this._id = id;
 		this.name = string.Empty;
+		this.display = new Dictionary<string,string>();
 		this.skipper = new BoatSkipper();
 		this.price = 0;
 		
