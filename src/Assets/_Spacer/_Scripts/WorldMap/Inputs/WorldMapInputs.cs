@@ -165,8 +165,9 @@ public class WorldMapInputs : Singleton<WorldMapInputs>, IPointerDownHandler, IP
 						{
 							// Ratio for each zoom-in or zoom-out
 							Vector2 zoomOffsetRatios = _GetPointerZoomOffsetRatios(touchA.position + (touchB.position - touchA.position) * 0.5f);
-							m_mapGrid.ZoomBy(0.0f, true, true, zoomOffsetRatios.x, zoomOffsetRatios.y);
-							m_prevLength = Vector2.Distance(touchA.position, touchB.position);
+							float len = Vector2.Distance(touchA.position, touchB.position);
+							m_mapGrid.ZoomBy((len - m_prevLength) / Screen.height * m_mobileMapZoomSpeed, true, true, zoomOffsetRatios.x, zoomOffsetRatios.y);
+							m_prevLength = len;
 							_DragMap(touchA.position, true);
 						}
 						else
