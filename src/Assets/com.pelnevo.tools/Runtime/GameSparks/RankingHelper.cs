@@ -235,6 +235,10 @@ public class RankingHelper
 			}
 
 			RankingLine line = ProcessRankingLine(userRank, trackDisplayedRank);
+            if (line == null)
+            {
+                continue;
+            }
             line.isOdd = isOdd;
             isOdd = !isOdd;
 
@@ -405,7 +409,7 @@ public class RankingHelper
 				} 
 				else if (current.distanceDelta > 0)
 				{
-					current.unitsDisplayed = string.Format("+ {0} {1}", VRStringUtils.FormatFloat(current.distanceDelta), distanceLoc);
+					current.unitsDisplayed = string.Format("+ {0} {1}", VRStringUtils.FormatFloat(PlayerPreferences.Current.IsUsingMetric ? current.distanceDelta * 1.852f : current.distanceDelta), distanceLoc);
 				}
 			}
 			else if (! leaderboardItem.IsTeamData)
