@@ -130,7 +130,8 @@ public class MagnetableSource : MonoBehaviour
       {
             foreach (var magnetable in poolItems)
             {
-                  if (!magnetable.gameObject.activeInHierarchy)
+                  if (!magnetable.gameObject.activeInHierarchy
+                        && (negativeSpawnedObject == null || (magnetable.Attributes.weight < 0) == (attr.weight < 0)))
                   {
                         magnetable.transform.localPosition = GetStartPosition();
                         magnetable.Init(attr, this.gameObject.layer, activationDelay);
