@@ -327,7 +327,14 @@ public class TeamsScreenPanelCreate : TeamScreenPanel
     {
                                         Singleton<TeamsScreen>.Instance.HideLoading();
                                         RequestGetTeam.CallRateS        = 0;
-                                        Singleton<TeamsScreen>.Instance.EditMode = false;
+                                        if (response != null && response.IsValid)
+                                        {
+                                            Singleton<TeamsScreen>.Instance.EditMode = false;
+                                        }
+                                        else
+                                        {
+                                            Debug.LogFormat("Team modification failure".ColorTo("ee0000ff"));
+                                        }
     }
     void _OnEmblemTagSelected(string tag)
     {
