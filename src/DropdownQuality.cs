@@ -70,6 +70,7 @@ public class DropdownQuality : MonoBehaviour {
 	{
 		
 		_Dropdown.onValueChanged.RemoveListener(_OnValueChanged);
+		Localizator.OnLocalizationLoaded -= _LocalizeLabel;
 	}
 
 	void OnDestroy()
