@@ -88,16 +88,19 @@ public struct GameSparksAttribute
         // Generic dictionary
         if (m_value is GameSparks.Core.GSData) {
             request.SetEventAttribute(m_key, new GameSparks.Core.GSRequestData((GameSparks.Core.GSData)m_value));
+            return true;
         }
 
         // List of strings
         if (m_value is System.Collections.Generic.List<string>) {
             request.SetEventAttribute(m_key, (System.Collections.Generic.List<string>)m_value);
+            return true;
         }
 
         // List of dictionary
         if (m_value is System.Collections.Generic.List<GameSparks.Core.GSData>) {
             request.SetEventAttribute(m_key, (System.Collections.Generic.List<GameSparks.Core.GSData>)m_value);
+            return true;
         }
 
         return false;
