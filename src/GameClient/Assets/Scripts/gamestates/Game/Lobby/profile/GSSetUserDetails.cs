@@ -126,7 +126,10 @@ public class GSSetUserDetails : BasicForm
 
     private void OnUserDetailsLoaded(ResponseLoadUserDetails response)
     {
-        GameSparks.Core.GS.GSPlatform.UserId = response.playerDetails.UserId;
+        if (response != null && response.playerDetails != null)
+        {
+            GameSparks.Core.GS.GSPlatform.UserId = response.playerDetails.UserId;
+        }
         if (Singleton<ReconnectionManager>.Instance == null
             || !Singleton<ReconnectionManager>.Instance.ProcessPushedState())
         {
