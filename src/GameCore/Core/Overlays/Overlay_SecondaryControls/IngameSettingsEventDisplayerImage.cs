@@ -46,22 +46,25 @@ public class IngameSettingsEventDisplayerImage : MonoBehaviour
 
         yield return www;
 
-        if (www.texture == null)
+        Texture2D texture = www.texture;
+        www.Dispose();
+
+        if (texture == null)
         {
             Clear();
             yield break;
         }
 
-        int textureWidth = www.texture.width;
-        int textureHeight = www.texture.height;
+        int textureWidth = texture.width;
+        int textureHeight = texture.height;
 
         if (textureWidth == 8 && textureHeight == 8)
         {
+            Destroy(texture);
             Clear();
             yield break;
         }
 
-        Texture2D texture = www.texture;
         texture.wrapMode = TextureWrapMode.Clamp;
         texture.Apply();
         yield return null;
