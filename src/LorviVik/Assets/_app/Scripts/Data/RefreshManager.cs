@@ -186,8 +186,8 @@ public class RefreshManager : Singleton<RefreshManager> {
 							{
 								serverSail = (Constants.SailsId)(int)actions[i].value;
 
-								me.BoatState.tsEndOfSailChange = actions[i].ts
-									+ (me.HasOption(BoatOptionType.winch) ?  polar.winch.sailChange.proTimerSec :  polar.winch.sailChange.stdTimerSec)  * 1000;
+								me.BoatState.tsEndOfSailChange = actions[i].TimestampS
+									+ (me.HasOption(BoatOptionType.winch) ?  polar.winch.sailChange.proTimerSec :  polar.winch.sailChange.stdTimerSec);
 							}
 						}
 					}
@@ -730,13 +730,13 @@ public class RefreshManager : Singleton<RefreshManager> {
 
 	private void _OnBoatStateRefreshed(ResponseRefreshBoatState response)
 	{
+		CancelInvoke();
+		Invoke("_CanRefreshBoatState", m_refreshBoatStateCooldownS);
+
 		if(response == null || !response.IsValid)
 		{
 			return;
 		}
-
-		CancelInvoke();
-		Invoke("_CanRefreshBoatState", m_refreshBoatStateCooldownS);
 
 		Game game = Game.Instance;
 		PlayersManager pm = game != null ? game.PlayersManager : null;
@@ -762,12 +762,12 @@ public class RefreshManager : Singleton<RefreshManager> {
 			{
 				BoatAction ba = BoatAction.GetBoatAction(response.actions, BoatActionType.heading);
 
-				if (response.boatState == null || (ba != null && ba.ts > hcm.BoatAction.ts))
+				if (ba != null && (response.boatState == null || ba.ts > hcm.BoatAction.ts))
 				{
 					if (!float.IsNaN(ba.value))
 					{
 						bool autoTwa = ba.autoTwa != null ? (bool)ba.autoTwa : false;
-						hcm.Setup(ba.value, autoTwa, response.boatState.pos.ToVector2(), autoTwa);
+						hcm.Setup(ba.value, autoTwa, response.boatState != null ? response.boatState.pos.ToVector2() : me.Coords, autoTwa);
 					}
 				}
 			}
@@ -893,7 +893,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 						stealthTS = (long)(stealthTS + TimeUtils.DaysToSeconds(Mathf.Max(1, stealthQty)) * 1000);
 					}
 
-					stcm.Setup(stealthTS, response.boatState.tsNextAvailableStealth, true);
+					stcm.Setup(stealthTS, response.boatState != null ? response.boatState.tsNextAvailableStealth : (long?)null, true);
 					stcm.ResetQty();
 				}
 			}
