@@ -88,7 +88,7 @@ public class OverlayPopupChangeUserName : OverlayPopupBase
 							{
 							    if (yes)
 							    {
-							        _storedUserName = newUserName;
+							        _storedUserName = game.PlayerDetails.Name;
                                     game.PlayerDetails.Name = newUserName;
 							        Game.Instance.GameSparksManager.SendUserNameModif(_OnUserNameUpdate, false,
                                         newUserName, _OnUserNameUpdateError, _OnUserNameUpdateError);
@@ -165,6 +165,8 @@ public class OverlayPopupChangeUserName : OverlayPopupBase
     {
         var game = Game.Instance;
         var localizator = game != null ? game.Localizator : null;
+
+        game.PlayerDetails.Name = _storedUserName;
 
         if (response.HasGSErrors)
         {
