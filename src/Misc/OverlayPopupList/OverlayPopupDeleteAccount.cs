@@ -105,7 +105,12 @@ public class OverlayPopupDeleteAccount : OverlayPopupBase
 
 							        new LogEventRequest().SetEventKey("User_DeleteAccount").SetEventAttribute("password", password).Send(delegate (LogEventResponse response)
 							        {
-							            if (response.ScriptData.ContainsKey("rc") && response.ScriptData.GetString("rc") != "ok")
+							            if (response.HasErrors || response.ScriptData == null || !response.ScriptData.ContainsKey("rc"))
+							            {
+							                _SetLogText(_DefaultErrorMsg);
+							                _OnDeleteDone(false);
+							            }
+							            else if (response.ScriptData.GetString("rc") != "ok")
 							            {
 							                var game = Game.Instance;
 							                var localizator = game != null ? game.Localizator : null;
