@@ -268,11 +268,13 @@ public class OverlayPopupAccount : OverlayPopupBase
         {
             if (string.IsNullOrEmpty(m_setupFirstName))
             {
+                playerManager.UserInfos.personal.firstName = m_setupFirstName;
                 return;
             }
         }
         else if (value.Equals(m_setupFirstName))
         {
+            playerManager.UserInfos.personal.firstName = m_setupFirstName;
             return;
         }
 
@@ -292,11 +294,13 @@ public class OverlayPopupAccount : OverlayPopupBase
         {
             if (string.IsNullOrEmpty(m_setupLasttName))
             {
+                playerManager.UserInfos.personal.lastName = m_setupLasttName;
                 return;
             }
         }
         else if (value.Equals(m_setupLasttName))
         {
+            playerManager.UserInfos.personal.lastName = m_setupLasttName;
             return;
         }
 
