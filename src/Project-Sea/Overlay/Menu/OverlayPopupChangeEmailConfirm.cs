@@ -90,7 +90,12 @@ public class OverlayPopupChangeEmailConfirm : OverlayPopupBase
             .SetEventKey("User_CancelChangeEmail")
             .Send((response) =>
             {
-                if (response.ScriptData.ContainsKey("rc") && response.ScriptData.GetString("rc") != "ok")
+                if (response.HasErrors || response.ScriptData == null)
+                {
+                    _SetLogText(_DefaultErrorMsg);
+                    _OnCancelDone(false);
+                }
+                else if (response.ScriptData.ContainsKey("rc") && response.ScriptData.GetString("rc") != "ok")
                 {
                     Game game = Game.Instance;
                     Localizator localizator = game != null ? game.Localizator : null;
