@@ -249,7 +249,10 @@ public class OverlayPopupRankingRecords : OverlayPopupBase
     private void _OnGetLeaderboard(Services.GameSparks.ResponseGetLeaderboardRank response)
     {
         if (response == null || !response.IsValid)
+        {
+            _OnRefreshDone();
             return;
+        }
 
         m_rankingHelper.ProcessRanking(response, m_raceInfos, m_filter.CurrentStatus == RecordFilter.Status.Current, true);
 
