@@ -254,7 +254,7 @@ public class SailUtils
 
         if (angleDegree == 90 || angleDegree == 270)
         {
-            return new Vector2(coord.x + (Mathf.Sin(angleRad) * (distanceKm * Mathf.Deg2Rad) / Mathf.Abs(Mathf.Cos(newPosInRad.y)) / 1.852f), coord.y);
+            return new Vector2(coord.x + (Mathf.Sin(angleRad) * (distanceKm / 60f) / Mathf.Abs(Mathf.Cos(newPosInRad.y)) / 1.852f), coord.y);
         }
 
         float lat2Rad = newPosInRad.y + distRatio * Mathf.Cos(angleRad);
@@ -442,7 +442,7 @@ public class SailUtils
             Vector2 p0 = coords[i-1];
             Vector2 p1 = coords[i];
             Vector2 p2 = coords[i+1];
-            if (Mathf.Abs(Vector2.Angle(p0, p1) - Vector2.Angle(p1, p2)) < 0.1f)
+            if (Vector2.Angle(p1 - p0, p2 - p1) < 0.1f)
             {
                 coords.RemoveAt(i);
             }
