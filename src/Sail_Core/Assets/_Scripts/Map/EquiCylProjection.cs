@@ -320,6 +320,13 @@ public class EquiCylProjection : IProjection
         }
 
         Vector3 toWp = GetWorldPos3DFromCoord(to.y, to.x, yOffset);
+        if (worldPoints.Count == 0)
+        {
+            if (!shouldExcludeLast)
+                worldPoints.Add(toWp);
+            return worldPoints.ToArray();
+        }
+
         Vector3 lastWp = worldPoints[worldPoints.Count - 1];
         if (toWp.x != lastWp.x || toWp.z != lastWp.z)
         {
