@@ -587,10 +587,14 @@ public class Game : MonoBehaviour
   {
     Debug.LogWarning("Session terminated".ColorTo("ffce00ff"));
 
-    Singleton<LobbyPopupManager>.Instance.CloseAllPopups();
-    Singleton<LobbyPopupManager>.Instance.TryOpenPopupByTag("PopupInfoGeneric", new PopupInfoParams(PopupInfoOptionButtons.OKOnly,
+    var popupManager = Singleton<LobbyPopupManager>.Instance;
+    if (popupManager != null)
+    {
+    popupManager.CloseAllPopups();
+    popupManager.TryOpenPopupByTag("PopupInfoGeneric", new PopupInfoParams(PopupInfoOptionButtons.OKOnly,
       "vro.app.general.Disconnected","Disconnected","vro.app.general.YouveBeenDisconnected" ,"You have been disconnected, please try to log in again", true, null, null,
       _OnPopupDisconnectedClosed), 2f);
+    }
 
     // Logout without clear
     string email = PlayerPrefs.GetString(GSPlayerPrefKeys.GameSparksEmailKey, string.Empty);
