@@ -43,7 +43,7 @@ public abstract class PlayerBase
         {
             m_boatState = value;
             if (value == null)
-                BoatInfos.FromDefault();
+                BoatInfos = BoatInfos.FromDefault();
             else
                 BoatInfos = value.boat;
         }
