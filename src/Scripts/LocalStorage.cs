@@ -58,7 +58,8 @@ public class LocalStorage
       new DataContractSerializer(typeof(T)).WriteObject(stream, obj);
       Directory.CreateDirectory(Path.GetDirectoryName(path));
       File.WriteAllBytes(path + ".tmp", stream.ToArray());
-      File.Move(path + ".tmp", path, true);
+      if (File.Exists(path)) File.Replace(path + ".tmp", path, null);
+      else File.Move(path + ".tmp", path);
       return true;
     }
     catch (Exception e)
