@@ -327,7 +327,7 @@ public class SailControlManager : ControlManager<SailControlManager> {
 
         WindData? windData = Game.Instance.WindsManager != null ? Game.Instance.WindsManager.GetWindData(latitude, longitude, Game.Instance.WindsManager.StartDeltaHours + deltaHours) : null;
         if(!windData.HasValue)
-            return SailId;
+            return SailId != Constants.SailsId.Auto ? SailId : (m_currentAutoSailId != Constants.SailsId.None ? m_currentAutoSailId : Constants.SailsId.Jib);
 
         WindData wind = windData.Value;
         float vppSpeedKnots;
