@@ -227,6 +227,7 @@ public class RegPackDisplayer : MonoBehaviour
 
         if (response.NextRegPackTime <= 0 && response.packCards.Sum > 0)
         {
+            UpdateState(true);
             if (regPackPopup != null && openPopup)
             {
                 regPackPopup.Open(response);
