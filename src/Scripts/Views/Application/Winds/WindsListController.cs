@@ -211,6 +211,7 @@ public class WindsListController : Singleton<WindsListController>
     private void OnEnable()
     {
         windPreview = false;
+        StartCoroutine(_ApplyPushedPrevision());
 
         // Checking preview status
         Game g = Game.Instance;
@@ -505,6 +506,16 @@ public class WindsListController : Singleton<WindsListController>
             {
                 meteoPurchasePopup.Open();
             }
+        }
+    }
+
+    private System.Collections.IEnumerator _ApplyPushedPrevision()
+    {
+        yield return null;
+        if ((int)m_pushedPrevisionTime >= (int)Constants.PrevisionTime.Now && (int)m_pushedPrevisionTime <= (int)Constants.PrevisionTime.H168)
+        {
+            ForcePrevision(m_pushedPrevisionTime);
+            m_pushedPrevisionTime = Constants.PrevisionTime.Off;
         }
     }
 
