@@ -201,7 +201,7 @@ public class SliderHelper : MonoBehaviour
             }
             else if (currentIntLevel > levelSpritesDic.Count)
             {
-                levelImage.sprite = levelSpritesDic[maxIntLevel];
+                levelImage.sprite = levelSpritesDic[levelSpritesDic.Count];
             }
             else
             {
