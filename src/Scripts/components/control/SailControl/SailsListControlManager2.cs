@@ -234,6 +234,8 @@ public class SailsListControlManager2: Singleton<SailsListControlManager2>
         Game game = Game.Instance;
         PlayersManager playersManager = game != null ? playersManager = game.PlayersManager : null;
         PlayerMe player = game != null ? playersManager.Me : null;
+        if (player == null)
+            return;
         VPPDataManager vppManager = game != null ? game.VPPDataManager : null;
         float windSpeed = player.WindSpeedKmh;
         float angle = player.Twa;
