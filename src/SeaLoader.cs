@@ -17,8 +17,8 @@ public class SeaLoader : MonoBehaviour
     {
         float latitude = lat;
         float longitude = lon;
-        int y = (int)((latitude + 90f) * 30f);
-        int x = (int)((longitude + 180f) * 30f);
+        int y = Mathf.Min((int)((latitude + 90f) * 30f), GlobalSeaMap.GetLength(1) - 1);
+        int x = Mathf.Min((int)((longitude + 180f) * 30f), GlobalSeaMap.GetLength(0) - 1);
         float sValue = GlobalSeaMap[x, y];
 
         if (sValue <= 1)
