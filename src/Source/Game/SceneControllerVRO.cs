@@ -124,6 +124,9 @@ public class SceneControllerVRO : MonoBehaviour
 	{
 		StopAllCoroutines();
 
+		// Stop listening
+		SceneManager.sceneLoaded -= _OnSceneLoaded;
+
 		// Clear listeners
 		SignalOnSceneChanged = null;
 		SignalOnSceneChanging = null;
@@ -330,6 +333,13 @@ public class SceneControllerVRO : MonoBehaviour
                 m_shoulFadeoutOnSceneLoaded = true;
 			}
 		}
+		else
+		{
+			// Hide the loading overlay
+			m_fadeDir = FadeDir.NONE;
+			m_loadingIconCanvasGroup.alpha = 0f;
+			m_container.SetActive(false);
+		}
 
 		// Start listening
 		SceneManager.sceneLoaded -= _OnSceneLoaded;
@@ -337,7 +347,7 @@ public class SceneControllerVRO : MonoBehaviour
 
 		// Clear out next scene
 		m_nextScene = null;
-		HasSceneChanged = true;
+		HasSceneChanged = success;
 	}
 	
 	/// <summary>
