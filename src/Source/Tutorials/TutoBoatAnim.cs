@@ -149,7 +149,7 @@ public class TutoBoatAnim : TutoSlideLoadable
         if (m_waypoints.Length > 0)
         {
             m_boatTransform.anchoredPosition = m_waypoints[0];
-            _UpdateRotation(0);
+            if (m_waypoints.Length > 1) _UpdateRotation(0);
         }
 
         // Nothing to play if there is less than two waypoints
@@ -188,7 +188,7 @@ public class TutoBoatAnim : TutoSlideLoadable
             if(m_waypoints.Length > 0)
             {
                 m_boatTransform.anchoredPosition = m_waypoints[0];
-                _UpdateRotation(0);
+                if (m_waypoints.Length > 1) _UpdateRotation(0);
             }
             yield return null;
             if (callback != null)
