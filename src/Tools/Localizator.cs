@@ -312,6 +312,10 @@ public class Localizator : MonoBehaviour
 				{
 					Load(language, MIID);
 				}
+				else
+				{
+					_OnDone(MIID, language, false);
+				}
 			}
         }
         catch (Exception e)
@@ -466,17 +470,26 @@ public class Localizator : MonoBehaviour
 					helper.Callback();
 				}
 					
-				if (success)
-				{
-					m_loadHelpers.RemoveAt(i);
-					--i;
-					--n;
-				}
+				m_loadHelpers.RemoveAt(i);
+				--i;
+				--n;
 			}
 		}
 		if (OnLocalizationLoaded != null)
 		{
 			OnLocalizationLoaded();
+		}
+		if (!m_isLoading && m_loadHelpers.Count > 0)
+		{
+			LocalizationLoadHelper next = m_loadHelpers[0];
+			if (IsLoaded(next.Language, next.MIID))
+			{
+				_OnDone(next.MIID, next.Language, true);
+			}
+			else
+			{
+				Load(next.Language, next.MIID, null, null, false);
+			}
 		}
 	}
 }
