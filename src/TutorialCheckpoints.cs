@@ -118,7 +118,7 @@ public class TutorialCheckpoints : Singleton<TutorialCheckpoints>
             return local ? StartTarget.transform.localPosition : StartTarget.transform.position;
         }
 
-        if (checkpointIndex >= GameObjects.Count)
+        if (checkpointIndex >= (m_positions != null ? m_positions.Length : 0))
         {
             return local ? FinishTarget.transform.localPosition : FinishTarget.transform.position;
         }
