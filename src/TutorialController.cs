@@ -85,9 +85,6 @@ public class TutorialController : Singleton<TutorialController>
 
         IsRunning = false;
 
-        if (m_currentStepIndex >= m_numSteps)
-            Next();
-
         // go to main state
         if (Game.Instance != null && Game.Instance.FSM != null)
             Game.Instance.FSM.ChangeState("StateInLobby", null, true);
