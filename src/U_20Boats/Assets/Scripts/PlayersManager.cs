@@ -110,7 +110,7 @@ public class PlayersManager
                 RemoveById(id);
                 if (isMyself)
                 {
-                    cur = new PlayerMe(cur);
+                    cur = Me = new PlayerMe(cur);
                 }
                 else if (playerType == PlayerType.Ghost)
                 {
@@ -121,6 +121,8 @@ public class PlayersManager
                     cur = new PlayerOpponent(cur);
                 }
                 m_players.Add(cur);
+                cur.Name = playerDisplayName;
+                cur.Update(boatState, boatGameObject);
                 return cur;
             }
             else
@@ -265,7 +267,8 @@ public class PlayersManager
             }
 
             // si anciennement c'était un ghost ou un opponent alors on modifie son followee
-            ((PlayerOpponent)currentPlayer).IsFollowee = true;
+            ((PlayerOpponent)currentPlayer).IsFollowee = isFollowee;
+            ((PlayerOpponent)currentPlayer).IsFollower = isFollower;
             return true;
         }
     }
