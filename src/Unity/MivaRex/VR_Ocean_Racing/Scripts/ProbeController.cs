@@ -211,12 +211,12 @@ public class ProbeController : MonoBehaviour
         float distMilesLoxon = SailUtils.GetDistLoxoMiles(playerCoord, probeCoord);
         float distMilesOrtho = SailUtils.GetDistLoxoMiles(probeCoord, playerCoord);
         float actualDistMiles = distMilesOrtho < distMilesLoxon ? distMilesOrtho : distMilesLoxon;
-        if (pref.IsUsingMetric)
+        if (usingMetrics)
         {
             actualDistMiles *= 1.852f;
         }
         m_distAndAngleText.text = VRStringUtils.FloatToString(actualDistMiles, 1, 2, false, true, false) + " " +
-            Game.Instance.Localizator.GetLoc(pref.IsUsingMetric ? "vro.app.general.Km" : "vro.app.general.Mille");
+            Game.Instance.Localizator.GetLoc(usingMetrics ? "vro.app.general.Km" : "vro.app.general.Mille");
     }
 
     public void Toggle()
