@@ -46,7 +46,7 @@ public class PopupWindow : MonoBehaviour
 		}
 
 		if (cancelButton != null) {
-			confirmButton.gameObject.SetActive(true);
+			cancelButton.gameObject.SetActive(true);
 			cancelButton.onClick.RemoveAllListeners();
 			cancelButton.onClick.AddListener(HidePopup);
 		}
