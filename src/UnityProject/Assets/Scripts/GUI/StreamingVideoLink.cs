@@ -16,7 +16,7 @@ public class StreamingVideoLink : MonoBehaviour {
     private const string DAILYMOTION_ID_START = "www.dailymotion.com/video/";
     private const string DAILYMOTION_ID_END = "&";
 
-    private const string VIMEO_API_URL = "http://vimeo.com/api/v2/video/" + VIDEO_ID_REPLACEMENT + ".json&fields=";
+    private const string VIMEO_API_URL = "http://vimeo.com/api/v2/video/" + VIDEO_ID_REPLACEMENT + ".json?fields=";
     private const string VIMEO_URL_PART = "vimeo.com/";
     private const string VIMEO_ID_START = "vimeo.com/";
     private const string VIMEO_ID_END = "&";
