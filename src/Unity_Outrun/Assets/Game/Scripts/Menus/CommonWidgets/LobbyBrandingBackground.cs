@@ -40,7 +40,7 @@ public class LobbyBrandingBackground : Singleton<LobbyBrandingBackground>
 		}
 		if (IsLoaded || m_isLoading)
 			return;
-		URL = m_url;
+		_LoadImage();
 	}
 
 	#region image
