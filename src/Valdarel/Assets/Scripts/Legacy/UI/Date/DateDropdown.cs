@@ -271,7 +271,7 @@ public class DateDropdown : MonoBehaviour
         {
             int year = DateTime.Today.Year - YearRange;
 
-            m_value =  year + (YearRange - index) + 1;
+            m_value = index == 0 ? 0 : year + (YearRange - index) + 1;
             
             if (OnValueChangeEvent != null)
                 OnValueChangeEvent.Invoke(m_value, m_type);
