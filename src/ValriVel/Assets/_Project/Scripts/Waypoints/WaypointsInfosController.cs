@@ -50,14 +50,17 @@ public class WaypointsInfosController : MonoBehaviour
         }
         else
         {
-            DateTime current = (m_currentETADateTime.Value.ToLocalTime()).AddSeconds(-deltaSeconds);
+            DateTime current = m_currentETADateTime.Value.ToLocalTime();
             m_currentETADateTime = current;
 
             m_textDate.text = current.ToString("dd-MM-yyyy");
             int timeZone = TimeZone.CurrentTimeZone.GetUtcOffset(current).Hours;
             string timeStr = current.ToShortTimeString();
+            int lastDigit = timeStr.Length - 1;
+            while (lastDigit > 0 && !char.IsDigit(timeStr[lastDigit]))
+                lastDigit--;
             
-            m_textTime.text = timeStr.Substring(0, (timeStr.Length - 1)) + "0 GMT" + (timeZone > 0 ? "+" + timeZone : string.Empty + timeZone);
+            m_textTime.text = timeStr.Substring(0, lastDigit) + "0" + timeStr.Substring(lastDigit + 1) + " GMT" + (timeZone > 0 ? "+" + timeZone : string.Empty + timeZone);
         }
 
         if (shouldUpdateDateOnly)
