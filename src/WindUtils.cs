@@ -149,8 +149,8 @@ public class WindUtils
     public static void DirAndSpeedToUV(float dirDegrees, float speedKmh, out float U, out float V)
     {
         float tetaRad = (dirDegrees + 180f) * Mathf.Deg2Rad;
-        U = speedKmh * Mathf.Cos(tetaRad) * Mathf.Rad2Deg;
-        V = speedKmh * Mathf.Sin(tetaRad) * Mathf.Rad2Deg;
+        U = speedKmh * Mathf.Sin(tetaRad);
+        V = speedKmh * Mathf.Cos(tetaRad);
     }
 
     public static WindData MetersPerHourUV2SpeedAndDirection(float u, float v, bool shouldComputeSpeedOnly = false)
