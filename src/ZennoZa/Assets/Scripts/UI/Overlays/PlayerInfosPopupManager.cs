@@ -1229,6 +1229,7 @@ public class PlayerInfosPopupManager : MonoBehaviour
         if (!string.IsNullOrEmpty(url))
         {
             button.SetActive(true);
+            button.GetComponent<ButtonScaleOnMouse>().RemoveAllClickListeners();
             button.GetComponent<ButtonScaleOnMouse>().AddClickListener(() =>
             {
                 Constants.OpenURL(url, true, Game.Instance.Localizator.GetLoc("vro.app.general.Warning", "Warning"), Game.Instance.Localizator.GetLoc("vro.app.general.externalPage", "You will be redirected to an external page"));
