@@ -28,7 +28,7 @@ public class StateInGameLoading : State
     public override void Begin(object arg = null)
     {
 		racePrep = false;
-        if (arg.GetType() == typeof(RaceLegInfos))
+        if (arg != null && arg.GetType() == typeof(RaceLegInfos))
         {
             RaceLegInfos infos = (RaceLegInfos)arg;
             Debug.Log("setting race leg " + infos.legName);
@@ -41,7 +41,7 @@ public class StateInGameLoading : State
 		{
 			m_enterRaceData = (EnterRaceData)arg;
 			Debug.Log("loading race " + m_enterRaceData.RaceInfos.legName);
-		} else if (arg.GetType () == typeof(Services.GameSparks.ResponseEndLegPrep)) {
+		} else if (arg != null && arg.GetType () == typeof(Services.GameSparks.ResponseEndLegPrep)) {
 			// gets the data from the ResponseEndLegPrep
 			Services.GameSparks.ResponseEndLegPrep rep = (Services.GameSparks.ResponseEndLegPrep)arg;
 			m_endLegPrep = rep;
