@@ -30,9 +30,10 @@ namespace Services.GameSparks
             if (filter.aroundMe) filter.offset = 0; // can't pass an offset with friendsId for aroundMe
             
             string shortCode = filter.ShortCode;
-            m_eventKey = string.Format("LDR_{0}_{1}_{2}_{3}_{4}_{5}_{6}_{7}", shortCode,
+            m_eventKey = string.Format("LDR_{0}_{1}_{2}_{3}_{4}_{5}_{6}_{7}_{8}_{9}_{10}", shortCode,
                 filter.partition, filter.entryCount, filter.includeFirst, filter.includeLast,
-                filter.searchedId, filter.offset, GS.GSPlatform.UserId);
+                filter.searchedId, filter.offset, GS.GSPlatform.UserId, filter.aroundMe, filter.teamId,
+                filter.friends != null ? string.Join(",", filter.friends.ToArray()) : "");
             ResponseGetLeaderboard get;
             if (TryGetFromCache(m_eventKey, m_callRateS, out get))
             {
