@@ -152,7 +152,9 @@ public class OverlayPopupPartnerCode : OverlayPopupBase
 		}
 		else
 		{
-			rankingLabel.text = string.Format(Game.Instance.Localizator.GetLoc("vro.app.information.brandingSpecialRankingSingle", "La participation aux classement spéciaux <size=28><b>“{0}”</b></size>\net\n<size=28><b>“{1}”</b></size>"), baseData.branding_name, baseData.branding_parent);
+			string defaultFormat = "La participation aux classement spéciaux <size=28><b>“{0}”</b></size>\net\n<size=28><b>“{1}”</b></size>";
+			string format = Game.Instance.Localizator.GetLoc("vro.app.information.brandingSpecialRankingSingle", defaultFormat);
+			rankingLabel.text = string.Format(format != null && format.Contains("{1}") ? format : defaultFormat, baseData.branding_name, baseData.branding_parent);
 		}
     }
 }
