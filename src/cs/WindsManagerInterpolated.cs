@@ -648,13 +648,26 @@ public class WindsManagerInterpolated : MonoBehaviour, IWindManager
             yield break;
         }
 
-        byte[] decryptedResponse = System.Convert.FromBase64String(response);
-        decryptedResponse = Constants.DecryptResponseToByteArray(decryptedResponse, Constants.IMG_STR(3), Constants.IMG_STR(4));
-        response = Constants.DecompressResponseToString(decryptedResponse);
+        byte[] decryptedResponse = null;
+
+        try
+        {
+            decryptedResponse = System.Convert.FromBase64String(response);
+            decryptedResponse = Constants.DecryptResponseToByteArray(decryptedResponse, Constants.IMG_STR(3), Constants.IMG_STR(4));
+            response = Constants.DecompressResponseToString(decryptedResponse);
+        }
+        catch (System.Exception ex)
+        {
+            Debug.LogError("Couldn't decode references: " + ex.Message);
+            response = null;
+        }
+
         decryptedResponse = null;
 
         if (response == null)
         {
+            m_areReferencesLoading = false;
+
             if (callback != null)
             {
                 callback(false);
