@@ -97,6 +97,10 @@ public class BoatSkinManager : MonoBehaviour
 
 			RefreshDisplay();
 		}
+		else
+		{
+			popup = null;
+		}
 	}
 
 	void RefreshDisplay()
