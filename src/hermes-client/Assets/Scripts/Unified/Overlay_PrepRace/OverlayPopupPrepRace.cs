@@ -277,6 +277,10 @@ public class OverlayPopupPrepRace : OverlayPopupBase
 
             Game.Instance.FSM.ChangeState("StateInGameLoading", response);
         }
+        else
+        {
+            racePrepValidationButton.IsEnabled = true;
+        }
     }
 
     public void OnClickBackButton()
