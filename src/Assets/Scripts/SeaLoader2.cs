@@ -14,8 +14,8 @@ public class SeaLoader2 : MonoBehaviour
         var lon2 = lat;
         var lat2 = lon;
 
-        var x = (int)((lon2 + 90)*10f);
-        var y = (int)((lat2 + 180) * 10f);
+        var x = Mathf.Min((int)((lon2 + 90)*10f), GlobalSeaMap.GetLength(1) - 1);
+        var y = Mathf.Min((int)((lat2 + 180) * 10f), GlobalSeaMap.GetLength(0) - 1);
         var depthRaw = (float)GlobalSeaMap[y, x];
 
         return (depthRaw <= 1f) ? 0f : (depthRaw * -0.05f);
