@@ -182,6 +182,8 @@ public class SailsListControlManager : Singleton<SailsListControlManager>
 		Game game = Game.Instance;
 		PlayersManager playersManager = game != null ? game.PlayersManager : null;
 		PlayerMe me = game != null ? playersManager.Me : null;
+		if(null == me)
+			return;
 		VPPDataManager vpp = game != null ? game.VPPDataManager : null;
 		float twsKmh = me.WindSpeedKmh;
 		float twa = me.Twa;
