@@ -76,7 +76,7 @@ namespace Services.GameSparks
         public override string ToString()
         {
             StringBuilder builder = new StringBuilder("ChatConversationList: ");
-            foreach (SocialInfoPlayer info in res)
+            if (res != null) foreach (SocialInfoPlayer info in res)
             {
                 builder.Append("-- " + info);
             }

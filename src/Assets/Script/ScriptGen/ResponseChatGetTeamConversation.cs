@@ -112,7 +112,7 @@ namespace Services.GameSparks
         public override string ToString()
         {
             StringBuilder builder = new StringBuilder("SocialMsgList: ");
-            foreach (var item in res)
+            if (res != null) foreach (var item in res)
             {
                 builder.Append("-- " + item);
             }
