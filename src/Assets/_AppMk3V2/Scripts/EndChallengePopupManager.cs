@@ -32,11 +32,11 @@ public class EndChallengePopupManager : Singleton<EndChallengePopupManager>
     }
     private ResponseGetBoatState _CurrentBoatState
     {
-        get { return _RaceData.CurrentBoatState; }
+        get { return _RaceData?.CurrentBoatState; }
     }
     private EnterRaceData _RaceData
     {
-        get { return _State.EnterRaceData; }
+        get { return _State?.EnterRaceData; }
     }
     private StateInGame _State
     {
