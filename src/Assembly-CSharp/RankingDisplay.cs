@@ -135,7 +135,7 @@ public class RankingDisplay : Singleton<RankingDisplay>
 			return;
 		}
 
-		//#82 Should always display the rank in game, even before the race official starting time
+		// Should always display the rank in game, even before the race official starting time
 		m_rankingContainer.SetActive(true);
 		m_startCounterLabel.gameObject.SetActive(false);
 
@@ -163,8 +163,8 @@ public class RankingDisplay : Singleton<RankingDisplay>
 		{
 			m_refreshButton.gameObject.SetActive(false);
 		}
-		//#82 Should always display the rank in game, even before the race official starting time
-		//#62 30sec tweaked to 1 hour - Will never get a value above 0 otherwise
+		// Should always display the rank in game, even before the race official starting time
+		// 30sec tweaked to 1 hour - Will never get a value above 0 otherwise
 		if (this.localRank <= 0 || (sig != null && sig.EnterRaceData.RaceInfos.raceType == RaceType.@record && (elapsedSinceStart < 60 * 60)))
 		{
 			// No ranking in loading/leg test => show start counter
