@@ -16,7 +16,7 @@ namespace Services.GameSparks
 		/// <param name="GSErrorHandler">GS error handler.</param>
 		/// <param name="attributes">Attributes.</param>
 		public RequestGetCities(Action<ResponseGetCities> callback, Action<ResponseGetCities> RCErrorHandler = null, Action<ResponseGetCities> GSErrorHandler = null, params GameSparksAttribute[] attributes) :
-		base("Meta_GetCities", callback, 3600f, RCErrorHandler, GSErrorHandler, attributes)
+		base("Meta_GetCities", callback, RequestBase<ResponseGetCities>.CallRateOneHourS, RCErrorHandler, GSErrorHandler, attributes)
 		{
 			
 		}

@@ -21,7 +21,7 @@ namespace Services.GameSparks
 		/// <param name="GSErrorHandler">GS error handler.</param>
 		/// <param name="attributes">Attributes.</param>
 		public RequestGetCardsPack( Action<ResponseGetCardsPack> callback, Action<ResponseGetCardsPack> RCErrorHandler = null, Action<ResponseGetCardsPack> GSErrorHandler = null, params GameSparksAttribute[] attributes) : 
-		base("Shop_GetCardsPack", callback, 3600f, RCErrorHandler, GSErrorHandler, attributes)
+		base("Shop_GetCardsPack", callback, RequestBase<ResponseGetCardsPack>.CallRateOneHourS, RCErrorHandler, GSErrorHandler, attributes)
 		{
 		}
 

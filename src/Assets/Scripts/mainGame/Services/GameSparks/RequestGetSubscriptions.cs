@@ -8,7 +8,7 @@ namespace Services.GameSparks
 {
 	public class RequestGetSubscriptions : RequestBase<ResponseGetSubscriptions>
 	{
-		public RequestGetSubscriptions(Action<ResponseGetSubscriptions> callback, Action<ResponseGetSubscriptions> RCErrorHandler = null, Action<ResponseGetSubscriptions> GSErrorHandler = null, params GameSparksAttribute[] attributes) : base("Shop_GetSubscriptions", callback, 3600, RCErrorHandler, GSErrorHandler, attributes)
+		public RequestGetSubscriptions(Action<ResponseGetSubscriptions> callback, Action<ResponseGetSubscriptions> RCErrorHandler = null, Action<ResponseGetSubscriptions> GSErrorHandler = null, params GameSparksAttribute[] attributes) : base("Shop_GetSubscriptions", callback, RequestBase<ResponseGetSubscriptions>.CallRateOneHourS, RCErrorHandler, GSErrorHandler, attributes)
 		{
 		}
 

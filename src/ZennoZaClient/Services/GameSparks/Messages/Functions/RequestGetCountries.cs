@@ -6,7 +6,7 @@ namespace Services.GameSparks
     public class RequestGetCountries : RequestBase<ResponseGetCountries>
     {
         public RequestGetCountries(System.Action<ResponseGetCountries> callback, System.Action<ResponseGetCountries> RCErrorHandler = null, System.Action<ResponseGetCountries> GSErrorHandler = null, params GameSparksAttribute[] attributes)
-            : base("Meta_GetCountries", callback, 3600, RCErrorHandler, GSErrorHandler, attributes)
+            : base("Meta_GetCountries", callback, RequestBase<ResponseGetCountries>.CallRateOneHourS, RCErrorHandler, GSErrorHandler, attributes)
         {
         }
 

@@ -6,7 +6,7 @@ namespace Services.GameSparks
     public class RequestGetMapInfo : RequestBase<ResponseGetMapInfo>
     {
         public RequestGetMapInfo(System.Action<ResponseGetMapInfo> callback, System.Action<ResponseGetMapInfo> RCErrorHandler = null, System.Action<ResponseGetMapInfo> GSErrorHandler = null, params GameSparksAttribute[] attributes)
-            : base("Meta_GetMapInfo", callback, 3600, RCErrorHandler, GSErrorHandler, false, attributes)
+            : base("Meta_GetMapInfo", callback, RequestBase<ResponseGetMapInfo>.CallRateOneHourS, RCErrorHandler, GSErrorHandler, false, attributes)
         {
         }
 

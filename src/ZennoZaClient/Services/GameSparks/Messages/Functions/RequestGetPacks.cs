@@ -6,7 +6,7 @@ namespace Services.GameSparks
     public class RequestGetPacks : RequestBase<ResponseGetPacks>
     {
         public RequestGetPacks(System.Action<ResponseGetPacks> callback, System.Action<ResponseGetPacks> RCErrorHandler = null, System.Action<ResponseGetPacks> GSErrorHandler = null, params GameSparksAttribute[] attributes)
-            : base("Shop_GetPacks", callback, 3600, RCErrorHandler, GSErrorHandler, attributes)
+            : base("Shop_GetPacks", callback, RequestBase<ResponseGetPacks>.CallRateOneHourS, RCErrorHandler, GSErrorHandler, attributes)
         {
         }
 

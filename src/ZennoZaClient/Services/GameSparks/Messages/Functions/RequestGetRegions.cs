@@ -6,7 +6,7 @@ namespace Services.GameSparks
     public class RequestGetRegions : RequestBase<ResponseGetRegions>
     {
         public RequestGetRegions(System.Action<ResponseGetRegions> callback, System.Action<ResponseGetRegions> RCErrorHandler = null, System.Action<ResponseGetRegions> GSErrorHandler = null, params GameSparksAttribute[] attributes)
-            : base("Meta_GetRegions", callback, 3600, RCErrorHandler, GSErrorHandler, attributes)
+            : base("Meta_GetRegions", callback, RequestBase<ResponseGetRegions>.CallRateOneHourS, RCErrorHandler, GSErrorHandler, attributes)
         {
         }
 
