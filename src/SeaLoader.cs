@@ -15,10 +15,8 @@ public class SeaLoader : MonoBehaviour
 
     public float GetSeaDepth(float lat, float lon)
     {
-        float latitude = lat;
-        float longitude = lon;
-        int y = Mathf.Min((int)((latitude + 90f) * 30f), GlobalSeaMap.GetLength(1) - 1);
-        int x = Mathf.Min((int)((longitude + 180f) * 30f), GlobalSeaMap.GetLength(0) - 1);
+        int y = Mathf.Min((int)((lat + 90f) * 30f), GlobalSeaMap.GetLength(1) - 1);
+        int x = Mathf.Min((int)((lon + 180f) * 30f), GlobalSeaMap.GetLength(0) - 1);
         float sValue = GlobalSeaMap[x, y];
 
         if (sValue <= 1)

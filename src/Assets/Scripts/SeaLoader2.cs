@@ -11,11 +11,8 @@ public class SeaLoader2 : MonoBehaviour
 
     public float GetSeaDepth(float lat, float lon)
     {
-        var lon2 = lat;
-        var lat2 = lon;
-
-        var x = Mathf.Min((int)((lon2 + 90)*10f), GlobalSeaMap.GetLength(1) - 1);
-        var y = Mathf.Min((int)((lat2 + 180) * 10f), GlobalSeaMap.GetLength(0) - 1);
+        var x = Mathf.Min((int)((lat + 90)*10f), GlobalSeaMap.GetLength(1) - 1);
+        var y = Mathf.Min((int)((lon + 180) * 10f), GlobalSeaMap.GetLength(0) - 1);
         var depthRaw = (float)GlobalSeaMap[y, x];
 
         return (depthRaw <= 1f) ? 0f : (depthRaw * -0.05f);
