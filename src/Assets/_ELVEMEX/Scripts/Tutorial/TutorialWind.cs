@@ -91,12 +91,12 @@ public class TutorialWind : Singleton<TutorialWind>
 		m_suggestionDotLineExtra = new SimpleDotLine();
 		m_suggestionDotLineValid = new SimpleDotLine();
 		m_predictionDotLine.SetEnabled(value: false);
-		Object obj = Resources.Load("Prefabs/Map/Prediction/PredictionDotTutorial");
-		Object obj2 = Resources.Load("Prefabs/Map/Prediction/PredictionDotCircleTutorial");
+		Object dotPrefab = Resources.Load("Prefabs/Map/Prediction/PredictionDotTutorial");
+		Object dotCirclePrefab = Resources.Load("Prefabs/Map/Prediction/PredictionDotCircleTutorial");
 		int[] hours = Hours;
-		foreach (int num in hours)
+		foreach (int hour in hours)
 		{
-			GameObject gameObject = Object.Instantiate((num == 12 || num == 24) ? obj2 : obj) as GameObject;
+			GameObject gameObject = Object.Instantiate((hour == 12 || hour == 24) ? dotCirclePrefab : dotPrefab) as GameObject;
 			gameObject.SetActive(value: false);
 			gameObject.transform.SetParent(m_predictionContainer, worldPositionStays: false);
 			m_hourDots.Add(gameObject);
@@ -107,7 +107,7 @@ public class TutorialWind : Singleton<TutorialWind>
 			m_suggestionHourDots.Add(gameObject);
 			TMPro.TextMeshPro componentInChildren = gameObject.GetComponentInChildren<TMPro.TextMeshPro>(true);
 			m_suggestionHourDotsLabels.Add(componentInChildren);
-			componentInChildren.color = ((num <= 4) ? m_suggestionLineColor : m_suggestionExtraLineColor);
+			componentInChildren.color = ((hour <= 4) ? m_suggestionLineColor : m_suggestionExtraLineColor);
 			gameObject.GetComponentInChildren<SpriteRenderer>(true).color = componentInChildren.color;
 		}
 		m_windDirArrowTransform.localEulerAngles = new Vector3(0f, 0f, 360f - WindAngleDegrees);
@@ -135,20 +135,20 @@ public class TutorialWind : Singleton<TutorialWind>
 		{
 			twa = Mathf.Abs(m_currenTwa);
 		}
-		bool flag = isInFocNullable ?? IsInFoc;
-		return (flag ? m_fakeVppsFoc.Evaluate(twa) : m_fakeVppsSpi.Evaluate(twa)) * m_speedMultiplier;
+		bool isInFoc = isInFocNullable ?? IsInFoc;
+		return (isInFoc ? m_fakeVppsFoc.Evaluate(twa) : m_fakeVppsSpi.Evaluate(twa)) * m_speedMultiplier;
 	}
 
 	public void DrawSuggestion(float twa, float heading, bool isInFoc)
 	{
-		float num = (isInFoc ? m_fakeVppsFoc.Evaluate(twa) : m_fakeVppsSpi.Evaluate(twa));
-		float num2 = num * m_lengthMultiplier;
-		float num3 = heading + 90f;
-		float num4 = num3 * ((float)System.Math.PI / 180f);
+		float speed = (isInFoc ? m_fakeVppsFoc.Evaluate(twa) : m_fakeVppsSpi.Evaluate(twa));
+		float length = speed * m_lengthMultiplier;
+		float angleDeg = heading + 90f;
+		float angleRad = angleDeg * Mathf.Deg2Rad;
 		Vector3 position = Singleton<TutorialBoat>.Instance.Position;
 		Vector3 to = position;
-		to.x -= Mathf.Cos(num4) * num2;
-		to.y += Mathf.Sin(num4) * num2;
+		to.x -= Mathf.Cos(angleRad) * length;
+		to.y += Mathf.Sin(angleRad) * length;
 		_DrawSuggestion(position, to);
 	}
 
@@ -165,11 +165,11 @@ public class TutorialWind : Singleton<TutorialWind>
 	private void _UpdateTwa()
 	{
 		m_currenTwa = SailUtils.GetTWA180(WindAngleDegrees, Singleton<TutorialBoat>.Instance.Heading);
-		bool flag = m_currenTwa < 0f;
+		bool isPortTwa = m_currenTwa < 0f;
 		m_labelTwa.text = $"{VRStringUtils.FloatToString(m_currenTwa, 0u, 1u, isZeroDisplayable: false, isForceFract: false, isNegativeDisplayable: true)}°";
 		Localizator localizator = ((!(Game.Instance != null)) ? null : Game.Instance.Localizator);
-		m_labelTwaSide.text = (flag ? ((localizator != null) ? localizator.GetLoc("vro.app.general.BabordAbbrev", "Port.") : "Port.") : ((localizator != null) ? localizator.GetLoc("vro.app.general.TribordAbbrev", "Strb.") : "Strb."));
-		m_iconTwaTransform.localScale = new Vector3((float)(flag ? (-1) : 1), 1f, 1f);
+		m_labelTwaSide.text = (isPortTwa ? ((localizator != null) ? localizator.GetLoc("vro.app.general.BabordAbbrev", "Port.") : "Port.") : ((localizator != null) ? localizator.GetLoc("vro.app.general.TribordAbbrev", "Strb.") : "Strb."));
+		m_iconTwaTransform.localScale = new Vector3((float)(isPortTwa ? (-1) : 1), 1f, 1f);
 	}
 
 	private void _UpdatePrediction()
@@ -188,35 +188,35 @@ public class TutorialWind : Singleton<TutorialWind>
 			m_isPredictionDisplayed = false;
 			return;
 		}
-		float num = ((m_currenTwa < 0f) ? (0f - m_currenTwa) : m_currenTwa);
-		float num2 = (IsInFoc ? m_fakeVppsFoc.Evaluate(num) : m_fakeVppsSpi.Evaluate(num));
-		m_labelSpeed.text = VRStringUtils.FloatToString(num2 * m_speedMultiplier);
-		float num3 = num2 * m_lengthMultiplier;
-		float num4 = Singleton<TutorialBoat>.Instance.Heading + 90f;
-		float num5 = num4 * ((float)System.Math.PI / 180f);
+		float absTwa = ((m_currenTwa < 0f) ? (0f - m_currenTwa) : m_currenTwa);
+		float speed = (IsInFoc ? m_fakeVppsFoc.Evaluate(absTwa) : m_fakeVppsSpi.Evaluate(absTwa));
+		m_labelSpeed.text = VRStringUtils.FloatToString(speed * m_speedMultiplier);
+		float length = speed * m_lengthMultiplier;
+		float angleDeg = Singleton<TutorialBoat>.Instance.Heading + 90f;
+		float angleRad = angleDeg * Mathf.Deg2Rad;
 		m_predictionTarget = (m_predictionOrig = Singleton<TutorialBoat>.Instance.Position);
-		m_predictionTarget.x -= Mathf.Cos(num5) * num3;
-		m_predictionTarget.y += Mathf.Sin(num5) * num3;
+		m_predictionTarget.x -= Mathf.Cos(angleRad) * length;
+		m_predictionTarget.y += Mathf.Sin(angleRad) * length;
 		m_positions[0] = m_predictionOrig;
 		m_positions[1] = m_predictionTarget;
 		m_predictionDotLine.EnableAndReset(m_positions, "Prefabs/Misc/DotTutorial", "Prefabs/Misc/DotTutorial", 2f, 1f, isRespectLoadScale: false, m_predictionContainer, 0.25f, 0f);
-		int num6 = 0;
-		float num7 = ArrayTools.Last(Hours);
+		int dotIndex = 0;
+		float lastHour = ArrayTools.Last(Hours);
 		string text = "+{0}h";
 		int[] hours = Hours;
-		foreach (int num8 in hours)
+		foreach (int hour in hours)
 		{
-			Vector3 position = Vector3.Lerp(m_predictionOrig, m_predictionTarget, (float)num8 / num7);
-			GameObject gameObject = m_hourDots[num6];
+			Vector3 position = Vector3.Lerp(m_predictionOrig, m_predictionTarget, (float)hour / lastHour);
+			GameObject gameObject = m_hourDots[dotIndex];
 			gameObject.transform.position = position;
 			if (!m_isPredictionDisplayed)
 			{
 				gameObject.SetActive(value: true);
 				gameObject.transform.SetAsLastSibling();
-				TMPro.TextMeshPro textMeshPro = m_hourDotsLabels[num6];
-				textMeshPro.text = string.Format(text, num8);
+				TMPro.TextMeshPro textMeshPro = m_hourDotsLabels[dotIndex];
+				textMeshPro.text = string.Format(text, hour);
 			}
-			num6++;
+			dotIndex++;
 		}
 		m_isPredictionDisplayed = true;
 	}
@@ -224,22 +224,22 @@ public class TutorialWind : Singleton<TutorialWind>
 	private void _DrawSuggestion(Vector3 from, Vector3 to)
 	{
 		ClearSuggestion();
-		int num = 0;
-		float num2 = ArrayTools.Last(Hours);
+		int dotIndex = 0;
+		float lastHour = ArrayTools.Last(Hours);
 		string text = "+{0}h";
 		int[] hours = Hours;
-		foreach (int num3 in hours)
+		foreach (int hour in hours)
 		{
-			Vector3 position = Vector3.Lerp(from, to, (float)num3 / num2);
-			GameObject gameObject = m_suggestionHourDots[num];
+			Vector3 position = Vector3.Lerp(from, to, (float)hour / lastHour);
+			GameObject gameObject = m_suggestionHourDots[dotIndex];
 			gameObject.transform.position = position;
 			gameObject.SetActive(value: true);
 			gameObject.transform.SetAsLastSibling();
-			TMPro.TextMeshPro textMeshPro = m_suggestionHourDotsLabels[num];
-			textMeshPro.text = string.Format(text, num3);
-			num++;
+			TMPro.TextMeshPro textMeshPro = m_suggestionHourDotsLabels[dotIndex];
+			textMeshPro.text = string.Format(text, hour);
+			dotIndex++;
 		}
-		Vector3 startPosition = Vector3.Lerp(from, to, 4f / num2);
+		Vector3 startPosition = Vector3.Lerp(from, to, 4f / lastHour);
 		m_suggestionDotLineExtra.EnableAndReset(new Vector3[2] { startPosition, to }, "Prefabs/Misc/DotTutorial", "Prefabs/Misc/DotTutorial", 2f, 1f, isRespectLoadScale: false, m_predictionContainer, 0.25f, 0f, 0u, isAutoDisable: false, isDisableGameObjectWhenHidden: false, m_suggestionExtraLineColor);
 		m_suggestionDotLineValid.EnableAndReset(new Vector3[2] { from, startPosition }, "Prefabs/Misc/DotTutorial", "Prefabs/Misc/DotTutorial", 2f, 1f, isRespectLoadScale: false, m_predictionContainer, 0.25f, 0f, 0u, isAutoDisable: false, isDisableGameObjectWhenHidden: false, m_suggestionLineColor);
 	}
