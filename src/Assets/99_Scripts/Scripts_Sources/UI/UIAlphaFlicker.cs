@@ -95,14 +95,14 @@ public class UIAlphaFlicker : MonoBehaviour
 		if ((bool)m_label)
 		{
 			Color color = m_label.color;
-			float num = color.a;
-			if (num <= m_alphaRangeLabel.x)
+			float alpha = color.a;
+			if (alpha <= m_alphaRangeLabel.x)
 			{
 				color.a = m_alphaRangeLabel.x;
 				m_ratioLabel = 0f;
 				m_label.color = color;
 			}
-			else if (num >= m_alphaRangeLabel.y)
+			else if (alpha >= m_alphaRangeLabel.y)
 			{
 				color.a = m_alphaRangeLabel.y;
 				m_ratioLabel = 1f;
@@ -110,21 +110,21 @@ public class UIAlphaFlicker : MonoBehaviour
 			}
 			else
 			{
-				float num2 = (num - m_alphaRangeLabel.x) / (m_alphaRangeLabel.y - m_alphaRangeLabel.x) * 2f - 1f;
-				m_ratioLabel = Mathf.Asin(num2) / m_piMult2;
+				float normalizedAlpha = (alpha - m_alphaRangeLabel.x) / (m_alphaRangeLabel.y - m_alphaRangeLabel.x) * 2f - 1f;
+				m_ratioLabel = Mathf.Asin(normalizedAlpha) / m_piMult2;
 			}
 		}
 		if ((bool)m_image)
 		{
 			Color color = m_image.color;
-			float num = color.a;
-			if (num <= m_alphaRangeImage.x)
+			float alpha = color.a;
+			if (alpha <= m_alphaRangeImage.x)
 			{
 				color.a = m_alphaRangeImage.x;
 				m_ratioImage = 0f;
 				m_image.color = color;
 			}
-			else if (num >= m_alphaRangeImage.y)
+			else if (alpha >= m_alphaRangeImage.y)
 			{
 				color.a = m_alphaRangeImage.y;
 				m_ratioImage = 1f;
@@ -132,8 +132,8 @@ public class UIAlphaFlicker : MonoBehaviour
 			}
 			else
 			{
-				float num2 = (num - m_alphaRangeImage.x) / (m_alphaRangeImage.y - m_alphaRangeImage.x) * 2f - 1f;
-				m_ratioImage = Mathf.Asin(num2) / m_piMult2;
+				float normalizedAlpha = (alpha - m_alphaRangeImage.x) / (m_alphaRangeImage.y - m_alphaRangeImage.x) * 2f - 1f;
+				m_ratioImage = Mathf.Asin(normalizedAlpha) / m_piMult2;
 			}
 		}
 	}
