@@ -228,7 +228,6 @@ public class BestVMGBase<T> : Singleton<T> where T : Singleton<T>
 
 			float			speed;
 			float			vmg;
-			float			dt				= 0.017453292f;
 
 			m_upwindBestVMG					= new VMGData();
 			m_upwindBestVMG.VMG				= 0f;
@@ -237,7 +236,7 @@ public class BestVMGBase<T> : Singleton<T> where T : Singleton<T>
 
 			for (; twa <= m_maxTwaBoundVMGCheckUpwind; twa++)
 			{
-				vmg							= Mathf.Cos(twa * dt) * (speed = Game.Instance.VPPDataManager.GetVPPSpeedKnots(iSailIndex, ws.Value.SpeedKmh, twa));
+				vmg							= Mathf.Cos(twa * Mathf.Deg2Rad) * (speed = Game.Instance.VPPDataManager.GetVPPSpeedKnots(iSailIndex, ws.Value.SpeedKmh, twa));
 
 				if (vmg > m_upwindBestVMG.VMG)
 				{
@@ -317,7 +316,6 @@ public class BestVMGBase<T> : Singleton<T> where T : Singleton<T>
 
 			float			speed;
 			float			vmg;
-			float			dt				= 0.017453292f;
 
 			m_downwindBestVMG				= new VMGData();
 			m_downwindBestVMG.VMG			= 0f;
@@ -326,7 +324,7 @@ public class BestVMGBase<T> : Singleton<T> where T : Singleton<T>
 
 			for (; twa <= m_maxTwaBoundVMGCheckDownwind; twa++)
 			{
-				vmg							= Mathf.Cos(twa * dt) * (speed = Game.Instance.VPPDataManager.GetVPPSpeedKnots(iSailIndex, ws.Value.SpeedKmh, twa));
+				vmg							= Mathf.Cos(twa * Mathf.Deg2Rad) * (speed = Game.Instance.VPPDataManager.GetVPPSpeedKnots(iSailIndex, ws.Value.SpeedKmh, twa));
 
 				if (vmg < m_downwindBestVMG.VMG)
 				{
