@@ -229,7 +229,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 		}
 	}
 
-	private void _OpponentUpdate(float refreshTimeS)
+	private void _OpponentUpdate(float refreshTimeHours)
 	{
 
 		Game game = Game.Instance;
@@ -279,7 +279,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 			if (player.PlayerType == PlayerType.Opponent && player.Id != "pilotBoat" && player.State == StateInRace.racing)
 			{
 				PredictionPositionHelper pph = pm.GetOpponentProjectionPosition(player.Coords, player.Heading,
-												refreshTimeS, 0f, 1, wm.StartDeltaHours, player.SailId, false, float.NaN);
+												refreshTimeHours, 0f, 1, wm.StartDeltaHours, player.SailId, false, float.NaN);
 				player.Coords = pph.Position;
 				player.Heading = pph.NextHeading;
 
@@ -418,7 +418,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 	//=============================================
 	#region Private Methods
 
-	private void _Update(float refreshTimeS, bool gybing, bool tacking, bool sailChange)
+	private void _Update(float refreshTimeHours, bool gybing, bool tacking, bool sailChange)
 	{
 		Game game = Game.Instance;
 		if (game == null || game.PlayerManager == null || game.PlayerManager.Me == null
@@ -475,7 +475,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 			if ((int)serverSail >= 10)
 			{
 				Constants.SailsId bestSail =  scm.GetBestSail(true, 0f, me.Coords.y, me.Coords.x, heading);
-				if(me.WillAutoSailsBeActivated(CurrentTimestampS + (long)(refreshTimeS * 3600)))
+				if(me.WillAutoSailsBeActivated(CurrentTimestampS + (long)(refreshTimeHours * 3600)))
 				{
 					bestSail += 10;
 				}
@@ -484,7 +484,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 				{
 					serverSail = bestSail;
 
-					me.BoatState.tsEndOfSailChange = CurrentTimestampS + (long)(refreshTimeS * 3600)
+					me.BoatState.tsEndOfSailChange = CurrentTimestampS + (long)(refreshTimeHours * 3600)
 						+ (me.HasOption(BoatOptionType.winch) ?  polar.winch.sailChange.proTimerSec :  polar.winch.sailChange.stdTimerSec);
 
 					sailChange = true;
@@ -502,7 +502,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 				float wpDistWhole = SphericalTrigo.GetDistOrthoMiles(srcPos, wpCoords);
 				heading = SailUtils.GetAngleOrthoDegrees(srcPos, wpCoords);
 
-				pph = pm.GetPlayerProjectionPosition(me.Coords, heading, refreshTimeS, 0f, 1, wm.StartDeltaHours, sailId, false, float.NaN
+				pph = pm.GetPlayerProjectionPosition(me.Coords, heading, refreshTimeHours, 0f, 1, wm.StartDeltaHours, sailId, false, float.NaN
 
 					, tacking, gybing, sailChange);
 
@@ -533,7 +533,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 						wpCoords = (Vector2)WpCoords;
 						heading = SailUtils.GetAngleOrthoDegrees(srcPos, wpCoords);
 
-						float timeGainHours = (1f - wpDistWhole / dist) * refreshTimeS;
+						float timeGainHours = (1f - wpDistWhole / dist) * refreshTimeHours;
 
 						if (timeGainHours <= OneSecondInHours) // if lower than 1 second
 						{
@@ -676,7 +676,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 					}
 				}
 
-				pph = pm.GetPlayerProjectionPosition(me.Coords, heading, refreshTimeS, 0f, 1, wm.StartDeltaHours, sailId, autoTwa, twa
+				pph = pm.GetPlayerProjectionPosition(me.Coords, heading, refreshTimeHours, 0f, 1, wm.StartDeltaHours, sailId, autoTwa, twa
 
 					, tacking, gybing, sailChange);
 
@@ -713,7 +713,7 @@ public class RefreshManager : Singleton<RefreshManager> {
 			hcm.SetupCoords(me.Coords);
 			pcm.SetupCoords(me.Coords);
 
-			if(me.WillAutoSailsBeActivated(CurrentTimestampS + (long)(refreshTimeS * 3600)))
+			if(me.WillAutoSailsBeActivated(CurrentTimestampS + (long)(refreshTimeHours * 3600)))
 			{
 				scm.Setup(-1, "_RefreshManager._Update(8)", me.Coords, (Constants.SailsId)((int)sailId + 10));
 			}
