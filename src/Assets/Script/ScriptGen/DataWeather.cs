@@ -95,12 +95,9 @@ public class DataWeather
     public override string ToString()
     {
         string text = " ";
-        string text2 = text;
-        text = text2 + " Precipitation intensity: " + this.precipIntensity.value + "\n";
-        text2 = text;
-        text = text2 + " Temperature in C°: " + this.temperature.value + "\n";
-        text2 = text;
-        text = text2 + " Cloud cover: " + this.cloudCover.value + "\n";
+        text += " Precipitation intensity: " + this.precipIntensity.value + "\n";
+        text += " Temperature in C°: " + this.temperature.value + "\n";
+        text += " Cloud cover: " + this.cloudCover.value + "\n";
         return text;
     }
 
@@ -112,8 +109,8 @@ public class DataWeather
 
         public bool FromJsonDict(Dictionary<string, object> dictRoot)
         {
-            object obj3;
-            return ((dictRoot.TryGetValue("time", out obj3) && ((obj3 != null) && long.TryParse(obj3.ToString(), out this.timeMS))) && (dictRoot.TryGetValue("value", out obj3) && ((obj3 != null) && float.TryParse(obj3.ToString(), out this.value))));
+            object val;
+            return ((dictRoot.TryGetValue("time", out val) && ((val != null) && long.TryParse(val.ToString(), out this.timeMS))) && (dictRoot.TryGetValue("value", out val) && ((val != null) && float.TryParse(val.ToString(), out this.value))));
         }
     }
 

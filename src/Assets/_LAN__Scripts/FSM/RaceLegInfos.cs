@@ -200,8 +200,7 @@ public class RaceLegInfos
         if (dictRoot.TryGetValue("color", out val) && val != null)
         {
             string retVal = val.ToString();
-            string val2 = retVal;
-            if (string.IsNullOrEmpty(retVal) || !ColorUtility.TryParseHtmlString(val2, out this.color))
+            if (string.IsNullOrEmpty(retVal) || !ColorUtility.TryParseHtmlString(retVal, out this.color))
             {
                 this.color = new Color(1f, 0.5019608f, 0.1254902f);
             }
@@ -241,8 +240,7 @@ public class RaceLegInfos
         if (dictRoot.TryGetValue("problem", out val) && val != null)
         {
             string retVal = val.ToString();
-            string val2 = retVal;
-            if (string.IsNullOrEmpty(retVal) || !EnumExtensions.TryParse<RaceProblem>(this.problem, val2, out this.problem))
+            if (string.IsNullOrEmpty(retVal) || !EnumExtensions.TryParse<RaceProblem>(this.problem, retVal, out this.problem))
             {
                 this.problem = RaceProblem.none;
             }
