@@ -295,8 +295,7 @@ public struct DataServerSettings
 		}
 		PlayerPrefs.Save();
 
-        int val2 = gsData.GetInt("maxNumTeamMembers") != null ? gsData.GetInt("maxNumTeamMembers").Value : DefaultMaxNumMembersInTeam;
-        maxNumTeamMembers = val2;
+        maxNumTeamMembers = gsData.GetInt("maxNumTeamMembers") != null ? gsData.GetInt("maxNumTeamMembers").Value : DefaultMaxNumMembersInTeam;
 
         if (Game.OnServerSettingsUpdated != null) Game.OnServerSettingsUpdated(this);
         return this;
