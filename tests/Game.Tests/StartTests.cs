@@ -218,6 +218,18 @@ namespace GameTests
         }
 
         [Fact]
+        public void MaintenanceShowsEvenWithNoRaceListed()
+        {
+            // no race open, the servers in maintenance: the player sees the maintenance screen, not an endless loading
+            using (new ServerWorld("Leg_GetList.json", "\"maintenanceMode\": false", "\"maintenanceMode\": true", "Leg_GetList.json", "\"res\": [", "\"res\": [], \"legs\": ["))
+            {
+                new Play().Login();
+                Assert.Equal("Maintenance", Game.Instance.SceneController.CurrSceneName);
+                Assert.NotNull(Play.Shown("Maintenance/MaintenanceText1"));
+            }
+        }
+
+        [Fact]
         public void TermsOfUseAndWebsiteLinksOpenTheirUrl()
         {
             var play = new Play();
