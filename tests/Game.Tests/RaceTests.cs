@@ -167,6 +167,19 @@ namespace GameTests
         }
 
         [Fact]
+        public void APointsRankingListsThePlayersWithPointsOnly()
+        {
+            // the leader alone has points: the ranking shows her, the players without points are left out
+            using (new ServerWorld("LDB_GetLegRank.json", "\"rank\": 1, \"distance\"", "\"rank\": 1, \"points\": 120, \"distance\""))
+            {
+                Play play = EnterRace();
+                play.Do("click Popups/SocialBar/BtnRanking", "wait 3");
+                Assert.Equal("Maud Mistral", Play.Shown("Popups/PopupRanking/m_container/topRoot/Row/userName"));
+                Assert.Null(Play.Shown("Popups/PopupRanking/m_container/topRoot/Row(Clone)"));
+            }
+        }
+
+        [Fact]
         public void TheNavigationFiguresShowTheTwaSideWindAndBoatSpeedInKnots()
         {
             EnterRace();
