@@ -289,6 +289,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void AValidationTheServerRefusedCanBeTriedAgain()
+        {
+            var play = InPreparation();
+            using (new ServerWorld("Game_EndLegPrep.raceId=3.json", "\"rc\": \"ok\"", "\"rc\": \"ERR500\""))
+            {
+                play.Do("click " + Prep + "/racePrepValidationButton", "wait 2");
+                Assert.Equal("The full pack gives every option for this race", Play.Shown("Popups/PopupBuyFullpack/m_container/bottomHint"));
+                play.Do("click " + Prep + "/racePrepValidationButton", "wait 3");
+                Assert.IsType<StateInViewer>(Game.Instance.FSM.CurrState);
+            }
+            // the server answers again: the player's next tap loads the race
+            play.Do("click " + Prep + "/racePrepValidationButton", "wait 3");
+            Assert.IsNotType<StateInViewer>(Game.Instance.FSM.CurrState);
+        }
+
+        [Fact]
         public void BoatSkinsListedPreviewedAndOneBought()
         {
             var play = InPreparation();
