@@ -103,7 +103,8 @@ namespace GameTests
             play.Do("type " + Account + "/m_labelFirstName Annie", "key Tab", "wait 0.1");
             Assert.Equal("m_labelLastName", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
             Assert.NotNull(Play.Shown(Account + "/m_togglePartners/m_toggleOff/m_checker"));
-            play.Do("click " + Account + "/m_togglePartners/m_toggleOn", "click " + Account + "/BtnClose", "wait 3");
+            // the last name retyped as it was stays as it was
+            play.Do("type " + Account + "/m_labelLastName Marin", "click " + Account + "/m_togglePartners/m_toggleOn", "click " + Account + "/BtnClose", "wait 3");
             Play.Later();
             play.Do("click Lobby/TopBar/BtnProfile", "wait 5");
             Assert.Equal("Annie", Play.Shown(Account + "/m_labelFirstName"));
@@ -207,6 +208,18 @@ namespace GameTests
             Assert.Contains("changed successfully", Play.Shown(Form + "/m_log"));
             play.Do("wait 10"); // the game signs in again and reloads the lobby, whose profile button shows the new name
             Assert.Equal("SeaSkipper", Play.Shown("Lobby/TopBar/BtnProfile/ProfileView/nameText"));
+        }
+
+        [Fact]
+        public void AUserNameChangeThatFailsKeepsTheOldName()
+        {
+            const string Form = "Popups/PopupChangeUserName/m_container";
+            var play = InTheForm("UserNameRow/m_ButtonChangeUserName");
+            // the network lost as the change is sent: the lobby still shows the old name
+            play.Do("type " + Form + "/m_inputNewUserName SeaSkipper", "wait 1", "click " + Form + "/m_validator/m_btnValidation", "wait 1",
+                "network down", "click Popups/PopupInfoGeneric/m_container/m_buttonOk", "wait 15", "network up");
+            Assert.Equal("Skipper", Play.Shown("Lobby/TopBar/BtnProfile/ProfileView/nameText"));
+            Assert.Equal("Skipper", Game.Instance.PlayerDetails.Name);
         }
 
         [Fact]
