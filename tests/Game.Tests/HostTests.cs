@@ -40,6 +40,11 @@ namespace GameTests
             Assert.Equal("Royal Ocean Racing Club", Play.Shown(Account + "/m_dropdownYachtClub/Label"));
             Assert.Equal("March", Play.Shown(Birth + "/m_dropdownMonth/Label"));
             Assert.Equal("1985", Play.Shown(Birth + "/m_dropdownYear/Label"));
+            // the year unset: no birth date kept
+            play.Do("click " + Birth + "/m_dropdownYear", "click " + Birth + "/m_dropdownYear/DropdownList/-", "wait 1",
+                "click " + Account + "/BtnClose", "wait 2", "click Lobby/TopBar/BtnProfile", "wait 2");
+            Assert.Equal("-", Play.Shown(Birth + "/m_dropdownYear/Label"));
+            Assert.Null(Game.Instance.PlayerManager.UserInfos.personal.birthdate);
         }
     }
 }
