@@ -161,6 +161,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheChatsUnreadCountRisesByOneAMessageAfterTheListIsSorted()
+        {
+            var play = new Play();
+            play.Login();
+            play.Do("click Popups/SocialBar/BtnChat", "wait 3");
+            int unread = -1;
+            Object.FindObjectOfType<OverlayPopupChat>().OnNbUnreadActualized += n => unread = n;
+            string push = "push " + Services.GameSparks.MessagesManager.MessagePush + " {\"id\":\"0000000000000000000000a1\",\"displayName\":\"Maud Mistral\",\"msg\":";
+            play.Do(push + "\"Hello\"}", "wait 1");
+            int first = unread;
+            // the list sorted twice between two messages: the unread count goes up by one
+            play.Do("click Popups/PopupChat/m_container/OrderName", "wait 1", "click Popups/PopupChat/m_container/OrderDate", "wait 1", push + "\"Hello again\"}", "wait 1");
+            Assert.Equal(first + 1, unread);
+        }
+
+        [Fact]
         public void JoinAPrivateTeamWithItsKeyThenLeaveIt()
         {
             var play = new Play();
