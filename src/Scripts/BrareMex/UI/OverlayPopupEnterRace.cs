@@ -172,7 +172,7 @@ public class OverlayPopupEnterRace : OverlayPopupBase
 				}
 			}
 		}));
-		if ((bool)Singleton<Credit3DDisplay>.Instance)
+		if (Singleton<Credit3DDisplay>.Instance)
 		{
 			Singleton<Credit3DDisplay>.Instance.IsEnabled = true;
 		}
@@ -204,7 +204,7 @@ public class OverlayPopupEnterRace : OverlayPopupBase
 	{
 		base.Hide(shouldForce);
 		Credit3DDisplay credit3DDisplay = Singleton<Credit3DDisplay>.Instance;
-		if ((bool)credit3DDisplay)
+		if (credit3DDisplay)
 		{
 			credit3DDisplay.IsEnabled = false;
 		}
@@ -218,7 +218,7 @@ public class OverlayPopupEnterRace : OverlayPopupBase
 			{
 				m_inputfieldPartner.text = string.Empty;
 				LobbyPopupManager lobbyPopupManager = Singleton<LobbyPopupManager>.Instance;
-				if ((bool)lobbyPopupManager)
+				if (lobbyPopupManager)
 				{
 					lobbyPopupManager.OpenPopupByTag("PopupGuestBranding");
 				}
@@ -240,7 +240,7 @@ public class OverlayPopupEnterRace : OverlayPopupBase
 			m_btnCheckCodePartner.IsEnabled = true;
 			if (response != null && !response.HasRCError)
 			{
-				if ((bool)Singleton<ErrorLogDisplayer>.Instance)
+				if (Singleton<ErrorLogDisplayer>.Instance)
 				{
 					Singleton<ErrorLogDisplayer>.Instance.Show(response.ErrorMessageClean);
 				}

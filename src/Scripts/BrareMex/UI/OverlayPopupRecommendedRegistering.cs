@@ -74,11 +74,11 @@ public class OverlayPopupRecommendedRegistering : OverlayPopupBase
 
 	public void OnButtonSignInClick()
 	{
-		if ((bool)Singleton<EnterRaceScreen>.Instance && Singleton<EnterRaceScreen>.Instance.IsShown)
+		if (Singleton<EnterRaceScreen>.Instance && Singleton<EnterRaceScreen>.Instance.IsShown)
 		{
 			Singleton<EnterRaceScreen>.Instance.Hide();
 		}
-		if ((bool)Singleton<ReconnectionManager>.Instance)
+		if (Singleton<ReconnectionManager>.Instance)
 		{
 			if (m_tempReconnectionData != null && string.IsNullOrEmpty(GameSparksManager.NewMail))
 			{
@@ -101,11 +101,11 @@ public class OverlayPopupRecommendedRegistering : OverlayPopupBase
 
 	public void OnButtonSignUpClick()
 	{
-		if ((bool)Singleton<EnterRaceScreen>.Instance && Singleton<EnterRaceScreen>.Instance.IsShown)
+		if (Singleton<EnterRaceScreen>.Instance && Singleton<EnterRaceScreen>.Instance.IsShown)
 		{
 			Singleton<EnterRaceScreen>.Instance.Hide();
 		}
-		if ((bool)Singleton<ReconnectionManager>.Instance)
+		if (Singleton<ReconnectionManager>.Instance)
 		{
 			Singleton<ReconnectionManager>.Instance.Push(m_tempReconnectionData);
 		}

@@ -92,7 +92,7 @@ public class UIAlphaFlicker : MonoBehaviour
 
 	private void _InitAlphas()
 	{
-		if ((bool)m_label)
+		if (m_label)
 		{
 			Color color = m_label.color;
 			float alpha = color.a;
@@ -114,7 +114,7 @@ public class UIAlphaFlicker : MonoBehaviour
 				m_ratioLabel = Mathf.Asin(normalizedAlpha) / m_piMult2;
 			}
 		}
-		if ((bool)m_image)
+		if (m_image)
 		{
 			Color color = m_image.color;
 			float alpha = color.a;
