@@ -165,7 +165,7 @@ public class RankingDisplay : Singleton<RankingDisplay>
 		}
 		// Should always display the rank in game, even before the race official starting time
 		// 30sec tweaked to 1 hour - Will never get a value above 0 otherwise
-		if (this.localRank <= 0 || (sig != null && sig.EnterRaceData.RaceInfos.raceType == RaceType.@record && (elapsedSinceStart < 60 * 60)))
+		if (this.localRank <= 0 || (sig != null && sig.EnterRaceData.RaceInfos.raceType == RaceType.@record && (elapsedSinceStart < Constants.kHour)))
 		{
 			// No ranking in loading/leg test => show start counter
 			// No start time => only this case, display start counter

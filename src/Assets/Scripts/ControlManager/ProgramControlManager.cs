@@ -168,7 +168,7 @@ public class ProgramControlManager : SelectableControlManager<ProgramControlMana
 
     void Start()
     {
-		MaxPredictionDurationS = (int)PredictionManager.MaxPrevTime * 3600 - MinPredictionOffsetS;
+		MaxPredictionDurationS = (int)PredictionManager.MaxPrevTime * Constants.kHour - MinPredictionOffsetS;
     }
 
     //--------------------------------------------------------------------------
@@ -317,7 +317,7 @@ public class ProgramControlManager : SelectableControlManager<ProgramControlMana
             return;
 		}
 		
-		long newTimestamp = Values[m_selectionIndex].Timestamp + numHours * 3600;
+		long newTimestamp = Values[m_selectionIndex].Timestamp + numHours * Constants.kHour;
         Reschedule(newTimestamp, true, (numHours > 0 ? DefaultRescheduleOffsetS : -60));
     }
     

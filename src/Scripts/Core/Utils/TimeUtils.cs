@@ -51,7 +51,7 @@ public static class TimeUtils
 
   public static long HoursToSeconds(float hours)
   {
-    return (long)(hours * 3600);
+    return (long)(hours * Constants.kHour);
   }
 
   public static long DaysToSeconds(float days)

@@ -89,7 +89,7 @@ public class ProgramControlListManager : OptionControlListManager<ProgramControl
                             value = headingControlManager.Heading;
                         }
                     }
-                    extraTime = 1 * 3600;
+                    extraTime = Constants.kHour;
                 }
             }
 

@@ -375,7 +375,7 @@ public class StateInGame : State
                 m_lastWindRefreshTS = TimeUtils.UnixTimeStampNowServer;
             }
 
-            if (TimeUtils.UnixTimeStampNowServer > m_lastWindRefreshTS + 3600)
+            if (TimeUtils.UnixTimeStampNowServer > m_lastWindRefreshTS + Constants.kHour)
             {
                 Debug.LogWarning("StateInGame : Refreshing WindsManager");
                 m_lastWindRefreshTS = TimeUtils.UnixTimeStampNowServer;
