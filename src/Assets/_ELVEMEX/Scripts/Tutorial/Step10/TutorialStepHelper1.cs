@@ -107,7 +107,7 @@ public class TutorialStepHelper1 : TutorialStepBase
 		Vector3 boatPosition = Singleton<TutorialBoat>.Instance.Position;
 		Vector3 targetPosition = m_nextTargetTransform.position;
 		targetPosition.z = boatPosition.z;
-		float heading = Mathf.Atan2(targetPosition.x - boatPosition.x, targetPosition.y - boatPosition.y) * 57.29578f;
+		float heading = Mathf.Atan2(targetPosition.x - boatPosition.x, targetPosition.y - boatPosition.y) * Mathf.Rad2Deg;
 		while (heading < 0f)
 		{
 			heading += 360f;
