@@ -440,21 +440,7 @@ public class TeamsScreenPanelTeam : TeamScreenPanel
 				if (isButtonViewActive == true)
 				{
 					displayer.IsClickable = true;
-					if (CurrentData.IsOwner)
-					{
-						m_buttonsGroupMakeCoach.gameObject.SetActive(true);
-						m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamRole.coach);
-					}
-					else if (CurrentData.IsCoOwner)
-					{
-						m_buttonsGroupMakeCoach.gameObject.SetActive(false);
-						m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamRole.cocoach);
-					}
-					else
-					{
-						m_buttonsGroupMakeCoach.gameObject.SetActive(false);
-						m_buttonsGroupKickOut.gameObject.SetActive(false);
-					}
+					_ShowBubbleButtons(member.Role);
 				}
 				else
 				{
@@ -706,27 +692,30 @@ public class TeamsScreenPanelTeam : TeamScreenPanel
 		for (int i = 0; i < numMembers; i++)
 		{
 			TeamMember member = CurrentData.Definition.Members[i];
-			if (member.Id != userId)
+			if (member.Id == userId)
 			{
-				continue;
+				_ShowBubbleButtons(member.Role);
+				return;
 			}
+		}
+	}
 
-			if (CurrentData.IsOwner)
-			{
-				m_buttonsGroupMakeCoach.gameObject.SetActive(true);
-				m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamRole.coach);
-			}
-			else if (CurrentData.IsCoOwner)
-			{
-				m_buttonsGroupMakeCoach.gameObject.SetActive(false);
-				m_buttonsGroupKickOut.gameObject.SetActive(member.Role < TeamRole.cocoach);
-			}
-			else
-			{
-				m_buttonsGroupMakeCoach.gameObject.SetActive(false);
-				m_buttonsGroupKickOut.gameObject.SetActive(false);
-			}
-			return;
+	private void _ShowBubbleButtons(TeamRole role)
+	{
+		if (CurrentData.IsOwner)
+		{
+			m_buttonsGroupMakeCoach.gameObject.SetActive(true);
+			m_buttonsGroupKickOut.gameObject.SetActive(role < TeamRole.coach);
+		}
+		else if (CurrentData.IsCoOwner)
+		{
+			m_buttonsGroupMakeCoach.gameObject.SetActive(false);
+			m_buttonsGroupKickOut.gameObject.SetActive(role < TeamRole.cocoach);
+		}
+		else
+		{
+			m_buttonsGroupMakeCoach.gameObject.SetActive(false);
+			m_buttonsGroupKickOut.gameObject.SetActive(false);
 		}
 	}
 
