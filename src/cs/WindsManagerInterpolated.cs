@@ -310,7 +310,7 @@ public class WindsManagerInterpolated : MonoBehaviour, IWindManager
 
         long startTimeStamp = 0;
 
-        int clampedDeltaHours = GetClampedDeltaHours(CurrentTimeStampS + Mathf.RoundToInt((deltaHours - StartDeltaHours) * 3600), ref startTimeStamp);
+        int clampedDeltaHours = GetClampedDeltaHours(CurrentTimeStampS + Mathf.RoundToInt((deltaHours - StartDeltaHours) * Constants.kHour), ref startTimeStamp);
 
         if (clampedDeltaHours > 171)
         {
@@ -383,7 +383,7 @@ public class WindsManagerInterpolated : MonoBehaviour, IWindManager
 
         long startTimeStamp = 0;
 
-        int clampedDeltaHours = GetClampedDeltaHours(CurrentTimeStampS + Mathf.RoundToInt((deltaTimeHours - StartDeltaHours) * 3600), ref startTimeStamp);
+        int clampedDeltaHours = GetClampedDeltaHours(CurrentTimeStampS + Mathf.RoundToInt((deltaTimeHours - StartDeltaHours) * Constants.kHour), ref startTimeStamp);
 
         if (clampedDeltaHours > 171)
         {
@@ -430,7 +430,7 @@ public class WindsManagerInterpolated : MonoBehaviour, IWindManager
                     Debug.Log("[DELTA HOURS (RAW)]\n" + deltaTimeHours);
                     Debug.Log("[DELTA HOURS (CLAMPED)]\n" + clampedDeltaHours);
                     Debug.Log("[WIND LOADER START TS]\n" + windLoader.StartTimeStamp);
-                    Debug.Log("[WIND LOADER TARGET TS]\n" + (windLoader.StartTimeStamp + Mathf.RoundToInt(computedDeltaTime * 3600)));
+                    Debug.Log("[WIND LOADER TARGET TS]\n" + (windLoader.StartTimeStamp + Mathf.RoundToInt(computedDeltaTime * Constants.kHour)));
 
                     var currentData = windLoader.CurrentReferenceData;
                     
@@ -543,7 +543,7 @@ public class WindsManagerInterpolated : MonoBehaviour, IWindManager
                 continue;
             }
 
-            float deltaHours = GetClampedDeltaHours(CurrentTimeStampS + Mathf.RoundToInt((windDataCallback.Delta - StartDeltaHours) * 3600));
+            float deltaHours = GetClampedDeltaHours(CurrentTimeStampS + Mathf.RoundToInt((windDataCallback.Delta - StartDeltaHours) * Constants.kHour));
 
             if (deltaHours != windLoader.ClampedDeltaHours)
             {

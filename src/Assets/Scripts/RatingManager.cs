@@ -43,13 +43,13 @@ public class RatingManager : MonoBehaviour
         if (!isUserAction)
         {
             int delta = Mathf.Max(0, serverTime - lastShownTime);
-            if (delta > 0 && delta <= 24 * 3600)
+            if (delta > 0 && delta <= 24 * Constants.kHour)
                 return;
 
             delta = serverTime - remindLaterTime;
             if (delta > 0)
             {
-                if (delta <= 3 * 24 * 3600 + 2 * 3600)
+                if (delta <= 3 * 24 * Constants.kHour + 2 * Constants.kHour)
                     return;
             }
             else
