@@ -157,7 +157,8 @@ public class OverlayPopupSocial : OverlayPopupBase
 		}
 		else
 		{
-			Game.Instance.GameSparksManager.SocialGetPlayersList(r => _OnListRetrieved(r, request), ListRequestTypes[index], 1, PageSize, r => _OnListRetrieved(r, request), r => _OnListRetrieved(r, request));
+			System.Action<ResponseSocialGetPlayers> onList = r => _OnListRetrieved(r, request);
+			Game.Instance.GameSparksManager.SocialGetPlayersList(onList, ListRequestTypes[index], 1, PageSize, onList, onList);
 		}
 	}
 
@@ -173,7 +174,8 @@ public class OverlayPopupSocial : OverlayPopupBase
 		}
 
 		_ShowLoading(true);
-		Game.Instance.GameSparksManager.SocialSearchUser(r => _OnListRetrieved(r, request), text.Sanitize(), r => _OnListRetrieved(r, request), r => _OnListRetrieved(r, request));
+		System.Action<ResponseSocialGetPlayers> onList = r => _OnListRetrieved(r, request);
+		Game.Instance.GameSparksManager.SocialSearchUser(onList, text.Sanitize(), onList, onList);
 	}
 
 	private void _OnFolloweesRetrieved(ResponseSocialGetPlayers response)
