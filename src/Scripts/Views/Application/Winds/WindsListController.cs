@@ -200,12 +200,7 @@ public class WindsListController : Singleton<WindsListController>
     private System.Collections.IEnumerator Start()
     {
         RefreshLabels();
-        yield return null;
-        if ((int)m_pushedPrevisionTime >= (int)Constants.PrevisionTime.Now && (int)m_pushedPrevisionTime <= (int)Constants.PrevisionTime.H168)
-        {
-            ForcePrevision(m_pushedPrevisionTime);
-            m_pushedPrevisionTime = Constants.PrevisionTime.Off;
-        }
+        yield return _ApplyPushedPrevision();
     }
 
     private void OnEnable()
