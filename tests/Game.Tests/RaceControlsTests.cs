@@ -221,8 +221,8 @@ namespace GameTests
             Assert.Equal(250f, programs.ProgList[0].Heading);
             string time = Play.Shown(Programs + "/Btn1/Label");
             // from the boat's worked-out time, the next whole minute: in an hour's last minute, the next hour
-            System.Func<int, string[]> hoursFromNow = h => new[] { System.DateTime.Now.AddHours(h).ToString("HH"), System.DateTime.Now.AddHours(h).AddMinutes(1).ToString("HH") };
-            Assert.Contains(time.Substring(0, 2), hoursFromNow(1));
+            System.Func<System.DateTime, string[]> hoursOf = t => new[] { t.ToString("HH"), t.AddMinutes(1).ToString("HH") };
+            Assert.Contains(time.Substring(0, 2), hoursOf(System.DateTime.Now.AddHours(1)));
             // its dot at its time on the predicted track, where it starts and its TWA worked out
             Assert.Equal("1", Play.Shown("PredictionContainer/Prog_circle_1/m_textMesh"));
             Vector3 circle = GameObject.Find("PredictionContainer/Prog_circle_1").transform.position;
@@ -230,7 +230,7 @@ namespace GameTests
             Assert.False(float.IsNaN(programs.ProgList[0].Lat) || float.IsNaN(programs.ProgList[0].Twa));
             AssertSent(play);
             play.Do("click " + Programs + "/m_infoContainer/BtnHourPlus", "click " + Programs + "/m_infoContainer/BtnHeadingPlus");
-            Assert.Contains(Play.Shown(Programs + "/Btn1/Label").Substring(0, 2), hoursFromNow(2));
+            Assert.Contains(Play.Shown(Programs + "/Btn1/Label").Substring(0, 2), hoursOf(System.DateTime.Now.AddHours(2)));
             Assert.Equal(251f, programs.ProgList[0].Heading);
             // no later than the forecast's 24 hours
             play.Do(Enumerable.Repeat("click " + Programs + "/m_infoContainer/BtnHourPlus", 30).ToArray());
