@@ -229,6 +229,9 @@ namespace GameTests
             const string Ghosts = "Boats/GhostBoatsContainer/";
             Assert.Equal("Trade Wind", Play.Shown(Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/nameLabel"));
             Assert.Equal("Skipper", Play.Shown(Ghosts + "Boat_000000000000000000000001_ghost/GhostBeacon/nameLabel"));
+            // each ghost's boat is of the race's leg
+            Assert.Equal(1, GameObject.Find(Ghosts + "Boat_0000000000000000000000a1_ghost").GetComponent<BoatDisplay>().Player.BoatState._id.leg_num);
+            Assert.Equal(1, GameObject.Find(Ghosts + "Boat_000000000000000000000001_ghost").GetComponent<BoatDisplay>().Player.BoatState._id.leg_num);
             // a ghost tapped tells how far it is from my boat
             const string Distance = Ghosts + "Boat_0000000000000000000000a1_ghost/GhostBeacon/distanceLabel";
             Assert.DoesNotContain(" nm", Play.Shown(Distance) ?? "");

@@ -199,7 +199,7 @@ public class RecordGhostManager : Singleton<RecordGhostManager>
 			{
 				DataBoatState dataBoatState = new DataBoatState();
 				dataBoatState._id.race_id = raceId;
-				dataBoatState._id.race_id = legNum;
+				dataBoatState._id.leg_num = legNum;
 				dataBoatState._id.user_id = string.Format("{0}_ghost", m_boatTracksData.LeaderId);
 				dataBoatState.boat = m_boatTracksData.LeaderBoatNullable.Value;
 
@@ -219,7 +219,7 @@ public class RecordGhostManager : Singleton<RecordGhostManager>
 				{
 					DataBoatState dataBoatState = new DataBoatState();
 					dataBoatState._id.race_id = raceId;
-					dataBoatState._id.race_id = legNum;
+					dataBoatState._id.leg_num = legNum;
 					dataBoatState._id.user_id = string.Format("{0}_ghost", _Me.Id);
 					dataBoatState.boat = _Me.BoatState.boat;
 
