@@ -129,6 +129,14 @@ namespace GameTests
             Input.Click(Card("Night Sprint").transform.Find("m_button").gameObject);
             play.Do("wait 3");
             Assert.Equal("Already 45 skippers!", Play.Shown("Popups/PopupEnterChallenge/m_container/m_labelNbRegisteredBox/m_labelNbRegistered"));
+            // the packs' request fails: the offer closes
+            using (new ServerWorld("Shop_GetPacks.json", "\"rc\": \"ok\"", "\"rc\": \"ERR500\""))
+            {
+                play.Do("click Popups/PopupEnterChallenge/m_container/m_btnStart", "wait 2", "click Popups/PopupEnterChallenge/m_container/BtnClose", "wait 4");
+                Assert.Null(Play.Shown("Popups/PopupBuyFullpack/m_container"));
+            }
+            Input.Click(Card("Night Sprint").transform.Find("m_button").gameObject);
+            play.Do("wait 3");
             // pay per play: the fullpack offer (after the challenge's page), unpaid, so the challenge is not entered
             play.Do("click Popups/PopupEnterChallenge/m_container/m_btnStart", "wait 2", "click Popups/PopupEnterChallenge/m_container/BtnClose", "wait 4");
             Assert.Equal("-30%", Play.Shown("Popups/PopupBuyFullpack/m_container/percentPrice"));

@@ -188,9 +188,9 @@ public class OverlayPopupBuyFullpack : OverlayPopupBase
              
                         yield break;
                     }
-                    Close();
                 }
             }
+            Close();
         }
         else
         {
