@@ -209,7 +209,7 @@ public class ProbeController : MonoBehaviour
         Vector2 playerCoord = new Vector2(me.Longitude, me.Latitude);
         Vector2 probeCoord = coord;
         float distMilesLoxon = SailUtils.GetDistLoxoMiles(playerCoord, probeCoord);
-        float distMilesOrtho = SailUtils.GetDistLoxoMiles(probeCoord, playerCoord);
+        float distMilesOrtho = SailUtils.GetDistOrthoMiles(playerCoord, probeCoord);
         float actualDistMiles = distMilesOrtho < distMilesLoxon ? distMilesOrtho : distMilesLoxon;
         if (usingMetrics)
         {
