@@ -288,14 +288,14 @@ public class NavigationHelper : Singleton<NavigationHelper>
             {
                 suggestionTmpNullable = _ComputePrediction(currentSailId, coordBoat, clampedAngle, true, false, m_predictionRangeHours, m_predictionNumIterations);
                 if (!_CheckSuggestion(suggestionTmpNullable, ref suggestion, ref success, ref shouldRetry, ref distTmp, isArrival,
-                                        coordBoat, startClosestPoint, currentCheckpointGroup, currentSailId, clampedAngle, true, true, timeStepHours, m_predictionRangeHours))
+                                        coordBoat, startClosestPoint, currentCheckpointGroup, currentSailId, clampedAngle, true, false, timeStepHours, m_predictionRangeHours))
                 {
                     break;
                 }
 
                 suggestionTmpNullable = _ComputePrediction(currentSailId, coordBoat, clampedAngle, true, true, m_predictionRangeHours, m_predictionNumIterations);
                 if (!_CheckSuggestion(suggestionTmpNullable, ref suggestion, ref success, ref shouldRetry, ref distTmp, isArrival,
-                                        coordBoat, startClosestPoint, currentCheckpointGroup, currentSailId, clampedAngle, true, false, timeStepHours, m_predictionRangeHours))
+                                        coordBoat, startClosestPoint, currentCheckpointGroup, currentSailId, clampedAngle, true, true, timeStepHours, m_predictionRangeHours))
                 {
                     break;
                 }
@@ -306,14 +306,14 @@ public class NavigationHelper : Singleton<NavigationHelper>
 
                 suggestionTmpNullable = _ComputePrediction(bestSailId, coordBoat, clampedAngle, false, false, m_predictionRangeHours, m_predictionNumIterations);
                 if (!_CheckSuggestion(suggestionTmpNullable, ref suggestion, ref success, ref shouldRetry, ref distTmp, isArrival,
-                                        coordBoat, startClosestPoint, currentCheckpointGroup, currentSailId, clampedAngle, false, true, timeStepHours, m_predictionRangeHours))
+                                        coordBoat, startClosestPoint, currentCheckpointGroup, bestSailId, clampedAngle, false, false, timeStepHours, m_predictionRangeHours))
                 {
                     break;
                 }
 
                 suggestionTmpNullable = _ComputePrediction(bestSailId, coordBoat, clampedAngle, false, true, m_predictionRangeHours, m_predictionNumIterations);
                 if (!_CheckSuggestion(suggestionTmpNullable, ref suggestion, ref success, ref shouldRetry, ref distTmp, isArrival,
-                                        coordBoat, startClosestPoint, currentCheckpointGroup, currentSailId, clampedAngle, false, false, timeStepHours, m_predictionRangeHours))
+                                        coordBoat, startClosestPoint, currentCheckpointGroup, bestSailId, clampedAngle, false, true, timeStepHours, m_predictionRangeHours))
                 {
                     break;
                 }
