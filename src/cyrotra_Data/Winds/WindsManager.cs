@@ -117,8 +117,8 @@ public partial class WindsManager : MonoBehaviour, IWindManager
 
 		if (shouldResetPrev && WindListController != null)
 			WindListController.PrevisionTimeSelection = Constants.PrevisionTime.Min;
-		else
-			OnPrevisionChange(m_currentPrevisionTime);
+		else if (_LoadWinds(m_currentPrevisionTime, _OnWindLoaded, 0f, 0f) != null)
+			_OnWindLoaded(default);
 	}
 
 	public WindData? GetWindData(float lat, float lon, float deltaHours, Action<WindData, float, float> callback = null, 
@@ -230,7 +230,7 @@ public partial class WindsManager : MonoBehaviour, IWindManager
 		}
 
 		var data = _LoadWinds(m_currentPrevisionTime, _OnPreloadLoaded, 0f, 0f);
-		if (data != null)
+		if (data != null || m_windsLoadersToLoad.Count == 0) // loaded, or nothing loading to call back
 		{
 			yield return null;
 
