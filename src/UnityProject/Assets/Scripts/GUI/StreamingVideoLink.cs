@@ -29,20 +29,22 @@ public class StreamingVideoLink : MonoBehaviour {
     [SerializeField]
     private Color m_defaultColor;
 
-    public string URL { get { return m_url; } set { m_url = value; _Load(); } }
+    public string URL { get { return m_url; } set { m_url = value; StartCoroutine(_Load()); } }
 
     void Awake()
     {
         m_btn.onClick.AddListener(_onClick);
     }
 
-    private void _Load()
+    private IEnumerator _Load()
     {
-        _ToFullLengthURL(ref m_url);
+        // the redirects are followed off the game loop, which waits for them
+        var resolving = System.Threading.Tasks.Task.Run(() => _ToFullLengthURL(ref m_url));
+        yield return new WaitUntil(() => resolving.IsCompleted);
         if (m_url == null)
         {
             _OnError();
-            return;
+            yield break;
         }
 
         int startIndex, endIndex;
@@ -55,7 +57,7 @@ public class StreamingVideoLink : MonoBehaviour {
             if (startIndex <= 0)
             {
                 _OnError();
-                return;
+                yield break;
             }
             StartCoroutine(ImageUtils.LoadImage(YOUTUBE_THUMBNAIL_URL.Replace(VIDEO_ID_REPLACEMENT, (endIndex > startIndex) ? m_url.Substring(startIndex, endIndex - startIndex) : m_url.Substring(startIndex)), _OnThumbnail));
         }
@@ -68,7 +70,7 @@ public class StreamingVideoLink : MonoBehaviour {
             if (startIndex <= 0)
             {
                 _OnError();
-                return;
+                yield break;
             }
             StartCoroutine(_LoadDailyMotionThumbnail((endIndex > startIndex) ? m_url.Substring(startIndex, endIndex - startIndex) : m_url.Substring(startIndex)));
         }
@@ -81,7 +83,7 @@ public class StreamingVideoLink : MonoBehaviour {
             if (startIndex <= 0)
             {
                 _OnError();
-                return;
+                yield break;
             }
             StartCoroutine(_LoadVimeoThumbnail((endIndex > startIndex) ? m_url.Substring(startIndex, endIndex - startIndex) : m_url.Substring(startIndex)));
         }
